@@ -1,0 +1,6 @@
+public enum ActionCategory
+{
+    Violent = -1,
+    Neutral,
+    Stealthy
+}

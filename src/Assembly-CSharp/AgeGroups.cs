@@ -1,0 +1,6 @@
+public enum AgeGroups
+{
+    Young,
+    MiddleAged,
+    Old
+}

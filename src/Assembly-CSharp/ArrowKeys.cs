@@ -1,0 +1,8 @@
+public enum ArrowKeys
+{
+    None,
+    Left,
+    Right,
+    Up,
+    Down
+}

@@ -1,0 +1,20 @@
+public enum AssetCategory
+{
+    Fonts,
+    Data,
+    Locations,
+    Loots,
+    Messages,
+    Portraits,
+    Sounds,
+    UI,
+    Music,
+    Videos,
+    Videos4K,
+    Videos720p,
+    VideosMJpeg,
+    Tactics,
+    StoryPlayers,
+    TacticsShared,
+    NumCategories
+}

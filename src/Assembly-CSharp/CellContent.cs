@@ -1,0 +1,20 @@
+public enum CellContent : byte
+{
+    None,
+    Cop,
+    Enemy,
+    Hostage,
+    Loot,
+    Lootable,
+    Trap,
+    SafeZone,
+    CameraFeed,
+    LightSwitch,
+    Bomb,
+    Switch,
+    EnemyZone,
+    EnemySpawnPoint,
+    SafeZoneSpecial,
+    Civilian,
+    HordeLoot
+}

@@ -1,0 +1,7 @@
+public enum CellHeights : byte
+{
+    Ground,
+    Stairs,
+    Raised,
+    Balcony
+}

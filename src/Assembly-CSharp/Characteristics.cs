@@ -1,0 +1,7 @@
+public enum Characteristics
+{
+    None,
+    Strength,
+    Speed,
+    Shooting
+}

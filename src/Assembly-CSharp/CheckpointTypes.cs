@@ -1,0 +1,6 @@
+public enum CheckpointTypes
+{
+    None,
+    Map,
+    Tactics
+}

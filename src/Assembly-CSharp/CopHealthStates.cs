@@ -1,0 +1,6 @@
+public enum CopHealthStates
+{
+    Healthy,
+    Injured,
+    Dead
+}

@@ -1,0 +1,8 @@
+public enum CoverDirections
+{
+    Straight,
+    OutLeft,
+    OutRight,
+    UpLeft,
+    UpRight
+}

@@ -1,0 +1,6 @@
+public enum CoverTypes
+{
+    None,
+    Half,
+    Full
+}

@@ -1,0 +1,6 @@
+public enum CreditsFormats
+{
+    Normal,
+    Bold,
+    Small
+}

@@ -1,0 +1,9 @@
+public enum DoorWindowPinTypes
+{
+    Door,
+    LockedDoor,
+    CodeLockedDoor,
+    CardLockedDoor,
+    Window,
+    LockedWindow
+}

@@ -1,0 +1,10 @@
+public enum EmployeePresets
+{
+    None,
+    Tutorial,
+    Initial,
+    Replacement,
+    AfterEstate,
+    AfterMall,
+    AfterMines
+}

@@ -1,0 +1,8 @@
+public enum EnemyBehaviors
+{
+    Normal,
+    Fortifying,
+    Panicking,
+    Civilian,
+    GoesToPost
+}

@@ -1,0 +1,6 @@
+public enum GameDifficulties
+{
+    Easy,
+    Normal,
+    Hard
+}

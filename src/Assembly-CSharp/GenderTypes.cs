@@ -1,0 +1,5 @@
+public enum GenderTypes
+{
+    Male,
+    Female
+}

@@ -1,0 +1,10 @@
+public enum GunshotSounds
+{
+    Revolver,
+    Silenced,
+    Rifle,
+    Sniper,
+    MachineGun,
+    Shotgun,
+    Glock
+}

@@ -1,0 +1,8 @@
+public enum HordeLootTypes
+{
+    None,
+    Weapon,
+    Ammo,
+    RebelPoints,
+    Equipment
+}

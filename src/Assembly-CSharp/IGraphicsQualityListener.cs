@@ -1,0 +1,4 @@
+public interface IGraphicsQualityListener
+{
+    void OnGraphicsQualityChanged();
+}

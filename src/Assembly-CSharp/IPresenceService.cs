@@ -1,0 +1,4 @@
+public interface IPresenceService
+{
+    void UpdatePresence();
+}

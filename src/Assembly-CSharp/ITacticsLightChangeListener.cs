@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITacticsLightChangeListener
+{
+    void OnLightChanged(float lightIntensity, Color lightColor, Color ambientColor);
+}

@@ -1,0 +1,8 @@
+public enum InputDevices
+{
+    MouseAndKeyboard,
+    XboxController,
+    PlayStationController,
+    TouchScreen,
+    NintendoController
+}

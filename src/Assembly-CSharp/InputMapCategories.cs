@@ -1,0 +1,6 @@
+public enum InputMapCategories
+{
+    Default,
+    Map = 2,
+    Tactics
+}

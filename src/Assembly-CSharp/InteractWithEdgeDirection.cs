@@ -1,0 +1,8 @@
+public enum InteractWithEdgeDirection
+{
+    LongLeft = -2,
+    ShortLeft,
+    Center,
+    ShortRight,
+    LongRight
+}

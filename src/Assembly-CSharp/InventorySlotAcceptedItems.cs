@@ -1,0 +1,10 @@
+public enum InventorySlotAcceptedItems
+{
+    None,
+    BigWeapons,
+    SmallWeapons,
+    Helmet,
+    BodyArmor,
+    AllOther,
+    Specials
+}

@@ -1,0 +1,7 @@
+public enum NoiseTypes
+{
+    Generic,
+    Loud,
+    Quiet,
+    Gunshot
+}

@@ -1,0 +1,6 @@
+public enum ObjectiveItemStates
+{
+    Unchecked,
+    Checked,
+    Failed
+}

@@ -1,0 +1,6 @@
+public enum ObjectiveStates
+{
+    NoteCompleted,
+    Successful,
+    Failed
+}

@@ -1,0 +1,6 @@
+public enum ObstacleTypes
+{
+    None,
+    Low,
+    High
+}

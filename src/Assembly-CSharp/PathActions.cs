@@ -1,0 +1,6 @@
+public enum PathActions
+{
+    Continue,
+    AbruptStop,
+    Stop
+}

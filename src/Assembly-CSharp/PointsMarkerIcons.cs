@@ -1,0 +1,5 @@
+public enum PointsMarkerIcons
+{
+    RebelPoints,
+    XP
+}

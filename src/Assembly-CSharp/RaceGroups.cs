@@ -1,0 +1,6 @@
+public enum RaceGroups
+{
+    Caucasian,
+    African,
+    Asian
+}

@@ -1,0 +1,5 @@
+public enum ResourceTypes
+{
+    Officer,
+    Sniper
+}

@@ -1,0 +1,11 @@
+namespace Rewired
+{
+    public interface IFlightPedalsTemplate : IControllerTemplate
+    {
+        IControllerTemplateAxis leftPedal { get; }
+
+        IControllerTemplateAxis rightPedal { get; }
+
+        IControllerTemplateAxis slide { get; }
+    }
+}

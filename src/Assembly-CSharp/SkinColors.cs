@@ -1,0 +1,5 @@
+public enum SkinColors
+{
+    White,
+    Black
+}

@@ -1,0 +1,9 @@
+public enum SpellBookActions
+{
+    Overwatch,
+    Accuracy,
+    Invisibility,
+    Haste,
+    PinPoint,
+    ShockAndAwe
+}

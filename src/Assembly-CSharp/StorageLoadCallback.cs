@@ -1,0 +1,1 @@
+public delegate void StorageLoadCallback(byte[] bytes, int length, StorageResults result);

@@ -1,0 +1,9 @@
+public enum StorageResults
+{
+    Success,
+    FileNotFound,
+    NotEnoughSpace,
+    NotInitialized,
+    OtherError,
+    FileCorrupted
+}

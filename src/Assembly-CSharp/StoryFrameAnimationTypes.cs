@@ -1,0 +1,10 @@
+public enum StoryFrameAnimationTypes
+{
+    None,
+    ZoomIn,
+    ZoomOut,
+    PanLeft,
+    PanRight,
+    PanUp,
+    PanDown
+}

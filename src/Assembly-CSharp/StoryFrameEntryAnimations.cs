@@ -1,0 +1,6 @@
+public enum StoryFrameEntryAnimations
+{
+    Fade,
+    Vertical,
+    Horizontal
+}

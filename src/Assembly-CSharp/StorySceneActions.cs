@@ -1,0 +1,9 @@
+public enum StorySceneActions
+{
+    Text,
+    NextFrame,
+    NextPage,
+    HideText,
+    StartVibration,
+    StopVibration
+}

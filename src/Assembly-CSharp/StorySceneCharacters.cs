@@ -1,0 +1,5 @@
+public enum StorySceneCharacters
+{
+    Jack,
+    Cop
+}

@@ -1,0 +1,7 @@
+public enum StorySceneVideoActions
+{
+    Text,
+    HideText,
+    StartVibration,
+    StopVibration
+}

@@ -1,0 +1,28 @@
+public enum TacticsItems
+{
+    None,
+    Baton,
+    Taser,
+    StunGrenade,
+    MedKitSmall,
+    MedKitBig,
+    Helmet,
+    BodyArmor,
+    Revolver,
+    Rifle,
+    Shotgun,
+    RevolverClip,
+    RifleBullet,
+    ShotgunBullet,
+    RifleScope,
+    Glock,
+    GlockClip,
+    Explosives,
+    LockPick,
+    KeyCard,
+    Battery,
+    Knife,
+    Silencer,
+    Key,
+    RepairKit
+}

@@ -1,0 +1,12 @@
+public enum TacticsLootBoxVisuals
+{
+    Cardboard,
+    Caviar,
+    Green,
+    Glassware,
+    Wooden,
+    Present,
+    TV,
+    PC,
+    Arcade
+}

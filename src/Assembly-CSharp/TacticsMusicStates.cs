@@ -1,0 +1,8 @@
+public enum TacticsMusicStates
+{
+    None,
+    Prep,
+    Alert,
+    TrailerIntro,
+    TrailerChurch
+}

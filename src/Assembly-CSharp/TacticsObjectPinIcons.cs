@@ -1,0 +1,5 @@
+public enum TacticsObjectPinIcons
+{
+    Interact,
+    Pickup
+}

@@ -1,0 +1,7 @@
+public enum TargetingTypes
+{
+    All,
+    IgnoreCopsIfPossible,
+    NoCops,
+    OnlyCops
+}

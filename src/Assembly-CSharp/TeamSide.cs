@@ -1,0 +1,5 @@
+public enum TeamSide
+{
+    Player,
+    Enemy
+}

@@ -1,0 +1,7 @@
+public enum TutorialIcons
+{
+    Tabs,
+    Injury,
+    Investigation,
+    Assault
+}

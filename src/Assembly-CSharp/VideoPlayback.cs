@@ -1,0 +1,5 @@
+public enum VideoPlayback
+{
+    Standard,
+    Safe
+}

@@ -1,0 +1,9 @@
+public enum WeaponTypes
+{
+    EmptyHanded,
+    Revolver,
+    Glock,
+    Rifle,
+    Shotgun,
+    Taser
+}

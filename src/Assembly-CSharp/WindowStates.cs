@@ -1,0 +1,6 @@
+public enum WindowStates
+{
+    Closed,
+    Open,
+    Broken
+}

@@ -1,0 +1,12 @@
+public enum WindowsLayers
+{
+    None,
+    Map,
+    Dispatch,
+    Default,
+    Affairs,
+    Top,
+    Overlay,
+    OverlayTop,
+    ExtraLayer
+}

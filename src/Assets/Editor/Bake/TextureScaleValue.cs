@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public class TextureScaleValue : MonoBehaviour
+{
+	public Vector2 scale;
+}

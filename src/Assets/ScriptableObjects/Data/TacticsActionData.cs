@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class TacticsActionData
+{
+    public TacticsActions Action;
+    public Sprite Icon;
+}

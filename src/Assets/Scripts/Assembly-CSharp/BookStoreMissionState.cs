@@ -1,0 +1,14 @@
+public class BookStoreMissionState : BaseTacticsMissionState
+{
+	public bool InterrogatedGangMember
+	{
+		get;
+		set;
+	}
+
+	public bool ReinforcementsArrived
+	{
+		get;
+		set;
+	}
+}

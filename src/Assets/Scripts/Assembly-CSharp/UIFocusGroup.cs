@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIFocusGroup : MonoBehaviour
+{
+    public virtual bool HasFocus { get; set; }
+}

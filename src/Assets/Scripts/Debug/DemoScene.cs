@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DemoScene : MonoBehaviour
+{
+	private void Start()
+	{
+		ScreenFade.FadeIn(null);
+	}
+}

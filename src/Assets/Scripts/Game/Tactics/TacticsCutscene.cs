@@ -1,0 +1,9 @@
+using System.Collections;
+
+public class TacticsCutscene : BaseTacticsCutscene
+{
+    protected override IEnumerator PlayScene()
+    {
+        return base.PlayScene();
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class NoRotation : MonoBehaviour {
+	void LateUpdate () {
+		transform.rotation = Quaternion.identity;
+	}
+}

@@ -1,0 +1,7 @@
+using TMPro;
+using UIWidgets;
+using UnityEngine;
+
+public class MainMenuMessageWindow : BaseWindow
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class TacticsCullingCell : MonoBehaviour
+{
+	public Vector2 cell;
+}

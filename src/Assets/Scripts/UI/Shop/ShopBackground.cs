@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ShopBackground : MonoBehaviour
+{
+    [SerializeField]
+    private ShopWindow ShopWindow;
+
+    public void AnimationEnded()
+    {
+        ShopWindow.OnIntroAnimationEnded();
+    }
+}

@@ -1,0 +1,4 @@
+public class BankMissionState : BaseTacticsMissionState
+{
+    public bool PlayedEnemyShootOut { get; set; }
+}

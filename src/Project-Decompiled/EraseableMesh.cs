@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class EraseableMesh : MonoBehaviour
+{
+	[SerializeField]
+	public List<Vector4> quadPositions;
+
+	[SerializeField]
+	public List<float> quadWidth;
+
+	[SerializeField]
+	public List<float> quadFloorHeight;
+
+	[SerializeField]
+	public List<Vector3> rotationAngle;
+
+	[SerializeField]
+	public Vector2 meshGrid;
+
+	[SerializeField]
+	public float zOrderOfCell;
+
+	[SerializeField]
+	public bool raycast;
+
+	[ContextMenu("Recalculate Normals")]
+	private void RecalculateNormals()
+	{
+		MeshFilter component = GetComponent<MeshFilter>();
+		Mesh mesh = component.sharedMesh;
+		mesh.RecalculateNormals();
+		component.sharedMesh = mesh;
+	}
+
+	[ContextMenu("Push Behind the Grid")]
+	private void PushBehindTheGrid()
+	{
+		GameObject[] array = GameObject.FindGameObjectsWithTag("GeneratedDirtMesh");
+		List<GameObject> list = new List<GameObject>();
+		GameObject[] array2 = array;
+		foreach (GameObject gameObject in array2)
+		{
+			EraseableMesh component = gameObject.GetComponent<EraseableMesh>();
+			if (component != null && component.meshGrid == meshGrid)
+			{
+				list.Add(gameObject);
+			}
+		}
+		float num = 0.00002f;
+		float num2 = Random.Range(num, num * 5f);
+		foreach (GameObject item in list)
+		{
+			MeshFilter component2 = item.GetComponent<MeshFilter>();
+			if (!(component2 == null) && !(component2.sharedMesh == null))
+			{
+				List<Vector3> list2 = new List<Vector3>();
+				list2.AddRange(component2.sharedMesh.vertices);
+				int num3 = 0;
+				for (int j = 0; j < list2.Count; j++)
+				{
+					if (num3 == 4)
+					{
+						num2 += num;
+						num3 = 0;
+					}
+					list2[j] = new Vector3(list2[j].x, num2, list2[j].z);
+					num3++;
+				}
+				component2.sharedMesh.SetVertices(list2);
+			}
+		}
+	}
+}

@@ -1,0 +1,5 @@
+public class SwitchState
+{
+    public int NumUsed { get; set; }
+    public bool UsedItemOn { get; set; }
+}

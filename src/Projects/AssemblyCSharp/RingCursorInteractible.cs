@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RingCursorInteractible : MonoBehaviour
+{
+    public virtual bool ShowTooltip { get; private set; }
+}

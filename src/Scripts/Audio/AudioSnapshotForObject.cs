@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class AudioSnapshotForObject : AudioSnapshotBlender
+{
+    [SerializeField] private float BlendTime = 1;
+
+    private void OnEnable()
+    {
+        FadeToTarget(BlendTime);
+    }
+    private void OnDisable()
+    {
+        FadeToDefault(BlendTime);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour
+{
+    private void Awake()
+    {
+        transform.SetParent(null, false);
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class LevelUpStatsPanel : LevelUpPanel<TacticsLevelUpStats, Characteristics>
+{
+}
