@@ -666,7 +666,7 @@ public class Battle : MonoBehaviour
 			else
 			{
 				Employee contractor = GameManager.State.Tactics.Cops[i];
-				string prefabName = (contractor.Gender == Genders.Male) ? "MaleCopWithAllWeapons" : "FemaleCopWithAllWeapons";
+				string prefabName = (contractor.Gender == GenderTypes.Male) ? "MaleCopWithAllWeapons" : "FemaleCopWithAllWeapons";
 				TacticsUnit tacticsUnit;
 				if (!this.copPrefabs.TryGetValue(prefabName, out tacticsUnit))
 				{

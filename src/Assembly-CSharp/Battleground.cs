@@ -283,7 +283,7 @@ public class Battleground
 		obj.OnObjectMoved();
 	}
 
-	public void TurnOnToggledCellsAndEdges(int groupId)
+	public void TurnOnToggledCellsAndEdges(int groupId = 0)
 	{
 		Grid.TurnOnToggledCellsAndEdges(groupId, true, cellToggleList);
 		foreach (CellData cell in cellToggleList)
@@ -292,7 +292,7 @@ public class Battleground
 		}
 	}
 
-	public void TurnOffToggledCellsAndEdges(int groupId)
+	public void TurnOffToggledCellsAndEdges(int groupId = 0)
 	{
 		Grid.TurnOffToggledCellsAndEdges(groupId, true);
 	}
@@ -780,7 +780,7 @@ public class Battleground
 		return FogOfWar.UpdateFogOfWarEverywhere();
 	}
 
-	public List<TacticsObject> UpdateObjectVisibility(Cop cop, List<TacticsObject> excludingObjects)
+	public List<TacticsObject> UpdateObjectVisibility(Cop cop = null, List<TacticsObject> excludingObjects = null)
 	{
 		if (excludingObjects == null)
 		{
@@ -1004,7 +1004,7 @@ public class Battleground
 		bool flag = unitX == openDoorWindowCell.PositionX && unitY == openDoorWindowCell.PositionY;
 		bool isPassable = openDoorWindowCell.IsPassable;
 		EdgeTypes edgeBetweenCells = Grid.GetEdgeBetweenCells(unitX, unitY, openDoorWindowCell.PositionX, openDoorWindowCell.PositionY);
-		bool flag2 = edgeBetweenCells == EdgeTypes.Open || edgeBetweenCells == EdgeTypes.DoorOpen;
+		bool flag2 = edgeBetweenCells == EdgeTypes.None || edgeBetweenCells == EdgeTypes.DoorOpen;
 		bool flag3 = anotherCellAdjacentToEdge.Height == openDoorWindowCell.Height || openDoorWindowCell.Height == CellHeights.Raised;
 		return ((isPassable && flag2) | flag) && flag3;
 	}
@@ -1028,7 +1028,7 @@ public class Battleground
 		return tacticsDoor;
 	}
 
-	public void OpenDoorOrWindow(int edgeIndex, int unitX, int unitY, Action<List<TacticsObject>> callback, bool extendedRange = false, bool updateFogOfWar = true)
+	public void OpenDoorOrWindow(int edgeIndex, int unitX, int unitY, Action<List<TacticsObject>> callback = null, bool extendedRange = false, bool updateFogOfWar = true)
 	{
 		EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 		Grid.OpenDoorOrWindow(edgeIndex);
@@ -1099,7 +1099,7 @@ public class Battleground
 		}
 	}
 
-	public void CloseDoor(int edgeIndex, Action callback)
+	public void CloseDoor(int edgeIndex, Action callback = null)
 	{
 		EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 		Grid.CloseDoor(edgeIndex);
@@ -1443,7 +1443,7 @@ public class Battleground
 		}
 		if (target is Cop)
 		{
-			if (target.ActiveWeapon == null || target.ActiveWeapon.WeaponType == WeaponTypes.Default)
+			if (target.ActiveWeapon == null || target.ActiveWeapon.WeaponType == WeaponTypes.EmptyHanded)
 			{
 				return false;
 			}
@@ -1526,7 +1526,7 @@ public class Battleground
 			return false;
 		}
 		EdgeTypes edgeTypes = Grid.Edges[edgeIndexBetweenCells];
-		if (edgeTypes != EdgeTypes.Open)
+		if (edgeTypes != EdgeTypes.None)
 		{
 			return edgeTypes == EdgeTypes.DoorOpen;
 		}

@@ -2,5 +2,6 @@ public enum StoryFrameEntryAnimations
 {
     Fade,
     Vertical,
-    Horizontal
+    Horizontal,
+    None
 }

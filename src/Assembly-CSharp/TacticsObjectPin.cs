@@ -234,7 +234,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 		{
 			if (!forceOpen)
 			{
-				if (InputManager.CurrentDevice == ActionController.Device.Mouse)
+				if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
 				{
 					isSelected = false;
 				}
@@ -557,7 +557,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 
 		public void InitializeEnemy(Vector3 position, bool canPickUp, bool injured, bool canHealWithBigMedkit, bool canHealWithSmallMedkit, string title, Action<int> pointerEnterOption, Action pointerExitOption, Action<int> optionSelect)
 		{
-			TacticsObjectPinIcons icon = ((canHealWithBigMedkit || canHealWithSmallMedkit) ? TacticsObjectPinIcons.Interact : TacticsObjectPinIcons.Enemy);
+			TacticsObjectPinIcons icon = ((canHealWithBigMedkit || canHealWithSmallMedkit) ? TacticsObjectPinIcons.Interact : TacticsObjectPinIcons.Pickup);
 			Initialize(position, isImportant: false, interactive: true, icon, pointerEnterOption, pointerExitOption, optionSelect);
 			Title.text = title;
 			ButtonTexts[0].text = TextDatabase.Localize("Action_Carry");

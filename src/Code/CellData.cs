@@ -56,7 +56,7 @@ public class CellData
   public float GetExactHeight(float x, float z)
   {
     var wPos = PositionWorldSpace3D;
-    if (Height == CellHeights.Normal || Height == CellHeights.Raised || Height == CellHeights.Balcony)
+    if (Height == CellHeights.Ground || Height == CellHeights.Raised || Height == CellHeights.Balcony)
     {
       return wPos.y;
     }

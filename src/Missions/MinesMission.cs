@@ -140,7 +140,7 @@ public class MinesMission : BaseTacticsMissionWithState<MinesMissionState>
 				Enemy enemy = battle.PhaseController.EnemyPhase[i] as Enemy;
 				if (!enemy.Disappeared && !enemy.IsArrested && !enemy.IsDead)
 				{
-					enemy.Kill(assigner: false);
+					enemy.Kill(showMarkers: false);
 				}
 			}
 			if (deadBody != null && deadBody.IsBeingCarried)

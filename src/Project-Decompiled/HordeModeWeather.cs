@@ -39,7 +39,7 @@ public class HordeModeWeather : MonoBehaviour
 				wave = hordeMission.WaveCount + 1;
 				StartCoroutine(OnNewWave());
 			}
-			if (!Battle.TacticsUI.Banner.IsVisible && Battle.PhaseController.CurrentSide == TeamSide.PLAYER)
+			if (!Battle.TacticsUI.Banner.IsVisible && Battle.PhaseController.CurrentSide == TeamSide.Player)
 			{
 				doneNewWave = false;
 			}

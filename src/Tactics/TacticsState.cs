@@ -205,7 +205,7 @@ public class TacticsState
 
 	public bool HasAcceptedContract(Contracts contract)
 	{
-		if (contract == Contracts.Main)
+		if (contract == Contracts.Default)
 			return true;
 
 		for (int i = 0; i < Objectives.Count; i++)

@@ -52,6 +52,10 @@ public class OutlineEffectManager : MonoBehaviour
 			return effect;
 		}
 	}
+	public static OutlineEffect SetOutline(GameObject obj)
+	{
+		return SetOutline(obj, null, Color.white);
+	}
 	public static void SetOutlineExclusive(GameObject obj, GameObject additional, Color color)
 	{
 		if (instance == null)

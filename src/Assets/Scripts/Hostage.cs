@@ -145,8 +145,8 @@ public class Hostage : TacticsObject
         Battle.Battleground.OnObjectRemovedFromGround(this);
         IsDead = true;
         Animator.SetTrigger("Death");
-        BattleFieldEffectsManager.AddBlood(GridX, GridY, true, 0f);
-        UnitOverlayInfoManager.AddMarker(this, OverlayMarkers.Death, 0f);
+        BattleFieldEffectsManager.AddBlood(GridX, GridY, true, 0);
+        UnitOverlayInfoManager.AddMarker(this, OverlayMarkers.Death, 0);
         Battle.Mission.OnKillHostage(this);
     }
 

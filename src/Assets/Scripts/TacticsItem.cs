@@ -72,7 +72,7 @@ public class TacticsItem : IComparable, IComparable<TacticsItem>
         if (Attachment == TacticsItems.Silencer && Uses >= GameParametersDatabase.Instance.SilencerMaxUses)
         {
             Attachment = TacticsItems.None;
-            UnitOverlayInfoManager.AddMarker(cop, OverlayMarkers.SilencerDestroyed, 0f);
+            UnitOverlayInfoManager.AddMarker(cop, OverlayMarkers.SilencerDestroyed, 0);
             SoundEffectManager.PlaySound3D("SilencerBroken", cop.transform.position, 50f, true);
         }
     }

@@ -22,6 +22,19 @@ public static class TacticsItemListExtensions
         return num;
     }
 
+    public static int GetItemCount(this List<TacticsItems> list, TacticsItems item)
+    {
+        int num = 0;
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i] == item)
+            {
+                num++;
+            }
+        }
+        return num;
+    }
+
     public static TacticsItem GetItemOfIndex(this List<TacticsItem> list, TacticsItems item, int index)
     {
         int num = 0;

@@ -287,7 +287,7 @@ public class TacticsSniperControl : MonoBehaviour
         {
             bool isHolding = InputManager.GetButton(InputActions.Submit);
            
-            if (InputManager.CurrentDevice == InputDevices.Mouse)
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
             {
                 isHolding = InputManager.GetMouseButton(0);
             }

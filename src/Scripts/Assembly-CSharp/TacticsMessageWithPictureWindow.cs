@@ -34,7 +34,7 @@ public class TacticsMessageWithPictureWindow : BaseWindowSingleton<TacticsMessag
 		yield return new WaitWhile(() => waiting);
 	}
 
-	public void ShowSingle(string titleId, string messageId, string imageId, Action callback)
+	public void ShowSingle(string titleId, string messageId, string imageId, Action callback = null)
 	{
 		Show(titleId, new string[] { messageId }, new string[] { imageId }, "Proceed", callback);
 	}

@@ -169,15 +169,15 @@ public class TacticsTopPanel : MonoBehaviour
 				}
 				if (cop.CarryingUnit != null)
 				{
-					OutlineEffectManager.SetOutline(cop.gameObject, cop.CarryingUnit.gameObject, color, fadeIn: false);
+					OutlineEffectManager.SetOutline(cop.gameObject, cop.CarryingUnit.gameObject, color, handledManually: false);
 				}
 				if (cop.CarryingLoot != null)
 				{
-					OutlineEffectManager.SetOutline(cop.gameObject, cop.CarryingLoot.gameObject, color, fadeIn: false);
+					OutlineEffectManager.SetOutline(cop.gameObject, cop.CarryingLoot.gameObject, color, handledManually: false);
 				}
 				else
 				{
-					OutlineEffectManager.SetOutline(cop.gameObject, null, color, fadeIn: false);
+					OutlineEffectManager.SetOutline(cop.gameObject, null, color, handledManually: false);
 				}
 			}
 		}

@@ -19,7 +19,7 @@ public class InputIcon : MonoBehaviour
         device = InputManager.CurrentDevice;
         Image.sprite = action.GetIcon(device);
         
-            bool visible = Image.sprite != null && ((InputManager.CurrentDevice != InputDevices.MKB &&
+            bool visible = Image.sprite != null && ((InputManager.CurrentDevice != InputDevices.MouseAndKeyboard &&
                                                       InputManager.CurrentDevice != InputDevices.TouchScreen) ||
                                                      ShowForMouseAndKeyboard);
             Image.enabled = visible && (FocusGroup ? FocusGroup.HasFocus : true);

@@ -513,7 +513,7 @@ public class GridMeshVisualizer : MonoBehaviour
             rotation0[0],
         };
 
-        Vector3[] rotation180 = new Vector3[]
+        Vector3[] vertexRotation180 = new Vector3[]
         {
             rotation0[2],
             rotation0[3],
@@ -521,7 +521,7 @@ public class GridMeshVisualizer : MonoBehaviour
             rotation0[1],
         };
 
-        Vector3[] rotation270 = new Vector3[]
+        Vector3[] vertexRotation270 = new Vector3[]
         {
             rotation0[3],
             rotation0[0],
@@ -541,10 +541,10 @@ public class GridMeshVisualizer : MonoBehaviour
                     stairsVertices[i] = rotation90;
                     break;
                 case 2:
-                    stairsVertices[i] = rotation180;
+                    stairsVertices[i] = vertexRotation180;
                     break;
                 case 3:
-                    stairsVertices[i] = rotation270;
+                    stairsVertices[i] = vertexRotation270;
                     break;
             }
             stairsVertices[i][2].y = -0.7f;

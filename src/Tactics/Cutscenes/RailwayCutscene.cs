@@ -80,7 +80,7 @@ public class RailwayCutscene : BaseTacticsCutscene
 				if (!cameraTargetSet)
 				{
 					cameraTargetSet = true;
-					battle.CameraController.SetTarget(civilian.transform, Vector2.zero, useLimits: false);
+					battle.CameraController.SetTarget(civilian.transform, Vector2.zero, autoReset: false);
 				}
 				civilian.OverrideVisibility(true);
 				civilian.StopAllCoroutines();

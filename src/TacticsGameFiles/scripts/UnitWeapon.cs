@@ -36,7 +36,7 @@ public class UnitWeapon {
     private System.Collections.Generic.List<TacticsItem> inventory;
     public int ItemIndex {
         get {
-            if (item == null || item.Item == TacticsItems.EmptyHanded) {
+            if (item == null || item.Item == TacticsItems.None) {
                 return -1;
             }
             if (inventory == null) {

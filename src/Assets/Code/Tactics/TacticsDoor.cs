@@ -34,7 +34,7 @@ public class TacticsDoor : MonoBehaviour
             transform.position = pos;
         }
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             EdgeTypes left = grid.Edges[grid.GetEdgeIndex(edge.X - 1, edge.Y, edge.Direction)];
 
@@ -77,7 +77,7 @@ public class TacticsDoor : MonoBehaviour
             return unitX == openX && unitY == openY;
         }
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             return unitX == edge.X && (unitY == edge.Y || unitY == edge.Y - 1);
         }
@@ -95,7 +95,7 @@ public class TacticsDoor : MonoBehaviour
             {
                 return true;
             }
-            else if (edge.Direction == EdgeDirection.N && unitY == openY && (unitX == openX + 1 || unitX == openX - 1))
+            else if (edge.Direction == EdgeDirection.S && unitY == openY && (unitX == openX + 1 || unitX == openX - 1))
             {
                 return true;
             }
@@ -107,7 +107,7 @@ public class TacticsDoor : MonoBehaviour
             return false;
         }
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             if (unitX == edge.X && (unitY == edge.Y || unitY == edge.Y - 1))
             {
@@ -349,7 +349,7 @@ public class TacticsDoor : MonoBehaviour
     {
         Vector3 forward = transform.forward;
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             if (forward.z > 0)
             {
@@ -377,7 +377,7 @@ public class TacticsDoor : MonoBehaviour
     {
         Vector3 forward = transform.forward;
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             if (forward.z > 0)
             {
@@ -405,7 +405,7 @@ public class TacticsDoor : MonoBehaviour
     {
         Vector3 forward = transform.forward;
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             if (forward.z > 0)
             {
@@ -433,7 +433,7 @@ public class TacticsDoor : MonoBehaviour
     {
         Vector3 forward = transform.forward;
 
-        if (edge.Direction == EdgeDirection.N)
+        if (edge.Direction == EdgeDirection.S)
         {
             if (forward.z > 0)
             {

@@ -34,7 +34,7 @@ public class TacticsDoorWindow : MonoBehaviour
             transform.position = pos;
         }
 
-        transform.rotation = edge.Direction == EdgeDirection.N ? Quaternion.identity : Quaternion.Euler(0f, 90, 0f);
+        transform.rotation = edge.Direction == EdgeDirection.S ? Quaternion.identity : Quaternion.Euler(0f, 90, 0f);
 
 
         EdgeTypes edgeType = grid.Edges[edgeIndex];

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Rewired.Utils.Classes.Utility;
 
 public class ScreenFade : MonoBehaviour
 {
@@ -211,7 +210,7 @@ public class ScreenFade : MonoBehaviour
         }
     }
 
-	public static void ShowSaveMessage(bool full)
+	public static void ShowSaveMessage(bool full = true)
 	{
 		if (full)
 		{

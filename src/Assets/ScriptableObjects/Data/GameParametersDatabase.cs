@@ -155,7 +155,9 @@ public class GameParametersDatabase : ScriptableObject, ISheetDataLoader
 
     void ISheetDataLoader.Load(JsonData[] data)
     {
+#if UNITY_EDITOR
         CustomObjectJsonLoader.Load(this, data);
+#endif
     }
 
     private static void CleanupId(ref string text)

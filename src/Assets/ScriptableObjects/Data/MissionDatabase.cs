@@ -246,7 +246,6 @@ public class MissionContractData
             switch (GameManager.State.Difficulty)
             {
                 case GameDifficulties.Easy:
-                case GameDifficulties.Assisted:
                     return this.CredFail;
                 case GameDifficulties.Hard:
                     return this.CredFail - 1;

@@ -49,18 +49,18 @@ public class BookStoreMission : BaseTacticsMissionWithState<BookStoreMissionStat
 			}
 			if (!flag)
 			{
-				EndTheGame(succesful: false);
+				EndTheGame(success: false);
 				return;
 			}
 		}
 		if (biker.IsDead)
 		{
-			EndTheGame(succesful: false);
+			EndTheGame(success: false);
 		}
 		else if (biker.IsInSafeZone)
 		{
 			MarkObjectiveSuccessful(ObjectiveTypes.Main2);
-			EndTheGame(succesful: true);
+			EndTheGame(success: true);
 		}
 		else
 		{
@@ -93,7 +93,7 @@ public class BookStoreMission : BaseTacticsMissionWithState<BookStoreMissionStat
 		{
 			selectedUnit = (battle.PhaseController.PlayerPhase[0] as Cop);
 		}
-		battle.CameraController.SetTarget(selectedUnit.transform, Vector2.zero, skipOverVignette: true);
+		battle.CameraController.SetTarget(selectedUnit.transform, Vector2.zero, autoReset: true);
 		yield return new WaitForSeconds(1f);
 		battle.InputManager.ResumeInputAndVisualization();
 	}

@@ -103,9 +103,9 @@ public class BottomSmallPanel : MonoBehaviour
 		this.LegInjury.gameObject.SetActive(selectedUnit.Injury == InjuryBodyParts.Leg);
 		this.TorsoInjury.color = this.normalColor;
 		this.TorsoInjury.gameObject.SetActive(selectedUnit.Injury == InjuryBodyParts.Torso);
-		this.GunIcon.enabled = (selectedUnit.SmallWeapon.WeaponType > TacticsWeaponTypes.None);
-		this.GunBullets.enabled = (selectedUnit.SmallWeapon.WeaponType > TacticsWeaponTypes.None);
-		if (selectedUnit.SmallWeapon.WeaponType > TacticsWeaponTypes.None)
+		this.GunIcon.enabled = (selectedUnit.SmallWeapon.WeaponType > WeaponTypes.EmptyHanded);
+		this.GunBullets.enabled = (selectedUnit.SmallWeapon.WeaponType > WeaponTypes.EmptyHanded);
+		if (selectedUnit.SmallWeapon.WeaponType > WeaponTypes.EmptyHanded)
 		{
 			this.GunIcon.sprite = selectedUnit.SmallWeapon.Item.Icon;
 		}
@@ -116,10 +116,10 @@ public class BottomSmallPanel : MonoBehaviour
 			this.smallGunBullets = selectedUnit.NumBulletsInSmallWeapon;
 			this.GunBullets.text = this.smallGunBullets.ToString();
 		}
-		this.BigGunIcon.enabled = (selectedUnit.BigWeapon.WeaponType > TacticsWeaponTypes.None);
-		this.BigGunBullets.enabled = (selectedUnit.BigWeapon.WeaponType > TacticsWeaponTypes.None);
+		this.BigGunIcon.enabled = (selectedUnit.BigWeapon.WeaponType > WeaponTypes.EmptyHanded);
+		this.BigGunBullets.enabled = (selectedUnit.BigWeapon.WeaponType > WeaponTypes.EmptyHanded);
 		this.BigGunBullets.color = this.normalColor;
-		if (selectedUnit.BigWeapon.WeaponType > TacticsWeaponTypes.None)
+		if (selectedUnit.BigWeapon.WeaponType > WeaponTypes.EmptyHanded)
 		{
 			this.BigGunIcon.sprite = selectedUnit.BigWeapon.Item.Icon;
 		}

@@ -58,7 +58,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		{
 			State.GetDocuments = true;
 			MarkObjectiveSuccessful(ObjectiveTypes.Main1);
-			EndTheGame(succesful: true);
+			EndTheGame(success: true);
 		}
 		callback();
 	}
@@ -136,7 +136,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 
 	private void DoRadio(Enemy enemy, int phase, System.Action callback)
 	{
-		battle.CameraController.SetTarget(enemy.transform, null, 0f, Vector3.zero, skipOverVignette: true, delegate
+		battle.CameraController.SetTarget(enemy.transform, null, 0f, Vector3.zero, autoReset: true, delegate
 		{
 			TacticsCallOuts.CasinoCall("CasinoCall" + State.FreezeRollCalls + "-" + phase);
 			enemy.AnimationLibrary.DoRadio(callback);
@@ -176,9 +176,9 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		{
 			cop.VerticalAim.StopAiming();
 			cop.PlayGunshotSound(cop.ActiveWeapon.Sound);
-			VibrationManager.PlayVibration((!success) ? VibrationTypes.FireGun : VibrationTypes.HitHead);
+			VibrationManager.PlayVibration((!success) ? VibrationTypes.SmallHit : VibrationTypes.BigHit);
 			cop.NumBulletsInGun--;
-			Enemy.TakeDamage(InjuryBodyParts.Head, fatal: true, cop, delegate
+			Enemy.TakeDamage(InjuryBodyParts.Head, gunshot: true, cop, delegate
 			{
 				injuryDone = true;
 				if (gunshotDone)
@@ -243,7 +243,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 			battle.CameraController.ShowObjects(cop, enemies, delegate
 			{
 				cop.ShowBlinkingOutline(Color.red);
-				battle.CameraController.SetTarget(cop.transform, Vector2.zero, skipOverVignette: false, delegate
+				battle.CameraController.SetTarget(cop.transform, Vector2.zero, autoReset: false, delegate
 				{
 					CoroutineScheduler.Invoke(callback, 2f);
 				}, 0f);
@@ -281,7 +281,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		base.OnCheckMissionState();
 		if (State.GetDocuments && battle.PhaseController.EnemyPhase.GetNumActiveEnemies(CountInactiveEnemies) == 0)
 		{
-			EndTheGame(succesful: true);
+			EndTheGame(success: true);
 		}
 		Cop lookOutCop = GetLookOutCop();
 		if (lookOutCop != null && !lookOutCop.IsConscious)
@@ -304,7 +304,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		}
 		if (flag)
 		{
-			battle.CameraController.SetTarget(CasinoDoors, Vector2.zero, skipOverVignette: false, delegate
+			battle.CameraController.SetTarget(CasinoDoors, Vector2.zero, autoReset: false, delegate
 			{
 				int[] array2 = casinoDoorIndices;
 				foreach (int index2 in array2)

@@ -68,12 +68,12 @@ public class ConstructionSiteMission : BaseTacticsMissionWithState<ConstructionS
 		if (battle.Battleground.Hostages[0].IsSaved)
 		{
 			MarkObjectiveSuccessful(ObjectiveTypes.Main2);
-			EndTheGame(succesful: true);
+			EndTheGame(success: true);
 		}
 		else if (battle.Battleground.HostagesKilled > 0)
 		{
 			MarkObjectiveFailed(ObjectiveTypes.Main2);
-			EndTheGame(succesful: false);
+			EndTheGame(success: false);
 		}
 		else
 		{

@@ -33,7 +33,7 @@ public class EstateBoatCutscene : MonoBehaviour
 		battle.Battleground.CanUseSpecialSafeZone = false;
 		Sound.outputAudioMixerGroup = SoundEffectManager.FXAudioChannel;
 		Sound.Play();
-		battle.CameraController.SetTarget(base.transform, Vector2.zero, skipOverVignette: false, delegate
+		battle.CameraController.SetTarget(base.transform, Vector2.zero, autoReset: false, delegate
 		{
 			Animator.SetBool("MoveOut", value: true);
 			battle.Battleground.CanUseSpecialSafeZone = false;

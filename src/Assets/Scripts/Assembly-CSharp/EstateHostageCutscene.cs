@@ -58,7 +58,7 @@ public class EstateHostageCutscene : BaseTacticsCutscene
 		}
 		OnCutsceneEvent = delegate
 		{
-			constructionHostage.Kill(isLast: true);
+			constructionHostage.Kill(showMarkers: true);
 			constructionHostage.Disappear();
 		};
 		yield return Play(battle);

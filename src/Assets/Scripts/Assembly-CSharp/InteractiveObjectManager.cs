@@ -333,7 +333,7 @@ public class InteractiveObjectManager : MonoBehaviour
 						bool flag4 = battle.Battleground.HasAccessDiagonal(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY, false);
 						bool flag5 = battle.Battleground.CanPickup(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY) && cop.CanCarry;
 						bool flag6 = cop.GridX == enemy.GridX && cop.GridY == enemy.GridY;
-						if (flag4 && (flag5 || enemy.Injury != CharacterInjury.None) && !cop.IsCarrying && !flag6)
+						if (flag4 && (flag5 || enemy.Injury != InjuryBodyParts.None) && !cop.IsCarrying && !flag6)
 						{
 							DoPinForEnemy(cop, enemy);
 						}
@@ -739,7 +739,7 @@ public class InteractiveObjectManager : MonoBehaviour
 		bool hasBigMedkit = flag && cop.Items.Contains(TacticsItems.MedKitBig);
 		bool hasSmallMedkit = flag && cop.Items.Contains(TacticsItems.MedKitSmall);
 		activable &= (battle.InputManager.ExecutingTutorialAction == null);
-		tacticsObjectPin.InitializeInjuredCop(positionWorldSpace3D, activable, otherCop.Injury != CharacterInjury.None && !otherCop.IsDead, hasBigMedkit, hasSmallMedkit, otherCop.Name, delegate(int option)
+		tacticsObjectPin.InitializeInjuredCop(positionWorldSpace3D, activable, otherCop.Injury != InjuryBodyParts.None && !otherCop.IsDead, hasBigMedkit, hasSmallMedkit, otherCop.Name, delegate(int option)
 		{
 			switch (option)
 			{
@@ -799,7 +799,7 @@ public class InteractiveObjectManager : MonoBehaviour
 		TacticsObjectPin tacticsObjectPin = battle.TacticsUI.ObjectPinManager.AddPin();
 		Vector3 positionWorldSpace3D = battle.grid.GetCellBy2DCoords(enemy.GridX, enemy.GridY).PositionWorldSpace3D;
 		flag &= (battle.InputManager.ExecutingTutorialAction == null);
-		tacticsObjectPin.InitializeEnemy(positionWorldSpace3D, flag, enemy.Injury != CharacterInjury.None && !enemy.IsDead, hasBigMedkit, hasSmallMedkit, enemy.Name, delegate(int option)
+		tacticsObjectPin.InitializeEnemy(positionWorldSpace3D, flag, enemy.Injury != InjuryBodyParts.None && !enemy.IsDead, hasBigMedkit, hasSmallMedkit, enemy.Name, delegate(int option)
 		{
 			switch (option)
 			{

@@ -19,7 +19,7 @@ public class KillOffTacticsAction : CloseRangeTacticsAction
 	{
 		get
 		{
-			return this.TargetIsAliveEnemy && (TargetInjury != InjuryBodyParts.NoInjury || ((Enemy)this.target).IsArrested);
+			return this.TargetIsAliveEnemy && (TargetInjury != InjuryBodyParts.None || ((Enemy)this.target).IsArrested);
 		}
 	}
 	
@@ -127,7 +127,7 @@ public class KillOffTacticsAction : CloseRangeTacticsAction
 		{
             Cop.VerticalAim.StopAiming();
 			Cop.PlayGunshotSound(Cop.ActiveWeapon.Sound);
-			VibrationManager.PlayVibration(success ? VibrationTypes.MediumHit : VibrationTypes.SmallGunShoot, false);
+			VibrationManager.PlayVibration(success ? VibrationTypes.MediumHit : VibrationTypes.SmallHit, false);
 			successShot = success;
 			Cop.NumBulletsInGun--;
 			RegisterGunshotNoise();

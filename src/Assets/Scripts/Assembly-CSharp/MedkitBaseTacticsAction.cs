@@ -102,7 +102,7 @@ public abstract class MedkitBaseTacticsAction : TacticsAction
 			TacticsCallOuts.Heal(Cop);
 
 		Cop.AnimationLibrary.Interact(() => {
-			injuredUnit.Heal(injuryType == InjuryBodyParts.Torso && GameManager.State.Tactics.Location != MapLocation.BonusMission);
+			injuredUnit.Heal(injuryType == InjuryBodyParts.Torso && GameManager.State.Tactics.Location != RiptonMapLocations.BonusMission);
 			DoMarker(injuredUnit);
 		}, 
 

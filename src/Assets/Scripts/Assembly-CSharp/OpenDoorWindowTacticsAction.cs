@@ -42,7 +42,7 @@ public class OpenDoorWindowTacticsAction : TacticsAction
 		InteractWithEdgeDirection directionToInteractiveDoorWindow = this.battle.Battleground.Grid.GetDirectionToInteractiveDoorWindow(this.Cop.GridX, this.Cop.GridY, this.edgeIndex);
 		CellData openDoorWindowCell = this.battle.Battleground.Grid.GetOpenDoorWindowCell(this.Cop.GridX, this.Cop.GridY, this.edgeIndex);
 		Vector3 lookPosition;
-		if (directionToInteractiveDoorWindow == InteractWithEdgeDirection.North)
+		if (directionToInteractiveDoorWindow == InteractWithEdgeDirection.Center)
 		{
 			Vector3 b = Vector3.up * ((openDoorWindowCell.Height == CellHeights.Raised) ? 0.7f : 0f);
 			lookPosition = this.battle.Battleground.Grid.GetEdgeByIndex(this.edgeIndex).GetWorldPosition3D() + b;

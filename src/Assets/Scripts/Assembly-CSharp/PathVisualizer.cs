@@ -144,13 +144,13 @@ public class PathVisualizer : MonoBehaviour
 		}
 		if (RoofBeingLookedAt != null)
 		{
-			RoofBeingLookedAt.SetVisibility(isVisible: true);
+			RoofBeingLookedAt.SetVisibility(visible: true);
 			RoofBeingLookedAt = null;
 		}
 		if (!(roof == null) && roof.IsVisible)
 		{
 			RoofBeingLookedAt = roof;
-			RoofBeingLookedAt.SetVisibility(isVisible: false);
+			RoofBeingLookedAt.SetVisibility(visible: false);
 		}
 	}
 

@@ -95,7 +95,7 @@ public class TacticsBottomPanel : MonoBehaviour
 			{
 				this.Show(TacticsBottomPanel.InputTypes.Controller);
 			}
-			if (InputManager.CurrentDevice == InputDevices.Keyboard && mousePosition.y < (float)pixelHeight * 0.05f && !InputManager.GetMouseButton(1))
+			if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard && mousePosition.y < (float)pixelHeight * 0.05f && !InputManager.GetMouseButton(1))
 			{
 				this.Show(TacticsBottomPanel.InputTypes.Mouse);
 			}
@@ -110,7 +110,7 @@ public class TacticsBottomPanel : MonoBehaviour
 			{
 				this.Hide();
 			}
-			if (this.inputUsed == TacticsBottomPanel.InputTypes.Mouse && (mousePosition.y > (float)pixelHeight * 0.23f || InputManager.CurrentDevice != InputDevices.Keyboard))
+			if (this.inputUsed == TacticsBottomPanel.InputTypes.Mouse && (mousePosition.y > (float)pixelHeight * 0.23f || InputManager.CurrentDevice != InputDevices.MouseAndKeyboard))
 			{
 				this.Hide();
 			}

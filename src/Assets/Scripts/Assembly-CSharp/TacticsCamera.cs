@@ -183,11 +183,11 @@ public class TacticsCamera : MonoBehaviour
 
 	private const float MaxDistanceBetweenObjects = 15f;
 
-	public void SetLeaves(bool layer1, bool layer2, bool layer3)
+	public void SetLeaves(bool active, bool side, bool center)
 	{
-		LeavesLayer1.SetActive(layer1);
-		LeavesLayer2.SetActive(layer2);
-		LeavesLayer3.SetActive(layer3);
+		LeavesLayer1.SetActive(active);
+		LeavesLayer2.SetActive(side);
+		LeavesLayer3.SetActive(center);
 	}
 
 	private void Awake()
@@ -260,7 +260,7 @@ public class TacticsCamera : MonoBehaviour
 		cameraPosition = (cachedTransform.position = GetCameraTargetPosition(target.position));
 	}
 
-	public void SetTarget(Transform target, Transform additionalTarget, float additionalTargetWeight, Vector2 offsetScreenSpace, bool autoReset, Action callback = null, float smoothTimeOverride = 0f)
+	public void SetTarget(Transform target, Transform additionalTarget, float additionalTargetWeight, Vector2 offsetScreenSpace, bool autoReset = true, Action callback = null, float smoothTimeOverride = 0f)
 	{
 		this.additionalTarget = additionalTarget;
 		this.additionalTargetWeight = additionalTargetWeight;
@@ -272,7 +272,7 @@ public class TacticsCamera : MonoBehaviour
 		ResetKeepInViewTarget();
 	}
 
-	public void SetTarget(Transform target, Vector2 offsetScreenSpace, bool autoReset, Action callback = null, float smoothTimeOverride = 0f)
+	public void SetTarget(Transform target, Vector2 offsetScreenSpace = default(Vector2), bool autoReset = false, Action callback = null, float smoothTimeOverride = 0f)
 	{
 		additionalTarget = null;
 		targetFollow = target;
@@ -283,7 +283,7 @@ public class TacticsCamera : MonoBehaviour
 		ResetKeepInViewTarget();
 	}
 
-	public IEnumerator SetTargetCoroutine(Transform target, Vector2 offsetScreenSpace, bool autoReset, float smoothTimeOverride = 0f)
+	public IEnumerator SetTargetCoroutine(Transform target, Vector2 offsetScreenSpace = default(Vector2), bool autoReset = false, float smoothTimeOverride = 0f)
 	{
 		bool waiting = true;
 		SetTarget(target, offsetScreenSpace, autoReset, delegate
@@ -575,7 +575,7 @@ public class TacticsCamera : MonoBehaviour
 
 	public Vector3 CameraInput => InputManager.CurrentDevice switch
 	{
-		InputDevice.Keyboard => KeyboardInput, 
+		InputDevices.MouseAndKeyboard => KeyboardInput, 
 		_ => GamepadInput, 
 	};
 

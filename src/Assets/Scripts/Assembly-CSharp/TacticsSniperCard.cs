@@ -11,8 +11,8 @@ public class TacticsSniperCard : ListUIItem
 		this.highlightCallback = highlightCallback;
 		this.clickCallback = clickCallback;
 		this.Cooldown.SetActive(false);
-		this.Portrait.sprite = ((battle.Mission.Location != Locations.Office) ? GameAssetBundleManager.Load<Sprite>(AssetCategory.Portraits, "SNIPERS") : GameAssetBundleManager.Load<Sprite>(AssetCategory.Portraits, "SNIPERS_BANK"));
-		this.Name.text = ((battle.Mission.Location != Locations.Office) ? TextDatabase.Localize("SniperCardTitle2", true) : TextDatabase.Localize("SniperCardTitle1", true));
+		this.Portrait.sprite = ((battle.Mission.Location != RiptonMapLocations.Bank) ? GameAssetBundleManager.Load<Sprite>(AssetCategory.Portraits, "SNIPERS") : GameAssetBundleManager.Load<Sprite>(AssetCategory.Portraits, "SNIPERS_BANK"));
+		this.Name.text = ((battle.Mission.Location != RiptonMapLocations.Bank) ? TextDatabase.Localize("SniperCardTitle2", true) : TextDatabase.Localize("SniperCardTitle1", true));
 	}
 
 	public void SetDynamicColor(Color color)
@@ -46,7 +46,7 @@ public class TacticsSniperCard : ListUIItem
 		{
 			return;
 		}
-		if (this.battle.PhaseController.CurrentSide != TacticsSides.Player || this.battle.PhaseController.PlayerPhase.IsPrepairing)
+		if (this.battle.PhaseController.CurrentSide != TeamSide.Player || this.battle.PhaseController.PlayerPhase.IsPrepairing)
 		{
 			return;
 		}

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Tactics;
-using Tactics.AI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -194,7 +192,7 @@ public class DebugOverlay : PriorityFocusGroup
 		{
 			foreach (ObjectiveState state in battle.Mission.Objectives)
 			{
-				if (state.IsSuccessful || state.Contract == ContractKind.None)
+				if (state.IsSuccessful || state.Contract == Contracts.Default)
 				{
 					state.IsSuccessful = true;
 				}
@@ -219,7 +217,7 @@ public class DebugOverlay : PriorityFocusGroup
 		{
 			foreach (ObjectiveState state in battle.Mission.Objectives)
 			{
-				if (!state.IsSuccessful && !state.IsFailed && state.Contract != ContractKind.None)
+				if (!state.IsSuccessful && !state.IsFailed && state.Contract != Contracts.Default)
 				{
 					battle.Mission.MarkObjectiveSuccessful(state.Objective);
 					return;

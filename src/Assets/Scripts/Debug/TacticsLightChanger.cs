@@ -1,4 +1,3 @@
-using Tactics;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

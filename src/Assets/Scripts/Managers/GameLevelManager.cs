@@ -19,7 +19,7 @@ public class GameLevelManager
 		stopWatch = new Stopwatch();
 	}
 
-	public static void LoadLevel(string levelName, CheckpointTypes checkpoint, Action beforeLoadCallback = null)
+	public static void LoadLevel(string levelName, CheckpointTypes checkpoint = CheckpointTypes.None, Action beforeLoadCallback = null)
 	{
 		if (IsLoading)
 		{

@@ -492,7 +492,7 @@ public class CharacterAnimation : MonoBehaviour
     /// <summary> Starts the arrest animation </summary>
     /// <param name="actionCallback"> Callback invoked when the attack is triggered (ie: when the enemy can no longer flee) </param>
     /// <param name="endCallback"> Callback invoked when the animation is ended </param>
-    public void Arrest(Action actionCallback, Action endCallback)
+    public void Arrest(Action actionCallback, Action endCallback = null)
     {
         this.actionCallback.Set(actionCallback);
         actionEndCallback.Set(endCallback);
@@ -537,7 +537,7 @@ public class CharacterAnimation : MonoBehaviour
     /// <param name="isLow"> Is the goal state low cover? </param>
     /// <param name="finalDirection"> direction at the end of the animation (so it looks towards the cover we are going to) </param>
     /// <param name="callback"> Callback invoked when the animation is ended </param>
-    public void ChangeCover(bool isLow, Vector3? finalDirection, Action callback)
+    public void ChangeCover(bool isLow, Vector3? finalDirection = null, Action callback = null)
     {
         if (InLowCover == isLow)
         {
@@ -598,7 +598,7 @@ public class CharacterAnimation : MonoBehaviour
     /// <summary> Interact animation (just when entering the level) </summary>
     /// <param name="callback"> Callback invoked when the animation reached the loot door are as the click animation triggers (and can invoke the open of the lootbox or save button) </param>
     /// <param name="endCallback"> Callback invoked when the animation is ended </param>
-    public void Interact(Action callback, Action endCallback)
+    public void Interact(Action callback, Action endCallback = null)
     {
         this.actionCallback.Set(callback);
         actionEndCallback.Set(endCallback);
@@ -795,7 +795,7 @@ public class CharacterAnimation : MonoBehaviour
 
     /// <summary> Ends the taget/aim animation </summary>
     /// <param name="callback"> Callback inoked when the animation is finished </param>
-    public void StopAiming(Action callback)
+    public void StopAiming(Action callback = null)
     {
         actionEndCallback.Set(callback, 1, 1);
         Animator.SetTrigger(MecanimParameters.StopAiming);

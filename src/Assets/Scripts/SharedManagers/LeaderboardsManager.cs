@@ -18,7 +18,7 @@ public class LeaderboardsManager
         service = newService;
     }
 
-    public static void UploadScore(Leaderboards leaderboard, int score, int[] details, Action<bool> callback)
+    public static void UploadScore(Leaderboards leaderboard, int score, int[] details = null, Action<bool> callback = null)
     {
         if (service == null)
         {

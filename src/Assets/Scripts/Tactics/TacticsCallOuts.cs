@@ -17,7 +17,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -37,7 +37,7 @@ public class TacticsCallOuts
 			return;
 		}
 		
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -64,7 +64,7 @@ public class TacticsCallOuts
 			return;
 		}
 		
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -132,7 +132,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -155,7 +155,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -209,7 +209,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -236,7 +236,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -263,7 +263,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -283,7 +283,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -303,7 +303,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -324,7 +324,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -361,7 +361,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -383,7 +383,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -406,7 +406,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -446,7 +446,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -469,7 +469,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -492,7 +492,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -515,7 +515,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -538,7 +538,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}
@@ -561,7 +561,7 @@ public class TacticsCallOuts
 			return;
 		}
 
-		if(cop.Injury != InjuryState.None)
+		if(cop.Injury != InjuryBodyParts.None)
 		{
 			return;
 		}

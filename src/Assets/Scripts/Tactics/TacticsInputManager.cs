@@ -363,7 +363,7 @@ public class TacticsInputManager : MonoBehaviour
         }
 
         //Select popup object pins
-        if (InputManager.CurrentDevice != InputDevice.Keyboard)
+        if (InputManager.CurrentDevice != InputDevices.MouseAndKeyboard)
         {
             battle.TacticsUI.ObjectPinManager.SelectPinUnderCursor(selectedCellPosition);
         }
@@ -768,7 +768,7 @@ public class TacticsInputManager : MonoBehaviour
                 InteractiveObjects.UpdateForCop(selectedCop);
             }
 
-            if (GameManager.State.Tactics.Location == TacticsLocation.TutorialIntro && tutorialAction == null && battle.PhaseController.TurnNumber >= 10 && GameSaveManager.GameSave.TacticsSlots.Count == 0 && GameManager.State.Tactics.SecretSave == null)
+            if (GameManager.State.Tactics.Location == RiptonMapLocations.TutorialIntro && tutorialAction == null && battle.PhaseController.TurnNumber >= 10 && GameSaveManager.GameSave.TacticsSlots.Count == 0 && GameManager.State.Tactics.SecretSave == null)
             {
                 TacticsStateManager.MakeASecretSave();
             }
@@ -1149,7 +1149,7 @@ public class TacticsInputManager : MonoBehaviour
     {
         get
         {
-            if (InputManager.CurrentDevice == InputDevice.Keyboard && Input.GetKeyDown(KeyCode.E))
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard && Input.GetKeyDown(KeyCode.E))
             {
                 return true;
             }
@@ -1161,7 +1161,7 @@ public class TacticsInputManager : MonoBehaviour
     {
         get
         {
-            if (InputManager.CurrentDevice == InputDevice.Keyboard && Input.GetKeyDown(GameSettings.Current.AzertyKeyboard ? KeyCode.A : KeyCode.Q))
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard && Input.GetKeyDown(GameSettings.Current.AzertyKeyboard ? KeyCode.A : KeyCode.Q))
             {
                 return true;
             }
@@ -1350,9 +1350,9 @@ public class TacticsInputManager : MonoBehaviour
         bool canMoveCloser = (cop.ActionPoints - actionPoints) > 0;
         var nearestPathCell = path[path.Count - 1];
 
-        bool nearStartsInCombat = battle.Mission.Location != TacticsLocation.TutorialIntro;
+        bool nearStartsInCombat = battle.Mission.Location != RiptonMapLocations.TutorialIntro;
 
-        foreach (var enemy in battle.Battleground.Enemies)
+        foreach (Enemy enemy in battle.Battleground.Enemies)
         {
             if (enemy.IsActiveOnGround && enemy.IsConscious && !battle.PhaseController.IsAlarmRaisedFor(enemy))
             {

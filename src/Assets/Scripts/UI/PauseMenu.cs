@@ -58,7 +58,7 @@ public class PauseMenu : BaseWindowSingleton<PauseMenu>
         }
 
         // Show retry for tactics
-        RetryTacticsButton.gameObject.SetActive(Battle.IsInTacticsMode && Battle.Playing && GameManager.State.Tactics.Location != TacticsLocation.None);
+        RetryTacticsButton.gameObject.SetActive(Battle.IsInTacticsMode && Battle.Playing && GameManager.State.Tactics.Location != RiptonMapLocations.None);
 
         // Show save load for tactics.
         SaveLoadButton.gameObject.SetActive(Battle.IsInTacticsMode && Battle.Playing && !GameManager.State.Tactics.IsHordeMode);
@@ -69,7 +69,7 @@ public class PauseMenu : BaseWindowSingleton<PauseMenu>
         SaveAndExitLoadButton.interactable = TacticsStateManager.CanSaveLoad;
 
         // Show toggle infinite saves
-        UnlimitedSavePointsButton.gameObject.SetActive(GameManager.State.Tactics.Location != TacticsLocation.None && GameManager.State.Difficulty != DifficultyLevel.Story && !GameManager.State.Tactics.IsHordeMode);
+        UnlimitedSavePointsButton.gameObject.SetActive(GameManager.State.Tactics.Location != RiptonMapLocations.None && GameManager.State.Difficulty != GameDifficulties.Easy && !GameManager.State.Tactics.IsHordeMode);
         UpdateUnlimitedSaveText();
 
         // Make sure the navigation is up to date.

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 // Does a performance test to select the initial graphic quality.
 public class PerformanceTestWindow : BaseWindow

@@ -1,25 +1,34 @@
-using Florence;
 using System.Collections.Generic;
 using UnityEngine;
 
 public enum RiptonMapLocations
 {
-    None = 0,
+    None = -1,
 
-    Bank, // 1
-    Railways,
-    ConstructionSite,
-    Airport,
-    BigRift,
-    Mines,
-    Estate,
-    PhotoStudio,
-    BookStore,
-    PhotoStudioSnowy,
-    Mall,
-    TrailerPark,
-    Casino,
-    FinalMission
+    Bank = 0,
+    Railways = 2,
+    ConstructionSite = 7,
+    Airport = 5,
+    BigRift = 4,
+    Mines = 8,
+    Estate = 3,
+    PhotoStudio = 1,
+    BookStore = 6,
+    PhotoStudioSnowy = 13,
+    Mall = 9,
+    TrailerPark = 10,
+    Casino = 11,
+    FinalMission = 12,
+    Clifton = 14,
+    CharacterSelect,
+    HubTutorial,
+    TutorialIntro,
+    Zone,
+    Special,
+    BonusMission,
+    Base,
+    Testing,
+    GunShop
 }
 
 public static class RiptonMapLocationsExtensions
@@ -39,7 +48,7 @@ public static class RiptonMapLocationsExtensions
         return location.ToString();
     }
 
-    public static List<RiptonMapLocations> GetAvailableLocations(List<RiptonMapLocations> completedMissions)
+    public static List<RiptonMapLocations> GetAvailableLocations(this List<RiptonMapLocations> completedMissions)
     {
         List<RiptonMapLocations> newLocations = new List<RiptonMapLocations>();
 

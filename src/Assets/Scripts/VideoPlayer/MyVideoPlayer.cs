@@ -23,7 +23,7 @@ public class MyVideoPlayer : MonoBehaviour
 
     public Material Play(string id)
     {
-        if (GameSettings.Current.Video == VideoTypes.Unity)
+        if (GameSettings.Current.Video == VideoPlayback.Standard)
         {
             video = new UnityVideoPlayer();
             return (video as UnityVideoPlayer).PlayVideo(id, gameObject, AudioSource, GenericShader);

@@ -189,7 +189,7 @@ public class GameSettings
 		SFXVolume = 1;
 		CutscenesVolume = 1;
 		GamepadInput = !ShouldDisableGamepad();
-		Video = ShouldForceSafeVideoPlayback() ? VideoPlayback.Safe : VideoPlayback.Full;
+		Video = ShouldForceSafeVideoPlayback() ? VideoPlayback.Safe : VideoPlayback.Standard;
 		Vibration = true;
 		GamepadSound = true;
 		UseCustomCursor = true;

@@ -14,7 +14,7 @@ public static class GameUtilities
 		}
 	}
 
-	public static string FormatMoney(int amount)
+	public static string FormatMoney(this int amount)
 	{
         return String.Format(CultureInfo.InvariantCulture, "${0:N0}", amount);
     }

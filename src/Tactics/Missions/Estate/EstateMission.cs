@@ -169,7 +169,7 @@ public class EstateMission : BaseTacticsMissionWithState<EstateMissionState>
 			}
 		}
 
-		if (constructionHostage != null && GetObjectiveStatus(ObjectiveTypes.Contract2) == ObjectiveStatus.Active)
+		if (constructionHostage != null && GetObjectiveStatus(ObjectiveTypes.Contract2) == ObjectiveStates.NoteCompleted)
 		{
 			if (!State.PickedUpHostage && constructionHostage.IsBeingCarried)
 			{

@@ -685,7 +685,7 @@ public class UnitCover
                 float magnitude = opponentDirection.magnitude;
                 opponentDirection /= magnitude;
 
-                if (magnitude > CellData.CellWidth * 10
+                if (magnitude > CellData.CellSize * 10
                     && Mathf.Abs(Vector3.Dot(opponentDirection, newSuggestedDirection)) < 0.1f)
                 {
                     return newSuggestedDirection;
@@ -718,7 +718,7 @@ public class UnitCover
     }
     void CheckDirectionForOpponent(Vector3 currentDirection, int x, int y, int OffsetX, int OffsetY, TacticsUnit unit, ref float minAngle, ref Vector3 bestDirection)
     {
-        if (!battle.Battleground.Grid.AreClearConnected(x, y, x + OffsetX, y + OffsetY, checkDoorMaterials: false))
+        if (!battle.Battleground.Grid.AreClearConnected(x, y, x + OffsetX, y + OffsetY, allowHalfAccessForDiagonal: false))
         {
             return;
         }
@@ -773,8 +773,8 @@ public struct CoverOpening
 
     public float DistanceToUnit(int x, int y)
     {
-        Vector2 vSourceTile = new Vector2(x, y) * CellData.CellWidth;
-        Vector2 vOpenTile = new Vector2(X, Y) * CellData.CellWidth;
+        Vector2 vSourceTile = new Vector2(x, y) * CellData.CellSize;
+        Vector2 vOpenTile = new Vector2(X, Y) * CellData.CellSize;
 
         return Vector2.Distance(vSourceTile, vOpenTile);
     }

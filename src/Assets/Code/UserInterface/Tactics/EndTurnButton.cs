@@ -34,7 +34,7 @@ public class EndTurnButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 		{
 			if (!holding)
 			{
-				if (InputManager.CurrentDevice == Device.Mouse)
+				if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
                 {
 					fill = 0.0f;
 				}
@@ -48,7 +48,7 @@ public class EndTurnButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 			{
 				IsPressed = true;
 				fill += (Time.deltaTime * FillSpeed);
-                if (InputManager.CurrentDevice == Device.Mouse)
+                if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
                 {
 					fill = 1.0f;
 				}

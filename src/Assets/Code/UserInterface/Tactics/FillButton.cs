@@ -46,7 +46,7 @@ public class FillButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             this.fill -= Time.deltaTime * this.FillSpeed;
 		}
-        else if (InputManager.CurrentDevice == Device.Mouse)
+        else if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
         {
 			this.fill = 1.0f;
 		}

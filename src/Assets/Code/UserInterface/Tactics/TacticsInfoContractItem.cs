@@ -22,7 +22,7 @@ public class TacticsInfoContractItem : RingCursorInteractible
 
 		// Set objective state
 		ObjectiveState state = battle.Mission.Objectives.GetObjective((ObjectiveTypes)data.Index);
-        if (state.State != ObjectiveStates.Unknown)
+        if (state.State != ObjectiveStates.NoteCompleted)
         {
 			this.Background.color = Color.white;
 			this.CompletedRoot.SetActive(true);

@@ -134,7 +134,7 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 			GameObject tempGamObject = new GameObject();
 			EdgePosition edgeByIndex = battle.grid.GetEdgeByIndex(CombinationDoorsIndices[index]);
 			tempGamObject.transform.position = CellData.GetCellWorldPos3D(edgeByIndex.X, edgeByIndex.Y);
-			battle.CameraController.SetTarget(tempGamObject.transform, Vector2.zero, useLimits: true, delegate
+			battle.CameraController.SetTarget(tempGamObject.transform, Vector2.zero, autoReset: true, delegate
 			{
 				int nextIndex = index + 1;
 				index = nextIndex;
@@ -144,7 +144,7 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 		}
 		else
 		{
-			battle.CameraController.SetTarget(battle.PhaseController.PlayerPhase.SelectedUnit.transform, Vector2.zero, useLimits: true, callback);
+			battle.CameraController.SetTarget(battle.PhaseController.PlayerPhase.SelectedUnit.transform, Vector2.zero, autoReset: true, callback);
 		}
 	}
 
@@ -198,7 +198,7 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 		GameObject doorOnEdge2 = battle.Battleground.GetDoorOnEdge(3222);
 		OutlineEffect outline = OutlineEffectManager.SetOutline(doorOnEdge);
 		OutlineEffect outline2 = OutlineEffectManager.SetOutline(doorOnEdge2);
-		battle.CameraController.SetTarget(doorOnEdge.transform, Vector2.zero, useLimits: false, delegate
+		battle.CameraController.SetTarget(doorOnEdge.transform, Vector2.zero, autoReset: false, delegate
 		{
 			CoroutineScheduler.Invoke(delegate
 			{
@@ -224,7 +224,7 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 			battle.InputManager.DisableInputAndVisualization();
 			base.State.FireAlarmMessageShown = true;
 			OutlineEffect outline = OutlineEffectManager.SetOutline(fireAlarmSwitch.SwitchObject);
-			battle.CameraController.SetTarget(fireAlarmSwitch.SwitchObject.transform, Vector2.zero, useLimits: false, delegate
+			battle.CameraController.SetTarget(fireAlarmSwitch.SwitchObject.transform, Vector2.zero, autoReset: false, delegate
 			{
 				CoroutineScheduler.Invoke(delegate
 				{
@@ -273,7 +273,7 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 			{
 				if (!cop.IsDead && !cop.IsInSafeZone && !cop.Disappeared)
 				{
-					cop.Kill(assigner: false);
+					cop.Kill(showMarkers: false);
 				}
 			}
 			EndTheGame(success: true);

@@ -196,7 +196,7 @@ public abstract class BattlePhase
         };
     }
 
-    public TacticsUnit GetNextAvailableUnit(TacticsUnit selectedUnit)
+    public TacticsUnit GetNextAvailableUnit(TacticsUnit selectedUnit = null)
     {
         // try find available unit starting from the one after the current unit
         if (selectedUnit != null)

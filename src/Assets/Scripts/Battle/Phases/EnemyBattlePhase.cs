@@ -170,7 +170,7 @@ public class EnemyBattlePhase : BattlePhase
         return false;
     }
 
-    public int GetNumActiveEnemies(bool countInactiveEnemies)
+    public int GetNumActiveEnemies(bool countInactiveEnemies = false)
     {
         int num = 0;
         for (int i = 0; i < battle.PhaseController.EnemyPhase.UnitsCount; i++)

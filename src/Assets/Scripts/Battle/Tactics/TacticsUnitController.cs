@@ -741,7 +741,7 @@ public class TacticsUnitController : MonoBehaviour
             }
         }
 
-        if (unit.ActiveWeapon == null || unit.ActiveWeapon.WeaponType == WeaponTypes.Unarmed)
+        if (unit.ActiveWeapon == null || unit.ActiveWeapon.WeaponType == WeaponTypes.EmptyHanded)
         {
             moveIndex = 0;
         }

@@ -103,7 +103,7 @@ public class TacticsUnitCard : ListUIItem
             isSelected = Cop == otherCop;
         }
 
-        if (Cop.Battle.InputManager.SniperControl.IsControlling || Cop.Battle.PhaseController.CurrentSide != Side.Player)
+        if (Cop.Battle.InputManager.SniperControl.IsControlling || Cop.Battle.PhaseController.CurrentSide != TeamSide.Player)
         {
             isSelected = false;
         }
@@ -256,7 +256,7 @@ public class TacticsUnitCard : ListUIItem
         {
             return;
         }
-        if (Cop.Battle.PhaseController.CurrentSide != Side.Player || Cop.Battle.PhaseController.PlayerPhase.IsPrepairing)
+        if (Cop.Battle.PhaseController.CurrentSide != TeamSide.Player || Cop.Battle.PhaseController.PlayerPhase.IsPrepairing)
         {
             return;
         }
@@ -280,7 +280,7 @@ public class TacticsUnitCard : ListUIItem
             return;
         }
 
-        if (Cop.Battle.PhaseController.CurrentSide == Side.Player)
+        if (Cop.Battle.PhaseController.CurrentSide == TeamSide.Player)
         {
             Cop.Battle.CameraController.SetTarget(Cop.transform, null, 0.9f,  - Cop.Battle.TacticsUI.RadialMenu.CenterOffset, true, null, 0.3f);
             Cop.Battle.TacticsUI.BottomPanel.ShowOtherCop(Cop);

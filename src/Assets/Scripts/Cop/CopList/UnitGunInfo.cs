@@ -19,7 +19,7 @@ public class UnitGunInfo : MonoBehaviour
 
         Color alarmDarkColor = cop.Battle.PhaseController.AlarmIsRaised ? TacticsDatabase.Instance.AlarmColorDark :
             TacticsDatabase.Instance.NormalColorDark;
-        if (cop.SmallWeapon.WeaponType == WeaponType.None)
+        if (cop.SmallWeapon.WeaponType == WeaponTypes.EmptyHanded)
         {
             SmallGunIcon.color = alarmDarkColor;
             SmallGunBullets.enabled = false;
@@ -28,7 +28,7 @@ public class UnitGunInfo : MonoBehaviour
         {
             SmallGunIcon.enabled = true;
             SmallGunBullets.enabled = true;
-            if (cop.SmallWeapon.WeaponType != WeaponType.None)
+            if (cop.SmallWeapon.WeaponType != WeaponTypes.EmptyHanded)
             {
                 SmallGunIcon.sprite = cop.SmallWeapon.Item.Icon;
             }   
@@ -43,7 +43,7 @@ public class UnitGunInfo : MonoBehaviour
             }
         }
         
-        if (cop.BigWeapon.WeaponType == WeaponType.None)
+        if (cop.BigWeapon.WeaponType == WeaponTypes.EmptyHanded)
         {
             BigGunIcon.color = alarmDarkColor;
             BigGunBullets.enabled = false;
@@ -54,7 +54,7 @@ public class UnitGunInfo : MonoBehaviour
             BigGunBullets.enabled = true;
 
            
-            if (cop.BigWeapon.WeaponType != WeaponType.None)
+            if (cop.BigWeapon.WeaponType != WeaponTypes.EmptyHanded)
             {
                 BigGunIcon.sprite = cop.BigWeapon.Item.Icon;
             }   

@@ -39,7 +39,7 @@ public class ResourceSlot : MonoBehaviour, IDropHandler, IPointerEnterHandler, I
 
     public event System.Action OnCardChanged;
 
-    public ResourceCard ClearCard(bool putBackToList)
+    public ResourceCard ClearCard(bool putBackToList = true)
     {
         if (Card == null)
             return null;

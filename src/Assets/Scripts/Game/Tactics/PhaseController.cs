@@ -272,7 +272,7 @@ public class PhaseController
     {
         PinpointingEnemies = true;
         pinPointedEnemies.Clear();
-        foreach (var enemy in battle.Battleground.Enemies)
+        foreach (Enemy enemy in battle.Battleground.Enemies)
         {
             if (enemy.IsActiveOnGround)
             {
@@ -314,7 +314,7 @@ public class PhaseController
                 TacticsCallOuts.SniperShot();
             }, 0.5f);
 
-            enemy.TakeDamage(InjuryBodyParts.Head, hasSniper: true, callback: delegate
+            enemy.TakeDamage(InjuryBodyParts.Head, gunshot: true, callback: delegate
             {
                 // do nothing
             });

@@ -172,7 +172,7 @@ public struct TacticsSaveSlotFileData
         {
             return CopHealthStates.Dead;
         }
-        if(cop.Injury != CopInjuryTypes.None)
+        if(cop.Injury != InjuryBodyParts.None)
         {
             return CopHealthStates.Injured;
         }

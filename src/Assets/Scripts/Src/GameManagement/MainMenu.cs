@@ -1,6 +1,5 @@
 using System.Collections;
 using TMPro;
-using UIWidgets;
 using UnityEngine;
 using UnityEngine.UI;
 

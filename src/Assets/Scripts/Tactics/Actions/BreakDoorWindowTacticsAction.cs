@@ -36,7 +36,7 @@ public class BreakDoorWindowTacticsAction : TacticsAction
     CellData openWindowCell =
       battle.Battleground.Grid.GetOpenDoorWindowCell(Cop.GridX, Cop.GridY, edgeIndex);
 
-    if (edgeDirection == InteractWithEdgeDirection.Forward)
+    if (edgeDirection == InteractWithEdgeDirection.Center)
     {
       Vector3 vector = Vector3.up * (openWindowCell.Height == CellHeights.Raised ? 0.7f : 0f);
       lookPosition = battle.Battleground.Grid.GetEdgeByIndex(edgeIndex).GetWorldPosition3D() + vector;

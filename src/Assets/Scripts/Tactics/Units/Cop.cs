@@ -1,4 +1,3 @@
-using DevdogUtil;
 using Rewired;
 using System;
 using System.Collections.Generic;
@@ -808,7 +807,7 @@ public class Cop : TacticsUnit
 		if (Battle.Mission.IsHordeMode)
 			return;
 		float nearestCopDistance = float.MaxValue;
-		foreach (var cop in Battle.Battleground.Cops)
+		foreach (Cop cop in Battle.Battleground.Cops)
 		{
 			if (cop.IsActiveOnGround && cop.CanWatchOtherCops && cop != this)
 			{
@@ -890,7 +889,7 @@ public class Cop : TacticsUnit
 
 	public void GainXP(int change, ActionCategory actionType = ActionCategory.Neutral)
 	{
-		if (GameManager.State.Tactics.Location == GameLocations.Testing || Battle.Mission.IsHordeMode)
+		if (GameManager.State.Tactics.Location == RiptonMapLocations.Testing || Battle.Mission.IsHordeMode)
 		{
 			return;
 		}
@@ -898,7 +897,7 @@ public class Cop : TacticsUnit
 		{
 			return;
 		}
-		if (GameManager.State.Difficulty == GameDifficulty.Basic)
+		if (GameManager.State.Difficulty == GameDifficulties.Easy)
 		{
 			change = Mathf.RoundToInt(change * 1.5f);
 		}
@@ -1029,6 +1028,7 @@ public class Cop : TacticsUnit
 				}
 				return PathActions.Continue;
 			},
+			null,
 			(CellData cell, PathActions action) =>
 			{// FollowPathFinished
 				if (shouldPauseForMission)

@@ -331,7 +331,7 @@ public class ResourceCard : RingCursorInteractible,
             var slot = StartingParent.GetComponentInParent<ResourceSlot>();
             if (slot != null)
             {
-                slot.ClearCard(staySelected: false);
+                slot.ClearCard(putBackToList: false);
             }
             else
             {
@@ -396,7 +396,7 @@ public class ResourceCard : RingCursorInteractible,
             return;
         }
 
-        if (InputManager.CurrentDevice == InputDeviceTypes.KeyboardMouse)
+        if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
         {
             if (!Input.GetMouseButton(0))
             {

@@ -152,7 +152,7 @@ public class TacticsFogOfWar : MonoBehaviour
         }
     }
 
-    public List<TacticsObject> ApplyUpdateForCop(List<TacticsObject> excludingObjects)
+    public List<TacticsObject> ApplyUpdateForCop(List<TacticsObject> excludingObjects = null)
     {
         if(updateDisabled)
             return emptyObjectList;
@@ -190,7 +190,7 @@ public class TacticsFogOfWar : MonoBehaviour
         return battleground.UpdateObjectVisibility(unit, excludingObjects);
     }
 
-    public List<TacticsObject> UpdateForCop(Cop cop, int additionalRange, List<TacticsObject> excludingObjects)
+    public List<TacticsObject> UpdateForCop(Cop cop, int additionalRange = 0, List<TacticsObject> excludingObjects = null)
     {
         StartUpdatingForCop(cop, cop.GridX, cop.GridY, additionalRange, false);
         return ApplyUpdateForCop(excludingObjects);

@@ -129,7 +129,7 @@ public class BankMission : BaseTacticsMissionWithState<BankMissionState>
         {
             cameraControlShown = true;
 
-            if (InputManager.CurrentDevice == TacticsInputDevice.Mouse)
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
             {
                 if (GameSettings.Current.Language == SystemLanguage.French)
                     BaseWindowSingleton<TutorialWithPictureWindow>.Instance.ShowSingle("Tutorial_CameraControlPC",

@@ -110,7 +110,7 @@ public class BigRiftMission : BaseTacticsMissionWithState<BigRiftMissionState>
 
         if (!State.Cutscene2Played)
         {
-            if (State.AnyRiptonArrested && activeEnemies == 0 && battle.PhaseController.CurrentSide == TacticsSide.Player)
+            if (State.AnyRiptonArrested && activeEnemies == 0 && battle.PhaseController.CurrentSide == TeamSide.Player)
             {
                 StartCoroutine(PlayReinforcementCutscene());
                 return;

@@ -820,7 +820,7 @@ public abstract class TacticsUnit : TacticsObject
                     Cover.Update();
                     if (Cover.IsInHalfCover)
                     {
-                        AnimationLibrary.ChangeCover(true, callback);
+                        AnimationLibrary.ChangeCover(true, null, callback);
                     }
                     else
                     {
@@ -1106,12 +1106,12 @@ public abstract class TacticsUnit : TacticsObject
         }
     }
 
-    public void LookAtPosition(Vector3 target, bool rotateFast, bool finishCompletely, Action callback)
+    public void LookAtPosition(Vector3 target, bool rotateFast = false, bool finishCompletely = false, Action callback = null)
     {
         UnitController.LookAtPosition(target, rotateFast, finishCompletely, callback);
     }
 
-    public void TakeDamage(InjuryBodyParts bodyPart, bool gunshot, TacticsUnit attacker, Action callback)
+    public void TakeDamage(InjuryBodyParts bodyPart, bool gunshot, TacticsUnit attacker = null, Action callback = null)
     {
         // dead immediately, either because of a headshot or dead twice
         if (bodyPart == InjuryBodyParts.Head || Injury != InjuryBodyParts.None)
@@ -1702,7 +1702,7 @@ public abstract class TacticsUnit : TacticsObject
         Battle.Battleground.CanThrowTo(this, targetX, targetY, minRange, maxRange, out shooterX, out shooterY, out coverEdge);
 
         CoverDirections coverDirection = Cover.GetCoverDirection(shooterX, shooterY, coverEdge, out neededDirection);
-        if (coverDirection == CoverDirections.None)
+        if (coverDirection == CoverDirections.Straight)
         {
             neededDirection = (CellData.GetCellWorldPos3D(targetX, targetY) - this.transform.position).normalized;
         }
@@ -1739,7 +1739,7 @@ public abstract class TacticsUnit : TacticsObject
         Battle.Battleground.CanShoot(this, target, out shooterX, out shooterY, out coverEdge, out targetX, out targetY, out targetCoverEdge, TacticsDatabase.Instance.MaxThrowClipRange, true);
 
         CoverDirections coverDirection = Cover.GetCoverDirection(shooterX, shooterY, coverEdge, out neededDirection);
-        if (coverDirection == CoverDirections.None)
+        if (coverDirection == CoverDirections.Straight)
         {
             neededDirection = (CellData.GetCellWorldPos3D(target.GridX, target.GridY) - this.transform.position).normalized;
         }
@@ -1800,7 +1800,7 @@ public abstract class TacticsUnit : TacticsObject
             Vector3 neededDirection;
 
             CoverDirections coverDirection = Cover.GetCoverDirection(shooterX, shooterY, shooterCoverEdge, out neededDirection);
-            if (coverDirection == CoverDirections.None)
+            if (coverDirection == CoverDirections.Straight)
             {
                 neededDirection = (targetPosition - shooterPosition).normalized;
             }
@@ -2070,7 +2070,7 @@ public abstract class TacticsUnit : TacticsObject
         Action actionCallback, Action endCallback)
     {
         Vector3 neededDirection = (targetPosition - shooterPosition).normalized;
-        float angleTowards = coverDirection != CoverDirections.None ? MathExtensions.GetAngleTowards(toCoverDirection, neededDirection) : 0f;
+        float angleTowards = coverDirection != CoverDirections.Straight ? MathExtensions.GetAngleTowards(toCoverDirection, neededDirection) : 0f;
 
         switch (action)
         {

@@ -1,4 +1,3 @@
-using I2.Loc;
 using System;
 using System.Linq;
 using TMPro;
@@ -36,7 +35,7 @@ public class SaveSlotUIItem : UIListItem
             {
                 CopTacticsState cop = state.Phase.Cops[i];
                 CopNames[i].text = TextDatabase.Localize(cop.Id + "_SURNAME");
-                CopNames[i].color = state.Phase.Cops[i].IsDead || cop.Injury == PoliceInjuryStates.NotInjured ? Color.black : InjuredColor;
+                CopNames[i].color = state.Phase.Cops[i].IsDead || cop.Injury == InjuryBodyParts.None ? Color.black : InjuredColor;
                 CopNames[i].fontStyle = cop.IsDead ? FontStyles.Strikethrough : FontStyles.Normal;
             }
             else

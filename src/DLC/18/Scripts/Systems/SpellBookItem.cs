@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using I2.Loc;
 
 public class SpellBookItem : SubmitButtonBase<SpellBookActions>
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Vapor;
 
 public class CarryPutDownTacticsAction : TacticsAction
 {

@@ -1,5 +1,4 @@
 using System;
-using Vapor;
 
 public class CarryTacticsAction : TacticsAction
 {
@@ -173,7 +172,7 @@ public class CarryTacticsAction : TacticsAction
     public static void DoSafeZoneTutorial(Battle battle, Action callback)
     {
         if (GameSettings.Current.Tutorial.SafeZoneTutorial
-            || battle.Mission.Location == PoliceLocation.Intro
+            || battle.Mission.Location == RiptonMapLocations.TutorialIntro
             || battle.Mission.IsHordeMode)
         {
             if (callback != null)

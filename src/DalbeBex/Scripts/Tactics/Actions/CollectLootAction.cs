@@ -29,7 +29,7 @@ public class CollectLootAction : TacticsAction
     {
         get
         {
-            if (GameManager.State.Tactics.Location != PoliceLocation.Intro)
+            if (GameManager.State.Tactics.Location != RiptonMapLocations.TutorialIntro)
             { return 0; }
             return 1;
         }

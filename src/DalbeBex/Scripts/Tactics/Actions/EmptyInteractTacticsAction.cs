@@ -1,4 +1,3 @@
-using Vapor;
 
 public class EmptyInteractTacticsAction : TacticsAction
 {

@@ -1,4 +1,3 @@
-using Vapor;
 using UnityEngine;
 
 public class GrenadeTacticsAction : TacticsAction

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Vapor;
 
 public class GunshotTacticsAction : TacticsAction
 {
@@ -232,7 +231,7 @@ public class GunshotTacticsAction : TacticsAction
 		bool injuryDone = false;
 		bool successShot = false;
 
-		BulletWeaponType weaponType = Cop.ActiveWeapon.WeaponType;
+		WeaponTypes weaponType = Cop.ActiveWeapon.WeaponType;
 
 		Cop.BeginExecutingAction (this.ActionType);
 		if (isAimed)
@@ -266,7 +265,7 @@ public class GunshotTacticsAction : TacticsAction
 			//play sound
 			Cop.PlayGunshotSound (Cop.ActiveWeapon.Sound);
 			
-			VibrationManager.PlayVibration (success ? VibrationTypes.BigHit : VibrationTypes.SoftFootsteps);
+			VibrationManager.PlayVibration (success ? VibrationTypes.BigHit : VibrationTypes.SmallHit);
 			successShot = success;
 			Cop.NumBulletsInGun--;
 			RegisterGunshotNoise();

@@ -370,7 +370,7 @@ public abstract class TacticsAction
 
 	public void GainXP(TacticsActions action, Action callback, bool success)
 	{
-		if (GameManager.State.Tactics.Location == TacticsLocation.Zone)
+		if (GameManager.State.Tactics.Location == RiptonMapLocations.Zone)
 		{
 			callback();
 		}

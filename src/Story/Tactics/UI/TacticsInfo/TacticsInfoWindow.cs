@@ -47,7 +47,7 @@ public class TacticsInfoWindow : BaseWindowSingleton<TacticsInfoWindow>
         var contracts = new List<ObjectiveState>();
         foreach(var objective in battle.Mission.Objectives)
         {
-            if(objective.Contract == ContractTypes.NoContract)
+            if(objective.Contract == global::Contracts.Default)
                 continue;
 
             contracts.Add(objective);

@@ -32,7 +32,7 @@ public class TacticsNoteWindow : BaseWindowSingleton<TacticsNoteWindow>
     private void ShowInfoTutorial(Action callback)
     {
         if (GameSettings.Current.Tutorial.NotesTutorial 
-            || GameManager.State.Tactics.Location == TacticsLocations.Special
+            || GameManager.State.Tactics.Location == RiptonMapLocations.Special
             || battle == null
             || battle.Mission.IsHordeMode)
         {

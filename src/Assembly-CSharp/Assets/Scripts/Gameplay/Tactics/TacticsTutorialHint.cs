@@ -1,5 +1,4 @@
 using System.Collections;
-using I2.Loc;
 using UnityEngine;
 
 public class TacticsTutorialHint : MonoBehaviour

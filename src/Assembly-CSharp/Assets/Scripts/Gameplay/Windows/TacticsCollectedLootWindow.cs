@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Assets.Scripts.Gameplay;
 
 public class CollectedLootItem : MonoBehaviour
 {

@@ -71,7 +71,7 @@ public class TacticsRewardsWindow : BaseWindowSingleton<TacticsRewardsWindow>
 		int money = GameManager.State.Tactics.MoneyReward;
 		foreach (ObjectiveState i in GameManager.State.Tactics.Objectives)
 		{
-			if (i.Contract == DamageObjectContract.None || !i.IsSuccessful)
+			if (i.Contract == Contracts.Default || !i.IsSuccessful)
 			{
 				continue;
 			}

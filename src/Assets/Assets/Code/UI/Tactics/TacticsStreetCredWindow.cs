@@ -119,7 +119,7 @@ public class TacticsStreetCredWindow : BaseWindowSingleton<TacticsStreetCredWind
 			int streetCredChange = 0;
 			foreach (ObjectiveState chance in GameManager.State.Tactics.Objectives)
 			{
-				if (chance.Contract != ObjectiveTypes.Optional && chance.IsSuccessful)
+				if (chance.Objective != ObjectiveTypes.Optional && chance.IsSuccessful)
 				{
 					streetCredChange += chance.StreetCredChange;
 				}
@@ -132,7 +132,7 @@ public class TacticsStreetCredWindow : BaseWindowSingleton<TacticsStreetCredWind
 			int streetCredChange = 0;
 			foreach (ObjectiveState chance in GameManager.State.Tactics.Objectives)
 			{
-				if (chance.Contract != ObjectiveTypes.Optional && chance.IsFailed)
+				if (chance.Objective != ObjectiveTypes.Optional && chance.IsFailed)
 				{
 					streetCredChange += chance.StreetCredChange;
 				}

@@ -117,7 +117,7 @@ public class TacticsVictoryWindow : BaseWindowSingleton<TacticsVictoryWindow>
 		bool noInjuries = true;
 		foreach (Cop cop in battle.Battleground.Cops)
         {
-			if (cop.IsDead || cop.Injury != Injuries.None)
+			if (cop.IsDead || cop.Injury != InjuryBodyParts.None)
             {
 				noInjuries = false;
 				break;

@@ -14,7 +14,7 @@ public class ObjectivesPanel : MonoBehaviour
 		{
 				ObjectiveItem item = null;
 				
-				if (objective.Contract == MissionContract.Main)
+				if (objective.Contract == Contracts.Default)
 				{
 						item = Instantiate(LeftObjectiveTemplate);
 						item.transform.SetParent(LeftObjectivesRoot, false);
@@ -81,7 +81,7 @@ public class ObjectivesPanel : MonoBehaviour
 				                     battle.GameStarted && 
 				                     !battle.Mission.GameEnded && 
 				                     !battle.CameraController.IsZoomedOut &&
-				                     battle.Mission.Location != MissionLocation.Base;
+				                     battle.Mission.Location != RiptonMapLocations.Base;
 
 				if (showByDefault)
 				{

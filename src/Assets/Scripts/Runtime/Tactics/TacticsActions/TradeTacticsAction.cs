@@ -58,7 +58,7 @@ public class TradeTacticsAction : TacticsAction
 							{
 								this.StandUpIfNeeded(new Vector3?(targetCop.transform.position), delegate()
 								{
-									if (targetCop.Injury == Injury.None && !targetCop.IsDead)
+									if (targetCop.Injury == InjuryBodyParts.None && !targetCop.IsDead)
 									{
 										targetCop.LookAtPosition(this.Cop.transform.position, false, true, delegate()
 										{

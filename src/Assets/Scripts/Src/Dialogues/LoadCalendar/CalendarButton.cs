@@ -1,5 +1,4 @@
 using System;
-using UIWidgets;
 using UnityEngine;
 
 public class CalendarButton : UIListItem

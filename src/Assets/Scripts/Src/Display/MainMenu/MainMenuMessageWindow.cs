@@ -1,5 +1,4 @@
 using TMPro;
-using UIWidgets;
 using UnityEngine;
 
 public class MainMenuMessageWindow : BaseWindow

@@ -101,9 +101,9 @@ public class CopDetailedInfoWindow : BaseWindowSingleton<CopDetailedInfoWindow>
         }
         else
         {
-            TutorialMessageWindow.Instance.Show(allowMovingToNext: false, animate: true, delegate
+            TutorialMessageWindow.Instance.Show(darkenScreen: false, thinSlides: true, delegate
             {
-                TutorialMessageWindow.Instance.FocusObject(PortraitRoot, focusOnElement: false, colored: true, delegate
+                TutorialMessageWindow.Instance.FocusObject(PortraitRoot, centered: false, buttonIsActive: true, delegate
                 {
                     GameSettings.Current.Tutorial.InjuryTutorial = true;
                     GameSettings.Current.Save();

@@ -302,7 +302,7 @@ public class RailwayMission : BaseTacticsMissionWithState<RailwayMissionState>
             State.WarningMessageShown = true;
             BaseWindowSingleton<DispatchMessageWindow>.Instance.Show(TextDatabase.Localize("Railways_DispatchMessage1"));
         }
-        if (State.LeverUsed && GetObjectiveStatus(ObjectiveTypes.Optional) == ObjectiveStatus.Waiting)
+        if (State.LeverUsed && GetObjectiveStatus(ObjectiveTypes.Optional) == ObjectiveStates.NoteCompleted)
         {
             bool flag = true;
             foreach (Enemy civilian2 in battle.Battleground.Enemies)

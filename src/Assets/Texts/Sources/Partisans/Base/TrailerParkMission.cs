@@ -109,7 +109,7 @@ public class TrailerParkMission : BaseTacticsMissionWithState<TrailerParkMission
             battle.PhaseController.EnemyPhase.ActivateInactiveEnemies(2);
             foreach (Enemy enemy in initialEnemies)
             {
-                enemy.SetSuspectPlaceToCheck(20, 41, checkForVillagers: true);
+                enemy.SetSuspectPlaceToCheck(20, 41, doSoundAndMarker: true);
             }
         };
         yield return Cutscene.PlayTruckArrival(battle);

@@ -47,7 +47,7 @@ public class BodyPartSelectionMenu : PriorityFocusGroup
 	    for (int i = 0; i < copActions.Count; i++)
 	    {
 		    var action = copActions[i];
-		    var bodyIndex = action.ActionType.GetBodyPart() - 1;
+		    var bodyIndex = (int)action.ActionType.GetBodyPart() - 1;
 		    Buttons[bodyIndex].Initialize(action, OnItemHighlighted, OnItemSelected);
 	    }
 

@@ -1,4 +1,3 @@
-using SGS26.Manager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

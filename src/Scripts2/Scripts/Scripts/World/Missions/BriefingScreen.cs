@@ -229,10 +229,10 @@ public class BriefingScreen : BaseWindowSingleton<BriefingScreen>
 
 		PutCursorOnHighestLayer();
 
-		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(showProgressButton: false, raycast: true,
+		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(darkenScreen: false, thinSlides: true,
 			() =>
 			{
-				BaseWindowSingleton<TutorialMessageWindow>.Instance.FocusObject(map.Objectives.gameObject, showProgressButton: false, raycast: true,
+				BaseWindowSingleton<TutorialMessageWindow>.Instance.FocusObject(map.Objectives.gameObject, centered: false, buttonIsActive: true,
 					() =>
 					{
 						GameSettings.Current.Tutorial.BriefingTutorial = true;
@@ -252,7 +252,7 @@ public class BriefingScreen : BaseWindowSingleton<BriefingScreen>
 			return;
 		}
 
-		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(showProgressButton: false, raycast: true,
+		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(darkenScreen: false, thinSlides: true,
 			() => 
 			{ 
 				PutCardsOnHighestLayer();
@@ -282,7 +282,7 @@ public class BriefingScreen : BaseWindowSingleton<BriefingScreen>
 
 		PutCursorOnHighestLayer();
 
-		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(showProgressButton: false, raycast: true,
+		BaseWindowSingleton<TutorialMessageWindow>.Instance.Show(darkenScreen: false, thinSlides: true,
 			() =>
 			{
 				Vector3 pos = map.Contracts[0].transform.localPosition;
@@ -293,7 +293,7 @@ public class BriefingScreen : BaseWindowSingleton<BriefingScreen>
 				else
 					pos.x += 100;
 
-				BaseWindowSingleton<TutorialMessageWindow>.Instance.FocusObject(map.Contracts[0].gameObject, showProgressButton: false, raycast: true,
+				BaseWindowSingleton<TutorialMessageWindow>.Instance.FocusObject(map.Contracts[0].gameObject, centered: false, buttonIsActive: true,
 					() =>
 					{
 						GameSettings.Current.Tutorial.ContractTutorial = true;

@@ -1149,7 +1149,7 @@ public class Enemy : TacticsUnit
 			Enemy enemy = Battle.PhaseController.EnemyPhase[i] as Enemy;
 			if (enemy.IsConscious && enemy.GroupId != GroupId && !enemy.OnlyAlertedByCops && !Battle.PhaseController.IsAlarmRaisedFor(enemy))
 			{
-				int amount = CellData.DistanceInCells(GridX, GridY, enemy.GridX, enemy.GridY);
+				float amount = CellData.DistanceInCells(GridX, GridY, enemy.GridX, enemy.GridY);
 				if (amount <= radius)
 				{
 					if (Battle.PhaseController.EnemyPhase.AreOpponents(this, enemy))
@@ -1991,7 +1991,7 @@ public class Enemy : TacticsUnit
 		{
 			chance -= 0.1f;
 		}
-		if (Battle.Mission.Location == MissionLocations.GunShop)
+		if (Battle.Mission.Location == RiptonMapLocations.GunShop)
 		{
 			chance *= 0.5f;
 		}

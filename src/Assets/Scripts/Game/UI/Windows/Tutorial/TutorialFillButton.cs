@@ -20,21 +20,21 @@ public class TutorialFillButton : MonoBehaviour, IPointerDownHandler, IPointerUp
 
 	void Update()
 	{
-        if (activated && InputManager.CurrentDevice != Rewired.ControllerType.Keyboard)
+        if (activated && InputManager.CurrentDevice != InputDevices.MouseAndKeyboard)
         {
             return;
         }
 
 		if (holding == false)
 		{
-			if (InputManager.CurrentDevice == Rewired.ControllerType.Keyboard)
+			if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
 				fill = 0.0f;
 			else
 				fill -= Time.deltaTime * FillSpeed;
 		}
 		else
 		{
-            if (InputManager.CurrentDevice == Rewired.ControllerType.Keyboard)
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard)
 				fill = 1.0f;
 			else
 				fill += Time.deltaTime * FillSpeed;

@@ -6,31 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public enum TutorialArrows
-{
-    None,
-    Top,
-    TopRightDiagonal,
-    Right,
-    BottomRightDiagonal,
-    Bottom,
-
-    _Count
-}
-
-public enum TutorialIcons
-{
-    Claim,
-    PartyMember,
-    Slide,
-    PlayCardsReminder,
-    ReplayTurn,
-    WagerReminder,
-    ExpandPartyInfo,
-
-    TutorialCount
-}
-
 public class TutorialMessageWindow : BaseWindowSingleton<TutorialMessageWindow>
 {
     [SerializeField]
@@ -109,7 +84,7 @@ public class TutorialMessageWindow : BaseWindowSingleton<TutorialMessageWindow>
 
     private float? defaultFontSize;
 
-    public void Show(bool darkenScreen, bool thinSlides, Action openCallback = null)
+    public void Show(bool darkenScreen = true, bool thinSlides = false, Action openCallback = null)
     {
         ToggleProgressButton(true);
 
@@ -400,7 +375,7 @@ public class TutorialMessageWindow : BaseWindowSingleton<TutorialMessageWindow>
         Destroy(obj.gameObject);
     }
 
-    public void ShowMessage(string text, TutorialArrows arrow, Vector2 position, bool keepPosition, Action callback, 
+    public void ShowMessage(string text, TutorialArrows arrow, Vector2 position, bool keepPosition = false, Action callback = null, 
             TutorialArrows secondArrow = TutorialArrows.None, Vector2? secondArrowPosition = null)
     {
         this.callback = callback;

@@ -30,7 +30,7 @@ public class BaseTacticsCutscene : MonoBehaviour
 		}
 	}
 
-	public IEnumerator Play(Battle battle, int cellToggleGroupId, Action callback)
+	public IEnumerator Play(Battle battle, int cellToggleGroupId = -1, Action callback = null)
 	{
 		this.finished = false;
 		BaseTacticsCutscene.Playing = true;

@@ -122,7 +122,7 @@ public class UIButtonActionActivator : MonoBehaviour
     {
         get
         {
-            if (InputManager.CurrentDevice == InputDevices.Keyboard && !EnabledForKeyboardInput) { return false; }
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard && !EnabledForKeyboardInput) { return false; }
             for (int i = 0; i < this.Actions.Length; i++)
             {
                 if (InputManager.GetButtonDown(this.Actions[i]))
@@ -138,7 +138,7 @@ public class UIButtonActionActivator : MonoBehaviour
     {
         get
         {
-            if (InputManager.CurrentDevice == InputDevices.Keyboard && !EnabledForKeyboardInput) { return false; }
+            if (InputManager.CurrentDevice == InputDevices.MouseAndKeyboard && !EnabledForKeyboardInput) { return false; }
             for (int i = 0; i < this.Actions.Length; i++)
             {
                 if (InputManager.GetButton(this.Actions[i]))

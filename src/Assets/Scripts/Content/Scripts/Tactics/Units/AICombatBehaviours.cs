@@ -1,0 +1,7 @@
+public enum AICombatBehaviours
+{
+	Passive,
+	Careful,
+	Offensive,
+	DontFight
+}

@@ -1,0 +1,31 @@
+// Stand-in for TMPro.TMP_Dropdown: holds its options and selected index (no list is shown).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string m_Text;
+
+            public string text { get { return m_Text; } set { m_Text = value; } }
+        }
+
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private int m_Value;
+
+        public List<OptionData> options { get { return m_Options; } set { m_Options = value; } }
+        public int value { get { return m_Value; } set { m_Value = value; } }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (string option in options)
+                m_Options.Add(new OptionData { text = option });
+        }
+    }
+}

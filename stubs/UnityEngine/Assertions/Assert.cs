@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.Assertions: the game names the namespace but calls none of its members.
+namespace UnityEngine.Assertions
+{
+    public static class Assert { }
+}

@@ -1,0 +1,120 @@
+// Stand-in for UnityEngine.AssetBundle, AssetBundleRequest and AssetBundleCreateRequest: a bundle is a folder of
+// the data folder; an asset is a file found by its name without extension (any case): a ScriptableObject (or
+// the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
+// is a blank object of the asked type; a missing prefab a blank placeholder prefab. Async loads are done at once.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class AssetBundle : Object
+    {
+        static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
+        string m_Path;
+        string[] m_Files;
+        readonly Dictionary<string, GameObject> m_Prefabs = new Dictionary<string, GameObject>();
+        readonly Dictionary<(string, Type), Object> m_Assets = new Dictionary<(string, Type), Object>();
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            string full = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar);
+            if (!Directory.Exists(full)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            if (s_Loaded.Any(b => b.m_Path == full))
+            {
+                Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
+                return null;
+            }
+            var bundle = new AssetBundle { m_Path = full, m_Name = Path.GetFileName(full), m_Files = Directory.GetFiles(full, "*", SearchOption.AllDirectories) };
+            s_Loaded.Add(bundle);
+            return bundle;
+        }
+
+        public static AssetBundleCreateRequest LoadFromFileAsync(string path)
+        {
+            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
+            request.Complete();
+            return request;
+        }
+
+        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => s_Loaded.ToArray();
+
+        public bool Contains(string name) => FindFile(name, null) != null;
+
+        public string[] GetAllAssetNames() => m_Files.Select(f => Path.GetFileNameWithoutExtension(f).ToLowerInvariant()).ToArray();
+
+        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
+
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
+        {
+            var request = new AssetBundleRequest { asset = LoadAsset<T>(name) };
+            request.Complete();
+            return request;
+        }
+
+        public Object LoadAsset(string name, Type type)
+        {
+            string key = name.ToLowerInvariant();
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                m_Prefabs.TryGetValue(key, out GameObject prefab);
+                if (type == typeof(GameObject)) return prefab ?? (m_Prefabs[key] = (GameObject)Placeholders.Blank(type, name));
+                if (prefab != null && prefab.GetComponent(type) is Component found) return found;
+                if (type.IsAbstract) return null;
+                prefab = Placeholders.Prefab(type, name);
+                Component component = prefab.GetComponent(type);
+                string json = FindFile(name, ".json");
+                if (json != null) Serial.Populate(component, File.ReadAllText(json), this);
+                m_Prefabs[key] = prefab;
+                return component;
+            }
+            if (m_Assets.TryGetValue((key, type), out Object asset)) return asset;
+            if (typeof(TextAsset).IsAssignableFrom(type) || type == typeof(Object))
+            {
+                string file = FindFile(name, null);
+                if (file != null) asset = new TextAsset { m_Name = name, m_Bytes = File.ReadAllBytes(file) };
+            }
+            else if (typeof(ScriptableObject).IsAssignableFrom(type))
+            {
+                string file = FindFile(name, ".json");
+                if (file != null && !type.IsAbstract)
+                {
+                    asset = ScriptableObject.Create(type, File.ReadAllText(file), this);
+                    asset.m_Name = Path.GetFileNameWithoutExtension(file);
+                }
+            }
+            else asset = Placeholders.Blank(type, name);
+            return m_Assets[(key, type)] = asset;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            s_Loaded.Remove(this);
+            if (unloadAllLoadedObjects)
+                foreach (Object o in m_Prefabs.Values.Cast<Object>().Concat(m_Assets.Values)) EnginePlayer.DestroyNow(o);
+            m_Destroyed = true;
+        }
+
+        internal static void UnloadAll() { foreach (AssetBundle b in s_Loaded.ToArray()) b.Unload(true); }
+
+        // The file named name (without extension, any case), preferring the given extension.
+        string FindFile(string name, string extension)
+        {
+            var matches = m_Files.Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), name, StringComparison.OrdinalIgnoreCase)
+                                             || string.Equals(Path.GetFileName(f), name, StringComparison.OrdinalIgnoreCase)).ToList();
+            return extension == null ? matches.FirstOrDefault()
+                : matches.FirstOrDefault(f => string.Equals(Path.GetExtension(f), extension, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+}

@@ -1,0 +1,85 @@
+// Stand-in for assets the data folder doesn't hold: a blank object of the asked type with the asked name, and
+// blank prefabs: a GameObject carrying the asked component, each serialized GameObject/Transform/component field
+// filled with the object's own component (where RequireComponent put it) or a blank child carrying one
+// (recursively, a type at most once on a path). Prefabs are assets: not live until instantiated.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Placeholders
+    {
+        internal static Object Blank(Type type, string name)
+        {
+            if (type == typeof(GameObject)) return AssetObject(name);
+            if (typeof(Component).IsAssignableFrom(type)) return type.IsAbstract ? null : Prefab(type, name).GetComponent(type);
+            if (type.IsAbstract) return null;
+            Object o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.Create(type, null, null) : (Object)Serial.New(type);
+            o.name = name;
+            return o;
+        }
+
+        internal static GameObject Prefab(Type componentType, string name)
+        {
+            GameObject go = AssetObject(name);
+            EnginePlayer.s_AssetDepth++;
+            try
+            {
+                go.AddComponent(componentType);
+                Fill(go, new HashSet<Type> { componentType }, componentType);
+            }
+            finally { EnginePlayer.s_AssetDepth--; }
+            return go;
+        }
+
+        static GameObject AssetObject(string name)
+        {
+            EnginePlayer.s_AssetDepth++;
+            try
+            {
+                var go = new GameObject(name);
+                go.AddInternal(typeof(RectTransform));
+                return go;
+            }
+            finally { EnginePlayer.s_AssetDepth--; }
+        }
+
+        // owner: the component class the object was made for (names the Animator controller).
+        static void Fill(GameObject go, HashSet<Type> path, Type owner)
+        {
+            var required = go.components.SelectMany(c => c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
+                .Select(r => ((RequireComponent)r).m_Type).ToList();
+            foreach (Component comp in go.components.ToArray())
+            {
+                if (comp is Animator animator && animator.runtimeAnimatorController == null)
+                    animator.runtimeAnimatorController = Animator.ControllerFor(owner);
+                foreach (FieldInfo f in Serial.Fields(comp.GetType()))
+                {
+                    Type ft = f.FieldType;
+                    if (f.GetValue(comp) is Object set && set) continue;
+                    if (ft == typeof(GameObject)) f.SetValue(comp, Child(go, f.Name));
+                    else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                    {
+                        Component own = required.Any(r => ft.IsAssignableFrom(r) || r.IsAssignableFrom(ft)) ? go.GetComponent(ft) : null;
+                        if (own != null) { f.SetValue(comp, own); continue; }
+                        if (path.Contains(ft)) continue;
+                        GameObject child = Child(go, f.Name);
+                        Component c = child.AddComponent(ft);
+                        Fill(child, new HashSet<Type>(path) { ft }, typeof(Animator).IsAssignableFrom(ft) ? comp.GetType() : ft);
+                        f.SetValue(comp, c);
+                    }
+                }
+            }
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            GameObject child = AssetObject(name);
+            child.m_Transform.m_Parent = parent.m_Transform;
+            parent.m_Transform.m_Children.Add(child.m_Transform);
+            return child;
+        }
+    }
+}

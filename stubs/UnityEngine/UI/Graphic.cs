@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.UI.Graphic and MaskableGraphic: hold colour, material and raycast flag; no mesh is built.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Material m_Material;
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public virtual Material material { get { return m_Material; } set { m_Material = value; } }
+        public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
+
+        protected override void OnEnable() { }
+
+        protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+}
