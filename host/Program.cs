@@ -9,24 +9,24 @@ public static class Program
 	{
 		new[] { "Startup", "GameStartup", "ScreenFade", "InputManager" },
 		new[] { "Splash", "GameSplashScreen", "CustomCursor" },
-		new[] { "MainMenu", "MainMenu", "PauseMenuActivator" },
-		new[] { "RiptonMap", "RiptonMap", "PauseMenuActivator" },
+		new[] { "MainMenu", "MainMenu", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "RiptonMap", "RiptonMap", "PauseMenuActivator", "MapWindowManager" },
 		new[] { "Credits", "CreditsScreen" },
-		new[] { "Bank", "Battle", "BankMission", "PauseMenuActivator" },
-		new[] { "PhotoStudio", "Battle", "PhotoStudioMission", "PauseMenuActivator" },
-		new[] { "Railways", "Battle", "RailwayMission", "PauseMenuActivator" },
-		new[] { "Estate", "Battle", "EstateMission", "PauseMenuActivator" },
-		new[] { "BigRift", "Battle", "BigRiftMission", "PauseMenuActivator" },
-		new[] { "Airport", "Battle", "AirportMission", "PauseMenuActivator" },
-		new[] { "BookStore", "Battle", "BookStoreMission", "PauseMenuActivator" },
-		new[] { "ConstructionSite", "Battle", "ConstructionSiteMission", "PauseMenuActivator" },
-		new[] { "Mines", "Battle", "MinesMission", "PauseMenuActivator" },
-		new[] { "Mall", "Battle", "MallMission", "PauseMenuActivator" },
-		new[] { "TrailerPark", "Battle", "TrailerParkMission", "PauseMenuActivator" },
-		new[] { "Casino", "Battle", "CasinoMission", "PauseMenuActivator" },
-		new[] { "FinalMission", "Battle", "FinalMission", "PauseMenuActivator" },
-		new[] { "PhotoStudioSnowy", "Battle", "PhotoStudioSnowyMission", "PauseMenuActivator" },
-		new[] { "HordeMode", "Battle", "HordeModeMission", "PauseMenuActivator" },
+		new[] { "Bank", "Battle", "BankMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "PhotoStudio", "Battle", "PhotoStudioMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Railways", "Battle", "RailwayMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Estate", "Battle", "EstateMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "BigRift", "Battle", "BigRiftMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Airport", "Battle", "AirportMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "BookStore", "Battle", "BookStoreMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "ConstructionSite", "Battle", "ConstructionSiteMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Mines", "Battle", "MinesMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Mall", "Battle", "MallMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "TrailerPark", "Battle", "TrailerParkMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "Casino", "Battle", "CasinoMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "FinalMission", "Battle", "FinalMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "PhotoStudioSnowy", "Battle", "PhotoStudioSnowyMission", "PauseMenuActivator", "MapWindowManager" },
+		new[] { "HordeMode", "Battle", "HordeModeMission", "PauseMenuActivator", "MapWindowManager" },
 	};
 
 	// Sets the build list on the stand-in engine; a component whose class is not in the build is left out.
@@ -51,6 +51,7 @@ public static class Program
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
 		SetBuildList();
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Debug.Log("Scene " + scene.buildIndex + ": " + scene.name);
 		EnginePlayer.LoadScene(0);
 		for (int frame = 0; frame < frames && !EnginePlayer.QuitRequested; frame++)
 		{

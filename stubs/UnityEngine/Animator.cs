@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animator and its small types: keeps its parameters and runs the plain state machine of
-// its RuntimeAnimatorController (one layer; transitions are instant); no pose is evaluated.
+// its RuntimeAnimatorController (one layer; transitions are instant; a state's event is sent to the behaviours of
+// the animator's object on entering it, like an animation event); no pose is evaluated.
 // The player loop advances it each frame through its Update message.
 using System;
 using System.Collections.Generic;
@@ -157,6 +158,8 @@ namespace UnityEngine
             if (target == null) return;
             state = target;
             stateTime = float.IsFinite(normalizedTime) ? normalizedTime * target.length : 0f;
+            if (target.@event != null)
+                foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour) Messages.Send(c, target.@event);
         }
 
         public void Rebind()

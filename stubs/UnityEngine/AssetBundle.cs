@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.AssetBundle, AssetBundleRequest and AssetBundleCreateRequest: a bundle is a folder of
 // the data folder; an asset is a file found by its name without extension (any case): a ScriptableObject (or
 // the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
-// is a blank object of the asked type; a missing prefab a blank placeholder prefab. Async loads are done at once.
+// is a blank object of the asked type; a missing prefab a blank placeholder prefab. A prefab whose JSON names a
+// "ComponentOnChild" carries that component on a child, not on its root. Async loads are done at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,7 @@ namespace UnityEngine
         string m_Path;
         string[] m_Files;
         readonly Dictionary<string, GameObject> m_Prefabs = new Dictionary<string, GameObject>();
+        readonly HashSet<string> m_OnChild = new HashSet<string>();
         readonly Dictionary<(string, Type), Object> m_Assets = new Dictionary<(string, Type), Object>();
 
         public static AssetBundle LoadFromFile(string path)
@@ -59,6 +61,15 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 m_Prefabs.TryGetValue(key, out GameObject prefab);
+                if (prefab == null && FindFile(name, ".json") is string file
+                    && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["ComponentOnChild"] is Newtonsoft.Json.Linq.JToken held)
+                {
+                    Type heldType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)held)).First(t => t != null);
+                    prefab = m_Prefabs[key] = Placeholders.PrefabOnChild(heldType, name);
+                    Serial.Populate(prefab.m_Transform.m_Children[0].m_GameObject.GetComponent(heldType), File.ReadAllText(file), this);
+                    m_OnChild.Add(key);
+                }
+                if (m_OnChild.Contains(key) && type != typeof(GameObject)) return null;
                 if (type == typeof(GameObject)) return prefab ?? (m_Prefabs[key] = (GameObject)Placeholders.Blank(type, name));
                 if (prefab != null && prefab.GetComponent(type) is Component found) return found;
                 if (type.IsAbstract) return null;
@@ -95,8 +106,6 @@ namespace UnityEngine
                 foreach (Object o in m_Prefabs.Values.Cast<Object>().Concat(m_Assets.Values)) EnginePlayer.DestroyNow(o);
             m_Destroyed = true;
         }
-
-        internal static void UnloadAll() { foreach (AssetBundle b in s_Loaded.ToArray()) b.Unload(true); }
 
         // The file named name (without extension, any case), preferring the given extension.
         string FindFile(string name, string extension)

@@ -7,7 +7,7 @@ namespace UnityEngine
         [SerializeField] private bool m_OverrideSorting;
         [SerializeField] private string m_SortingLayerName = "Default";
         [SerializeField] private int m_SortingOrder;
-        private Camera m_Camera;
+        [SerializeField] private Camera m_Camera;
 
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }

@@ -69,15 +69,18 @@ namespace UnityEngine
             }
         }
 
+        // A clean engine for a test: the active scene unloaded as by a scene change, then all objects destroyed
+        // (DontDestroyOnLoad ones too), no scenes, coroutines, time or quit request. Loaded asset bundles stay
+        // loaded, as the game's own static caches keep them.
         public static void Reset()
         {
+            SceneManager.UnloadActive();
             for (int pass = 0; pass < 5 && s_Live.Any(g => !g.m_Destroyed); pass++)
                 foreach (GameObject g in s_Live.ToArray())
                     if (!g.m_Destroyed && g.m_Transform.m_Parent == null) DestroyNow(g);
             foreach (GameObject g in s_Live) g.m_Destroyed = true;
             s_Live.Clear(); s_Enabled.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear();
             s_AssetDepth = 0;
-            AssetBundle.UnloadAll();
             SceneManager.ResetState();
             FrameSeconds = 1f / 30f;
             Time.Reset(FrameSeconds);

@@ -1,4 +1,4 @@
-// Stand-in for the engine enums HideFlags, RuntimePlatform and SystemLanguage (the values the game uses).
+// Stand-in for the engine enums HideFlags, RuntimePlatform and SystemLanguage (the values the game and tests use).
 using System;
 
 namespace UnityEngine
@@ -12,5 +12,5 @@ namespace UnityEngine
         WSAPlayerX86 = 18, WSAPlayerX64 = 19, PS4 = 25, XboxOne = 27, Switch = 32
     }
 
-    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, Japanese = 22, Korean = 23, Russian = 30 }
+    public enum SystemLanguage { Chinese = 6, English = 10, French = 14, German = 15, Japanese = 22, Korean = 23, Russian = 30 }
 }

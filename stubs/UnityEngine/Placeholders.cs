@@ -46,8 +46,25 @@ namespace UnityEngine
             finally { EnginePlayer.s_AssetDepth--; }
         }
 
-        // owner: the component class the object was made for (names the Animator controller).
-        static void Fill(GameObject go, HashSet<Type> path, Type owner)
+        // A prefab whose component sits on a child named after its class, with the objects of its fields beside it
+        // under the prefab's root (like a window inside its own canvas).
+        internal static GameObject PrefabOnChild(Type componentType, string name)
+        {
+            GameObject root = AssetObject(name);
+            GameObject holder = Child(root, componentType.Name);
+            EnginePlayer.s_AssetDepth++;
+            try
+            {
+                holder.AddComponent(componentType);
+                Fill(holder, new HashSet<Type> { componentType }, componentType, root);
+            }
+            finally { EnginePlayer.s_AssetDepth--; }
+            return root;
+        }
+
+        // owner: the component class the object was made for (names the Animator controller); parent: where the
+        // objects of the fields go (the object itself unless given).
+        static void Fill(GameObject go, HashSet<Type> path, Type owner, GameObject parent = null)
         {
             var required = go.components.SelectMany(c => c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
                 .Select(r => ((RequireComponent)r).m_Type).ToList();
@@ -59,19 +76,31 @@ namespace UnityEngine
                 {
                     Type ft = f.FieldType;
                     if (f.GetValue(comp) is Object set && set) continue;
-                    if (ft == typeof(GameObject)) f.SetValue(comp, Child(go, f.Name));
+                    if (ft == typeof(GameObject)) f.SetValue(comp, Child(parent ?? go, f.Name));
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     {
                         Component own = required.Any(r => ft.IsAssignableFrom(r) || r.IsAssignableFrom(ft)) ? go.GetComponent(ft) : null;
                         if (own != null) { f.SetValue(comp, own); continue; }
                         if (path.Contains(ft)) continue;
-                        GameObject child = Child(go, f.Name);
+                        GameObject child = Child(parent ?? go, f.Name);
                         Component c = child.AddComponent(ft);
                         Fill(child, new HashSet<Type>(path) { ft }, typeof(Animator).IsAssignableFrom(ft) ? comp.GetType() : ft);
                         f.SetValue(comp, c);
                     }
                 }
             }
+        }
+
+        // A prefab's child given inline in its JSON: a blank child object, or one carrying the component (filled
+        // like a placeholder, then its fields read from the JSON).
+        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle)
+        {
+            GameObject child = Child(parent, type.Name);
+            if (type == typeof(GameObject)) return child;
+            Component component = child.AddComponent(type);
+            Fill(child, new HashSet<Type> { type }, type);
+            Serial.Populate(component, json, bundle);
+            return component;
         }
 
         static GameObject Child(GameObject parent, string name)

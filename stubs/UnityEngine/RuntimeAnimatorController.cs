@@ -2,7 +2,9 @@
 // data/Controllers/<Name>.json:
 //   { "parameters": [ { "name": "IsVisible", "type": "Bool" } ],            (optional; Float, Int, Bool or Trigger)
 //     "default": "StateA",
-//     "states": [ { "name": "StateA", "tag": "", "length": 1 } ],          (tag and length (seconds) optional)
+//     "states": [ { "name": "StateA", "tag": "", "length": 1, "event": "Method" } ],  (tag, length (seconds) and
+//                                                                      event optional: a method sent to the
+//                                                                      animator's object on entering the state)
 //     "transitions": [ { "from": "StateA" or "Any", "to": "StateB",
 //                        "conditions": [ { "parameter": "IsVisible", "mode": "If", "threshold": 0 } ],
 //                        "exitTime": 0.9 } ] }                             (exitTime optional, in normalized time)
@@ -18,7 +20,7 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public class Parameter { public string name; public AnimatorControllerParameterType type; }
-        public class State { public string name; public string tag = ""; public float length = 1f; }
+        public class State { public string name; public string tag = ""; public float length = 1f; public string @event; }
         public class Condition { public string parameter; public string mode; public float threshold; }
         public class Transition { public string from; public string to; public List<Condition> conditions = new List<Condition>(); public float? exitTime; }
 

@@ -106,14 +106,15 @@ namespace UnityEngine
         }
 
         // Reads the serialized fields of target from JSON; an engine-object field given by name is loaded from
-        // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline.
+        // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline, and so may
+        // a prefab component's GameObject or component field: a blank child object (carrying that component).
         internal static void Populate(object target, string json, AssetBundle bundle)
         {
             var settings = new JsonSerializerSettings
             {
                 ContractResolver = s_Resolver,
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
-                Converters = { new ObjectRefConverter(bundle) },
+                Converters = { new ObjectRefConverter(bundle, (target as Component)?.gameObject) },
             };
             JsonConvert.PopulateObject(json, target, settings);
             FillDefaults(target, 0);
@@ -127,6 +128,18 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
                 Fields(objectType).GroupBy(f => f.Name).Select(g => (MemberInfo)g.First()).ToList();
 
+            // Objects are made like the engine makes them: by their parameterless constructor, else with none run.
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (!objectType.IsValueType && !objectType.IsAbstract)
+                {
+                    contract.DefaultCreator = () => New(objectType);
+                    contract.DefaultCreatorNonPublic = false;
+                }
+                return contract;
+            }
+
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 JsonProperty p = base.CreateProperty(member, memberSerialization);
@@ -138,7 +151,8 @@ namespace UnityEngine
         sealed class ObjectRefConverter : JsonConverter
         {
             readonly AssetBundle m_Bundle;
-            public ObjectRefConverter(AssetBundle bundle) { m_Bundle = bundle; }
+            readonly GameObject m_Owner;
+            public ObjectRefConverter(AssetBundle bundle, GameObject owner) { m_Bundle = bundle; m_Owner = owner; }
 
             public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
             public override bool CanWrite => false;
@@ -153,6 +167,8 @@ namespace UnityEngine
                 }
                 if (reader.TokenType == JsonToken.StartObject && typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
                     return ScriptableObject.Create(objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
+                if (reader.TokenType == JsonToken.StartObject && m_Owner != null && (objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType)))
+                    return Placeholders.InlineChild(m_Owner, objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
                 reader.Skip();
                 return null;
             }

@@ -3,13 +3,16 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
 
-// Plays the sounds of the Sounds bundle. A fire-and-forget or 3D sound plays on a pooled source kept across
-// levels and reused once it has stopped; any other sound gets its own source in the level, for the caller to control.
+// Plays the sounds of the Sounds bundle on pooled sources, reused once stopped. A fire-and-forget or 3D sound's
+// source is kept across levels; any other sound's source belongs to the level, for the caller to control.
+// The flag in the loop slot never makes a sound loop: the game passes true there for one-off sounds (clicks, hits,
+// footsteps), and a caller that wants a loop sets the loop of the source it gets back.
 public static class SoundEffectManager
 {
     private const float FadeOutDuration = 1f;
 
     private static readonly List<AudioSource> pool = new List<AudioSource>();
+    private static readonly List<AudioSource> levelPool = new List<AudioSource>();
 
     public static AudioMixerGroup FXAudioChannel
     {
@@ -23,9 +26,9 @@ public static class SoundEffectManager
 
     public static AudioSource PlaySound(AudioClip clip, bool loop = false, bool fireAndForget = false)
     {
-        AudioSource source = fireAndForget ? GetPooledSource() : new GameObject("SoundEffect").AddComponent<AudioSource>();
+        AudioSource source = GetPooledSource(fireAndForget ? pool : levelPool);
         source.spatialBlend = 0f;
-        return Play(source, clip, loop);
+        return Play(source, clip);
     }
 
     // With oneShotOnly the sound doesn't start again while it is still playing.
@@ -41,16 +44,16 @@ public static class SoundEffectManager
             }
         }
 
-        return PlaySound3D(clip, position, maxDistance, loop);
+        return PlaySound3D(clip, position, maxDistance);
     }
 
     public static AudioSource PlaySound3D(AudioClip clip, Vector3 position, float maxDistance = 10f, bool looping = false)
     {
-        AudioSource source = GetPooledSource();
+        AudioSource source = GetPooledSource(pool);
         source.transform.position = position;
         source.maxDistance = maxDistance;
         source.spatialBlend = 1f;
-        return Play(source, clip, looping);
+        return Play(source, clip);
     }
 
     public static void FadeOut(AudioSource source, float duration = FadeOutDuration)
@@ -78,25 +81,28 @@ public static class SoundEffectManager
         return GameAssetBundleManager.Load<AudioClip>(AssetCategory.Sounds, name);
     }
 
-    private static AudioSource GetPooledSource()
+    private static AudioSource GetPooledSource(List<AudioSource> sources)
     {
-        pool.RemoveAll(source => source == null);
-        AudioSource free = pool.Find(source => !source.isPlaying);
+        sources.RemoveAll(source => source == null);
+        AudioSource free = sources.Find(source => !source.isPlaying);
         if (free == null)
         {
             GameObject holder = new GameObject("SoundEffect");
-            Object.DontDestroyOnLoad(holder);
+            if (sources == pool)
+            {
+                Object.DontDestroyOnLoad(holder);
+            }
             free = holder.AddComponent<AudioSource>();
-            pool.Add(free);
+            sources.Add(free);
         }
 
         return free;
     }
 
-    private static AudioSource Play(AudioSource source, AudioClip clip, bool loop)
+    private static AudioSource Play(AudioSource source, AudioClip clip)
     {
         source.clip = clip;
-        source.loop = loop;
+        source.loop = false;
         source.volume = 1f;
         source.outputAudioMixerGroup = FXAudioChannel;
         source.Play();

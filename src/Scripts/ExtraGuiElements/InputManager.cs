@@ -88,6 +88,7 @@ public class InputManager : MonoBehaviour
 			return;
 		}
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 
 		if (ReInput.isReady) {
 			ReInput.ControllerConnectedEvent += OnControllerConnected;

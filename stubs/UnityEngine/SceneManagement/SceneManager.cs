@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: the build list set by the host (EnginePlayer.AddScene).
 // A load completes at the start of the next frame (an async one once allowSceneActivation is true): the old
-// scene's objects are destroyed (not DontDestroyOnLoad ones), the new scene's root objects made, then
-// sceneUnloaded, activeSceneChanged and sceneLoaded are raised.
+// scene's objects are destroyed (not DontDestroyOnLoad ones), the new scene's root objects made (blank placeholders,
+// with the fields data/Scenes holds for them), then sceneUnloaded, activeSceneChanged and sceneLoaded are raised.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,18 +58,34 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        static void Load(int index)
+        // The active scene's objects are destroyed (not DontDestroyOnLoad ones), then sceneUnloaded is raised.
+        internal static void UnloadActive()
         {
             Scene old = s_Active;
             foreach (GameObject g in EnginePlayer.s_Live.ToArray())
                 if (!g.m_Destroyed && !g.m_DontDestroy && g.m_Transform.m_Parent == null) EnginePlayer.DestroyNow(g);
             if (old.m_Index >= 0) Raise(sceneUnloaded, h => h(old));
+        }
+
+        static void Load(int index)
+        {
+            Scene old = s_Active;
+            UnloadActive();
             s_Active = new Scene(index, s_Build[index].name);
             Time.s_LevelLoadTime = Time.s_Time;
-            List<GameObject> roots = s_Build[index].roots.Select(t => Placeholders.Prefab(t, t.Name)).ToList();
+            List<GameObject> roots = s_Build[index].roots.Select(Root).ToList();
             foreach (GameObject root in roots) EnginePlayer.MakeLive(root);
             Raise(activeSceneChanged, h => h(old, s_Active));
             Raise(sceneLoaded, h => h(s_Active, LoadSceneMode.Single));
+        }
+
+        // A root object's serialized fields may be given in data/Scenes/<component>.json, like a prefab's.
+        static GameObject Root(Type type)
+        {
+            GameObject root = Placeholders.Prefab(type, type.Name);
+            string json = System.IO.Path.Combine(Application.streamingAssetsPath, "Scenes", type.Name + ".json");
+            if (System.IO.File.Exists(json)) Serial.Populate(root.GetComponent(type), System.IO.File.ReadAllText(json), null);
+            return root;
         }
 
         static void Raise<T>(T handlers, Action<T> call) where T : Delegate

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
+[RequireComponent(typeof(Animator))]
 public class ScreenFade : MonoBehaviour
 {
     public static bool FadeInEnabled { get; set; } = true;

@@ -43,16 +43,17 @@ public class TextDatabase : ScriptableObject
 		}
 	}
 
-	// A text missing in the current language comes from the default language if asked; a missing text is its id.
+	// A text missing in the current language comes from the default language if asked; a missing text is empty
+	// (callers test for an optional text with string.IsNullOrEmpty).
 	public static string Localize(string id, bool useDefaultLanguageIfMissing = false)
 	{
 		string text = Instance.GetText(id, Instance.CurrentLanguage);
-		if (text == null && useDefaultLanguageIfMissing)
+		if (string.IsNullOrEmpty(text) && useDefaultLanguageIfMissing)
 		{
 			text = Instance.GetText(id, Instance.DefaultLanguage);
 		}
 
-		return text ?? id;
+		return text ?? string.Empty;
 	}
 
 	public static string GetLocalizedLanguageName(SystemLanguage language)
