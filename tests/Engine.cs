@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -17,6 +20,18 @@ public abstract class GameTest : IDisposable
 		Application.persistentDataPath = SaveFolder;
 		Program.SetBuildList();
 	}
+
+	// Saves and loads run on a worker thread: frames are stepped in real time until the condition holds.
+	protected static bool Wait(Func<bool> condition) => EnginePlayer.RunUntil(() => { Thread.Sleep(2); return condition(); }, 3000);
+
+	// Runs until the main menu shows its buttons.
+	protected static MainMenu WaitMainMenu(int maxFrames = 900)
+	{
+		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, maxFrames));
+		return Object.FindObjectOfType<MainMenu>();
+	}
+
+	protected static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
 
 	public void Dispose()
 	{

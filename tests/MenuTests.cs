@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,17 +10,7 @@ public class MenuTests : GameTest
 {
 	private static GameObject Child(Component owner, string name) => owner.transform.Find(name).gameObject;
 
-	// Runs until the main menu shows its buttons.
-	private static MainMenu WaitMainMenu()
-	{
-		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() is MainMenu menu && Child(menu, "MenuButtons").activeSelf, 900));
-		return Object.FindObjectOfType<MainMenu>();
-	}
-
-	private static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
-
-	// Saves and loads run on a worker thread: frames are given real time.
-	private static void WaitScene(string name) => Assert.True(EnginePlayer.RunUntil(() => { Thread.Sleep(1); return SceneManager.GetActiveScene().name == name; }, 3000));
+	private static void WaitScene(string name) => Assert.True(Wait(() => SceneManager.GetActiveScene().name == name));
 
 	// Chooses hard in the difficulty window and runs until the new game is made, just before the bank loads.
 	private static void ChooseHardMode()
@@ -43,7 +32,7 @@ public class MenuTests : GameTest
 		GameManager.State.Tactics.FinishTheMission();
 		bool saved = false;
 		GameSaveManager.SaveGame(null, null, false, false, ok => saved = ok);
-		Assert.True(EnginePlayer.RunUntil(() => { Thread.Sleep(1); return saved; }, 3000));
+		Assert.True(Wait(() => saved));
 		EnginePlayer.LoadScene("MainMenu");
 		EnginePlayer.Step();
 		return WaitMainMenu();

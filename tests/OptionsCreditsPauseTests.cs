@@ -6,15 +6,6 @@ using Xunit;
 
 public class OptionsCreditsPauseTests : GameTest
 {
-	// Runs from the start until the main menu shows its buttons.
-	private static MainMenu WaitMainMenu(int maxFrames = 900)
-	{
-		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, maxFrames));
-		return Object.FindObjectOfType<MainMenu>();
-	}
-
-	private static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
-
 	private static void PressMenuButton()
 	{
 		Rewired.ReInput.players.GetPlayer(0).SetButton((int)InputActions.Menu, true);

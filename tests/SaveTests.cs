@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Xml.Serialization;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -15,9 +14,6 @@ public class SaveTests : GameTest
 	string ProgressFile => Path.Combine(SaveFolder, "Progress");
 
 	static string Scene => SceneManager.GetActiveScene().name;
-
-	// The save data is (de)serialized on a worker thread: frames are stepped in real time until the condition holds.
-	static bool Wait(Func<bool> condition) => EnginePlayer.RunUntil(() => { Thread.Sleep(2); return condition(); }, 3000);
 
 	static string Xml<T>(T value)
 	{
