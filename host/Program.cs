@@ -1,5 +1,6 @@
 // The host's part of the start: the scene build list with each scene's root components, then the player loop.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -7,8 +8,8 @@ public static class Program
 	// The scenes the game loads, in build order, and the game components at the root of each.
 	public static readonly string[][] Scenes =
 	{
-		new[] { "Startup", "GameStartup", "ScreenFade", "InputManager" },
-		new[] { "Splash", "GameSplashScreen", "CustomCursor" },
+		new[] { "Startup", "GameStartup", "ScreenFade" },
+		new[] { "Splash", "GameSplashScreen" },
 		new[] { "MainMenu", "MainMenu", "PauseMenuActivator", "MapWindowManager" },
 		new[] { "RiptonMap", "RiptonMap", "PauseMenuActivator", "MapWindowManager" },
 		new[] { "Credits", "CreditsScreen" },
@@ -29,15 +30,18 @@ public static class Program
 		new[] { "HordeMode", "Battle", "HordeModeMission", "PauseMenuActivator", "MapWindowManager" },
 	};
 
+	// The components every scene holds at its root.
+	public static readonly string[] EveryScene = { "InputManager", "CustomCursor" };
+
 	// Sets the build list on the stand-in engine; a component whose class is not in the build is left out.
 	public static void SetBuildList()
 	{
 		foreach (string[] scene in Scenes)
 		{
 			var roots = new System.Collections.Generic.List<Type>();
-			for (int i = 1; i < scene.Length; i++)
+			foreach (string component in scene.Skip(1).Concat(EveryScene))
 			{
-				Type type = Type.GetType(scene[i] + ", Assembly-CSharp");
+				Type type = Type.GetType(component + ", Assembly-CSharp");
 				if (type != null)
 				{
 					roots.Add(type);

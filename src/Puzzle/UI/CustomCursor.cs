@@ -120,7 +120,6 @@ public class CustomCursor : MonoBehaviour
         DefaultCursorSprite = Image.sprite;
         DefaultCusorSize = Image.GetComponent<RectTransform>().sizeDelta;
         instance = this;
-        DontDestroyOnLoad(gameObject);
     }
 
     private void OnDestroy()

@@ -88,7 +88,6 @@ public class InputManager : MonoBehaviour
 			return;
 		}
 		instance = this;
-		DontDestroyOnLoad(gameObject);
 
 		if (ReInput.isReady) {
 			ReInput.ControllerConnectedEvent += OnControllerConnected;
