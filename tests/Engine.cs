@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts the game on a clean stand-in engine with the host's build list and its own save folder.
+// Each test starts the game anew (EnginePlayer.Reset) with the host's build list and its own save folder.
 public abstract class GameTest : IDisposable
 {
 	protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "ripton-tests-" + Guid.NewGuid().ToString("N"));

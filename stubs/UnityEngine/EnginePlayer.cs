@@ -69,22 +69,15 @@ namespace UnityEngine
             }
         }
 
-        // A clean engine for a test: the active scene unloaded as by a scene change, then all objects destroyed
-        // (DontDestroyOnLoad ones too), no scenes, coroutines, time or quit request. Loaded asset bundles stay
-        // loaded, as the game's own static caches keep them.
+        // A new start for a test, as a game that goes back to its first scene: the active scene is unloaded and
+        // the build list, time scale and quit request cleared. The objects kept by DontDestroyOnLoad and their
+        // coroutines stay, as the game's static members that point at them do; so do loaded asset bundles.
         public static void Reset()
         {
             SceneManager.UnloadActive();
-            for (int pass = 0; pass < 5 && s_Live.Any(g => !g.m_Destroyed); pass++)
-                foreach (GameObject g in s_Live.ToArray())
-                    if (!g.m_Destroyed && g.m_Transform.m_Parent == null) DestroyNow(g);
-            foreach (GameObject g in s_Live) g.m_Destroyed = true;
-            s_Live.Clear(); s_Enabled.Clear(); s_PendingStart.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear();
-            s_AssetDepth = 0;
             SceneManager.ResetState();
             FrameSeconds = 1f / 30f;
-            Time.Reset(FrameSeconds);
-            Frame = 0;
+            Time.timeScale = 1f;
             PlayerPrefs.s_Data = null;
             QuitRequested = false;
         }

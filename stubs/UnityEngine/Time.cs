@@ -20,12 +20,5 @@ namespace UnityEngine
             s_Time += s_DeltaTime;
             s_UnscaledTime += frameSeconds;
         }
-
-        internal static void Reset(float frameSeconds)
-        {
-            s_Time = s_UnscaledTime = s_LevelLoadTime = 0;
-            timeScale = 1f;
-            s_DeltaTime = s_UnscaledDeltaTime = frameSeconds;
-        }
     }
 }
