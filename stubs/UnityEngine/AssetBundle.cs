@@ -64,7 +64,7 @@ namespace UnityEngine
                 if (prefab == null && FindFile(name, ".json") is string file
                     && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["ComponentOnChild"] is Newtonsoft.Json.Linq.JToken held)
                 {
-                    Type heldType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)held)).First(t => t != null);
+                    Type heldType = Placeholders.TypeNamed((string)held);
                     prefab = m_Prefabs[key] = Placeholders.PrefabOnChild(heldType, name);
                     Serial.Populate(prefab.m_Transform.m_Children[0].m_GameObject.GetComponent(heldType), File.ReadAllText(file), this);
                     m_OnChild.Add(key);

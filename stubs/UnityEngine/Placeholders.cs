@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -63,11 +64,12 @@ namespace UnityEngine
         }
 
         // owner: the component class the object was made for (names the Animator controller); parent: where the
-        // objects of the fields go (the object itself unless given).
-        static void Fill(GameObject go, HashSet<Type> path, Type owner, GameObject parent = null)
+        // objects of the fields go (the object itself unless given); ownTypes: component types that the fields of
+        // those types take from the object itself, like the ones RequireComponent put there.
+        static void Fill(GameObject go, HashSet<Type> path, Type owner, GameObject parent = null, IEnumerable<Type> ownTypes = null)
         {
             var required = go.components.SelectMany(c => c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-                .Select(r => ((RequireComponent)r).m_Type).ToList();
+                .Select(r => ((RequireComponent)r).m_Type).Concat(ownTypes ?? Type.EmptyTypes).ToList();
             foreach (Component comp in go.components.ToArray())
             {
                 if (comp is Animator animator && animator.runtimeAnimatorController == null)
@@ -91,17 +93,36 @@ namespace UnityEngine
             }
         }
 
-        // A prefab's child given inline in its JSON: a blank child object, or one carrying the component (filled
-        // like a placeholder, then its fields read from the JSON).
-        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle)
+        // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
+        // child object (carrying the component, filled like a placeholder); its fields are read from the JSON, and
+        // each object of its "children" list is added under it.
+        internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
-            GameObject child = Child(parent, type.Name);
-            if (type == typeof(GameObject)) return child;
-            Component component = child.AddComponent(type);
-            Fill(child, new HashSet<Type> { type }, type);
-            Serial.Populate(component, json, bundle);
-            return component;
+            GameObject child = existing is Component held ? held.gameObject : existing as GameObject;
+            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root)
+            {
+                child = Child(parent, type.Name);
+                existing = type == typeof(GameObject) ? child : child.AddComponent(type);
+                if (existing is Component) Fill(child, new HashSet<Type> { type }, type);
+            }
+            if (existing is Component component && !(component is Transform)) Serial.Populate(component, json.ToString(), bundle);
+            if (json["children"] is JArray children)
+                foreach (JObject item in children) ListedChild(child, item, bundle);
+            return existing;
         }
+
+        // An object of a "children" list: it carries the components that its keys name (full type names), each
+        // reading its fields from the key's value; their fields of each other's types point at each other.
+        static void ListedChild(GameObject parent, JObject item, AssetBundle bundle)
+        {
+            var types = item.Properties().Select(p => TypeNamed(p.Name)).ToList();
+            GameObject child = Child(parent, types[0].Name);
+            foreach (Type type in types) child.AddComponent(type);
+            Fill(child, new HashSet<Type>(types), types[0], ownTypes: types);
+            foreach (JProperty p in item.Properties()) Serial.Populate(child.GetComponent(TypeNamed(p.Name)), p.Value.ToString(), bundle);
+        }
+
+        internal static Type TypeNamed(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
 
         static GameObject Child(GameObject parent, string name)
         {
