@@ -81,6 +81,7 @@ public class OptionsCreditsPauseTests : GameTest
 		pause.GoToMainMenu();
 		ConfirmationWindowNonSingleton confirmation = pause.transform.parent.GetComponentsInChildren<ConfirmationWindowNonSingleton>(true)[0];
 		WaitOpen(confirmation);
+		Assert.NotEmpty(confirmation.transform.Find("Message").GetComponent<TextMeshProUGUI>().text);
 		confirmation.OnYes();
 		WaitMainMenu();
 		Assert.False(PauseMenu.IsVisible);
