@@ -238,6 +238,7 @@ public class MainMenu : PriorityFocusGroup
         }
 
 
+        this.MusicSource.outputAudioMixerGroup = MusicManager.Instance.MusicChannel;
         if (this.Background.gameObject.activeSelf == true)
         {
             this.MusicSource.clip = GameAssetBundleManager.Load<AudioClip>(AssetCategory.Music, "MainMenu");
