@@ -13,28 +13,43 @@ public class OptionsCreditsPauseTests : GameTest
 		Rewired.ReInput.players.GetPlayer(0).SetButton((int)InputActions.Menu, false);
 	}
 
+	// One choice a page; Apply and a fresh load must change nothing else, and the music volume reaches the menu's music.
 	[Fact]
-	public void OptionsApplyAndSaveTheChosenLanguage()
+	public void OptionsApplyAndKeepExactlyWhatIsChosen()
 	{
 		EnginePlayer.LoadScene(0);
-		WaitMainMenu().ShowOptions();
+		MainMenu menu = WaitMainMenu();
+		string before = SaveTests.Xml(GameSettings.Current);
+		menu.ShowOptions();
 		OptionsMenu options = BaseWindowSingleton<OptionsMenu>.Instance;
 		WaitOpen(options);
 		EnginePlayer.Step(20);
-		OptionsPanel panel = options.GetComponentsInChildren<OptionsGroup>(true)[0].GetComponentInParent<OptionsPanel>();
-		OptionsList language = panel.GetComponentsInChildren<OptionsList>(true).First(list => list.name == "Language");
+		OptionsPanel panel = options.GetComponentsInChildren<OptionsPanel>(true)[0];
+		OptionsList List(string name) => panel.GetComponentsInChildren<OptionsList>(true).First(list => list.name == name);
 
+		List("VSync").NextItem();
+		Assert.Equal("On", List("VSync").CurrentItem);
+		panel.ApplySettings();
 		panel.ShowNext();
 		EnginePlayer.Step(20);
-		panel.ShowNext();
-		language.NextItem();
+		List("MusicVolume").PreviousItem();
 		panel.ApplySettings();
+		panel.ShowNext();
+		List("Language").NextItem();
+		List("Vibration").NextItem();
+		panel.ApplySettings();
+		Assert.Equal(60, Application.targetFrameRate);
+		Assert.True(menu.transform.Find("MusicSource").GetComponent<AudioSource>().outputAudioMixerGroup.audioMixer.GetFloat("MusicVolume", out float musicDecibels));
+		Assert.Equal(20f * System.MathF.Log10(0.9f), musicDecibels, 3);
 		Assert.Equal(SystemLanguage.French, TextDatabase.Instance.CurrentLanguage);
 
 		options.Close();
 		Assert.True(EnginePlayer.RunUntil(() => !options.IsOpen, 60));
 		GameSettings.Load(null);
-		Assert.Equal(SystemLanguage.French, GameSettings.Current.Language);
+		GameSettings kept = GameSettings.Current;
+		Assert.Equal((1, 0.9f, SystemLanguage.French, false), (kept.VSync, kept.MusicVolume, kept.Language, kept.Vibration));
+		(kept.VSync, kept.MusicVolume, kept.Language, kept.Vibration) = (0, 1f, SystemLanguage.English, true);
+		Assert.Equal(before, SaveTests.Xml(kept));
 		TextDatabase.Instance.ApplyLanguageChange(SystemLanguage.English);
 	}
 

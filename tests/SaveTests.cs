@@ -15,7 +15,7 @@ public class SaveTests : GameTest
 
 	static string Scene => SceneManager.GetActiveScene().name;
 
-	static string Xml<T>(T value)
+	internal static string Xml<T>(T value)
 	{
 		var text = new StringWriter();
 		new XmlSerializer(typeof(T)).Serialize(text, value);
