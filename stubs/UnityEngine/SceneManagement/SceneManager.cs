@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.SceneManagement.SceneManager: the build list set by the host (EnginePlayer.AddScene).
 // A load completes at the start of the next frame (an async one once allowSceneActivation is true): the old
 // scene's objects are destroyed (not DontDestroyOnLoad ones), the new scene's root objects made (blank placeholders,
-// with the fields data/Scenes holds for them), then sceneUnloaded, activeSceneChanged and sceneLoaded are raised.
+// linked to each other where a field's type is another root component, with the fields data/Scenes holds for them),
+// then sceneUnloaded, activeSceneChanged and sceneLoaded are raised.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,19 +74,23 @@ namespace UnityEngine.SceneManagement
             UnloadActive();
             s_Active = new Scene(index, s_Build[index].name);
             Time.s_LevelLoadTime = Time.s_Time;
-            List<GameObject> roots = s_Build[index].roots.Select(Root).ToList();
-            foreach (GameObject root in roots) EnginePlayer.MakeLive(root);
+            List<Component> roots = s_Build[index].roots.Select(t => Placeholders.Bare(t, t.Name).GetComponent(t)).ToList();
+            foreach (Component root in roots) Root(root, roots);
+            foreach (Component root in roots) EnginePlayer.MakeLive(root.gameObject);
             Raise(activeSceneChanged, h => h(old, s_Active));
             Raise(sceneLoaded, h => h(s_Active, LoadSceneMode.Single));
         }
 
-        // A root object's serialized fields may be given in data/Scenes/<component>.json, like a prefab's.
-        static GameObject Root(Type type)
+        // A root component's serialized field whose type is another root component of the scene is linked to it;
+        // the other fields are filled like a placeholder prefab's, then may be given in data/Scenes/<component>.json.
+        static void Root(Component component, List<Component> others)
         {
-            GameObject root = Placeholders.Prefab(type, type.Name);
+            Type type = component.GetType();
+            foreach (System.Reflection.FieldInfo f in Serial.Fields(type))
+                if (others.FirstOrDefault(o => o != component && f.FieldType.IsInstanceOfType(o)) is Component other) f.SetValue(component, other);
+            Placeholders.Fill(component.gameObject, type);
             string json = System.IO.Path.Combine(Application.streamingAssetsPath, "Scenes", type.Name + ".json");
-            if (System.IO.File.Exists(json)) Serial.Populate(root.GetComponent(type), System.IO.File.ReadAllText(json), null);
-            return root;
+            if (System.IO.File.Exists(json)) Serial.Populate(component, System.IO.File.ReadAllText(json), null);
         }
 
         static void Raise<T>(T handlers, Action<T> call) where T : Delegate
