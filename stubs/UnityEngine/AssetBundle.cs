@@ -2,7 +2,8 @@
 // the data folder; an asset is a file found by its name without extension (any case): a ScriptableObject (or
 // the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
 // is a blank object of the asked type; a missing prefab a blank placeholder prefab. A prefab whose JSON names a
-// "ComponentOnChild" carries that component on a child, not on its root. Async loads are done at once.
+// "ComponentOnChild" carries that component on a child, not on its root; one whose JSON names a "Component" carries
+// it on its root, also when loaded as a GameObject. Async loads are done at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,10 +65,17 @@ namespace UnityEngine
                 if (prefab == null && FindFile(name, ".json") is string file
                     && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["ComponentOnChild"] is Newtonsoft.Json.Linq.JToken held)
                 {
-                    Type heldType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)held)).First(t => t != null);
+                    Type heldType = Placeholders.TypeNamed((string)held);
                     prefab = m_Prefabs[key] = Placeholders.PrefabOnChild(heldType, name);
                     Serial.Populate(prefab.m_Transform.m_Children[0].m_GameObject.GetComponent(heldType), File.ReadAllText(file), this);
                     m_OnChild.Add(key);
+                }
+                else if (prefab == null && FindFile(name, ".json") is string rootFile
+                    && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(rootFile))["Component"] is Newtonsoft.Json.Linq.JToken carried)
+                {
+                    Type carriedType = Placeholders.TypeNamed((string)carried);
+                    prefab = m_Prefabs[key] = Placeholders.Prefab(carriedType, name);
+                    Serial.Populate(prefab.GetComponent(carriedType), File.ReadAllText(rootFile), this);
                 }
                 if (m_OnChild.Contains(key) && type != typeof(GameObject)) return null;
                 if (type == typeof(GameObject)) return prefab ?? (m_Prefabs[key] = (GameObject)Placeholders.Blank(type, name));

@@ -1,7 +1,10 @@
 // Stand-in for assets the data folder doesn't hold: a blank object of the asked type with the asked name, and
 // blank prefabs: a GameObject carrying the asked component, each serialized GameObject/Transform/component field
 // filled with the object's own component (where RequireComponent put it) or a blank child carrying one
-// (recursively, a type at most once on a path). Prefabs are assets: not live until instantiated.
+// (recursively, a type at most once on a path: a field of a type already on the path, or of an abstract type, gets
+// the component of the nearest object above that carries one; an Animator field, where data/Controllers holds a
+// controller for the component's class, the object's own Animator, whose animation events reach the component); a
+// material field or a renderer gets a blank material. Prefabs are assets: not live until instantiated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,15 +26,26 @@ namespace UnityEngine
 
         internal static GameObject Prefab(Type componentType, string name)
         {
+            GameObject go = Bare(componentType, name);
+            Fill(go, componentType);
+            return go;
+        }
+
+        // A blank object carrying the component, its fields not filled yet.
+        internal static GameObject Bare(Type componentType, string name)
+        {
             GameObject go = AssetObject(name);
             EnginePlayer.s_AssetDepth++;
-            try
-            {
-                go.AddComponent(componentType);
-                Fill(go, new HashSet<Type> { componentType }, componentType);
-            }
+            try { go.AddComponent(componentType); }
             finally { EnginePlayer.s_AssetDepth--; }
             return go;
+        }
+
+        internal static void Fill(GameObject go, Type componentType)
+        {
+            EnginePlayer.s_AssetDepth++;
+            try { Fill(go, new HashSet<Type> { componentType }, componentType); }
+            finally { EnginePlayer.s_AssetDepth--; }
         }
 
         static GameObject AssetObject(string name)
@@ -72,16 +86,25 @@ namespace UnityEngine
             {
                 if (comp is Animator animator && animator.runtimeAnimatorController == null)
                     animator.runtimeAnimatorController = Animator.ControllerFor(owner);
+                if (comp is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material { name = go.name };
                 foreach (FieldInfo f in Serial.Fields(comp.GetType()))
                 {
                     Type ft = f.FieldType;
                     if (f.GetValue(comp) is Object set && set) continue;
                     if (ft == typeof(GameObject)) f.SetValue(comp, Child(parent ?? go, f.Name));
-                    else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                    else if (ft == typeof(Material)) f.SetValue(comp, new Material { name = f.Name });
+                    else if (typeof(Component).IsAssignableFrom(ft) && (ft.IsAbstract || path.Contains(ft))) f.SetValue(comp, Above(go, ft));
+                    else if (typeof(Component).IsAssignableFrom(ft))
                     {
                         Component own = required.Any(r => ft.IsAssignableFrom(r) || r.IsAssignableFrom(ft)) ? go.GetComponent(ft) : null;
                         if (own != null) { f.SetValue(comp, own); continue; }
-                        if (path.Contains(ft)) continue;
+                        if (ft == typeof(Animator) && go.GetComponent<Animator>() == null && Animator.ControllerFor(comp.GetType()) is RuntimeAnimatorController made)
+                        {
+                            Animator ownAnimator = go.AddComponent<Animator>();
+                            ownAnimator.runtimeAnimatorController = made;
+                            f.SetValue(comp, ownAnimator);
+                            continue;
+                        }
                         GameObject child = Child(parent ?? go, f.Name);
                         Component c = child.AddComponent(ft);
                         Fill(child, new HashSet<Type>(path) { ft }, typeof(Animator).IsAssignableFrom(ft) ? comp.GetType() : ft);
@@ -91,14 +114,40 @@ namespace UnityEngine
             }
         }
 
+        // A type named in the data: a game class, or the engine's.
+        internal static Type TypeNamed(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).First(t => t != null);
+
+        // The component of that type on the object or the nearest object above it that carries one: a prefab's
+        // part pointing back at what it belongs to.
+        static Component Above(GameObject go, Type type)
+        {
+            for (Transform t = go.m_Transform; t != null; t = t.m_Parent)
+                if (t.m_GameObject.GetComponent(type) is Component found) return found;
+            return null;
+        }
+
         // A prefab's child given inline in its JSON: a blank child object, or one carrying the component (filled
         // like a placeholder, then its fields read from the JSON).
-        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle)
+        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle, Object existing = null)
         {
-            GameObject child = Child(parent, type.Name);
-            if (type == typeof(GameObject)) return child;
-            Component component = child.AddComponent(type);
-            Fill(child, new HashSet<Type> { type }, type);
+            if (type == typeof(GameObject))
+            {
+                GameObject go = existing as GameObject ?? Child(parent, type.Name);
+                if (Newtonsoft.Json.Linq.JObject.Parse(json)["Component"] is Newtonsoft.Json.Linq.JToken carried)
+                {
+                    Type carriedType = Placeholders.TypeNamed((string)carried);
+                    Serial.Populate(go.GetComponent(carriedType) ?? go.AddComponent(carriedType), json, bundle);
+                }
+                return go;
+            }
+            Component component = existing as Component;
+            if (component == null)
+            {
+                GameObject child = Child(parent, type.Name);
+                component = child.AddComponent(type);
+                Fill(child, new HashSet<Type> { type }, type);
+            }
             Serial.Populate(component, json, bundle);
             return component;
         }

@@ -107,7 +107,8 @@ namespace UnityEngine
 
         // Reads the serialized fields of target from JSON; an engine-object field given by name is loaded from
         // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline, and so may
-        // a prefab component's GameObject or component field: a blank child object (carrying that component).
+        // a prefab component's GameObject or component field: a blank child object (carrying that component, or the
+        // one its "Component" names), or the object the placeholder already put there.
         internal static void Populate(object target, string json, AssetBundle bundle)
         {
             var settings = new JsonSerializerSettings
@@ -168,7 +169,7 @@ namespace UnityEngine
                 if (reader.TokenType == JsonToken.StartObject && typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
                     return ScriptableObject.Create(objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
                 if (reader.TokenType == JsonToken.StartObject && m_Owner != null && (objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType)))
-                    return Placeholders.InlineChild(m_Owner, objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
+                    return Placeholders.InlineChild(m_Owner, objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle, existingValue as Object);
                 reader.Skip();
                 return null;
             }
