@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+// The scene's part of a mission, which the first commit doesn't hold: one small level built in code with the game's
+// own classes, put into the mission scene's Battle as the scene loads (before Battle.Start runs).
+//
+//   y 9  # # # # # # # # # # # #      # not passable
+//   y 8  # . . . . . . . . E . #      room 1: x 1-5, y 5-8, lit; room 2: x 6-10, y 5-8, its light switch at S
+//   y 7  # . . . . . : . . . . #      : the opening between the rooms (x 6, y 7)
+//   y 6  # . E . . . . . E . . #      E enemies: (2,6) patrols to (4,6) and (4,8), group 1; (8,6) and (9,8) group 2
+//   y 5  # . . . . . . . . . S #
+//        ------D---------W-----       walls along the south of the rooms; D closed door (3,5), W closed window (8,5)
+//   y 3  . . . . . . = = . . . .      = low walls on the south edges of (6,3) and (7,3): half cover
+//   y 2  . . . . . . . . . C . .      C civilian
+//   y 1  . . 0 1 2 3 4 5 . . . .      cop slots 0-5 (Default group)
+//   y 0  . . . . . . . . . . . .
+//        x 0 1 2 3 4 5 6 7 8 9 10 11
+public static class SmallLevel
+{
+	public const int Width = 12;
+	public const int Height = 10;
+
+	public static readonly Vector2Int[] CopSlots = { new Vector2Int(2, 1), new Vector2Int(3, 1), new Vector2Int(4, 1), new Vector2Int(5, 1), new Vector2Int(6, 1), new Vector2Int(7, 1) };
+	public static readonly Vector2Int[] Enemies = { new Vector2Int(2, 6), new Vector2Int(8, 6), new Vector2Int(9, 8) };
+	public static readonly Vector2Int[] Patrol = { new Vector2Int(2, 6), new Vector2Int(4, 6), new Vector2Int(4, 8) };
+	public static readonly Vector2Int Civilian = new Vector2Int(9, 2);
+	public static readonly Vector2Int LightSwitch = new Vector2Int(10, 5);
+	public static readonly Vector2Int Door = new Vector2Int(3, 5);
+	public static readonly Vector2Int Window = new Vector2Int(8, 5);
+	public const int LitRoom = 1;
+	public const int DarkRoom = 2;
+
+	// The edge on the south side of a cell.
+	public static int SouthEdge(int x, int y) => (y * Width + x) * 2 + (int)EdgeDirection.S;
+
+	public static int WestEdge(int x, int y) => (y * Width + x) * 2 + (int)EdgeDirection.W;
+
+	public static int DoorEdge => SouthEdge(Door.x, Door.y);
+
+	public static int WindowEdge => SouthEdge(Window.x, Window.y);
+
+	public static int RoomOf(int x, int y) => y < 5 || y > 8 || x < 1 || x > 10 ? 0 : x <= 5 ? LitRoom : DarkRoom;
+
+	// Puts the level into the next mission scene that loads.
+	public static void PutIntoNextMission()
+	{
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = null;
+		loaded = (scene, mode) =>
+		{
+			Battle battle = Object.FindObjectOfType<Battle>();
+			if (battle == null)
+			{
+				return;
+			}
+			SceneManager.sceneLoaded -= loaded;
+			Build(battle);
+		};
+		SceneManager.sceneLoaded += loaded;
+	}
+
+	// A new game from the main menu (hard), its first mission with this level, through the bank's intro until the
+	// first player turn begins.
+	public static Battle StartNewGame()
+	{
+		PutIntoNextMission();
+		EnginePlayer.LoadScene(0);
+		Assert.True(EnginePlayer.RunUntil(() => Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, 900));
+		Object.FindObjectOfType<MainMenu>().NewGame();
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<DifficultyChoiceWindow>.AnyIsOpen && BaseWindowSingleton<DifficultyChoiceWindow>.Instance.CompletelyOpen, 60));
+		BaseWindowSingleton<DifficultyChoiceWindow>.Instance.StartHardMode();
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && BaseWindowSingleton<TacticsMessageWithPictureWindow>.AnyIsOpen, 900));
+		for (int i = 0; i < 4 && !battle.GameStarted; i++)
+		{
+			Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsMessageWithPictureWindow>.Instance.CompletelyOpen, 120));
+			EnginePlayer.Step(60);
+			BaseWindowSingleton<TacticsMessageWithPictureWindow>.Instance.Proceed();
+		}
+		Assert.True(EnginePlayer.RunUntil(() => battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive, 900));
+		return battle;
+	}
+
+	private static void Set(object target, string field, object value) =>
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+
+	// Objects of the scene are made inactive, given their serialized fields, then activated (Awake runs then).
+	private static T SceneObject<T>(string name, Battle battle, System.Action<T> fields) where T : Component
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.SetParent(battle.transform, false);
+		T component = go.AddComponent<T>();
+		fields(component);
+		go.SetActive(true);
+		return component;
+	}
+
+	public static void Build(Battle battle)
+	{
+		Object.Destroy(battle.grid.gameObject);
+		battle.grid = SceneObject<BattleGrid>("Grid", battle, BuildGrid);
+		battle.StartData = BuildStartData();
+		battle.Roofs = new[] { SceneObject<TacticsRoof>("Roof1", battle, r => Set(r, "RoofId", 1)), SceneObject<TacticsRoof>("Roof2", battle, r => Set(r, "RoofId", 2)) };
+		Set(battle, "DoorPrefabNames", new[] { "Door" });
+		Set(battle, "WindowPrefabNames", new[] { "Window" });
+		battle.EnemyPrefabNames = new[] { "Robber" };
+		battle.RandomizedPrefabNames = new[] { "Robber" };
+		battle.IntroStart.position = CellData.GetCellWorldPos3D(6, 0) + new Vector3(0f, 10f, -5f);
+		battle.IntroEnd.position = CellData.GetCellWorldPos3D(4, 1);
+	}
+
+	private static void BuildGrid(BattleGrid grid)
+	{
+		grid.gridSizeX = Width;
+		grid.gridSizeY = Height;
+		grid.cells = new CellData[Width * Height];
+		grid.CellRoomIds = new int[Width * Height];
+		grid.CellRoofAreas = new int[Width * Height];
+		for (int x = 0; x < Width; x++)
+		{
+			for (int y = 0; y < Height; y++)
+			{
+				int room = RoomOf(x, y);
+				var cell = new CellData();
+				cell.Initialize(x, y, y < 5 || room != 0);
+				int index = grid.GetCellIndex(x, y);
+				grid.cells[index] = cell;
+				grid.CellRoomIds[index] = room;
+				grid.CellRoofAreas[index] = room;
+			}
+		}
+		grid.GetCellBy2DCoords(LightSwitch.x, LightSwitch.y).Content = CellContent.LightSwitch;
+		grid.MaxRoomId = 2;
+		grid.RoomBounds = new[] { new GridBounds { X1 = 1, Y1 = 5, X2 = 5, Y2 = 8 }, new GridBounds { X1 = 6, Y1 = 5, X2 = 10, Y2 = 8 } };
+		grid.Edges = new EdgeTypes[Width * Height * 2];
+		grid.EdgesTripwired = new bool[grid.Edges.Length];
+		for (int x = 1; x <= 10; x++)
+		{
+			grid.Edges[SouthEdge(x, 5)] = EdgeTypes.Wall;
+			grid.Edges[SouthEdge(x, 9)] = EdgeTypes.Wall;
+		}
+		for (int y = 5; y <= 8; y++)
+		{
+			grid.Edges[WestEdge(1, y)] = EdgeTypes.Wall;
+			grid.Edges[WestEdge(6, y)] = y == 7 ? EdgeTypes.None : EdgeTypes.Wall;
+			grid.Edges[WestEdge(11, y)] = EdgeTypes.Wall;
+		}
+		grid.Edges[DoorEdge] = EdgeTypes.DoorClosed;
+		grid.Edges[WindowEdge] = EdgeTypes.WindowClosed;
+		grid.EdgesDoorWindow = new List<int> { DoorEdge, WindowEdge };
+		grid.Edges[SouthEdge(6, 3)] = EdgeTypes.LowWall;
+		grid.Edges[SouthEdge(7, 3)] = EdgeTypes.LowWall;
+		grid.LowJumpEdges = new List<int> { SouthEdge(6, 3), SouthEdge(7, 3) };
+		grid.HighJumpEdges = new List<int>();
+		grid.SafeZoneCells = new List<int>();
+		grid.EnemyZoneCells = new List<int>();
+	}
+
+	private static EnemyData.Cell Cell(Vector2Int position) => new EnemyData.Cell { PositionX = position.x, PositionY = position.y };
+
+	private static BattleStartData BuildStartData()
+	{
+		var data = new BattleStartData();
+		for (int i = 0; i < CopSlots.Length; i++)
+		{
+			data.CopDataList.Add(new CopData { X = CopSlots[i].x, Y = CopSlots[i].y, SlotGroup = Contracts.Default, SlotIndex = i });
+		}
+		for (int i = 0; i < Enemies.Length; i++)
+		{
+			var enemy = new EnemyData { EnemySource = Cell(Enemies[i]), GroupId = i == 0 ? 1 : 2, MeshIndex = 1 };
+			if (i == 0)
+			{
+				var patrol = new EnemyData.Action();
+				foreach (Vector2Int cell in Patrol)
+				{
+					patrol.Path.Add(Cell(cell));
+				}
+				enemy.Actions.Add(patrol);
+			}
+			data.EnemyDataList.Add(enemy);
+		}
+		data.DoorData.Add(new DoorData { EdgeIndex = DoorEdge, IsGenerated = true });
+		data.WindowData.Add(new WindowData { EdgeIndex = WindowEdge, IsGenerated = true });
+		data.CivilianList.Add(new CivilianData { X = Civilian.x, Y = Civilian.y, PrefabName = "Civilian" });
+		data.LightSwitchList.Add(new TacticsLightSiwtchData { X = LightSwitch.x, Y = LightSwitch.y, RoomId = DarkRoom, ObjectInScene = new GameObject("LightSwitch") });
+		return data;
+	}
+}
