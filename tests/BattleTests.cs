@@ -29,4 +29,20 @@ public class BattleTests : GameTest
 		Assert.False(battle.PhaseController.PlayerPhase.IsPrepairing);
 		Assert.NotNull(battle.PhaseController.PlayerPhase.SelectedUnit);
 	}
+
+	[Fact]
+	public void TheBriefingsLaunchPutsTheChosenCopsOnTheirSlots()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+
+		Assert.False(battle.IsTestMode);
+		Assert.Equal(3, battle.Battleground.Cops.Count);
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Same(GameManager.State.Employees.Employees[i], ((Cop)battle.Battleground.Cops[i]).EmployeeData);
+			Assert.Equal(SmallLevel.CopSlots[i], new Vector2Int(battle.Battleground.Cops[i].GridX, battle.Battleground.Cops[i].GridY));
+		}
+		Assert.Equal(GameManager.State.RebelPoints, battle.RebelPoints);
+		Assert.Equal(TeamSide.Player, battle.PhaseController.CurrentSide);
+	}
 }

@@ -25,7 +25,7 @@ public abstract class GameTest : IDisposable
 	protected static bool Wait(Func<bool> condition) => EnginePlayer.RunUntil(() => { Thread.Sleep(2); return condition(); }, 3000);
 
 	// Runs until the main menu shows its buttons.
-	protected static MainMenu WaitMainMenu(int maxFrames = 900)
+	public static MainMenu WaitMainMenu(int maxFrames = 900)
 	{
 		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, maxFrames));
 		return Object.FindObjectOfType<MainMenu>();

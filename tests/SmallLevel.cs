@@ -66,20 +66,47 @@ public static class SmallLevel
 	public static Battle StartNewGame()
 	{
 		PutIntoNextMission();
-		EnginePlayer.LoadScene(0);
-		Assert.True(EnginePlayer.RunUntil(() => Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, 900));
-		Object.FindObjectOfType<MainMenu>().NewGame();
+		WaitMainMenu().NewGame();
 		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<DifficultyChoiceWindow>.AnyIsOpen && BaseWindowSingleton<DifficultyChoiceWindow>.Instance.CompletelyOpen, 60));
 		BaseWindowSingleton<DifficultyChoiceWindow>.Instance.StartHardMode();
+		return PlayBankIntro();
+	}
+
+	// The briefing's launch of the bank (TacticsState.StartMission, then the mission's scene) with the first cops of
+	// a new game's roster, through the bank's intro until the first player turn begins.
+	public static Battle LaunchBank(int cops)
+	{
+		PutIntoNextMission();
+		WaitMainMenu();
+		GameManager.NewGame(GameDifficulties.Normal);
+		GameManager.State.Tactics.InitializeMission(RiptonMapLocations.Bank);
+		for (int i = 0; i < cops; i++)
+		{
+			GameManager.State.Tactics.AddCop(GameManager.State.Employees.Employees[i], Contracts.Default);
+		}
+		GameManager.State.Tactics.StartMission();
+		GameLevelManager.LoadLevel(RiptonMapLocations.Bank.GetSceneName());
+		return PlayBankIntro();
+	}
+
+	private static MainMenu WaitMainMenu()
+	{
+		EnginePlayer.LoadScene(0);
+		return GameTest.WaitMainMenu();
+	}
+
+	// The start screen, then the four messages, each proceeded once shown.
+	private static Battle PlayBankIntro()
+	{
 		Battle battle = null;
 		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && BaseWindowSingleton<TacticsMessageWithPictureWindow>.AnyIsOpen, 900));
-		for (int i = 0; i < 4 && !battle.GameStarted; i++)
+		for (int i = 0; i < 4; i++)
 		{
 			Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsMessageWithPictureWindow>.Instance.CompletelyOpen, 120));
 			EnginePlayer.Step(60);
 			BaseWindowSingleton<TacticsMessageWithPictureWindow>.Instance.Proceed();
 		}
-		Assert.True(EnginePlayer.RunUntil(() => battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive, 900));
+		Assert.True(EnginePlayer.RunUntil(() => battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 900));
 		return battle;
 	}
 
