@@ -107,8 +107,8 @@ namespace UnityEngine
 
         // Reads the serialized fields of target from JSON; an engine-object field given by name is loaded from
         // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline, and so may
-        // a prefab component's GameObject or component field: its blank child object (carrying that component),
-        // which may list children of its own (see Placeholders.InlineChild).
+        // a prefab component's GameObject or component field: its blank child object (carrying that component, or
+        // the one its "Component" names), which may list children of its own (see Placeholders.InlineChild).
         internal static void Populate(object target, string json, AssetBundle bundle)
         {
             var settings = new JsonSerializerSettings
