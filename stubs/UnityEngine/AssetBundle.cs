@@ -2,7 +2,9 @@
 // the data folder; an asset is a file found by its name without extension (any case): a ScriptableObject (or
 // the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
 // is a blank object of the asked type; a missing prefab a blank placeholder prefab. A prefab whose JSON names a
-// "ComponentOnChild" carries that component on a child, not on its root. Async loads are done at once.
+// "ComponentOnChild" carries that component on a child, not on its root; a GameObject asked for whose JSON names a
+// "Component" carries it on its root. Art whose JSON is there (an AudioClip's length) reads its fields from it.
+// An async asset load is done in the next frame, a bundle's at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,7 +53,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
         {
             var request = new AssetBundleRequest { asset = LoadAsset<T>(name) };
-            request.Complete();
+            request.CompleteNextFrame();
             return request;
         }
 
@@ -64,10 +66,17 @@ namespace UnityEngine
                 if (prefab == null && FindFile(name, ".json") is string file
                     && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["ComponentOnChild"] is Newtonsoft.Json.Linq.JToken held)
                 {
-                    Type heldType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType((string)held)).First(t => t != null);
+                    Type heldType = Placeholders.FindType((string)held);
                     prefab = m_Prefabs[key] = Placeholders.PrefabOnChild(heldType, name);
                     Serial.Populate(prefab.m_Transform.m_Children[0].m_GameObject.GetComponent(heldType), File.ReadAllText(file), this);
                     m_OnChild.Add(key);
+                }
+                else if (prefab == null && type == typeof(GameObject) && FindFile(name, ".json") is string rootFile
+                    && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(rootFile))["Component"] is Newtonsoft.Json.Linq.JToken root)
+                {
+                    Type rootType = Placeholders.FindType((string)root);
+                    prefab = m_Prefabs[key] = Placeholders.Prefab(rootType, name);
+                    Serial.Populate(prefab.GetComponent(rootType), File.ReadAllText(rootFile), this);
                 }
                 if (m_OnChild.Contains(key) && type != typeof(GameObject)) return null;
                 if (type == typeof(GameObject)) return prefab ?? (m_Prefabs[key] = (GameObject)Placeholders.Blank(type, name));
@@ -95,7 +104,11 @@ namespace UnityEngine
                     asset.m_Name = Path.GetFileNameWithoutExtension(file);
                 }
             }
-            else asset = Placeholders.Blank(type, name);
+            else
+            {
+                asset = Placeholders.Blank(type, name);
+                if (asset != null && FindFile(name, ".json") is string fields) Serial.Populate(asset, File.ReadAllText(fields), this);
+            }
             return m_Assets[(key, type)] = asset;
         }
 

@@ -7,7 +7,9 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        public float length { get; private set; }
+        [SerializeField] private float m_Length;
+
+        public float length => m_Length;
     }
 
     public class AudioBehaviour : Behaviour

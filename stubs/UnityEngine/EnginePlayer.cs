@@ -56,6 +56,7 @@ namespace UnityEngine
                 Frame++;
                 Time.Advance(FrameSeconds);
                 SceneManager.CompletePendingLoads();
+                AsyncOperation.CompleteAsked();
                 RunStarts();
                 Broadcast("Update");
                 RunCoroutines(false);

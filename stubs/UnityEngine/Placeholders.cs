@@ -92,16 +92,29 @@ namespace UnityEngine
         }
 
         // A prefab's child given inline in its JSON: a blank child object, or one carrying the component (filled
-        // like a placeholder, then its fields read from the JSON).
-        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle)
+        // like a placeholder, then its fields read from the JSON); "Component" names the class where the field's
+        // type is abstract, or for a child listed under "Children". It takes the place of the blank child that
+        // the field held.
+        internal static Object InlineChild(GameObject parent, Type type, string json, AssetBundle bundle, Object replaced = null)
         {
+            GameObject blank = replaced is Component c ? c.gameObject : replaced as GameObject;
+            if (blank != null && blank != parent && blank.m_Transform.m_Parent == parent.m_Transform)
+            {
+                parent.m_Transform.m_Children.Remove(blank.m_Transform);
+                blank.m_Transform.m_Parent = null;
+            }
+            if (Newtonsoft.Json.Linq.JObject.Parse(json)["Component"] is Newtonsoft.Json.Linq.JToken named) type = FindType((string)named);
             GameObject child = Child(parent, type.Name);
             if (type == typeof(GameObject)) return child;
             Component component = child.AddComponent(type);
+            if (component is Transform) return component;
             Fill(child, new HashSet<Type> { type }, type);
             Serial.Populate(component, json, bundle);
             return component;
         }
+
+        internal static Type FindType(string name) =>
+            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
 
         static GameObject Child(GameObject parent, string name)
         {

@@ -108,6 +108,7 @@ namespace UnityEngine
         // Reads the serialized fields of target from JSON; an engine-object field given by name is loaded from
         // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline, and so may
         // a prefab component's GameObject or component field: a blank child object (carrying that component).
+        // A component's "Children" are more child objects, each carrying the component its "Component" names.
         internal static void Populate(object target, string json, AssetBundle bundle)
         {
             var settings = new JsonSerializerSettings
@@ -118,6 +119,9 @@ namespace UnityEngine
             };
             JsonConvert.PopulateObject(json, target, settings);
             FillDefaults(target, 0);
+            if (target is Component owner && Newtonsoft.Json.Linq.JObject.Parse(json)["Children"] is Newtonsoft.Json.Linq.JArray children)
+                foreach (Newtonsoft.Json.Linq.JToken child in children)
+                    Placeholders.InlineChild(owner.gameObject, typeof(GameObject), child.ToString(), bundle);
         }
 
         static readonly FieldResolver s_Resolver = new FieldResolver();
@@ -168,7 +172,7 @@ namespace UnityEngine
                 if (reader.TokenType == JsonToken.StartObject && typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
                     return ScriptableObject.Create(objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
                 if (reader.TokenType == JsonToken.StartObject && m_Owner != null && (objectType == typeof(GameObject) || typeof(Component).IsAssignableFrom(objectType)))
-                    return Placeholders.InlineChild(m_Owner, objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle);
+                    return Placeholders.InlineChild(m_Owner, objectType, Newtonsoft.Json.Linq.JObject.Load(reader).ToString(), m_Bundle, existingValue as Object);
                 reader.Skip();
                 return null;
             }

@@ -141,5 +141,17 @@ namespace UnityEngine
             progress = 1f;
             m_Completed?.Invoke(this);
         }
+
+        // Like the engine, an asset's async load is done in a later frame than the one that asked for it.
+        static readonly List<AsyncOperation> s_NextFrame = new List<AsyncOperation>();
+
+        internal void CompleteNextFrame() => s_NextFrame.Add(this);
+
+        internal static void CompleteAsked()
+        {
+            AsyncOperation[] asked = s_NextFrame.ToArray();
+            s_NextFrame.Clear();
+            foreach (AsyncOperation op in asked) op.Complete();
+        }
     }
 }
