@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator and its small types: keeps its parameters and runs the plain state machine of
 // its RuntimeAnimatorController (one layer; transitions are instant; a state's event is sent to the behaviours of
-// the animator's object on entering it, like an animation event); no pose is evaluated.
+// the animator's object on entering it, like an animation event; the objects its animation shows or hides are set so
+// while it plays); no pose is evaluated. Deactivating the animator's object resets it.
 // The player loop advances it each frame through its Update message.
 using System;
 using System.Collections.Generic;
@@ -169,9 +170,16 @@ namespace UnityEngine
             stateTime = 0f;
         }
 
+        // Like the engine, an animator whose object is deactivated starts again from its default state and values.
+        private void OnDisable()
+        {
+            if (!gameObject.activeInHierarchy) Rebind();
+        }
+
         private void Update()
         {
             if (State == null) return;
+            SetActiveObjects();
             stateTime += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
             float normalizedTime = stateTime / state.length;
             foreach (var t in controller.transitions)
@@ -183,8 +191,16 @@ namespace UnityEngine
                     if (Values.TryGetValue(StringToHash(c.parameter), out var p) && p.type == AnimatorControllerParameterType.Trigger)
                         ResetTrigger(StringToHash(c.parameter));
                 Play(StringToHash(t.to), 0, 0f);
+                SetActiveObjects();
                 return;
             }
+        }
+
+        // The objects that the state's animation shows or hides, as long as it plays.
+        private void SetActiveObjects()
+        {
+            foreach (var pair in state.active)
+                if (transform.Find(pair.Key) is Transform t) t.gameObject.SetActive(pair.Value);
         }
 
         private bool Holds(RuntimeAnimatorController.Condition c)

@@ -2,9 +2,12 @@
 // data/Controllers/<Name>.json:
 //   { "parameters": [ { "name": "IsVisible", "type": "Bool" } ],            (optional; Float, Int, Bool or Trigger)
 //     "default": "StateA",
-//     "states": [ { "name": "StateA", "tag": "", "length": 1, "event": "Method" } ],  (tag, length (seconds) and
-//                                                                      event optional: a method sent to the
-//                                                                      animator's object on entering the state)
+//     "states": [ { "name": "StateA", "tag": "", "length": 1, "event": "Method", "active": { "Child": false } } ],
+//                                                                     (tag, length (seconds), event and active
+//                                                                      optional: a method sent to the animator's
+//                                                                      object on entering the state; the objects,
+//                                                                      by path from the animator, that the state
+//                                                                      shows or hides while it plays)
 //     "transitions": [ { "from": "StateA" or "Any", "to": "StateB",
 //                        "conditions": [ { "parameter": "IsVisible", "mode": "If", "threshold": 0 } ],
 //                        "exitTime": 0.9 } ] }                             (exitTime optional, in normalized time)
@@ -20,7 +23,7 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public class Parameter { public string name; public AnimatorControllerParameterType type; }
-        public class State { public string name; public string tag = ""; public float length = 1f; public string @event; }
+        public class State { public string name; public string tag = ""; public float length = 1f; public string @event; public Dictionary<string, bool> active = new Dictionary<string, bool>(); }
         public class Condition { public string parameter; public string mode; public float threshold; }
         public class Transition { public string from; public string to; public List<Condition> conditions = new List<Condition>(); public float? exitTime; }
 
