@@ -3,7 +3,8 @@
 // the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
 // is a blank object of the asked type; a missing prefab a blank placeholder prefab. A prefab whose JSON names a
 // "ComponentOnChild" carries that component on a child, not on its root; one whose JSON names a "Component" carries
-// it on its root, also when loaded as a GameObject. Async loads are done at once.
+// it on its root, also when loaded as a GameObject. Art whose JSON is there (an AudioClip's length) reads its fields
+// from it. An async asset load is done in the next frame, a bundle's at once.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,7 +53,7 @@ namespace UnityEngine
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
         {
             var request = new AssetBundleRequest { asset = LoadAsset<T>(name) };
-            request.Complete();
+            request.CompleteNextFrame();
             return request;
         }
 
@@ -103,7 +104,11 @@ namespace UnityEngine
                     asset.m_Name = Path.GetFileNameWithoutExtension(file);
                 }
             }
-            else asset = Placeholders.Blank(type, name);
+            else
+            {
+                asset = Placeholders.Blank(type, name);
+                if (asset != null && FindFile(name, ".json") is string fields) Serial.Populate(asset, File.ReadAllText(fields), this);
+            }
             return m_Assets[(key, type)] = asset;
         }
 

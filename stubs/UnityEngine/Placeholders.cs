@@ -130,37 +130,39 @@ namespace UnityEngine
         }
 
         // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
-        // child object (carrying the component, filled like a placeholder); its fields are read from the JSON (a
-        // GameObject's by the component its "Component" names), and each object of its "children" list is added under it.
+        // child object carrying the component (of the field's type, or the class its "Component" names where that
+        // type is abstract; filled like a placeholder). Its fields are read from the JSON: a GameObject's by the
+        // component its "Component" names; a Transform's or one that carries none adds the objects of its "children" list.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
+            if (type != typeof(GameObject) && json["Component"] is JToken named) type = TypeNamed((string)named);
             GameObject child = existing is Component held ? held.gameObject : existing as GameObject;
-            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root)
+            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root || !type.IsInstanceOfType(existing))
             {
                 child = Child(parent, type.Name);
                 existing = type == typeof(GameObject) ? child : child.AddComponent(type);
                 if (existing is Component) Fill(child, new HashSet<Type> { type }, type);
             }
-            if (existing is Component component && !(component is Transform)) Serial.Populate(component, json.ToString(), bundle);
-            else if (json["Component"] is JToken carried)
-            {
-                Type carriedType = TypeNamed((string)carried);
-                Serial.Populate(child.GetComponent(carriedType) ?? child.AddComponent(carriedType), json.ToString(), bundle);
-            }
-            if (json["children"] is JArray children)
-                foreach (JObject item in children) ListedChild(child, item, bundle);
+            Component fields = existing is Component component ? component
+                : json["Component"] is JToken carried ? child.GetComponent(TypeNamed((string)carried)) ?? child.AddComponent(TypeNamed((string)carried)) : null;
+            if (fields != null && !(fields is Transform)) Serial.Populate(fields, json.ToString(), bundle);
+            else if (json["children"] is JArray children) AddChildren(child, children, bundle);
             return existing;
         }
 
-        // An object of a "children" list: it carries the components that its keys name (full type names), each
-        // reading its fields from the key's value; their fields of each other's types point at each other.
-        static void ListedChild(GameObject parent, JObject item, AssetBundle bundle)
+        // The objects of a "children" list, added under the parent: each carries the components that its keys name
+        // (full type names), each reading its fields from the key's value; their fields of each other's types point
+        // at each other.
+        internal static void AddChildren(GameObject parent, JArray children, AssetBundle bundle)
         {
-            var types = item.Properties().Select(p => TypeNamed(p.Name)).ToList();
-            GameObject child = Child(parent, types[0].Name);
-            foreach (Type type in types) child.AddComponent(type);
-            Fill(child, new HashSet<Type>(types), types[0], ownTypes: types);
-            foreach (JProperty p in item.Properties()) Serial.Populate(child.GetComponent(TypeNamed(p.Name)), p.Value.ToString(), bundle);
+            foreach (JObject item in children)
+            {
+                var types = item.Properties().Select(p => TypeNamed(p.Name)).ToList();
+                GameObject child = Child(parent, types[0].Name);
+                foreach (Type type in types) child.AddComponent(type);
+                Fill(child, new HashSet<Type>(types), types[0], ownTypes: types);
+                foreach (JProperty p in item.Properties()) Serial.Populate(child.GetComponent(TypeNamed(p.Name)), p.Value.ToString(), bundle);
+            }
         }
 
         static GameObject Child(GameObject parent, string name)

@@ -108,7 +108,7 @@ namespace UnityEngine
         // Reads the serialized fields of target from JSON; an engine-object field given by name is loaded from
         // the bundle (a blank placeholder for missing art), a ScriptableObject may also be given inline, and so may
         // a prefab component's GameObject or component field: its blank child object (carrying that component, or
-        // the one its "Component" names), which may list children of its own (see Placeholders.InlineChild).
+        // the one its "Component" names). A component's "children" are more child objects (see Placeholders.AddChildren).
         internal static void Populate(object target, string json, AssetBundle bundle)
         {
             var settings = new JsonSerializerSettings
@@ -119,6 +119,8 @@ namespace UnityEngine
             };
             JsonConvert.PopulateObject(json, target, settings);
             FillDefaults(target, 0);
+            if (target is Component owner && Newtonsoft.Json.Linq.JObject.Parse(json)["children"] is Newtonsoft.Json.Linq.JArray children)
+                Placeholders.AddChildren(owner.gameObject, children, bundle);
         }
 
         static readonly FieldResolver s_Resolver = new FieldResolver();
