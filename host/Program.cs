@@ -30,6 +30,16 @@ public static class Program
 		new[] { "HordeMode", "Battle", "HordeModeMission", "PauseMenuActivator", "MapWindowManager" },
 	};
 
+	// The platform's online services, registered once at the start, as the platform would.
+	public static readonly PlatformServices Platform = new PlatformServices();
+
+	static Program()
+	{
+		AchievementsManager.RegisterService(Platform);
+		LeaderboardsManager.RegisterService(Platform);
+		PresenceManager.RegisterPresenceService(Platform);
+	}
+
 	// The components every scene holds at its root.
 	public static readonly string[] EveryScene = { "InputManager", "CustomCursor" };
 

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(SaveFolder);
 		Application.persistentDataPath = SaveFolder;
 		Program.SetBuildList();
+		AchievementsManager.ResetAchievements();
+		LeaderboardsManager.ResetScores();
 	}
 
 	// Saves and loads run on a worker thread: frames are stepped in real time until the condition holds.

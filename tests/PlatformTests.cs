@@ -1,0 +1,62 @@
+using UnityEngine;
+using Xunit;
+
+public class PlatformTests : GameTest
+{
+	private static bool Unlocked(Achievements achievement) => AchievementsManager.HasUnlockedAchievement(achievement);
+
+	[Fact]
+	public void MainMenuUnlocksWhatTheAccountsAchievementsImply()
+	{
+		AchievementsManager.UnlockAchievement(Achievements.JusticeMachine);
+		AchievementsManager.UnlockAchievement(Achievements.PublicServant);
+		EnginePlayer.LoadScene(0);
+		WaitMainMenu();
+
+		Assert.True(EnginePlayer.RunUntil(() => Unlocked(Achievements.JackPot), 60));
+		Assert.True(Unlocked(Achievements.LifeIsBeautiful));
+		Assert.True(Unlocked(Achievements.ARebelsLife));
+		Assert.False(Unlocked(Achievements.RainingMoney));
+	}
+
+	// The final mission finished by one cop, with no contract missed before, and then again after a missed contract.
+	[Fact]
+	public void TheFinalMissionsEndUnlocksPublicServantOnlyIfNoContractWasMissed()
+	{
+		GameManager.NewGame(GameDifficulties.Normal);
+		TacticsState tactics = GameManager.State.Tactics;
+		tactics.InitializeMission(RiptonMapLocations.FinalMission);
+		tactics.AddCop(GameManager.State.Employees.Employees[0], Contracts.Default);
+		tactics.FinishTheMission();
+
+		Assert.True(Unlocked(Achievements.PublicServant));
+		Assert.True(Unlocked(Achievements.JackPot));
+		Assert.True(Unlocked(Achievements.ThreeMusketeers));
+		Assert.True(Unlocked(Achievements.LastManStanding));
+
+		AchievementsManager.ResetAchievements();
+		tactics.InitializeMission(RiptonMapLocations.Railways);
+		tactics.FinishTheMission();
+		tactics.InitializeMission(RiptonMapLocations.FinalMission);
+		tactics.FinishTheMission();
+		Assert.False(Unlocked(Achievements.PublicServant));
+		Assert.True(Unlocked(Achievements.ThreeMusketeers));
+	}
+
+	[Fact]
+	public void SharingTheMoneyUnlocksTheAchievementOfTheChoice()
+	{
+		EnginePlayer.LoadScene(0);
+		WaitMainMenu();
+		GameManager.NewGame(GameDifficulties.Hard);
+		GameManager.State.Money = 1000;
+		MoneyShareWindow window = BaseWindowSingleton<MoneyShareWindow>.Instance;
+		window.Show(1000, null);
+		WaitOpen(window);
+		window.OnChoice(2);
+
+		Assert.Equal(150, GameManager.State.Money);
+		Assert.True(Unlocked(Achievements.RobinHood));
+		Assert.False(Unlocked(Achievements.Scrooge));
+	}
+}
