@@ -41,7 +41,7 @@ public static class Program
 	}
 
 	// The components every scene holds at its root.
-	public static readonly string[] EveryScene = { "InputManager", "CustomCursor" };
+	public static readonly string[] EveryScene = { "InputManager", "CustomCursor", "VibrationManager" };
 
 	// Sets the build list on the stand-in engine; a component whose class is not in the build is left out.
 	public static void SetBuildList()

@@ -1,5 +1,8 @@
 // Stand-in for Rewired's controllers: Controller and its kinds (the keyboard and mouse, which always exist;
-// joysticks and custom controllers, of which none is connected here), ControllerType and the template interfaces.
+// joysticks, which a test connects with ReInput.ConnectJoystick, and custom controllers, of which none is
+// connected here), ControllerType and the template interfaces. A controller's buttons are the actions a test
+// presses through it; a joystick keeps the motor levels the game sets.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Rewired
@@ -24,8 +27,10 @@ namespace Rewired
 
         public ControllerType type { get; }
         public string name { get; }
-        public bool isConnected => true;
-        public virtual bool GetAnyButton() => false;
+        internal readonly HashSet<int> held = new HashSet<int>();
+
+        public bool isConnected { get; internal set; } = true;
+        public virtual bool GetAnyButton() => held.Count > 0;
         public T GetExtension<T>() where T : class => null;
     }
 
@@ -53,9 +58,19 @@ namespace Rewired
     public class Joystick : ControllerWithAxes
     {
         internal Joystick(int id, string name) : base(ControllerType.Joystick, id, name) { }
-        public bool supportsVibration => false;
-        public void SetVibration(float leftMotorLevel, float rightMotorLevel) { }
-        public void StopVibration() { }
+        public bool supportsVibration => true;
+
+        // Stand-in only: the levels the motors run at.
+        public float leftMotorLevel { get; private set; }
+        public float rightMotorLevel { get; private set; }
+
+        public void SetVibration(float leftMotorLevel, float rightMotorLevel)
+        {
+            this.leftMotorLevel = leftMotorLevel;
+            this.rightMotorLevel = rightMotorLevel;
+        }
+
+        public void StopVibration() => SetVibration(0f, 0f);
     }
 
     public sealed class CustomController : ControllerWithAxes

@@ -1,5 +1,6 @@
 // Stand-in for Rewired.Player: a player's actions (by action id) read from no device: buttons read false and axes 0
-// unless a test presses them (SetButton / SetAxis, stand-in only). Down/up reads are true in the frame after the
+// unless a test presses them (SetButton / SetAxis, stand-in only), through the keyboard unless another controller
+// is named; the controller that pressed last is the last active one. Down/up reads are true in the frame after the
 // change, as Rewired's input update comes at the start of a frame.
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,12 +16,19 @@ namespace Rewired
         public readonly ControllerHelper controllers;
 
         // Stand-in only: a test presses (true) or releases (false) the button of an action.
-        public void SetButton(int actionId, bool pressed) => SetAxis(actionId, pressed ? 1f : 0f);
+        public void SetButton(int actionId, bool pressed, Controller controller = null) => SetAxis(actionId, pressed ? 1f : 0f, controller);
 
         // Stand-in only: a test sets the value of an action (an axis: -1..1; a button: 1 pressed, 0 released).
-        public void SetAxis(int actionId, float value)
+        public void SetAxis(int actionId, float value, Controller controller = null)
         {
             actions[actionId] = (value, Current(actionId), EnginePlayer.Frame);
+            controller = controller ?? ReInput.keyboard;
+            controller.held.Remove(actionId);
+            if (value != 0f)
+            {
+                controller.held.Add(actionId);
+                controllers.lastActive = ReInput.lastActive = controller;
+            }
         }
 
         private float Current(int actionId) => State(actionId).current;
@@ -62,6 +70,7 @@ namespace Rewired
         public sealed class ControllerHelper
         {
             private readonly List<Controller> assigned = new List<Controller> { ReInput.keyboard, ReInput.mouse };
+            internal Controller lastActive;
 
             internal ControllerHelper() { maps = new MapHelper(); }
 
@@ -80,7 +89,7 @@ namespace Rewired
 
             public Controller GetController(ControllerType controllerType, int controllerId) => assigned.Find(c => c.type == controllerType && c.id == controllerId);
             public T GetControllerWithTag<T>(string tag) where T : Controller => null;
-            public Controller GetLastActiveController() => null;
+            public Controller GetLastActiveController() => lastActive;
 
             public sealed class MapHelper
             {

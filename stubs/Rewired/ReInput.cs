@@ -1,5 +1,6 @@
-// Stand-in for Rewired.ReInput: Rewired is ready, with no device connected (only the keyboard and mouse, which
-// always exist). Players are made when first asked for; no controller event is raised.
+// Stand-in for Rewired.ReInput: Rewired is ready, with no device connected but the keyboard and mouse, which
+// always exist, and the joysticks a test connects (ConnectJoystick / DisconnectJoystick, stand-in only), which
+// raise the controller events. Players are made when first asked for.
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +8,8 @@ namespace Rewired
 {
     public sealed class ControllerStatusChangedEventArgs : EventArgs
     {
+        internal ControllerStatusChangedEventArgs(Controller controller) { controllerId = controller.id; controllerType = controller.type; }
+
         public int controllerId { get; }
         public ControllerType controllerType { get; }
     }
@@ -16,6 +19,8 @@ namespace Rewired
         internal static readonly Keyboard keyboard = new Keyboard();
         internal static readonly Mouse mouse = new Mouse();
         private static readonly Dictionary<int, Player> playerList = new Dictionary<int, Player>();
+        private static readonly List<Joystick> joysticks = new List<Joystick>();
+        internal static Controller lastActive;
 
         public static bool isReady => true;
         public static ConfigHelper configuration { get; } = new ConfigHelper();
@@ -33,6 +38,29 @@ namespace Rewired
             foreach (var p in playerList.Values) p.Clear();
         }
 
+        // Stand-in only: plugs in a joystick of the given name, assigned to player 0 if joysticks are auto-assigned.
+        public static Joystick ConnectJoystick(string name)
+        {
+            var joystick = new Joystick(joysticks.Count == 0 ? 0 : joysticks[joysticks.Count - 1].id + 1, name);
+            joysticks.Add(joystick);
+            if (configuration.autoAssignJoysticks) players.GetPlayer(0).controllers.AddController(joystick, false);
+            ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick));
+            return joystick;
+        }
+
+        // Stand-in only: unplugs a joystick.
+        public static void DisconnectJoystick(Joystick joystick)
+        {
+            var args = new ControllerStatusChangedEventArgs(joystick);
+            ControllerPreDisconnectEvent?.Invoke(args);
+            joysticks.Remove(joystick);
+            joystick.isConnected = false;
+            controllers.RemoveControllerFromAllPlayers(joystick);
+            foreach (var p in playerList.Values) if (p.controllers.lastActive == joystick) p.controllers.lastActive = null;
+            if (lastActive == joystick) lastActive = null;
+            ControllerDisconnectedEvent?.Invoke(args);
+        }
+
         public sealed class ConfigHelper
         {
             internal ConfigHelper() { }
@@ -43,9 +71,9 @@ namespace Rewired
         {
             internal ControllerHelper() { }
 
-            public IList<Joystick> Joysticks => new List<Joystick>();
+            public IList<Joystick> Joysticks => new List<Joystick>(joysticks);
             public IList<CustomController> CustomControllers => new List<CustomController>();
-            public Controller GetLastActiveController() => null;
+            public Controller GetLastActiveController() => lastActive;
 
             public void RemoveControllerFromAllPlayers(Controller controller, bool includeSystemPlayer = true)
             {
