@@ -8,7 +8,7 @@ public static class Program
 	// The scenes the game loads, in build order, and the game components at the root of each.
 	public static readonly string[][] Scenes =
 	{
-		new[] { "Startup", "GameStartup", "ScreenFade" },
+		new[] { "Startup", "GameStartup", "ScreenFade", "DebugOverlay" },
 		new[] { "Splash", "GameSplashScreen" },
 		new[] { "MainMenu", "MainMenu", "PauseMenuActivator", "MapWindowManager" },
 		new[] { "RiptonMap", "RiptonMap", "PauseMenuActivator", "MapWindowManager" },
