@@ -1,4 +1,3 @@
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -8,9 +7,6 @@ using Xunit;
 
 public class DebugToolsTests : GameTest
 {
-	private static void Set(object target, string field, object value) =>
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
 	private static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
 
 	// Runs the story scene to its end: skips it, or answers the message that says it is missing.

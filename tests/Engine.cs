@@ -33,6 +33,10 @@ public abstract class GameTest : IDisposable
 		return Object.FindObjectOfType<MainMenu>();
 	}
 
+	// Sets a serialized field of a component that a test builds, as its prefab would.
+	protected static void Set(object target, string field, object value) =>
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+
 	protected static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
 
 	public void Dispose()

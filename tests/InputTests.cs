@@ -1,4 +1,3 @@
-using System.Reflection;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -8,10 +7,6 @@ using Xunit;
 public class InputTests : GameTest
 {
 	private static readonly Player player = ReInput.players.GetPlayer(0);
-
-	// Sets a serialized field, as a prefab would.
-	private static void Set(object target, string field, object value) =>
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 
 	// Presses an action through a controller for a few frames, then releases it.
 	private static void Press(InputActions action, Controller controller = null)
