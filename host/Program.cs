@@ -8,7 +8,7 @@ public static class Program
 	// The scenes the game loads, in build order, and the game components at the root of each.
 	public static readonly string[][] Scenes =
 	{
-		new[] { "Startup", "GameStartup", "ScreenFade" },
+		new[] { "Startup", "GameStartup", "ScreenFade", "DebugOverlay" },
 		new[] { "Splash", "GameSplashScreen" },
 		new[] { "MainMenu", "MainMenu", "PauseMenuActivator", "MapWindowManager" },
 		new[] { "RiptonMap", "RiptonMap", "PauseMenuActivator", "MapWindowManager" },
@@ -30,8 +30,18 @@ public static class Program
 		new[] { "HordeMode", "Battle", "HordeModeMission", "PauseMenuActivator", "MapWindowManager" },
 	};
 
+	// The platform's online services, registered once at the start, as the platform would.
+	public static readonly PlatformServices Platform = new PlatformServices();
+
+	static Program()
+	{
+		AchievementsManager.RegisterService(Platform);
+		LeaderboardsManager.RegisterService(Platform);
+		PresenceManager.RegisterPresenceService(Platform);
+	}
+
 	// The components every scene holds at its root.
-	public static readonly string[] EveryScene = { "InputManager", "CustomCursor" };
+	public static readonly string[] EveryScene = { "InputManager", "CustomCursor", "VibrationManager" };
 
 	// Sets the build list on the stand-in engine; a component whose class is not in the build is left out.
 	public static void SetBuildList()

@@ -19,6 +19,8 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(SaveFolder);
 		Application.persistentDataPath = SaveFolder;
 		Program.SetBuildList();
+		AchievementsManager.ResetAchievements();
+		LeaderboardsManager.ResetScores();
 	}
 
 	// Saves and loads run on a worker thread: frames are stepped in real time until the condition holds.
@@ -30,6 +32,10 @@ public abstract class GameTest : IDisposable
 		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu" && Object.FindObjectOfType<MainMenu>() is MainMenu menu && menu.transform.Find("MenuButtons").gameObject.activeSelf, maxFrames));
 		return Object.FindObjectOfType<MainMenu>();
 	}
+
+	// Sets a serialized field of a component that a test builds, as its prefab would.
+	protected static void Set(object target, string field, object value) =>
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
 	protected static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
 
