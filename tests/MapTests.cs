@@ -162,4 +162,97 @@ public class MapTests : GameTest
 		Assert.Contains(kidnapped[1].Id, roster.DeadEmployeesIds);
 		Assert.False(roster.Contains("COP9999"));
 	}
+
+	// On the map after the Railways with nothing to tell, as the player finds it.
+	static RiptonMap MapAfterTheRailways()
+	{
+		PlayUntil(RiptonMapLocations.Bank, RiptonMapLocations.Railways);
+		GameManager.State.StreetCred = 0;
+		GameManager.State.Messasge.NewSniperMessage = true;
+		ArriveOnMap();
+		CloseWindow(OpenWindow<DispatchMessageWindow>());
+		Assert.True(EnginePlayer.RunUntil(() => Map.HasFocus, 60));
+		return Map;
+	}
+
+	// Clicks the location's pin, proceeds in the location window, and closes the objectives the briefing shows.
+	static BriefingScreen Brief(RiptonMapLocations location)
+	{
+		Map.GetComponentsInChildren<RiptonMapPin>().Single(pin => pin.Location == location).OnClick();
+		MapLocationWindow window = OpenWindow<MapLocationWindow>();
+		Assert.Equal(MissionDatabase.Instance[location].LocationText, Text(window, "Title"));
+		window.Proceed();
+		BriefingObjectivesWindow objectives = OpenWindow<BriefingObjectivesWindow>();
+		Assert.Equal(Localized(location + "_LOCATION"), Text(objectives, "Location"));
+		CloseWindow(objectives);
+		return BaseWindowSingleton<BriefingScreen>.Instance;
+	}
+
+	static void Click(Component target) =>
+		((UnityEngine.EventSystems.IPointerClickHandler)target).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+
+	static ResourceCard[] CopCards => OverlayCardList.Instance.GetComponentsInChildren<ResourceCard>().Where(card => card.EmployeeCard.Employee != null).ToArray();
+
+	[Fact]
+	public void APinBriefsItsMissionWithTheObjectivesAndThePhotoStudioChoiceSetsTheStreetCredAndTheReward()
+	{
+		MapAfterTheRailways();
+		BriefingScreen briefing = Brief(RiptonMapLocations.PhotoStudio);
+
+		Assert.True(briefing.IsOpen);
+		Assert.Equal(MissionDatabase.Instance[RiptonMapLocations.PhotoStudio].Title, Text(briefing, "Title"));
+		Assert.Equal("PhotoStudio", GameManager.State.Tactics.Id);
+		Assert.Equal(new[] { ObjectiveTypes.Main1 }, GameManager.State.Tactics.Objectives.Select(objective => objective.Objective));
+		PhotoStudioChoiceWindow choice = OpenWindow<PhotoStudioChoiceWindow>();
+		Assert.Equal(string.Format(Localized("PhotoStudioHelpForMoney"), "$1,800"), Text(choice, "Choice1Text"));
+		choice.OnChoice(1);
+		Assert.Equal(-2, GameManager.State.Tactics.StreetCred);
+		Assert.Equal(1800, GameManager.State.Tactics.MoneyReward);
+		Assert.True(EnginePlayer.RunUntil(() => briefing.HasFocus, 60));
+		Assert.Equal("0/3", Text(briefing, "SlotsAvailable"));
+	}
+
+	[Fact]
+	public void CopsAndAnAcceptedContractGoToTheMissionAfterTheUnequippedCopsAreConfirmed()
+	{
+		MapAfterTheRailways();
+		BriefingScreen briefing = Brief(RiptonMapLocations.Estate);
+		Assert.Equal(new[] { ObjectiveTypes.Main1, ObjectiveTypes.Main2 }, GameManager.State.Tactics.Objectives.Select(objective => objective.Objective));
+		ResourceCard[] cards = CopCards;
+		Employee first = cards[0].EmployeeCard.Employee, second = cards[1].EmployeeCard.Employee, third = cards[2].EmployeeCard.Employee;
+		Click(cards[0]);
+		Click(cards[1]);
+		Assert.Equal(new[] { first, second }, GameManager.State.Tactics.Cops);
+		Assert.Equal("2/4", Text(briefing, "SlotsAvailable"));
+
+		BriefingContract contract = briefing.GetComponentsInChildren<BriefingContract>()[1];
+		contract.OnClick();
+		BriefingContractWindow window = OpenWindow<BriefingContractWindow>();
+		Assert.Equal(new[] { Localized("Estate_REWARD2"), "$200", TacticsItems.BodyArmor.GetName() }, window.transform.Find("RewardRoot").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text));
+		window.Accept();
+		Assert.True(EnginePlayer.RunUntil(() => window.CompletelyClosed, 60));
+		Assert.True(GameManager.State.Tactics.HasAcceptedContract(Contracts.Contract2));
+		var drop = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerDrag = cards[2].gameObject };
+		((UnityEngine.EventSystems.IDropHandler)contract).OnDrop(drop);
+		Assert.Equal(new[] { first, second, third }, GameManager.State.Tactics.Cops);
+		Assert.Equal(new[] { Contracts.Default, Contracts.Default, Contracts.Contract2 }, GameManager.State.Tactics.CopGroups);
+		Assert.Equal(new[] { 0, 1, 0 }, GameManager.State.Tactics.CopSlots);
+
+		second.Items.Clear();
+		briefing.Proceed();
+		UnequippedCopsWindow unequipped = OpenWindow<UnequippedCopsWindow>();
+		Assert.Equal(second.FullName, unequipped.GetComponentsInChildren<EmployeeCard>().Single(card => card.Employee != null).Employee.FullName);
+		TacticsState launched = null;
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> onLoaded = (scene, mode) => launched ??= GameManager.State.Tactics;
+		SceneManager.sceneLoaded += onLoaded;
+		unequipped.Accept();
+		bool reached = Wait(() => launched != null);
+		SceneManager.sceneLoaded -= onLoaded;
+
+		Assert.True(reached);
+		Assert.Equal("Estate", Scene);
+		Assert.Equal(new[] { first, second, third }, launched.Cops);
+		Assert.Equal(ObjectiveTypes.Contract2, launched.Objectives.Last().Objective);
+		Assert.Equal(GameManager.State.SavePoints + 3 + 2, launched.SavePoints);
+	}
 }

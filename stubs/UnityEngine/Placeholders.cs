@@ -94,8 +94,8 @@ namespace UnityEngine
         }
 
         // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
-        // child object (carrying the component, filled like a placeholder); its fields are read from the JSON, and
-        // each object of its "children" list is added under it.
+        // child object (carrying the component, filled like a placeholder); it carries the components its "Components"
+        // list names, its fields are read from the JSON, and each object of its "children" list is added under it.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
             GameObject child = existing is Component held ? held.gameObject : existing as GameObject;
@@ -105,6 +105,7 @@ namespace UnityEngine
                 existing = type == typeof(GameObject) ? child : child.AddComponent(type);
                 if (existing is Component) Fill(child, new HashSet<Type> { type }, type);
             }
+            AddListed(child, json);
             if (existing is Component component && !(component is Transform)) Serial.Populate(component, json.ToString(), bundle);
             if (json["children"] is JArray children)
                 foreach (JObject item in children) ListedChild(child, item, bundle);
@@ -120,6 +121,13 @@ namespace UnityEngine
             foreach (Type type in types) child.AddComponent(type);
             Fill(child, new HashSet<Type>(types), types[0], ownTypes: types);
             foreach (JProperty p in item.Properties()) Serial.Populate(child.GetComponent(TypeNamed(p.Name)), p.Value.ToString(), bundle);
+        }
+
+        // The other components an object carries beside its own, named in its JSON as "Components": [full type names].
+        internal static void AddListed(GameObject go, JObject json)
+        {
+            if (json["Components"] is JArray names)
+                foreach (string name in names) go.AddComponent(TypeNamed(name));
         }
 
         internal static Type TypeNamed(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);

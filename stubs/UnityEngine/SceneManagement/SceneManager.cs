@@ -79,12 +79,15 @@ namespace UnityEngine.SceneManagement
             Raise(sceneLoaded, h => h(s_Active, LoadSceneMode.Single));
         }
 
-        // A root object's serialized fields may be given in data/Scenes/<component>.json, like a prefab's.
+        // A root object's serialized fields may be given in data/Scenes/<component>.json, like a prefab's, with the
+        // other components it carries.
         static GameObject Root(Type type)
         {
             GameObject root = Placeholders.Prefab(type, type.Name);
             string json = System.IO.Path.Combine(Application.streamingAssetsPath, "Scenes", type.Name + ".json");
-            if (System.IO.File.Exists(json)) Serial.Populate(root.GetComponent(type), System.IO.File.ReadAllText(json), null);
+            if (!System.IO.File.Exists(json)) return root;
+            Placeholders.AddListed(root, Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(json)));
+            Serial.Populate(root.GetComponent(type), System.IO.File.ReadAllText(json), null);
             return root;
         }
 
