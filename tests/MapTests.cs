@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -88,7 +89,7 @@ public class MapTests : GameTest
 		Assert.All(new[] { RiptonMapLocations.Bank, RiptonMapLocations.Railways }, done => Assert.False(Pin(done).Button.interactable));
 		Assert.All(new[] { RiptonMapLocations.Estate, RiptonMapLocations.PhotoStudio }, next => Assert.True(Pin(next).gameObject.activeSelf && Pin(next).Button.interactable));
 		Assert.False(Pin(RiptonMapLocations.BigRift).gameObject.activeSelf);
-		var paths = (MapPath[])typeof(RiptonMap).GetField("Paths", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Map);
+		var paths = Field<MapPath[]>(Map, "Paths");
 		Assert.Equal(new[] { RiptonMapLocations.Bank, RiptonMapLocations.Railways, RiptonMapLocations.Railways }, paths.Where(path => path.Path.activeSelf).Select(path => path.Location1).OrderBy(l => l));
 		Assert.Equal("-2", Text(Map, "Respect"));
 
@@ -254,5 +255,108 @@ public class MapTests : GameTest
 		Assert.Equal(new[] { first, second, third }, launched.Cops);
 		Assert.Equal(ObjectiveTypes.Contract2, launched.Objectives.Last().Objective);
 		Assert.Equal(GameManager.State.SavePoints + 3 + 2, launched.SavePoints);
+	}
+
+	// A click on a list item, as its button calls it.
+	static void Click(UIListItem item) => typeof(UIListItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
+
+	static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+	static ShopItem[] Items(ShopPanel panel, string grid) => Field<TradeAnimatedGrid>(panel, grid).GetComponentsInChildren<ShopItem>();
+
+	static ShopWindow OpenShop()
+	{
+		Map.ShowShop();
+		ShopWindow shop = OpenWindow<ShopWindow>();
+		shop.OnIntroAnimationEnded();
+		return shop;
+	}
+
+	[Fact]
+	public void TheShopSellsTheStockOfTheDayAtTheStreetCredPriceAndRefusesWhatTheMoneyDoesNotCover()
+	{
+		MapAfterTheRailways();
+		GameManager.State.StreetCred = 3;
+		ShopBuyPanel buy = Field<ShopBuyPanel>(OpenShop(), "BuyPanel");
+
+		ShopItem[] items = Items(buy, "ItemGrid");
+		Assert.True(items[0].IsExtraInventory);
+		Assert.Equal(GameManager.State.Shop.Items.OrderBy(item => item), items.Skip(1).Select(item => item.Item.Item).OrderBy(item => item));
+		Assert.Contains(TacticsItems.GlockClip, GameManager.State.Shop.Items);
+		ShopItem clip = items.First(item => item.Item?.Item == TacticsItems.GlockClip);
+		Assert.Equal(GameParametersDatabase.Instance.GlockClip * GameParametersDatabase.Instance.PriceCredPlus03 / 100, clip.Price);
+		Assert.Equal(GameUtilities.FormatMoney(clip.Price), Text(clip, "PriceText"));
+		Button shopButton = buy.transform.Find("ShopButton").GetComponent<Button>();
+
+		GameManager.State.Money = clip.Price;
+		ShopItem other = items.Last(item => item != clip);
+		Click(clip);
+		Click(other);
+		Assert.False(shopButton.interactable);
+		Assert.Equal(Color.red, buy.transform.Find("TotalPriceText").GetComponent<TMPro.TextMeshProUGUI>().color);
+		Click(other);
+		Assert.True(shopButton.interactable);
+		int stock = GameManager.State.Shop.Items.Count;
+		buy.DoTransaction();
+		Assert.Equal(0, GameManager.State.Money);
+		Assert.Equal(TacticsItems.GlockClip, GameManager.State.Inventory.Items.Last());
+		Assert.Equal(stock - 1, GameManager.State.Shop.Items.Count);
+
+		GameManager.State.Money = 1000;
+		Click(items[0]);
+		buy.DoTransaction();
+		Assert.True(GameManager.State.Inventory.BoughtExtraInventory);
+		Assert.Equal(1000 - GameParametersDatabase.Instance.ExtraInventory * 85 / 100, GameManager.State.Money);
+	}
+
+	[Theory]
+	[InlineData(10, 25, 25)]
+	[InlineData(6, 35, 35)]
+	[InlineData(0, 50, 37)]
+	[InlineData(-5, 75, 15)]
+	[InlineData(-6, 80, 4)]
+	public void PricesFollowTheStreetCredAndSellingPaysLessTheLowerItIs(int streetCred, int buyPrice, int sellPrice)
+	{
+		GameManager.NewGame(GameDifficulties.Normal);
+		GameManager.State.StreetCred = streetCred;
+		Assert.Equal(buyPrice, TacticsItems.Baton.GetBuyPrice(streetCred));
+		Assert.Equal(sellPrice, TacticsItems.Baton.GetSellPrice(streetCred));
+	}
+
+	[Theory]
+	[InlineData(1, 76, 0)]
+	[InlineData(2, 152, 1)]
+	[InlineData(3, 0, -2)]
+	public void SellingForTheThresholdOffersAShareThatMovesTheMoneyAndTheStreetCred(int choice, int shared, int streetCredChange)
+	{
+		MapAfterTheRailways();
+		GameManager.State.StreetCred = 6;
+		GameManager.State.Money = 0;
+		GameManager.State.Inventory.Items.Clear();
+		GameManager.State.Inventory.Items.AddRange(new[] { TacticsItems.Revolver }.Concat(Enumerable.Repeat(TacticsItems.Baton, 6)));
+		ShopWindow shop = OpenShop();
+		shop.ShowSellPanel();
+		ShopSellPanel sell = Field<ShopSellPanel>(shop, "SellPanel");
+		foreach (ShopSellItem item in Items(sell, "ItemGrid").Cast<ShopSellItem>().Where(item => item.Owner == null))
+		{
+			Click(item);
+		}
+		Assert.Equal(135 * 70 / 100 + 6 * 50 * 70 / 100, sell.TotalPrice);
+		sell.DoTransaction();
+		Assert.Equal(304, GameManager.State.Money);
+		Assert.Empty(GameManager.State.Inventory.Items);
+
+		MoneyShareWindow share = OpenWindow<MoneyShareWindow>();
+		Assert.Equal("$304", Text(share, "MoneyAmountText"));
+		share.OnChoice(choice);
+		Assert.Equal(304 - shared, GameManager.State.Money);
+		Assert.Equal(streetCredChange, GameManager.State.MoneyShareStreetCredChange);
+		if (streetCredChange != 0)
+		{
+			TacticsStreetCredWindow window = OpenWindow<TacticsStreetCredWindow>();
+			Assert.True(EnginePlayer.RunUntil(() => window.CompletelyClosed, 300));
+		}
+		Assert.Equal(6 + streetCredChange, GameManager.State.StreetCred);
+		Assert.Equal(0, GameManager.State.MoneyShareStreetCredChange);
 	}
 }

@@ -94,16 +94,18 @@ namespace UnityEngine
         }
 
         // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
-        // child object (carrying the component, filled like a placeholder); it carries the components its "Components"
-        // list names, its fields are read from the JSON, and each object of its "children" list is added under it.
+        // child object (carrying the component, filled like a placeholder; a new one when its "Components" list names a
+        // type derived from the field's, which the field then takes); it carries the components that list names, its
+        // fields are read from the JSON, and each object of its "children" list is added under it.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
             GameObject child = existing is Component held ? held.gameObject : existing as GameObject;
-            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root)
+            Type own = Listed(json).FirstOrDefault(t => t != type && type.IsAssignableFrom(t)) ?? type;
+            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root || own != type)
             {
                 child = Child(parent, type.Name);
-                existing = type == typeof(GameObject) ? child : child.AddComponent(type);
-                if (existing is Component) Fill(child, new HashSet<Type> { type }, type);
+                existing = type == typeof(GameObject) ? child : child.AddComponent(own);
+                if (existing is Component) Fill(child, new HashSet<Type> { own }, own);
             }
             AddListed(child, json);
             if (existing is Component component && !(component is Transform)) Serial.Populate(component, json.ToString(), bundle);
@@ -126,9 +128,12 @@ namespace UnityEngine
         // The other components an object carries beside its own, named in its JSON as "Components": [full type names].
         internal static void AddListed(GameObject go, JObject json)
         {
-            if (json["Components"] is JArray names)
-                foreach (string name in names) go.AddComponent(TypeNamed(name));
+            foreach (Type type in Listed(json))
+                if (go.GetComponent(type) == null) go.AddComponent(type);
         }
+
+        static IEnumerable<Type> Listed(JObject json) =>
+            json["Components"] is JArray names ? names.Select(name => TypeNamed((string)name)).ToList() : new List<Type>();
 
         internal static Type TypeNamed(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
 
