@@ -359,4 +359,102 @@ public class MapTests : GameTest
 		Assert.Equal(6 + streetCredChange, GameManager.State.StreetCred);
 		Assert.Equal(0, GameManager.State.MoneyShareStreetCredChange);
 	}
+
+	[Fact]
+	public void FinishingAMissionCompletesItAndBringsTheNextDayItsShopTiredCopsAndTheCollectedItems()
+	{
+		PlayUntil(RiptonMapLocations.Bank);
+		GameState state = GameManager.State;
+		Assert.Equal(1, state.Day);
+		Assert.Equal(ShopDatabase.Instance.GetShopItemsForDay(1).Items, state.Shop.Items);
+		Assert.NotEmpty(state.Inventory.Items);
+		Employee sent = state.Employees[0], stayed = state.Employees[1];
+		stayed.Stats.IsTired = true;
+		TacticsState tactics = state.Tactics;
+		tactics.InitializeMission(RiptonMapLocations.Railways);
+		tactics.AddCop(sent, Contracts.Default);
+		tactics.StartMission();
+		tactics.SavePoints = 1;
+		tactics.CollectedItems.Add(TacticsItems.Rifle);
+
+		tactics.FinishTheMission();
+
+		Assert.Equal(new[] { RiptonMapLocations.Bank, RiptonMapLocations.Railways }, state.CompletedMissions);
+		Assert.Equal(RiptonMapLocations.Estate.GetCalendarDay(), state.Day);
+		Assert.True(state.Day > 1);
+		Assert.Equal(state.Day, state.Shop.InitializedDay);
+		Assert.Equal(TacticsItems.Rifle, state.Inventory.Items.Last());
+		Assert.True(sent.Stats.IsTired);
+		Assert.False(stayed.Stats.IsTired);
+		Assert.Equal(1, state.SavePoints);
+		Assert.Equal("", tactics.Id);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheDebriefingClampsTheStreetCredSellsOrKeepsTheLootShowsTheRewardsAndTheMapFinishesTheMission(bool sellAll)
+	{
+		PlayUntil(RiptonMapLocations.Bank, RiptonMapLocations.Railways);
+		GameState state = GameManager.State;
+		state.StreetCred = 9;
+		state.Money = 0;
+		TacticsState tactics = state.Tactics;
+		tactics.InitializeMission(RiptonMapLocations.Estate);
+		tactics.AddContract(Contracts.Contract2);
+		tactics.AddContract(Contracts.Contract3);
+		tactics.StartMission();
+		tactics.Objectives.Where(objective => objective.Contract != Contracts.Default).ToList().ForEach(contract => contract.IsSuccessful = true);
+		tactics.CollectedLoot.AddRange(new[] { "Ring", "Watch", "Ring" });
+		tactics.IsFinished = tactics.MissionSuccessful = true;
+
+		// The windows that follow the victory window, in its order.
+		bool debriefed = false;
+		BaseWindowSingleton<TacticsStreetCredWindow>.Instance.Show(() =>
+			BaseWindowSingleton<TacticsCollectedLootWindow>.Instance.Show(() =>
+			BaseWindowSingleton<TacticsRewardsWindow>.Instance.Show(() => debriefed = true)));
+
+		TacticsStreetCredWindow cred = OpenWindow<TacticsStreetCredWindow>();
+		Assert.True(EnginePlayer.RunUntil(() => cred.transform.Find("CloseButton").GetComponent<Button>().interactable && state.StreetCred != 9, 300));
+		Assert.Equal(10, state.StreetCred);
+		Assert.Equal("+10", Text(cred, "Points"));
+		Assert.Equal(new[] { Localized("ContractsCompleted"), "+2" }, cred.transform.Find("ItemsRoot").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text));
+		CloseWindow(cred);
+
+		TacticsCollectedLootWindow loot = OpenWindow<TacticsCollectedLootWindow>();
+		Assert.Equal("$160", Text(loot, "TotalPriceText"));
+		if (sellAll)
+		{
+			loot.SellAll();
+		}
+		else
+		{
+			loot.Close();
+		}
+		Assert.True(EnginePlayer.RunUntil(() => loot.CompletelyClosed, 60));
+		Assert.Equal(sellAll ? 160 : 0, state.Money);
+		Assert.Equal(sellAll ? new string[0] : new[] { "Ring", "Ring", "Watch" }, state.Loot);
+
+		TacticsRewardsWindow rewards = OpenWindow<TacticsRewardsWindow>();
+		Assert.Equal(new[] { "$450", "", TacticsItems.StunGrenade.GetName(), "x2", TacticsItems.BodyArmor.GetName(), "" },
+			rewards.transform.Find("ItemsRoot").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text));
+		CloseWindow(rewards);
+		Assert.True(debriefed);
+
+		GameLevelManager.LoadLevel("RiptonMap");
+		Assert.True(Wait(() => Scene == "RiptonMap" && !tactics.IsFinished && !GameSaveManager.IsBusy));
+		Assert.Equal(RiptonMapLocations.Estate, state.CompletedMissions.Last());
+		Assert.Equal(state.Day, GameSaveManager.GameSave.LastProgress.HeaderData.Day);
+	}
+
+	[Theory]
+	[InlineData(0, 1)]
+	[InlineData(999, 1)]
+	[InlineData(1000, 2)]
+	[InlineData(8999, 9)]
+	[InlineData(20000, 10)]
+	public void ALevelIsAThousandXPUpToTheMaximum(int xp, int level)
+	{
+		Assert.Equal(level, new UnitStats { XP = xp }.Level);
+	}
 }
