@@ -131,8 +131,9 @@ namespace UnityEngine
 
         // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
         // child object carrying the component (of the field's type, or the class its "Component" names where that
-        // type is abstract; filled like a placeholder). Its fields are read from the JSON: a GameObject's by the
-        // component its "Component" names; a Transform's or one that carries none adds the objects of its "children" list.
+        // type is abstract or a base; filled like a placeholder). It carries the other components its "Components"
+        // list names. Its fields are read from the JSON: a GameObject's by the component its "Component" names; a
+        // Transform's or one that carries none adds the objects of its "children" list.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
             if (type != typeof(GameObject) && json["Component"] is JToken named) type = TypeNamed((string)named);
@@ -143,6 +144,7 @@ namespace UnityEngine
                 existing = type == typeof(GameObject) ? child : child.AddComponent(type);
                 if (existing is Component) Fill(child, new HashSet<Type> { type }, type);
             }
+            AddListed(child, json);
             Component fields = existing is Component component ? component
                 : json["Component"] is JToken carried ? child.GetComponent(TypeNamed((string)carried)) ?? child.AddComponent(TypeNamed((string)carried)) : null;
             if (fields != null && !(fields is Transform)) Serial.Populate(fields, json.ToString(), bundle);
@@ -163,6 +165,14 @@ namespace UnityEngine
                 Fill(child, new HashSet<Type>(types), types[0], ownTypes: types);
                 foreach (JProperty p in item.Properties()) Serial.Populate(child.GetComponent(TypeNamed(p.Name)), p.Value.ToString(), bundle);
             }
+        }
+
+        // The other components an object carries beside its own, named in its JSON as "Components": [full type names].
+        internal static void AddListed(GameObject go, JObject json)
+        {
+            if (json["Components"] is JArray names)
+                foreach (Type type in names.Select(name => TypeNamed((string)name)))
+                    if (go.GetComponent(type) == null) go.AddComponent(type);
         }
 
         static GameObject Child(GameObject parent, string name)

@@ -90,7 +90,9 @@ namespace UnityEngine.SceneManagement
                 if (others.FirstOrDefault(o => o != component && f.FieldType.IsInstanceOfType(o)) is Component other) f.SetValue(component, other);
             Placeholders.Fill(component.gameObject, type);
             string json = System.IO.Path.Combine(Application.streamingAssetsPath, "Scenes", type.Name + ".json");
-            if (System.IO.File.Exists(json)) Serial.Populate(component, System.IO.File.ReadAllText(json), null);
+            if (!System.IO.File.Exists(json)) return;
+            Placeholders.AddListed(component.gameObject, Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(json)));
+            Serial.Populate(component, System.IO.File.ReadAllText(json), null);
         }
 
         static void Raise<T>(T handlers, Action<T> call) where T : Delegate
