@@ -257,6 +257,94 @@ public class MapTests : GameTest
 		Assert.Equal(GameManager.State.SavePoints + 3 + 2, launched.SavePoints);
 	}
 
+	// Right-clicks the cop's card, as the player opens the cop's equipment.
+	static CopDetailedInfoWindow OpenCop(ResourceCard card)
+	{
+		((UnityEngine.EventSystems.IPointerClickHandler)card).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right });
+		return OpenWindow<CopDetailedInfoWindow>();
+	}
+
+	static StorageItemButton Stored(CopDetailedInfoWindow window, TacticsItems item, Employee owner = null) =>
+		window.GetComponentsInChildren<StorageItemButton>().First(button => button.Visible && !button.IsEmpty && button.Item.Item == item && button.Owner == owner);
+
+	[Fact]
+	public void TheCopWindowEquipsFromTheStorageLoadingAndFittingTheGunAndAsksBeforeTakingAnotherCopsItem()
+	{
+		MapAfterTheRailways();
+		Brief(RiptonMapLocations.Estate);
+		GameManager.State.Inventory.Items.AddRange(new[] { TacticsItems.Glock, TacticsItems.GlockClip, TacticsItems.GlockClip, TacticsItems.GlockClip, TacticsItems.Silencer });
+		CopDetailedInfoWindow window = OpenCop(CopCards[0]);
+		Employee cop = window.Cop, other = CopCards[1].EmployeeCard.Employee;
+		window.Reset();
+		Assert.Empty(cop.Items);
+		Assert.Equal(3, Stored(window, TacticsItems.GlockClip).Count);
+
+		foreach (TacticsItems item in new[] { TacticsItems.Glock, TacticsItems.GlockClip, TacticsItems.Silencer, TacticsItems.GlockClip, TacticsItems.GlockClip })
+		{
+			Stored(window, item).OnClick();
+		}
+		TacticsItem glock = cop.Items[0];
+		Assert.Equal((TacticsItems.Glock, 9, TacticsItems.Silencer), (glock.Item, glock.Bullets, glock.Attachment));
+		Assert.Equal(2, cop.Items.GetItemCount(TacticsItems.GlockClip));
+		Assert.Equal(1, cop.Items.GetItemSlotCount());
+		Assert.Equal(2, window.GetComponentsInChildren<CopItemButton>().Single(cell => !cell.IsEmpty && cell.Item.Item == TacticsItems.GlockClip).Count);
+		Assert.DoesNotContain(TacticsItems.Silencer, GameManager.State.Inventory.Items);
+
+		window.transform.Find("InventoryPanel/GunOneCell").GetComponent<CopItemButton>().OnClick();
+		Assert.Equal(TacticsItems.None, glock.Attachment);
+		Assert.Contains(TacticsItems.Silencer, GameManager.State.Inventory.Items);
+		Assert.True(Stored(window, TacticsItems.Silencer).Visible);
+
+		TacticsItems taken = other.Items[0].Item;
+		Stored(window, taken, other).OnClick();
+		OtherCopItemConfirmationWindow confirmation = OpenWindow<OtherCopItemConfirmationWindow>();
+		Assert.Equal(string.Format(Localized("InventoryItemRemovalMessage"), other.Surname), Text(confirmation, "Text"));
+		int othersItems = other.Items.Count;
+		confirmation.OnYes();
+		Assert.True(EnginePlayer.RunUntil(() => confirmation.CompletelyClosed, 60));
+		Assert.Contains(taken, cop.Items.Select(item => item.Item));
+		Assert.Equal(othersItems - 1, other.Items.Count);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AnInjuredCopIsHealedWithAnotherCopsMedkitOrByTheVetForItsPrice(bool medkit)
+	{
+		MapAfterTheRailways();
+		Brief(RiptonMapLocations.Estate);
+		GameManager.State.Money = 100;
+		Employee cop = CopCards[0].EmployeeCard.Employee, other = CopCards[1].EmployeeCard.Employee;
+		cop.Injured = true;
+		if (medkit)
+		{
+			other.Items.Add(TacticsItems.MedKitBig);
+		}
+		CopDetailedInfoWindow window = OpenCop(CopCards[0]);
+		GameObject healButton = window.transform.Find("HealButton").gameObject;
+		Assert.True(healButton.activeSelf);
+
+		window.Heal();
+		HealingWindow healing = OpenWindow<HealingWindow>();
+		Assert.Equal(medkit ? "1" : "0", Text(healing, "MedKits"));
+		Assert.Equal(medkit, healing.transform.Find("MedkitButton").GetComponent<Button>().interactable);
+		Assert.Equal(Localized("VetButton") + "(" + GameUtilities.FormatMoney(GameParametersDatabase.Instance.HealPrice) + ")", Text(healing, "VetButtonText"));
+		if (medkit)
+		{
+			healing.UseMedkit();
+		}
+		else
+		{
+			healing.UseVet();
+		}
+		Assert.True(EnginePlayer.RunUntil(() => healing.CompletelyClosed, 60));
+
+		Assert.False(cop.Injured);
+		Assert.False(healButton.activeSelf);
+		Assert.False(other.Items.Contains(TacticsItems.MedKitBig));
+		Assert.Equal(medkit ? 100 : 100 - GameParametersDatabase.Instance.HealPrice, GameManager.State.Money);
+	}
+
 	// A click on a list item, as its button calls it.
 	static void Click(UIListItem item) => typeof(UIListItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
 
@@ -445,6 +533,32 @@ public class MapTests : GameTest
 		Assert.True(Wait(() => Scene == "RiptonMap" && !tactics.IsFinished && !GameSaveManager.IsBusy));
 		Assert.Equal(RiptonMapLocations.Estate, state.CompletedMissions.Last());
 		Assert.Equal(state.Day, GameSaveManager.GameSave.LastProgress.HeaderData.Day);
+	}
+
+	[Fact]
+	public void AmmunitionSharesOneSlotAndAGunGivesUpItsClipOrItsAttachmentAsItemsOfTheirOwn()
+	{
+		var glock = new TacticsItem(TacticsItems.Glock) { Attachment = TacticsItems.Silencer };
+		glock.LoadAmmunition();
+		var items = new System.Collections.Generic.List<TacticsItem> { glock };
+		foreach (TacticsItems item in new[] { TacticsItems.GlockClip, TacticsItems.GlockClip, TacticsItems.Baton, TacticsItems.Helmet, TacticsItems.Key })
+		{
+			items.Add(item);
+		}
+		Assert.Equal(2, items.GetItemSlotCount());
+		Assert.Equal(1, items.GetSpecialItemCount());
+
+		Assert.True(items.Remove(TacticsItems.GlockClip, preferAttachedItem: true));
+		Assert.Equal(0, glock.Bullets);
+		Assert.Equal(2, items.GetItemCount(TacticsItems.GlockClip));
+		Assert.True(items.Remove(TacticsItems.Glock));
+		Assert.Equal(TacticsItems.Silencer, items.Last().Item);
+
+		glock = new TacticsItem(TacticsItems.Glock) { Attachment = TacticsItems.Silencer };
+		glock.LoadAmmunition();
+		var storage = new System.Collections.Generic.List<TacticsItems>();
+		new System.Collections.Generic.List<TacticsItem> { glock }.MoveAllBasicItemsToAnother(storage);
+		Assert.Equal(new[] { TacticsItems.Glock, TacticsItems.GlockClip, TacticsItems.Silencer }, storage);
 	}
 
 	[Theory]
