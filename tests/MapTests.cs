@@ -12,7 +12,7 @@ public class MapTests : GameTest
 {
 	static string Scene => SceneManager.GetActiveScene().name;
 
-	static RiptonMap Map => Object.FindObjectOfType<RiptonMap>();
+	internal static RiptonMap Map => Object.FindObjectOfType<RiptonMap>();
 
 	// A normal game with the tutorials seen, whose given missions were finished as the map finishes them.
 	static void PlayUntil(params RiptonMapLocations[] completed)
@@ -44,26 +44,26 @@ public class MapTests : GameTest
 		Assert.True(Wait(() => Scene == "RiptonMap" && Map != null && (Map.HasFocus || Object.FindObjectsOfType<BaseWindow>().Any(w => w.CompletelyOpen))));
 	}
 
-	static T OpenWindow<T>() where T : BaseWindowSingleton<T>
+	internal static T OpenWindow<T>() where T : BaseWindowSingleton<T>
 	{
 		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<T>.AnyIsOpen && BaseWindowSingleton<T>.Instance.CompletelyOpen, 300));
 		return BaseWindowSingleton<T>.Instance;
 	}
 
-	static void CloseWindow(BaseWindow window)
+	internal static void CloseWindow(BaseWindow window)
 	{
 		window.Close();
 		Assert.True(EnginePlayer.RunUntil(() => window.CompletelyClosed, 60));
 	}
 
-	static string Localized(string id)
+	internal static string Localized(string id)
 	{
 		string text = TextDatabase.Localize(id);
 		Assert.NotEqual("", text);
 		return text;
 	}
 
-	static string Text(Component owner, string child) => owner.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
+	internal static string Text(Component owner, string child) => owner.transform.Find(child).GetComponent<TextMeshProUGUI>().text;
 
 	// The message with a cop's portrait that the map shows, closed.
 	static string CopMessage(out string surname)
@@ -165,7 +165,7 @@ public class MapTests : GameTest
 	}
 
 	// On the map after the Railways with nothing to tell, as the player finds it.
-	static RiptonMap MapAfterTheRailways()
+	internal static RiptonMap MapAfterTheRailways()
 	{
 		PlayUntil(RiptonMapLocations.Bank, RiptonMapLocations.Railways);
 		GameManager.State.StreetCred = 0;
@@ -176,13 +176,19 @@ public class MapTests : GameTest
 		return Map;
 	}
 
-	// Clicks the location's pin, proceeds in the location window, and closes the objectives the briefing shows.
-	static BriefingScreen Brief(RiptonMapLocations location)
+	// Clicks the location's pin and proceeds in the location window.
+	internal static void OpenBriefing(RiptonMapLocations location)
 	{
 		Map.GetComponentsInChildren<RiptonMapPin>().Single(pin => pin.Location == location).OnClick();
 		MapLocationWindow window = OpenWindow<MapLocationWindow>();
 		Assert.Equal(MissionDatabase.Instance[location].LocationText, Text(window, "Title"));
 		window.Proceed();
+	}
+
+	// Opens the location's briefing and closes the objectives it shows.
+	internal static BriefingScreen Brief(RiptonMapLocations location)
+	{
+		OpenBriefing(location);
 		BriefingObjectivesWindow objectives = OpenWindow<BriefingObjectivesWindow>();
 		Assert.Equal(Localized(location + "_LOCATION"), Text(objectives, "Location"));
 		CloseWindow(objectives);
@@ -192,7 +198,7 @@ public class MapTests : GameTest
 	static void Click(Component target) =>
 		((UnityEngine.EventSystems.IPointerClickHandler)target).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
 
-	static ResourceCard[] CopCards => OverlayCardList.Instance.GetComponentsInChildren<ResourceCard>().Where(card => card.EmployeeCard.Employee != null).ToArray();
+	internal static ResourceCard[] CopCards => OverlayCardList.Instance.GetComponentsInChildren<ResourceCard>().Where(card => card.EmployeeCard.Employee != null).ToArray();
 
 	[Fact]
 	public void APinBriefsItsMissionWithTheObjectivesAndThePhotoStudioChoiceSetsTheStreetCredAndTheReward()
@@ -258,7 +264,7 @@ public class MapTests : GameTest
 	}
 
 	// Right-clicks the cop's card, as the player opens the cop's equipment.
-	static CopDetailedInfoWindow OpenCop(ResourceCard card)
+	internal static CopDetailedInfoWindow OpenCop(ResourceCard card)
 	{
 		((UnityEngine.EventSystems.IPointerClickHandler)card).OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right });
 		return OpenWindow<CopDetailedInfoWindow>();
@@ -346,13 +352,13 @@ public class MapTests : GameTest
 	}
 
 	// A click on a list item, as its button calls it.
-	static void Click(UIListItem item) => typeof(UIListItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
+	internal static void Click(UIListItem item) => typeof(UIListItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(item, null);
 
-	static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+	internal static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
-	static ShopItem[] Items(ShopPanel panel, string grid) => Field<TradeAnimatedGrid>(panel, grid).GetComponentsInChildren<ShopItem>();
+	internal static ShopItem[] Items(ShopPanel panel, string grid) => Field<TradeAnimatedGrid>(panel, grid).GetComponentsInChildren<ShopItem>();
 
-	static ShopWindow OpenShop()
+	internal static ShopWindow OpenShop()
 	{
 		Map.ShowShop();
 		ShopWindow shop = OpenWindow<ShopWindow>();
