@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The cops' tactical actions on the small level, through Cop.GetActions and TacticsAction.Execute. The roster's first
+// three cops: 0 revolver, clip and baton; 1 revolver, clip and stun grenade; 2 baton and taser.
+public class ActionTests : GameTest
+{
+	private static Cop CopOf(Battle battle, int index) => (Cop)battle.Battleground.Cops[index];
+
+	private static Enemy EnemyOf(Battle battle, int index) => (Enemy)battle.Battleground.Enemies[index];
+
+	private static TacticsAction Find(List<TacticsAction> actions, TacticsActions type) => actions.Find(a => a.ActionType == type);
+
+	// Executes the action as the radial menu does, until its callback.
+	private static void Run(TacticsAction action)
+	{
+		bool done = false;
+		action.Execute(() => done = true);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900), action.ActionType + " didn't finish");
+	}
+
+	// The player's pick of a cell or a unit where the input manager asks for one (a click on the map).
+	private static void Pick(Battle battle, string finish, params object[] picked) =>
+		typeof(TacticsInputManager).GetMethod(finish, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, picked);
+
+	[Fact]
+	public void AShotAtAnAimedBodyPartInjuresTheEnemyAndTheGunIsReloadedSwitchedAndItsClipThrown()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		cop.TeleportToNewCell(2, 5);
+
+		TacticsAction gun = Find(cop.GetActions(enemy), TacticsActions.Gun);
+		Assert.True(gun.IsEnabled);
+		Assert.Equal(1, gun.ActionPointCost);
+		Assert.Equal(2, Find(cop.GetActions(enemy), TacticsActions.AimedShot).ActionPointCost);
+		TacticsAction leg = gun.SubActions.Find(a => a.ActionType == TacticsActions.ShootLeg);
+		Assert.Equal(1f, leg.Chance);
+		Run(leg);
+		Assert.Equal(InjuryBodyParts.Leg, enemy.Injury);
+		Assert.Equal(1, cop.ActionPoints);
+		Assert.Equal(cop.ActiveWeapon.Item.ClipSize - 1, cop.NumBulletsInGun);
+
+		Run(Find(cop.GetActions(cop), TacticsActions.Reload));
+		Assert.Equal(cop.ActiveWeapon.Item.ClipSize, cop.NumBulletsInGun);
+		Assert.False(cop.Items.Contains(TacticsItems.RevolverClip));
+
+		// The second cop throws a clip to the first.
+		Cop thrower = CopOf(battle, 1);
+		thrower.Items.Add(TacticsItems.RevolverClip);
+		thrower.TeleportToNewCell(4, 5);
+		battle.PhaseController.PlayerPhase.SelectUnit(thrower);
+		Assert.True(battle.Battleground.CanThrowClipTo(thrower, cop));
+		bool thrown = false;
+		Find(thrower.GetActions(thrower), TacticsActions.ThrowClip).Execute(() => thrown = true);
+		Assert.True(battle.InputManager.PickingThrowClipTarget);
+		Pick(battle, "FinishSelecingThrowClipTarget", cop);
+		Assert.True(EnginePlayer.RunUntil(() => thrown, 900));
+		Assert.True(cop.Items.Contains(TacticsItems.RevolverClip));
+		Assert.False(thrower.Items.Contains(TacticsItems.RevolverClip));
+
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.SwitchWeapon).IsActive);
+		cop.Items.Add(TacticsItems.Rifle);
+		cop.SetupWeapons();
+		Run(Find(cop.GetActions(cop), TacticsActions.SwitchWeapon));
+		Assert.Equal(WeaponTypes.Rifle, cop.ActiveWeapon.WeaponType);
+	}
+
+	[Fact]
+	public void TheHitChanceFallsWithDistanceAndBehindCover()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		float Chance(int x, int y)
+		{
+			enemy.TeleportToNewCell(x, y);
+			return Find(cop.GetActions(enemy), TacticsActions.Gun).SubActions.Find(a => a.ActionType == TacticsActions.ShootTorso).Chance;
+		}
+		battle.PhaseController.RaiseAlarmForGroup(1);
+		cop.TeleportToNewCell(8, 1);
+		float near = Chance(8, 3);
+		float far = Chance(8, 4);
+		cop.TeleportToNewCell(7, 1);
+		float covered = Chance(7, 3);
+		Assert.True(far < near, far + " " + near);
+		Assert.True(covered < near, covered + " " + near);
+		Assert.True(covered > 0f);
+	}
+}
