@@ -90,4 +90,85 @@ public class ActionTests : GameTest
 		Assert.True(covered < near, covered + " " + near);
 		Assert.True(covered > 0f);
 	}
+
+	[Fact]
+	public void CloseCombatStunsArrestsAndKills()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		cop.TeleportToNewCell(2, 5);
+
+		Assert.Equal(0.25f, Find(cop.GetActions(enemy), TacticsActions.Arrest).Chance);
+		Assert.False(Find(cop.GetActions(enemy), TacticsActions.Knife).IsActive);
+		Run(Find(cop.GetActions(enemy), TacticsActions.Baton));
+		Assert.True(enemy.RemainingStunnedTurns > 0);
+		TacticsAction arrest = Find(cop.GetActions(enemy), TacticsActions.Arrest);
+		Assert.Equal(1f, arrest.Chance);
+		Run(arrest);
+		Assert.True(enemy.IsArrested);
+		Assert.Equal(0, cop.ActionPoints);
+		Assert.False(Find(cop.GetActions(enemy), TacticsActions.Arrest).IsEnabled);
+
+		Enemy other = EnemyOf(battle, 1);
+		cop.ActionPoints = 2;
+		cop.Items.Add(TacticsItems.Knife);
+		cop.TeleportToNewCell(7, 6);
+		Run(Find(cop.GetActions(other), TacticsActions.Knife));
+		Assert.True(other.IsDead);
+	}
+
+	[Fact]
+	public void TheTaserReachesItsRangeAndOrdersFreezeAndTheStunGrenadeWorkAtADistance()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop taser = CopOf(battle, 2);
+		Enemy enemy = EnemyOf(battle, 2);
+		enemy.TeleportToNewCell(7, 2);
+		taser.TeleportToNewCell(1, 2);
+		TacticsAction tase = Find(taser.GetActions(enemy), TacticsActions.Taser);
+		Assert.Equal(0f, tase.Chance);
+		Assert.False(tase.IsEnabled);
+		taser.TeleportToNewCell(2, 2);
+		float far = Find(taser.GetActions(enemy), TacticsActions.Taser).Chance;
+		taser.TeleportToNewCell(6, 2);
+		tase = Find(taser.GetActions(enemy), TacticsActions.Taser);
+		Assert.InRange(far, 0.01f, tase.Chance - 0.01f);
+		UnityEngine.Random.InitState(1);
+		Run(tase);
+		Assert.Equal(4, enemy.RemainingStunnedTurns);
+
+		Cop cop = CopOf(battle, 1);
+		Enemy target = EnemyOf(battle, 1);
+		target.TeleportToNewCell(4, 3);
+		cop.TeleportToNewCell(4, 2);
+		Assert.False(Find(cop.GetActions(target), TacticsActions.OrderToSurrender).IsActive);
+		cop.EmployeeData.Stats.Skills.Add(TacticsActions.OrderToSurrender.GetSkill());
+
+		TacticsAction freeze = Find(cop.GetActions(target), TacticsActions.MisterFreeze);
+		Assert.True(freeze.IsEnabled);
+		UnityEngine.Random.InitState(1);
+		Run(freeze);
+		Assert.True(target.RemainingFreezeTurns > 0);
+		Assert.Equal(1, cop.ActionPoints);
+
+		TacticsAction surrender = Find(cop.GetActions(target), TacticsActions.OrderToSurrender);
+		Assert.True(surrender.IsEnabled);
+		Assert.True(surrender.Chance > 0f);
+		Run(surrender);
+		Assert.Equal(0, cop.ActionPoints);
+
+		// The grenade lands three cells away, on the stunned enemy's neighbour: every unit within two cells is stunned.
+		Enemy last = EnemyOf(battle, 0);
+		last.TeleportToNewCell(8, 2);
+		cop.ActionPoints = 2;
+		bool thrown = false;
+		Find(cop.GetActions(cop), TacticsActions.StunGrenade).Execute(() => thrown = true);
+		Assert.True(battle.InputManager.IsThrowingGrenade);
+		Assert.True(battle.Battleground.CanGrenadeAffect(7, 2, 8, 2, 2));
+		Pick(battle, "FinishThrowingGrenade", 7, 2);
+		Assert.True(EnginePlayer.RunUntil(() => thrown, 900));
+		Assert.True(last.RemainingStunnedTurns > 0);
+		Assert.False(cop.Items.Contains(TacticsItems.StunGrenade));
+	}
 }
