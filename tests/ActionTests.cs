@@ -171,4 +171,29 @@ public class ActionTests : GameTest
 		Assert.True(last.RemainingStunnedTurns > 0);
 		Assert.False(cop.Items.Contains(TacticsItems.StunGrenade));
 	}
+
+	[Fact]
+	public void ADoorIsOpenedQuietlyAndAWindowBrokenLoudly()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		cop.TeleportToNewCell(SmallLevel.Door.x, SmallLevel.Door.y - 1);
+		Assert.False(Find(cop.GetActions(SmallLevel.WindowEdge), TacticsActions.OpenDoorWindow).IsActive);
+		TacticsAction open = Find(cop.GetActions(SmallLevel.DoorEdge), TacticsActions.OpenDoorWindow);
+		Assert.True(open.IsEnabled);
+		Assert.False(open.IsNoisy);
+		Run(open);
+		Assert.False(battle.grid.IsClosedDoorOrWindow(SmallLevel.DoorEdge));
+		Assert.False(Find(cop.GetActions(SmallLevel.DoorEdge), TacticsActions.OpenDoorWindow).IsAvailable);
+
+		Cop breaker = CopOf(battle, 1);
+		Enemy inside = EnemyOf(battle, 1);
+		breaker.TeleportToNewCell(SmallLevel.Window.x, SmallLevel.Window.y - 1);
+		Assert.False(inside.IsInAlert);
+		TacticsAction smash = Find(breaker.GetActions(SmallLevel.WindowEdge), TacticsActions.BreakDoorWindow);
+		Assert.True(smash.IsNoisy);
+		Run(smash);
+		Assert.False(battle.grid.IsClosedDoorOrWindow(SmallLevel.WindowEdge));
+		Assert.True(inside.IsInAlert || inside.CheckingSuspicious);
+	}
 }
