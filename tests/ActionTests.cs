@@ -196,4 +196,25 @@ public class ActionTests : GameTest
 		Assert.False(battle.grid.IsClosedDoorOrWindow(SmallLevel.WindowEdge));
 		Assert.True(inside.IsInAlert || inside.CheckingSuspicious);
 	}
+
+	[Fact]
+	public void TheLightSwitchDarkensItsRoomAndAMedkitHealsTheCivilian()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.LightSwitch).IsAvailable);
+		cop.TeleportToNewCell(SmallLevel.LightSwitch.x, SmallLevel.LightSwitch.y);
+		Assert.True(battle.Battleground.IsLightOn(SmallLevel.DarkRoom));
+		Run(Find(cop.GetActions(cop), TacticsActions.LightSwitch));
+		Assert.False(battle.Battleground.IsLightOn(SmallLevel.DarkRoom));
+		Assert.True(battle.Battleground.IsLightOn(SmallLevel.LitRoom));
+
+		Cop medic = CopOf(battle, 1);
+		Civilian civilian = battle.Battleground.Civilians[0] as Civilian;
+		medic.Items.Add(TacticsItems.MedKitBig);
+		medic.TeleportToNewCell(SmallLevel.Civilian.x - 1, SmallLevel.Civilian.y);
+		Run(Find(medic.GetActions(battle.grid.GetCellBy2DCoords(SmallLevel.Civilian.x, SmallLevel.Civilian.y)), TacticsActions.HealCivilian));
+		Assert.True(civilian.IsHealed);
+		Assert.False(medic.Items.Contains(TacticsItems.MedKitBig));
+	}
 }
