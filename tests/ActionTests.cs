@@ -217,4 +217,45 @@ public class ActionTests : GameTest
 		Assert.True(civilian.IsHealed);
 		Assert.False(medic.Items.Contains(TacticsItems.MedKitBig));
 	}
+
+	[Fact]
+	public void ABodyIsCarriedAndPutDownAndAMedkitHealsItsCarrier()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		cop.TeleportToNewCell(2, 5);
+		cop.Items.Add(TacticsItems.Knife);
+		Run(Find(cop.GetActions(enemy), TacticsActions.Knife));
+		battle.Battleground.FogOfWar.UpdateFogOfWarEverywhere();
+
+		TacticsAction carry = Find(cop.GetActions(cop), TacticsActions.Carry);
+		Assert.True(carry.IsActive);
+		bool done = false;
+		carry.Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", enemy.GridX, enemy.GridY);
+		// The first body picked up shows where the safe zones are.
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TutorialWithIconWindow>.AnyIsOpen && BaseWindowSingleton<TutorialWithIconWindow>.Instance.CompletelyOpen, 900));
+		BaseWindowSingleton<TutorialWithIconWindow>.Instance.Proceed();
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.True(cop.IsCarrying);
+		Assert.Same(enemy, cop.CarryingUnit);
+
+		done = false;
+		Find(cop.GetActions(cop), TacticsActions.PutDown).Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", 3, 5);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.False(cop.IsCarrying);
+		Assert.Same(enemy, battle.Battleground.GetObjectInCell(3, 5));
+
+		// A medkit only for an injured cop who holds one.
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.MedKitSmall).IsActive);
+		cop.TakeDamage(InjuryBodyParts.Leg, false);
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.MedKitSmall).IsActive);
+		cop.Items.Add(TacticsItems.MedKitSmall);
+		EnginePlayer.Step(60);
+		Run(Find(cop.GetActions(cop), TacticsActions.MedKitSmall));
+		Assert.Equal(InjuryBodyParts.None, cop.Injury);
+		Assert.False(cop.Items.Contains(TacticsItems.MedKitSmall));
+	}
 }
