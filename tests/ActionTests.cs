@@ -258,4 +258,78 @@ public class ActionTests : GameTest
 		Assert.Equal(InjuryBodyParts.None, cop.Injury);
 		Assert.False(cop.Items.Contains(TacticsItems.MedKitSmall));
 	}
+
+	// The player's click on a body part once the body part menu has opened.
+	private static void ChooseBodyPart(Battle battle, InjuryBodyParts part)
+	{
+		BodyPartSelectionMenu menu = battle.TacticsUI.RadialMenu.BodyPartMenu;
+		Assert.True(EnginePlayer.RunUntil(() => (bool)typeof(BodyPartSelectionMenu).GetField("completelyOpen", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu), 300));
+		BodyPartButton button = System.Array.Find(menu.GetComponentsInChildren<BodyPartButton>(), b => b.BodyPart == part);
+		Assert.True(button.Interactable);
+		typeof(BodyPartButton).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+	}
+
+	// The spell book as its top panel button opens it: each power offered as CanBeUsed says, bought with rebel points.
+	private static SpellBookItem[] OpenSpellBook(Battle battle)
+	{
+		TacticsSpellBookWindow book = BaseWindowSingleton<TacticsSpellBookWindow>.Instance;
+		book.Show(battle);
+		WaitOpen(book);
+		return book.GetComponentsInChildren<SpellBookItem>();
+	}
+
+	private static void Use(Battle battle, SpellBookItem power)
+	{
+		Assert.True(power.Interactable);
+		power.Submit();
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsSpellBookWindow>.Instance.CompletelyClosed, 120));
+	}
+
+	[Fact]
+	public void TheSpellBookSellsThePowersThatTheRebelPointsPayForAndTheAlarmAllows()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		battle.RebelPoints = 60;
+		SpellBookItem[] powers = OpenSpellBook(battle);
+		Assert.Equal(new[] { true, true, true, false, false, false }, System.Array.ConvertAll(powers, p => p.Interactable));
+		Use(battle, powers[(int)SpellBookActions.Accuracy]);
+		Assert.Equal(20, battle.RebelPoints);
+		Assert.True(CopOf(battle, 0).HasAccuracyBuff);
+
+		battle.RebelPoints = 1000;
+		Use(battle, OpenSpellBook(battle)[(int)SpellBookActions.Invisibility]);
+		Assert.True(CopOf(battle, 0).HasInvisibilityBuff);
+		Use(battle, OpenSpellBook(battle)[(int)SpellBookActions.PinPoint]);
+		Assert.True(battle.PhaseController.PinpointingEnemies);
+
+		battle.PhaseController.RaiseAlarmForGroup(1);
+		powers = OpenSpellBook(battle);
+		Assert.False(powers[(int)SpellBookActions.Invisibility].Interactable);
+		Assert.False(powers[(int)SpellBookActions.ShockAndAwe].Interactable);
+		Use(battle, powers[(int)SpellBookActions.Haste]);
+		Assert.Equal(1000 - 60 - 100 - 80, battle.RebelPoints);
+	}
+
+	[Fact]
+	public void ACopOnOverwatchFiresAtAnEnemyComingIntoView()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		cop.TeleportToNewCell(4, 5);
+		battle.RebelPoints = 20;
+		Use(battle, OpenSpellBook(battle)[(int)SpellBookActions.Overwatch]);
+		Assert.True(cop.HasOverwatchBuff);
+		Assert.Equal(0, cop.ActionPoints);
+
+		// The turn's end puts it on watch; the enemy stepping in its sight is shot at before it goes on.
+		cop.OnTurnEnded();
+		int bullets = cop.NumBulletsInGun;
+		bool? shotAt = null;
+		Assert.True(battle.PhaseController.RegisterEnemyForOverwatch(enemy, null, false, s => shotAt = s));
+		ChooseBodyPart(battle, InjuryBodyParts.Leg);
+		Assert.True(EnginePlayer.RunUntil(() => shotAt.HasValue, 900));
+		Assert.True(shotAt.Value);
+		Assert.Equal(bullets - 1, cop.NumBulletsInGun);
+	}
 }
