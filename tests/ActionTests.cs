@@ -332,4 +332,42 @@ public class ActionTests : GameTest
 		Assert.True(shotAt.Value);
 		Assert.Equal(bullets - 1, cop.NumBulletsInGun);
 	}
+
+	[Fact]
+	public void TheRadialMenuOffersTheTargetsActionsGreysOutThoseThatCantRunAndRunsTheChosenOne()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Enemy enemy = EnemyOf(battle, 0);
+		cop.TeleportToNewCell(2, 5);
+		RadialMenu menu = battle.TacticsUI.RadialMenu;
+		List<RadialMenuItem> Offered()
+		{
+			Assert.True(EnginePlayer.RunUntil(() => menu.CompletelyOpen, 120));
+			return new List<RadialMenuItem>(menu.GetComponentsInChildren<RadialMenuItem>()).FindAll(i => !i.IsEmpty);
+		}
+
+		// As a click on the enemy opens it: what the target allows, greyed where the cop lacks the item or the skill.
+		bool done = false;
+		menu.Show(cop.GetActions(enemy), null, () => { }, () => { }, () => { }, () => done = true);
+		List<RadialMenuItem> items = Offered();
+		Assert.Equal(new[] { TacticsActions.Gun, TacticsActions.AimedShot, TacticsActions.Knife, TacticsActions.Arrest, TacticsActions.Baton, TacticsActions.Taser, TacticsActions.OrderToSurrender, TacticsActions.MisterFreeze },
+			items.ConvertAll(i => i.Action.ActionType));
+		Assert.Equal(new[] { true, true, false, true, true, false, false, true }, items.ConvertAll(i => i.IsActive));
+
+		// Without action points nothing can run; once they are back the chosen baton blow runs.
+		cop.ActionPoints = 0;
+		menu.Hide();
+		Assert.True(EnginePlayer.RunUntil(() => !menu.IsVisible, 120));
+		menu.Show(cop.GetActions(enemy), null, () => { }, () => { }, () => { }, () => done = true);
+		Assert.DoesNotContain(Offered(), i => i.IsActive);
+		menu.Hide();
+		Assert.True(EnginePlayer.RunUntil(() => !menu.IsVisible, 120));
+		cop.ActionPoints = 2;
+		menu.Show(cop.GetActions(enemy), null, () => { }, () => { }, () => { }, () => done = true);
+		typeof(RadialMenuItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Offered()[4], null);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.True(enemy.RemainingStunnedTurns > 0);
+		Assert.Equal(1, cop.ActionPoints);
+	}
 }
