@@ -370,4 +370,20 @@ public class ActionTests : GameTest
 		Assert.True(enemy.RemainingStunnedTurns > 0);
 		Assert.Equal(1, cop.ActionPoints);
 	}
+
+	[Fact]
+	public void TheSnipersShotKillsTheEnemyItAimsAtAlertsThoseNearAndCoolsDown()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Enemy target = EnemyOf(battle, 1);
+		Enemy near = EnemyOf(battle, 2);
+		Assert.Equal(0, battle.PhaseController.SniperCooldownTurns);
+		UnityEngine.Random.InitState(1);
+		bool done = false;
+		battle.PhaseController.SniperKill(target, () => done = true);
+		Assert.True(done);
+		Assert.True(EnginePlayer.RunUntil(() => target.IsDead, 300));
+		Assert.True(near.IsInAlert);
+		Assert.Equal(GameParametersDatabase.Instance.SniperCooldown, battle.PhaseController.SniperCooldownTurns);
+	}
 }
