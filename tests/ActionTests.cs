@@ -386,4 +386,53 @@ public class ActionTests : GameTest
 		Assert.True(near.IsInAlert);
 		Assert.Equal(GameParametersDatabase.Instance.SniperCooldown, battle.PhaseController.SniperCooldownTurns);
 	}
+
+	[Fact]
+	public void ALockedSwitchOpensOnlyToItsCodeAndThenTurnsItsObjectOnOnce()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		TacticsSwitch vault = battle.Battleground.GetSwitchOnCell(SmallLevel.Switch.x, SmallLevel.Switch.y);
+		cop.TeleportToNewCell(SmallLevel.Switch.x, SmallLevel.Switch.y);
+		Assert.True(Find(cop.GetActions(cop), TacticsActions.Interact).IsAvailable);
+		Assert.False(vault.Data.ObjectToTurnOn.activeSelf);
+
+		// The electronic lock's keypad accepts only the switch's code; the mechanical lock's dials likewise.
+		bool? unlocked = null;
+		SecurityCodeWindow keypad = BaseWindowSingleton<SecurityCodeWindow>.Instance;
+		keypad.Show(vault.NeededPassword, u => unlocked = u);
+		WaitOpen(keypad);
+		foreach (char digit in "2469")
+		{
+			keypad.NumberClick(digit.ToString());
+		}
+		keypad.OnYes();
+		Assert.True(keypad.IsOpen);
+		keypad.Erase();
+		keypad.NumberClick("8");
+		keypad.OnYes();
+		Assert.True(EnginePlayer.RunUntil(() => unlocked.HasValue, 120));
+		Assert.True(unlocked.Value);
+
+		MechanicalLockWindow dials = BaseWindowSingleton<MechanicalLockWindow>.Instance;
+		bool? opened = null;
+		dials.Show("42", o => opened = o);
+		WaitOpen(dials);
+		CombinationItem[] digits = dials.GetComponentsInChildren<CombinationItem>();
+		digits[0].Value = 4;
+		EnginePlayer.Step();
+		dials.OnYes();
+		Assert.Null(opened);
+		digits[0].Value = 2;
+		digits[1].Value = 4;
+		EnginePlayer.Step();
+		dials.OnYes();
+		Assert.True(EnginePlayer.RunUntil(() => opened.HasValue, 120));
+		Assert.True(opened.Value);
+
+		Run(Find(cop.GetActions(battle.grid.GetCellBy2DCoords(SmallLevel.Switch.x, SmallLevel.Switch.y)), TacticsActions.Interact));
+		Assert.True(vault.Data.ObjectToTurnOn.activeSelf);
+		Assert.Equal(1, vault.NumUsed);
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.Interact).IsAvailable);
+	}
 }

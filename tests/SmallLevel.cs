@@ -30,6 +30,9 @@ public static class SmallLevel
 	public static readonly Vector2Int LightSwitch = new Vector2Int(10, 5);
 	public static readonly Vector2Int Door = new Vector2Int(3, 5);
 	public static readonly Vector2Int Window = new Vector2Int(8, 5);
+	// A one-use switch in room 1 behind an electronic lock, which turns the vault on.
+	public static readonly Vector2Int Switch = new Vector2Int(1, 8);
+	public const string SwitchPassword = "2468";
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -160,6 +163,7 @@ public static class SmallLevel
 			}
 		}
 		grid.GetCellBy2DCoords(LightSwitch.x, LightSwitch.y).Content = CellContent.LightSwitch;
+		grid.GetCellBy2DCoords(Switch.x, Switch.y).Content = CellContent.Switch;
 		grid.MaxRoomId = 2;
 		grid.RoomBounds = new[] { new GridBounds { X1 = 1, Y1 = 5, X2 = 5, Y2 = 8 }, new GridBounds { X1 = 6, Y1 = 5, X2 = 10, Y2 = 8 } };
 		grid.Edges = new EdgeTypes[Width * Height * 2];
@@ -184,6 +188,13 @@ public static class SmallLevel
 		grid.HighJumpEdges = new List<int>();
 		grid.SafeZoneCells = new List<int>();
 		grid.EnemyZoneCells = new List<int>();
+	}
+
+	private static GameObject Hidden(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
 	}
 
 	private static EnemyData.Cell Cell(Vector2Int position) => new EnemyData.Cell { PositionX = position.x, PositionY = position.y };
@@ -213,6 +224,7 @@ public static class SmallLevel
 		data.WindowData.Add(new WindowData { EdgeIndex = WindowEdge, IsGenerated = true });
 		data.CivilianList.Add(new CivilianData { X = Civilian.x, Y = Civilian.y, PrefabName = "Civilian" });
 		data.LightSwitchList.Add(new TacticsLightSiwtchData { X = LightSwitch.x, Y = LightSwitch.y, RoomId = DarkRoom, ObjectInScene = new GameObject("LightSwitch") });
+		data.SwitchList.Add(new SwitchData { X = Switch.x, Y = Switch.y, Id = "Vault", OneUse = true, IsLock = true, IsElectronicLock = true, LockPassword = SwitchPassword, ObjectToTurnOn = Hidden("Vault") });
 		return data;
 	}
 }
