@@ -435,4 +435,29 @@ public class ActionTests : GameTest
 		Assert.Equal(1, vault.NumUsed);
 		Assert.False(Find(cop.GetActions(cop), TacticsActions.Interact).IsAvailable);
 	}
+
+	[Fact]
+	public void TwoAdjacentCopsTradeAnItemInTheTradeWindow()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Cop other = CopOf(battle, 1);
+		TacticsItem baton = cop.Items.GetItem(TacticsItems.Baton);
+		bool done = false;
+		Find(cop.GetActions(cop), TacticsActions.Trade).Execute(() => done = true);
+		// The first trade explains itself once.
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TutorialWithIconWindow>.AnyIsOpen && BaseWindowSingleton<TutorialWithIconWindow>.Instance.CompletelyOpen, 300));
+		BaseWindowSingleton<TutorialWithIconWindow>.Instance.Proceed();
+		Assert.True(EnginePlayer.RunUntil(() => battle.InputManager.IsChoosingTradingArea, 300));
+		Pick(battle, "FinishSelecingTradingCell", other.GridX, other.GridY);
+
+		TacticsTradeWindow trade = BaseWindowSingleton<TacticsTradeWindow>.Instance;
+		WaitOpen(trade);
+		trade.Items1.Find(slot => slot.Item == baton).OnClick();
+		Assert.Same(baton, trade.Items2.Find(slot => slot.Item == baton)?.Item);
+		trade.OnYes();
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.False(cop.Items.Contains(TacticsItems.Baton));
+		Assert.True(other.Items.Contains(TacticsItems.Baton));
+	}
 }
