@@ -219,7 +219,7 @@ public class ActionTests : GameTest
 	}
 
 	[Fact]
-	public void ABodyIsCarriedAndPutDownAndAMedkitHealsItsCarrier()
+	public void ABodyIsCarriedPutDownAndEvacuatedAndAMedkitHealsItsCarrier()
 	{
 		Battle battle = SmallLevel.LaunchBank(3);
 		Cop cop = CopOf(battle, 0);
@@ -247,6 +247,19 @@ public class ActionTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => done, 900));
 		Assert.False(cop.IsCarrying);
 		Assert.Same(enemy, battle.Battleground.GetObjectInCell(3, 5));
+
+		// Picked up again and put down in the safe zone, the body is evacuated.
+		cop.TeleportToNewCell(2, 5);
+		done = false;
+		Find(cop.GetActions(cop), TacticsActions.Carry).Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", 3, 5);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		done = false;
+		Find(cop.GetActions(cop), TacticsActions.PutDown).Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", SmallLevel.SafeZone.x, SmallLevel.SafeZone.y);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.True(enemy.IsInSafeZone);
+		Assert.Null(battle.Battleground.GetObjectInCell(SmallLevel.SafeZone.x, SmallLevel.SafeZone.y));
 
 		// A medkit only for an injured cop who holds one.
 		Assert.False(Find(cop.GetActions(cop), TacticsActions.MedKitSmall).IsActive);

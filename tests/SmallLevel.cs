@@ -33,6 +33,8 @@ public static class SmallLevel
 	// A one-use switch in room 1 behind an electronic lock, which turns the vault on.
 	public static readonly Vector2Int Switch = new Vector2Int(1, 8);
 	public const string SwitchPassword = "2468";
+	// The safe zone cell in room 1's corner, where bodies and loot are evacuated.
+	public static readonly Vector2Int SafeZone = new Vector2Int(1, 5);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -187,6 +189,8 @@ public static class SmallLevel
 		grid.LowJumpEdges = new List<int> { SouthEdge(6, 3), SouthEdge(7, 3) };
 		grid.HighJumpEdges = new List<int>();
 		grid.SafeZoneCells = new List<int>();
+		grid.SafeZoneCells.Add(grid.GetCellIndex(SafeZone.x, SafeZone.y));
+		grid.GetCellBy2DCoords(SafeZone.x, SafeZone.y).Content = CellContent.SafeZone;
 		grid.EnemyZoneCells = new List<int>();
 	}
 
