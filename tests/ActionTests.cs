@@ -473,4 +473,26 @@ public class ActionTests : GameTest
 		Assert.False(cop.Items.Contains(TacticsItems.Baton));
 		Assert.True(other.Items.Contains(TacticsItems.Baton));
 	}
+
+	[Fact]
+	public void ACopDefusesTheBombItStandsOnAndSavesTheHostageNextToIt()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		TacticsBomb bomb = battle.Battleground.GetBomb(SmallLevel.Bomb.x, SmallLevel.Bomb.y);
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.DiffuseBomb).IsAvailable);
+		cop.TeleportToNewCell(SmallLevel.Bomb.x, SmallLevel.Bomb.y);
+		Run(Find(cop.GetActions(cop), TacticsActions.DiffuseBomb));
+		Assert.True(bomb.IsDefused);
+		Assert.False(Find(cop.GetActions(cop), TacticsActions.DiffuseBomb).IsAvailable);
+
+		Hostage hostage = (Hostage)battle.Battleground.GetObjectInCell(SmallLevel.Hostage.x, SmallLevel.Hostage.y);
+		cop.TeleportToNewCell(SmallLevel.Hostage.x - 1, SmallLevel.Hostage.y);
+		// As its pin does: the action found for the hostage's cell, aimed at the hostage.
+		TacticsAction save = Find(cop.GetActions(hostage.Cell), TacticsActions.SaveHostage);
+		save.SetTarget(hostage);
+		Run(save);
+		Assert.True(hostage.IsSaved);
+		Assert.True(EnginePlayer.RunUntil(() => !hostage.gameObject.activeInHierarchy, 300));
+	}
 }

@@ -35,6 +35,9 @@ public static class SmallLevel
 	public const string SwitchPassword = "2468";
 	// The safe zone cell in room 1's corner, where bodies and loot are evacuated.
 	public static readonly Vector2Int SafeZone = new Vector2Int(1, 5);
+	// A bomb to defuse and a kneeling hostage to save, in room 1.
+	public static readonly Vector2Int Bomb = new Vector2Int(1, 6);
+	public static readonly Vector2Int Hostage = new Vector2Int(5, 8);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -229,6 +232,8 @@ public static class SmallLevel
 		data.CivilianList.Add(new CivilianData { X = Civilian.x, Y = Civilian.y, PrefabName = "Civilian" });
 		data.LightSwitchList.Add(new TacticsLightSiwtchData { X = LightSwitch.x, Y = LightSwitch.y, RoomId = DarkRoom, ObjectInScene = new GameObject("LightSwitch") });
 		data.SwitchList.Add(new SwitchData { X = Switch.x, Y = Switch.y, Id = "Vault", OneUse = true, IsLock = true, IsElectronicLock = true, LockPassword = SwitchPassword, ObjectToTurnOn = Hidden("Vault") });
+		data.BombList.Add(new TacticsBombData { X = Bomb.x, Y = Bomb.y });
+		data.HostageList.Add(new TacticsHostageData { X = Hostage.x, Y = Hostage.y, PrefabName = "Hostage", NeedsToBeSaved = true, Id = "Teller" });
 		return data;
 	}
 }
