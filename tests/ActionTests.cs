@@ -495,4 +495,23 @@ public class ActionTests : GameTest
 		Assert.True(hostage.IsSaved);
 		Assert.True(EnginePlayer.RunUntil(() => !hostage.gameObject.activeInHierarchy, 300));
 	}
+
+	[Fact]
+	public void LootIsCollectedFromTheCellNextToIt()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		CellData drawer = battle.grid.GetCellBy2DCoords(SmallLevel.Loot.x, SmallLevel.Loot.y);
+		Assert.False(Find(cop.GetActions(drawer), TacticsActions.CollectLoot).IsActive);
+		cop.TeleportToNewCell(SmallLevel.Loot.x, SmallLevel.Loot.y - 1);
+		TacticsAction collect = Find(cop.GetActions(drawer), TacticsActions.CollectLoot);
+		Assert.True(collect.IsEnabled);
+		Run(collect);
+		TacticsLootable lootable = battle.Battleground.GetLootableOnCell(drawer.PositionX, drawer.PositionY);
+		Assert.True(lootable.IsLooted);
+		Assert.Contains("Watch", battle.PhaseController.PlayerPhase.CollectedLoot);
+		Assert.True(cop.Items.Contains(TacticsItems.LockPick));
+		Assert.False(lootable.Data.LootableObject.activeSelf);
+		Assert.False(Find(cop.GetActions(drawer), TacticsActions.CollectLoot).IsAvailable);
+	}
 }

@@ -38,6 +38,8 @@ public static class SmallLevel
 	// A bomb to defuse and a kneeling hostage to save, in room 1.
 	public static readonly Vector2Int Bomb = new Vector2Int(1, 6);
 	public static readonly Vector2Int Hostage = new Vector2Int(5, 8);
+	// A drawer in room 1 holding a watch and a lock pick.
+	public static readonly Vector2Int Loot = new Vector2Int(3, 8);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -169,6 +171,7 @@ public static class SmallLevel
 		}
 		grid.GetCellBy2DCoords(LightSwitch.x, LightSwitch.y).Content = CellContent.LightSwitch;
 		grid.GetCellBy2DCoords(Switch.x, Switch.y).Content = CellContent.Switch;
+		grid.GetCellBy2DCoords(Loot.x, Loot.y).Content = CellContent.Lootable;
 		grid.MaxRoomId = 2;
 		grid.RoomBounds = new[] { new GridBounds { X1 = 1, Y1 = 5, X2 = 5, Y2 = 8 }, new GridBounds { X1 = 6, Y1 = 5, X2 = 10, Y2 = 8 } };
 		grid.Edges = new EdgeTypes[Width * Height * 2];
@@ -234,6 +237,7 @@ public static class SmallLevel
 		data.SwitchList.Add(new SwitchData { X = Switch.x, Y = Switch.y, Id = "Vault", OneUse = true, IsLock = true, IsElectronicLock = true, LockPassword = SwitchPassword, ObjectToTurnOn = Hidden("Vault") });
 		data.BombList.Add(new TacticsBombData { X = Bomb.x, Y = Bomb.y });
 		data.HostageList.Add(new TacticsHostageData { X = Hostage.x, Y = Hostage.y, PrefabName = "Hostage", NeedsToBeSaved = true, Id = "Teller" });
+		data.LootableObjectDataList.Add(new TacticsLootableObjectData { X = Loot.x, Y = Loot.y, Id = "Drawer", LootIds = "Watch", Items = TacticsItems.LockPick, LootableObject = new GameObject("Drawer"), DisableObjectAfterLoot = true });
 		return data;
 	}
 }
