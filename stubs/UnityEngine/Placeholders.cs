@@ -134,6 +134,7 @@ namespace UnityEngine
         // type is abstract or a base; filled like a placeholder). It carries the other components its "Components"
         // list names. Its fields are read from the JSON: a GameObject's by the component its "Component" names; a
         // Transform's or one that carries none adds the objects of its "children" list.
+        // "m_IsActive": false saves the object inactive, as a template or a prefab kept under the object is.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
             if (type != typeof(GameObject) && json["Component"] is JToken named) type = TypeNamed((string)named);
@@ -149,6 +150,7 @@ namespace UnityEngine
                 : json["Component"] is JToken carried ? child.GetComponent(TypeNamed((string)carried)) ?? child.AddComponent(TypeNamed((string)carried)) : null;
             if (fields != null && !(fields is Transform)) Serial.Populate(fields, json.ToString(), bundle);
             else if (json["children"] is JArray children) AddChildren(child, children, bundle);
+            if (json["m_IsActive"] is JToken active) child.m_Active = (bool)active;
             return existing;
         }
 

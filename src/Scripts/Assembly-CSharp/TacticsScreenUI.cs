@@ -22,7 +22,7 @@ public class TacticsScreenUI : MonoBehaviour
 	[FormerlySerializedAs("CommandCenter")]
 	public ObjectivesPanel Objectives;
 	public EndTurnButton EndTurn;
-	public UnitOverlayInfoManager UnitOverlayInfo;
+	public UnitOverlayInfoManager UnitOverlayInfo => OverlayInfo;
 	public SniperCrossHair CrossHair;
 	public TacticsObjectPinManager ObjectPinManager;
 	public TutorialTooltip TutorialTooltip;
