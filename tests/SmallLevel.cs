@@ -137,6 +137,9 @@ public static class SmallLevel
 		battle.RandomizedPrefabNames = new[] { "Robber" };
 		battle.IntroStart.position = CellData.GetCellWorldPos3D(6, 0) + new Vector3(0f, 10f, -5f);
 		battle.IntroEnd.position = CellData.GetCellWorldPos3D(4, 1);
+		// The bank's tutorial steps go with the bank's own level: the small level has none.
+		Object.Destroy(((Component)typeof(Battle).GetField("TacticsTutorial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(battle)).gameObject);
+		Set(battle, "TacticsTutorial", null);
 	}
 
 	private static void BuildGrid(BattleGrid grid)

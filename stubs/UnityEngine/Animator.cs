@@ -191,7 +191,7 @@ namespace UnityEngine
                     if (Values.TryGetValue(StringToHash(c.parameter), out var p) && p.type == AnimatorControllerParameterType.Trigger)
                         ResetTrigger(StringToHash(c.parameter));
                 Play(StringToHash(t.to), 0, 0f);
-                SetActiveObjects();
+                if (state != null) SetActiveObjects();
                 return;
             }
         }

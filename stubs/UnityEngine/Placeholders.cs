@@ -3,8 +3,9 @@
 // filled with the object's own component (where RequireComponent put it) or a blank child carrying one
 // (recursively, a type at most once on a path: a field of a type already on the path, or of an abstract type, gets
 // the component of the nearest object above that carries one; an Animator field, where data/Controllers holds a
-// controller for the component's class, the object's own Animator, whose animation events reach the component); a
-// material field or a renderer gets a blank material. Prefabs are assets: not live until instantiated.
+// controller for the component's class, the object's own Animator, whose animation events reach the component; a
+// field named as a prefab, "...Prefab", a blank prefab of its own); a material field or a renderer gets a blank
+// material. Prefabs are assets: not live until instantiated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,6 +97,7 @@ namespace UnityEngine
                     if (ft == typeof(GameObject)) f.SetValue(comp, Child(parent ?? go, f.Name));
                     else if (ft == typeof(Material)) f.SetValue(comp, new Material { name = f.Name });
                     else if (typeof(Component).IsAssignableFrom(ft) && (ft.IsAbstract || path.Contains(ft))) f.SetValue(comp, Above(go, ft));
+                    else if (typeof(Component).IsAssignableFrom(ft) && f.Name.EndsWith("Prefab")) f.SetValue(comp, Prefab(ft, f.Name).GetComponent(ft));
                     else if (typeof(Component).IsAssignableFrom(ft))
                     {
                         Component own = required.Any(r => ft.IsAssignableFrom(r) || r.IsAssignableFrom(ft)) ? go.GetComponent(ft) : null;
@@ -172,9 +174,18 @@ namespace UnityEngine
         // The other components an object carries beside its own, named in its JSON as "Components": [full type names].
         internal static void AddListed(GameObject go, JObject json)
         {
-            if (json["Components"] is JArray names)
-                foreach (Type type in names.Select(name => TypeNamed((string)name)))
-                    if (go.GetComponent(type) == null) go.AddComponent(type);
+            if (!(json["Components"] is JArray names)) return;
+            var types = names.Select(name => TypeNamed((string)name)).ToList();
+            foreach (Type type in types)
+                if (go.GetComponent(type) == null) go.AddComponent(type);
+            // Like RequireComponent's, the listed components are the object's own: the fields of their types point at them.
+            foreach (Component comp in go.components.ToArray())
+                foreach (FieldInfo f in Serial.Fields(comp.GetType()))
+                    if (types.Contains(f.FieldType) && f.GetValue(comp) is Component held && held && held.gameObject != go && held.transform.parent == go.transform)
+                        f.SetValue(comp, go.GetComponent(f.FieldType));
+            EnginePlayer.s_AssetDepth++;
+            try { Fill(go, new HashSet<Type>(types), types[0], ownTypes: types); }
+            finally { EnginePlayer.s_AssetDepth--; }
         }
 
         static GameObject Child(GameObject parent, string name)
