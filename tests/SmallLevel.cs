@@ -45,7 +45,10 @@ public static class SmallLevel
 	public static int RoomOf(int x, int y) => y < 5 || y > 8 || x < 1 || x > 10 ? 0 : x <= 5 ? LitRoom : DarkRoom;
 
 	// Puts the level into the next mission scene that loads.
-	public static void PutIntoNextMission()
+	public static void PutIntoNextMission() => IntoNextMission(Build);
+
+	// Fills the Battle of the next mission scene that loads.
+	private static void IntoNextMission(System.Action<Battle> fill)
 	{
 		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = null;
 		loaded = (scene, mode) =>
@@ -56,10 +59,37 @@ public static class SmallLevel
 				return;
 			}
 			SceneManager.sceneLoaded -= loaded;
-			Build(battle);
+			fill(battle);
 		};
 		SceneManager.sceneLoaded += loaded;
 	}
+
+	// Horde mode's part of the level: the cells where its loot appears and where its enemies come in (all within 15
+	// cells of a cop slot, too close for an enemy to come in).
+	public static readonly Vector2Int[] HordeLoot = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(2, 0), new Vector2Int(3, 0), new Vector2Int(10, 0), new Vector2Int(11, 0), new Vector2Int(10, 2), new Vector2Int(11, 2) };
+	public static readonly Vector2Int[] HordeSpawns = { new Vector2Int(1, 8), new Vector2Int(10, 8) };
+
+	// Puts the level, with horde mode's part, into the next mission scene that loads.
+	public static void PutIntoNextHordeMission() => IntoNextMission(battle =>
+	{
+		Build(battle);
+		foreach (Vector2Int cell in HordeLoot)
+		{
+			var mesh = new GameObject("Mesh").AddComponent<MeshRenderer>();
+			TacticsHordeLoot loot = SceneObject<TacticsHordeLoot>("HordeLoot", battle, l =>
+			{
+				mesh.transform.SetParent(l.transform, false);
+				Set(l, "Renderers", new List<Renderer> { mesh });
+				Set(l, "LootTextures", new[] { new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1), new Texture2D(1, 1) });
+			});
+			loot.transform.position = CellData.GetCellWorldPos3D(cell.x, cell.y);
+			battle.StartData.HordeLootDataList.Add(new TacticsHordeLootData { X = cell.x, Y = cell.y, Mesh = loot });
+		}
+		foreach (Vector2Int cell in HordeSpawns)
+		{
+			battle.StartData.EnemySpawnPoints.Add(new EnemySpawnPointData { X = cell.x, Y = cell.y });
+		}
+	});
 
 	// A new game from the main menu (hard), its first mission with this level, through the bank's intro until the
 	// first player turn begins.
