@@ -150,6 +150,13 @@ public static class SmallLevel
 		return battle;
 	}
 
+	// The input manager's move of a cop to a cell (as a click on it does), run until the cop is done.
+	public static void MoveCopTo(Battle battle, Cop cop, int x, int y)
+	{
+		typeof(TacticsInputManager).GetMethod("MoveCop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, new object[] { cop, x, y });
+		Assert.True(EnginePlayer.RunUntil(() => !cop.IsMoving && !cop.IsExecutingAction, 1200));
+	}
+
 	private static void Set(object target, string field, object value) =>
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 

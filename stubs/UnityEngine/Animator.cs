@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.Animator and its small types: keeps its parameters and runs the plain state machine of
 // its RuntimeAnimatorController (one layer; transitions are instant; a state's event is sent to the behaviours of
 // the animator's object on entering it, like an animation event; the objects its animation shows or hides are set so
-// while it plays); no pose is evaluated. Deactivating the animator's object resets it.
+// while it plays); no pose is evaluated, but a state may move the root forward at the speed that a float parameter
+// holds (a locomotion blend tree), reported as deltaPosition to OnAnimatorMove, which the animator's object receives
+// each frame. Deactivating the animator's object resets it.
 // The player loop advances it each frame through its Update message.
 using System;
 using System.Collections.Generic;
@@ -61,7 +63,8 @@ namespace UnityEngine
         [field: SerializeField] public bool applyRootMotion { get; set; }
         [field: SerializeField] public float speed { get; set; } = 1f;
         [field: SerializeField] public AnimatorUpdateMode updateMode { get; set; }
-        public Vector3 deltaPosition => Vector3.zero;
+        [NonSerialized] private Vector3 rootMotion;
+        public Vector3 deltaPosition => rootMotion;
         public Quaternion deltaRotation => Quaternion.identity;
         public int layerCount => controller != null ? 1 : 0;
 
@@ -180,7 +183,10 @@ namespace UnityEngine
         {
             if (State == null) return;
             SetActiveObjects();
-            stateTime += (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            float delta = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+            stateTime += delta;
+            rootMotion = state.rootMotion != null ? transform.forward * Get(StringToHash(state.rootMotion)) * delta : Vector3.zero;
+            foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour) Messages.Send(c, "OnAnimatorMove");
             float normalizedTime = stateTime / state.length;
             foreach (var t in controller.transitions)
             {

@@ -3,7 +3,8 @@
 // the component of a prefab) reads its serialized fields from <name>.json, a TextAsset is the file. Missing art
 // is a blank object of the asked type; a missing prefab a blank placeholder prefab. A prefab whose JSON names a
 // "ComponentOnChild" carries that component on a child, not on its root; one whose JSON names a "Component" carries
-// it on its root, also when loaded as a GameObject. Art whose JSON is there (an AudioClip's length) reads its fields
+// it on its root, also when loaded as a GameObject, with the others its "Components" list names (fields of their
+// types take the root's own). Art whose JSON is there (an AudioClip's length) reads its fields
 // from it. An async asset load is done in the next frame, a bundle's at once.
 using System;
 using System.Collections.Generic;
@@ -75,7 +76,9 @@ namespace UnityEngine
                     && Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(rootFile))["Component"] is Newtonsoft.Json.Linq.JToken carried)
                 {
                     Type carriedType = Placeholders.TypeNamed((string)carried);
-                    prefab = m_Prefabs[key] = Placeholders.Prefab(carriedType, name);
+                    var listed = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(rootFile))["Components"] as Newtonsoft.Json.Linq.JArray;
+                    prefab = m_Prefabs[key] = listed == null ? Placeholders.Prefab(carriedType, name)
+                        : Placeholders.Prefab(listed.Select(t => Placeholders.TypeNamed((string)t)).Prepend(carriedType).ToArray(), name);
                     Serial.Populate(prefab.GetComponent(carriedType), File.ReadAllText(rootFile), this);
                 }
                 if (m_OnChild.Contains(key) && type != typeof(GameObject)) return null;

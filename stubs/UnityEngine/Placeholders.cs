@@ -33,6 +33,23 @@ namespace UnityEngine
             return go;
         }
 
+        // A blank prefab whose root carries all the components (the first names the Animator's controller, else the
+        // first of the others that data/Controllers holds one for); their fields of each other's types point at them.
+        internal static GameObject Prefab(Type[] componentTypes, string name)
+        {
+            GameObject go = Bare(componentTypes[0], name);
+            EnginePlayer.s_AssetDepth++;
+            try
+            {
+                for (int i = 1; i < componentTypes.Length; i++) go.AddComponent(componentTypes[i]);
+                if (go.GetComponent<Animator>() is Animator animator)
+                    animator.runtimeAnimatorController = componentTypes.Select(Animator.ControllerFor).FirstOrDefault(c => c != null);
+                Fill(go, new HashSet<Type>(componentTypes), componentTypes[0], ownTypes: componentTypes);
+            }
+            finally { EnginePlayer.s_AssetDepth--; }
+            return go;
+        }
+
         // A blank object carrying the component, its fields not filled yet.
         internal static GameObject Bare(Type componentType, string name)
         {
@@ -131,9 +148,9 @@ namespace UnityEngine
             return null;
         }
 
-        // A prefab's child given inline in its JSON: the blank child that the field already holds, else a new blank
-        // child object carrying the component (of the field's type, or the class its "Component" names where that
-        // type is abstract or a base; filled like a placeholder). It carries the other components its "Components"
+        // A prefab's child given inline in its JSON: the blank child (or the object's own component) that the field
+        // already holds, else a new blank child object carrying the component (of the field's type, or the class its
+        // "Component" names where that type is abstract or a base; filled like a placeholder). It carries the other components its "Components"
         // list names. Its fields are read from the JSON: a GameObject's by the component its "Component" names; a
         // Transform's or one that carries none adds the objects of its "children" list.
         // "m_IsActive": false saves the object inactive, as a template or a prefab kept under the object is.
@@ -141,7 +158,7 @@ namespace UnityEngine
         {
             if (type != typeof(GameObject) && json["Component"] is JToken named) type = TypeNamed((string)named);
             GameObject child = existing is Component held ? held.gameObject : existing as GameObject;
-            if (child == null || child == parent || child.m_Transform.root != parent.m_Transform.root || !type.IsInstanceOfType(existing))
+            if (child == null || child.m_Transform.root != parent.m_Transform.root || !type.IsInstanceOfType(existing))
             {
                 child = Child(parent, type.Name);
                 existing = type == typeof(GameObject) ? child : child.AddComponent(type);

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class BattleMoveTests : GameTest
+{
+	// The cop walks through the opened door into the lit room: cell by cell, stopping short where the robbers come into
+	// view, then on to the end, one action point paid and the rooms he sees cleared of fog.
+	[Fact]
+	public void ACopWalksThePathCellByCellStopsWhenHeSeesTheRobbersAndPaysAnActionPoint()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+		Assert.False(battle.Battleground.FogOfWar.IsCellVisible(2, 6));
+		Assert.All(battle.Battleground.Enemies, enemy => Assert.False(enemy.IsVisible));
+
+		var cells = new List<Vector2Int> { new Vector2Int(cop.GridX, cop.GridY) };
+		var stops = new List<Vector2Int>();
+		typeof(TacticsInputManager).GetMethod("MoveCop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, new object[] { cop, 3, 7 });
+		Assert.True(EnginePlayer.RunUntil(() =>
+		{
+			var cell = new Vector2Int(cop.GridX, cop.GridY);
+			if (!cell.Equals(cells[cells.Count - 1]))
+			{
+				cells.Add(cell);
+			}
+			if (cop.IsMoving && !cop.UnitController.FollowingPath && !stops.Contains(cell))
+			{
+				stops.Add(cell);
+			}
+			return !cop.IsMoving && !cop.IsExecutingAction;
+		}, 1200));
+
+		Assert.Equal(new[] { new Vector2Int(2, 1), new Vector2Int(2, 2), new Vector2Int(2, 3), new Vector2Int(3, 4), new Vector2Int(3, 5), new Vector2Int(3, 6), new Vector2Int(3, 7) }, cells);
+		Assert.Equal(new[] { new Vector2Int(2, 3) }, stops);
+		Assert.Equal(battle.grid.GetCellBy2DCoords(3, 7).PositionWorldSpace3D, cop.transform.position);
+		Assert.Equal(1, cop.ActionPoints);
+		Assert.True(battle.Battleground.FogOfWar.IsCellVisible(2, 6));
+		Assert.True(battle.Battleground.FogOfWar.IsCellVisible(9, 8));
+		Assert.All(battle.Battleground.Enemies, enemy => Assert.True(enemy.IsVisible));
+		Assert.All(battle.Battleground.Enemies, enemy => Assert.Contains(enemy, battle.PhaseController.PlayerPhase.VisibleDuringTurn));
+		Assert.False(battle.Mission.GameEnded);
+	}
+}
