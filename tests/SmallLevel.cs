@@ -157,6 +157,24 @@ public static class SmallLevel
 		Assert.True(EnginePlayer.RunUntil(() => !cop.IsMoving && !cop.IsExecutingAction, 1200));
 	}
 
+	// Holds the End Turn button (the pointer over the map) until the enemies' turn begins, then runs until the next
+	// player turn has begun (proceeding the bank's turn-2 tutorial window) or the mission has ended.
+	public static void EndPlayerTurn(Battle battle)
+	{
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+		battle.TacticsUI.EndTurn.OnButtonDown();
+		Assert.True(EnginePlayer.RunUntil(() => battle.PhaseController.CurrentSide == TeamSide.Enemy, 120));
+		battle.TacticsUI.EndTurn.OnButtonUp();
+		Assert.True(EnginePlayer.RunUntil(() =>
+		{
+			if (BaseWindowSingleton<TutorialWithPictureWindow>.AnyIsOpen && BaseWindowSingleton<TutorialWithPictureWindow>.Instance.CompletelyOpen)
+			{
+				BaseWindowSingleton<TutorialWithPictureWindow>.Instance.Proceed();
+			}
+			return battle.Mission.GameEnded || battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing && !WindowManager.AnyWindowOpen;
+		}, 3600));
+	}
+
 	private static void Set(object target, string field, object value) =>
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
 
