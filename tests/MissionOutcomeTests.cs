@@ -1,0 +1,49 @@
+using UnityEngine;
+using Xunit;
+
+// The bank wins when all its robbers are dealt with and is lost when no cop can act; the end window shows either,
+// and leaving it marks the mission's objectives in the game's state.
+public class MissionOutcomeTests : GameTest
+{
+	private static void LeaveTheEndWindow()
+	{
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsVictoryWindow>.AnyIsOpen && BaseWindowSingleton<TacticsVictoryWindow>.Instance.CompletelyOpen, 600));
+		BaseWindowSingleton<TacticsVictoryWindow>.Instance.Close();
+		Assert.True(EnginePlayer.RunUntil(() => !BaseWindowSingleton<TacticsVictoryWindow>.AnyIsOpen, 60));
+	}
+
+	[Fact]
+	public void DealingWithAllTheRobbersWinsAndMarksTheMainObjective()
+	{
+		Battle battle = SmallLevel.LaunchBank(2);
+		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		battle.Battleground.Enemies[0].Kill(false);
+		battle.Battleground.Enemies[1].Kill(false);
+		SmallLevel.MoveCopTo(battle, cop, 2, 2);
+		Assert.False(battle.Mission.GameEnded);
+
+		battle.Battleground.Enemies[2].Kill(false);
+		SmallLevel.MoveCopTo(battle, cop, 2, 3);
+
+		Assert.True(battle.Mission.IsSuccessfull);
+		Assert.False(Battle.Playing);
+		LeaveTheEndWindow();
+		Assert.True(GameManager.State.Tactics.MissionSuccessful);
+		Assert.Equal(ObjectiveStates.Successful, GameManager.State.Tactics.Objectives.GetObjective(ObjectiveTypes.Main1).State);
+	}
+
+	[Fact]
+	public void NoCopAbleToActLosesTheMission()
+	{
+		Battle battle = SmallLevel.LaunchBank(2);
+		battle.Battleground.Cops[0].Kill(false);
+		Assert.False(battle.Mission.GameEnded);
+
+		battle.Battleground.Cops[1].Kill(false);
+
+		Assert.True(battle.Mission.IsFailed);
+		LeaveTheEndWindow();
+		Assert.False(GameManager.State.Tactics.MissionSuccessful);
+		Assert.Equal(ObjectiveStates.Failed, GameManager.State.Tactics.Objectives.GetObjective(ObjectiveTypes.Main1).State);
+	}
+}
