@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class BattleTurnTests : GameTest
@@ -32,5 +33,43 @@ public class BattleTurnTests : GameTest
 		Assert.Equal(0, phases.TurnsLeft);
 		Assert.True(battle.Mission.GameEnded);
 		Assert.True(battle.Mission.IsFailed);
+	}
+
+	// The counters of robbers out of the cops' sight tick at the start of each robbers' turn: a wound's bleeding until
+	// the robber dies, a stun and a freeze until they wear off.
+	[Fact]
+	public void BleedingStunAndFreezeCountersTickAtEachOfTheirSidesTurns()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		Enemy frozen = (Enemy)battle.Battleground.Enemies[0];
+		Enemy wounded = (Enemy)battle.Battleground.Enemies[1];
+		Enemy stunned = (Enemy)battle.Battleground.Enemies[2];
+		Assert.All(battle.Battleground.Enemies, robber => Assert.False(robber.IsVisible));
+		bool hit = false;
+		wounded.TakeDamage(InjuryBodyParts.Hand, true, null, () => hit = true);
+		Assert.True(EnginePlayer.RunUntil(() => hit, 600));
+		stunned.GetStunned(2, false, cop);
+		frozen.Freeze(cop);
+		int turns = wounded.BloodlossTurnsTillDeath;
+		Assert.True(turns > 2);
+		Assert.Equal(2, frozen.RemainingFreezeTurns);
+
+		SmallLevel.EndPlayerTurn(battle);
+		Assert.Equal(turns - 1, wounded.BloodlossTurnsTillDeath);
+		Assert.Equal(1, stunned.RemainingStunnedTurns);
+		Assert.Equal(1, frozen.RemainingFreezeTurns);
+
+		SmallLevel.EndPlayerTurn(battle);
+		Assert.Equal(0, stunned.RemainingStunnedTurns);
+		Assert.Equal(0, frozen.RemainingFreezeTurns);
+		Assert.False(wounded.IsDead);
+
+		for (int i = 2; i < turns; i++)
+		{
+			SmallLevel.EndPlayerTurn(battle);
+		}
+		Assert.Equal(0, wounded.BloodlossTurnsTillDeath);
+		Assert.True(wounded.IsDead);
 	}
 }
