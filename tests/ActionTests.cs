@@ -11,10 +11,10 @@ public class ActionTests : GameTest
 
 	private static Enemy EnemyOf(Battle battle, int index) => (Enemy)battle.Battleground.Enemies[index];
 
-	private static TacticsAction Find(List<TacticsAction> actions, TacticsActions type) => actions.Find(a => a.ActionType == type);
+	internal static TacticsAction Find(List<TacticsAction> actions, TacticsActions type) => actions.Find(a => a.ActionType == type);
 
 	// Executes the action as the radial menu does, until its callback.
-	private static void Run(TacticsAction action)
+	internal static void Run(TacticsAction action)
 	{
 		bool done = false;
 		action.Execute(() => done = true);

@@ -7,18 +7,8 @@ public class BattleCutsceneTests : GameTest
 	[Fact]
 	public void TheIntroStartsTheGameTheCutsceneRunsBeforeTheEnemiesAndTheOutroEndsTheMission()
 	{
-		SmallLevel.PutIntoNextMission();
-		EnginePlayer.LoadScene(0);
-		WaitMainMenu();
 		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		GameManager.NewGame(GameDifficulties.Normal);
-		GameManager.State.Tactics.InitializeMission(RiptonMapLocations.PhotoStudio);
-		for (int i = 0; i < 3; i++)
-		{
-			GameManager.State.Tactics.AddCop(GameManager.State.Employees.Employees[i], Contracts.Default);
-		}
-		GameManager.State.Tactics.StartMission();
-		GameLevelManager.LoadLevel(RiptonMapLocations.PhotoStudio.GetSceneName());
+		SmallLevel.Launch(RiptonMapLocations.PhotoStudio, 3);
 		Battle battle = null;
 		Assert.True(EnginePlayer.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<Battle>()) != null && battle.CameraController.DoingIntro, 300));
 		Assert.False(battle.GameStarted);

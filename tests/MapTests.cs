@@ -484,39 +484,96 @@ public class MapTests : GameTest
 		Assert.Equal("", tactics.Id);
 	}
 
+	// A level-up panel's first choice, as its item's button selects it: its title.
+	static string ChooseFirst<T>(LevelUpItemBase<T> item)
+	{
+		string title = Text(item, "Title");
+		item.SelectItem();
+		return title;
+	}
+
+	static bool Unlocked(Achievements achievement) => Program.Platform.HasUnlockedAchievement(achievement);
+
+	// The photo studio on the small level, its owner's $1,800 taken for street cred, won by its one cop: the end of the
+	// battle leads through the victory, level-up, street cred, loot and rewards windows back to the map, and the
+	// achievements of each reach the platform.
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
-	public void TheDebriefingClampsTheStreetCredSellsOrKeepsTheLootShowsTheRewardsAndTheMapFinishesTheMission(bool sellAll)
+	public void AWonBattlesDebriefingLevelsUpTheCopClampsTheStreetCredSellsOrKeepsTheLootAndTheMapFinishesTheMission(bool sellAll)
 	{
-		PlayUntil(RiptonMapLocations.Bank, RiptonMapLocations.Railways);
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+		SmallLevel.Launch(RiptonMapLocations.PhotoStudio, 1);
 		GameState state = GameManager.State;
-		state.StreetCred = 9;
+		state.CompleteAMission(RiptonMapLocations.Bank);
+		state.CompleteAMission(RiptonMapLocations.Railways);
+		GameSettings.Current.Tutorial.SkillPointTutorial = true;
+		state.StreetCred = -9;
 		state.Money = 0;
-		TacticsState tactics = state.Tactics;
-		tactics.InitializeMission(RiptonMapLocations.Estate);
-		tactics.AddContract(Contracts.Contract2);
-		tactics.AddContract(Contracts.Contract3);
-		tactics.StartMission();
-		tactics.Objectives.Where(objective => objective.Contract != Contracts.Default).ToList().ForEach(contract => contract.IsSuccessful = true);
-		tactics.CollectedLoot.AddRange(new[] { "Ring", "Watch", "Ring" });
-		tactics.IsFinished = tactics.MissionSuccessful = true;
+		BaseWindowSingleton<PhotoStudioChoiceWindow>.Instance.OnChoice(1);
+		Employee employee = state.Tactics.Cops[0];
+		employee.Stats.XP = 7990;
+		int perks = employee.Stats.Skills.Count, points = employee.Stats.Strength + employee.Stats.Speed + employee.Stats.Shooting;
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 900));
 
-		// The windows that follow the victory window, in its order.
-		bool debriefed = false;
-		BaseWindowSingleton<TacticsStreetCredWindow>.Instance.Show(() =>
-			BaseWindowSingleton<TacticsCollectedLootWindow>.Instance.Show(() =>
-			BaseWindowSingleton<TacticsRewardsWindow>.Instance.Show(() => debriefed = true)));
+		// The cop empties the drawer, earns a thousand XP, and arrests the last robber standing.
+		Cop cop = (Cop)battle.Battleground.Cops[0];
+		CellData drawer = battle.grid.GetCellBy2DCoords(SmallLevel.Loot.x, SmallLevel.Loot.y);
+		cop.TeleportToNewCell(SmallLevel.Loot.x, SmallLevel.Loot.y - 1);
+		ActionTests.Run(ActionTests.Find(cop.GetActions(drawer), TacticsActions.CollectLoot));
+		cop.GainXP(1000);
+		battle.Battleground.Enemies[1].Kill(false);
+		battle.Battleground.Enemies[2].Kill(false);
+		Enemy robber = (Enemy)battle.Battleground.Enemies[0];
+		cop.TeleportToNewCell(robber.GridX, robber.GridY - 1);
+		cop.ActionPoints = 2;
+		ActionTests.Run(ActionTests.Find(cop.GetActions(robber), TacticsActions.Baton));
+		ActionTests.Run(ActionTests.Find(cop.GetActions(robber), TacticsActions.Arrest));
+		Assert.True(battle.Mission.IsSuccessfull);
+
+		TacticsVictoryWindow victory = OpenWindow<TacticsVictoryWindow>();
+		Assert.Equal(new[] { "1", "2", "-", "1/1" }, new[] { "NumArrested", "NumKilled", "ContractsCompleted", "ValuablesLooted" }.Select(field => Field<TextMeshProUGUI>(victory, field).text));
+		Assert.True(Unlocked(Achievements.AShotOfJustice));
+		Assert.False(Unlocked(Achievements.PhotoEnthusiast));
+		CloseWindow(victory);
+		Assert.True(state.Tactics.IsFinished && state.Tactics.MissionSuccessful);
+		Assert.Equal(1800, state.Money);
+
+		TacticsLevelUpWindow levelUp = OpenWindow<TacticsLevelUpWindow>();
+		Assert.Equal(employee.FullName, Text(levelUp, "InfoPanel/Name") + " " + Text(levelUp, "InfoPanel/Surname"));
+		var perkPanel = Field<LevelUpPerkPanel>(levelUp, "PerksPanel");
+		var statPanel = Field<LevelUpStatsPanel>(levelUp, "StatsPanel");
+		var chosen = new System.Collections.Generic.List<string>();
+		Assert.True(EnginePlayer.RunUntil(() =>
+		{
+			if (perkPanel.IsVisible)
+			{
+				chosen.Add(ChooseFirst(perkPanel.transform.Find("List").GetComponentsInChildren<TacticsLevelUpPerk>()[0]));
+			}
+			if (statPanel.IsVisible)
+			{
+				chosen.Add(ChooseFirst(statPanel.transform.Find("List").GetComponentsInChildren<TacticsLevelUpStats>()[0]));
+			}
+			return levelUp.CompletelyClosed;
+		}, 1200));
+		Assert.Equal(cop.XP, employee.Stats.XP);
+		Assert.Equal(10, employee.Stats.Level);
+		Assert.Equal(4, chosen.Count);
+		Assert.DoesNotContain("", chosen);
+		Assert.Equal(perks + 2, employee.Stats.Skills.Count);
+		Assert.Equal(points + 2, employee.Stats.Strength + employee.Stats.Speed + employee.Stats.Shooting);
+		Assert.Equal("10", Text(levelUp, "InfoPanel/Level"));
+		Assert.True(Unlocked(Achievements.SkippingSteps) && Unlocked(Achievements.TenOutOfTen));
 
 		TacticsStreetCredWindow cred = OpenWindow<TacticsStreetCredWindow>();
-		Assert.True(EnginePlayer.RunUntil(() => cred.transform.Find("CloseButton").GetComponent<Button>().interactable && state.StreetCred != 9, 300));
-		Assert.Equal(10, state.StreetCred);
-		Assert.Equal("+10", Text(cred, "Points"));
-		Assert.Equal(new[] { Localized("ContractsCompleted"), "+2" }, cred.transform.Find("ItemsRoot").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text));
-		CloseWindow(cred);
+		Assert.True(EnginePlayer.RunUntil(() => cred.CompletelyClosed, 300));
+		Assert.Equal(-10, state.StreetCred);
+		Assert.Equal("-10", Text(cred, "Points"));
+		Assert.True(Unlocked(Achievements.Outcast));
 
 		TacticsCollectedLootWindow loot = OpenWindow<TacticsCollectedLootWindow>();
-		Assert.Equal("$160", Text(loot, "TotalPriceText"));
+		Assert.Equal("$40", Text(loot, "TotalPriceText"));
 		if (sellAll)
 		{
 			loot.SellAll();
@@ -526,18 +583,16 @@ public class MapTests : GameTest
 			loot.Close();
 		}
 		Assert.True(EnginePlayer.RunUntil(() => loot.CompletelyClosed, 60));
-		Assert.Equal(sellAll ? 160 : 0, state.Money);
-		Assert.Equal(sellAll ? new string[0] : new[] { "Ring", "Ring", "Watch" }, state.Loot);
+		Assert.Equal(sellAll ? 1840 : 1800, state.Money);
+		Assert.Equal(sellAll ? new string[0] : new[] { "Watch" }, state.Loot);
 
 		TacticsRewardsWindow rewards = OpenWindow<TacticsRewardsWindow>();
-		Assert.Equal(new[] { "$450", "", TacticsItems.StunGrenade.GetName(), "x2", TacticsItems.BodyArmor.GetName(), "" },
-			rewards.transform.Find("ItemsRoot").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text));
+		Assert.Equal(new[] { "$1,800", "" }, rewards.transform.Find("ItemsRoot").GetComponentsInChildren<TextMeshProUGUI>().Select(text => text.text));
 		CloseWindow(rewards);
-		Assert.True(debriefed);
 
-		GameLevelManager.LoadLevel("RiptonMap");
-		Assert.True(Wait(() => Scene == "RiptonMap" && !tactics.IsFinished && !GameSaveManager.IsBusy));
-		Assert.Equal(RiptonMapLocations.Estate, state.CompletedMissions.Last());
+		Assert.True(Wait(() => Scene == "RiptonMap" && !state.Tactics.IsFinished && !GameSaveManager.IsBusy));
+		Assert.Equal(RiptonMapLocations.PhotoStudio, state.CompletedMissions.Last());
+		Assert.Contains(TacticsItems.LockPick, state.Inventory.Items);
 		Assert.Equal(state.Day, GameSaveManager.GameSave.LastProgress.HeaderData.Day);
 	}
 

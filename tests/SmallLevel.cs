@@ -116,17 +116,24 @@ public static class SmallLevel
 	// a new game's roster, through the bank's intro until the first player turn begins.
 	public static Battle LaunchBank(int cops)
 	{
+		Launch(RiptonMapLocations.Bank, cops);
+		return PlayBankIntro();
+	}
+
+	// The briefing's launch of the mission with the first cops of a new game's roster: its scene loads in the frames
+	// that follow.
+	public static void Launch(RiptonMapLocations location, int cops)
+	{
 		PutIntoNextMission();
 		WaitMainMenu();
 		GameManager.NewGame(GameDifficulties.Normal);
-		GameManager.State.Tactics.InitializeMission(RiptonMapLocations.Bank);
+		GameManager.State.Tactics.InitializeMission(location);
 		for (int i = 0; i < cops; i++)
 		{
 			GameManager.State.Tactics.AddCop(GameManager.State.Employees.Employees[i], Contracts.Default);
 		}
 		GameManager.State.Tactics.StartMission();
-		GameLevelManager.LoadLevel(RiptonMapLocations.Bank.GetSceneName());
-		return PlayBankIntro();
+		GameLevelManager.LoadLevel(location.GetSceneName());
 	}
 
 	private static MainMenu WaitMainMenu()
