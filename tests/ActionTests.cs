@@ -283,7 +283,7 @@ public class ActionTests : GameTest
 	}
 
 	// The spell book as its top panel button opens it: each power offered as CanBeUsed says, bought with rebel points.
-	private static SpellBookItem[] OpenSpellBook(Battle battle)
+	internal static SpellBookItem[] OpenSpellBook(Battle battle)
 	{
 		TacticsSpellBookWindow book = BaseWindowSingleton<TacticsSpellBookWindow>.Instance;
 		book.Show(battle);
@@ -291,7 +291,7 @@ public class ActionTests : GameTest
 		return book.GetComponentsInChildren<SpellBookItem>();
 	}
 
-	private static void Use(Battle battle, SpellBookItem power)
+	internal static void Use(Battle battle, SpellBookItem power)
 	{
 		Assert.True(power.Interactable);
 		power.Submit();

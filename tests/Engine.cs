@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
 		Program.SetBuildList();
 		AchievementsManager.ResetAchievements();
 		LeaderboardsManager.ResetScores();
+		PresenceManager.UpdatePresence();
 	}
 
 	// Saves and loads run on a worker thread: frames are stepped in real time until the condition holds.

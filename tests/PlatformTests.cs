@@ -59,4 +59,34 @@ public class PlatformTests : GameTest
 		Assert.True(Unlocked(Achievements.RobinHood));
 		Assert.False(Unlocked(Achievements.Scrooge));
 	}
+
+	// The battle's set-up shows its scene as the presence; its arrests, leg wounds and shock and awe add to the game's
+	// counts, each unlocking its achievement at its threshold.
+	[Fact]
+	public void TheBattleSetsThePresenceAndItsArrestsLegWoundsAndShockAndAweCountTowardsTheirAchievements()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Assert.Equal("Bank", Program.Platform.Presence);
+		GameplayStats stats = GameManager.State.Stats;
+		stats.WoundedInLeg = 19;
+		stats.ArrestedCriminals = 100;
+		stats.ShowAndAweCount = 2;
+		Cop cop = (Cop)battle.Battleground.Cops[0];
+		Enemy enemy = (Enemy)battle.Battleground.Enemies[0];
+		cop.TeleportToNewCell(enemy.GridX, enemy.GridY - 1);
+
+		ActionTests.Run(ActionTests.Find(cop.GetActions(enemy), TacticsActions.Gun).SubActions.Find(a => a.ActionType == TacticsActions.ShootLeg));
+		Assert.True(Unlocked(Achievements.T800));
+		cop.ActionPoints = 2;
+		ActionTests.Run(ActionTests.Find(cop.GetActions(enemy), TacticsActions.Baton));
+		Assert.False(Unlocked(Achievements.Arrest101));
+		ActionTests.Run(ActionTests.Find(cop.GetActions(enemy), TacticsActions.Arrest));
+		Assert.True(Unlocked(Achievements.Arrest101));
+
+		battle.RebelPoints = 1000;
+		Assert.False(Unlocked(Achievements.UltimateArgument));
+		ActionTests.Use(battle, ActionTests.OpenSpellBook(battle)[(int)SpellBookActions.ShockAndAwe]);
+		Assert.Equal(3, stats.ShowAndAweCount);
+		Assert.True(Unlocked(Achievements.UltimateArgument));
+	}
 }
