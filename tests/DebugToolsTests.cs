@@ -144,4 +144,71 @@ public class DebugToolsTests : GameTest
 		EnginePlayer.Step(20);
 		Assert.Equal("30.00 FPS", text.text);
 	}
+
+	// A mission with a contract, on the small level, through to its first player turn.
+	private static Battle LaunchConstructionSite()
+	{
+		SmallLevel.Launch(RiptonMapLocations.ConstructionSite, 2);
+		GameManager.State.Tactics.AddContract(Contracts.Contract1);
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 900));
+		return battle;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TheOverlayFinishesAContractAndWinsOrWinsWithAllContracts(bool oneContract)
+	{
+		Battle battle = LaunchConstructionSite();
+		DebugOverlay overlay = DebugOverlay.Instance;
+		Cop cop = (Cop)battle.Battleground.Cops[0];
+		int xp = cop.XP;
+		ObjectiveState contract = battle.Mission.Objectives.GetObjective(ObjectiveTypes.Contract1);
+		Assert.False(contract.IsSuccessful);
+		if (oneContract)
+		{
+			overlay.FinishOneContract();
+			Assert.True(contract.IsSuccessful);
+			Assert.False(battle.Mission.GameEnded);
+			overlay.WinTactics();
+		}
+		else
+		{
+			overlay.WinTacticsWithAllContracts();
+		}
+		Assert.True(contract.IsSuccessful);
+		Assert.True(battle.Mission.IsSuccessfull);
+		Assert.Equal(xp + GameParametersDatabase.Instance.MissionNoHarmXP + GameParametersDatabase.Instance.ContractXP, cop.XP);
+	}
+
+	[Fact]
+	public void TheOverlayInjuresAndKillsACopShowsTheEnemiesRaisesTheAlarmAndLosesTheMission()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		DebugOverlay overlay = DebugOverlay.Instance;
+		System.Collections.Generic.List<TacticsUnit> cops = battle.Battleground.Cops;
+		overlay.InjureRandomCop();
+		Assert.Single(cops, cop => cop.Injury == InjuryBodyParts.Torso);
+		overlay.KillRandomCop();
+		Assert.Single(cops, cop => cop.IsDead);
+		Assert.False(battle.Mission.GameEnded);
+
+		TacticsUnit hidden = battle.Battleground.Enemies[1];
+		Assert.False(hidden.IsVisible);
+		TextMeshProUGUI toggle = overlay.transform.Find("ToggleEnemyVisibilityText").GetComponent<TextMeshProUGUI>();
+		overlay.ToggleEnemiesVisibility();
+		Assert.True(hidden.IsVisible);
+		Assert.Equal("Make Enemys Normal", toggle.text);
+		overlay.ToggleEnemiesVisibility();
+		Assert.False(hidden.IsVisible);
+		Assert.Equal("Force Enemys Visible", toggle.text);
+
+		Assert.False(battle.PhaseController.AlarmIsRaised);
+		overlay.RaiseAlarm();
+		Assert.True(battle.PhaseController.AlarmIsRaised);
+		overlay.LoseTactics();
+		Assert.True(battle.Mission.IsFailed);
+	}
 }
+
