@@ -89,4 +89,31 @@ public class PlatformTests : GameTest
 		Assert.Equal(3, stats.ShowAndAweCount);
 		Assert.True(Unlocked(Achievements.UltimateArgument));
 	}
+
+	// The final mission on the small level, its first robber the boss who leads: won, its end message, the story's
+	// last scene and the credits, with the mission's and the difficulty's achievements.
+	[Fact]
+	public void WinningTheFinalMissionUnlocksItsAchievementsAndThoseOfTheDifficultyBeforeTheCredits()
+	{
+		SmallLevel.Launch(RiptonMapLocations.FinalMission, 1, level =>
+		{
+			level.EnemyPrefabNames = new[] { "Robber", "FinalMissionBoss" };
+			level.StartData.EnemyDataList[0].MeshIndex = 2;
+		});
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 900));
+		Assert.IsType<FinalMissionBoss>(battle.PhaseController.EnemyPhase.Leader);
+
+		battle.Mission.EndTheGame(true);
+		TacticsMessageWithPictureWindow message = MapTests.OpenWindow<TacticsMessageWithPictureWindow>();
+		Assert.True(Unlocked(Achievements.ACureForMadness) && Unlocked(Achievements.PublicServant));
+		Assert.False(Unlocked(Achievements.LifeIsBeautiful));
+		message.Proceed();
+		Assert.True(EnginePlayer.RunUntil(() => StorySceneObjectPlayer.IsVisible, 300));
+		Object.FindObjectOfType<StorySceneObjectPlayer>().Skip();
+		Assert.True(EnginePlayer.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Credits", 600));
+		Assert.True(Unlocked(Achievements.LifeIsBeautiful) && Unlocked(Achievements.ARebelsLife));
+		Assert.False(Unlocked(Achievements.JusticeMachine));
+	}
 }
+

@@ -54,8 +54,12 @@ public static class SmallLevel
 
 	public static int RoomOf(int x, int y) => y < 5 || y > 8 || x < 1 || x > 10 ? 0 : x <= 5 ? LitRoom : DarkRoom;
 
-	// Puts the level into the next mission scene that loads.
-	public static void PutIntoNextMission() => IntoNextMission(Build);
+	// Puts the level into the next mission scene that loads, with the mission's own part where one is given.
+	public static void PutIntoNextMission(System.Action<Battle> mission = null) => IntoNextMission(battle =>
+	{
+		Build(battle);
+		mission?.Invoke(battle);
+	});
 
 	// Fills the Battle of the next mission scene that loads.
 	private static void IntoNextMission(System.Action<Battle> fill)
@@ -122,9 +126,9 @@ public static class SmallLevel
 
 	// The briefing's launch of the mission with the first cops of a new game's roster: its scene loads in the frames
 	// that follow.
-	public static void Launch(RiptonMapLocations location, int cops)
+	public static void Launch(RiptonMapLocations location, int cops, System.Action<Battle> mission = null)
 	{
-		PutIntoNextMission();
+		PutIntoNextMission(mission);
 		WaitMainMenu();
 		GameManager.NewGame(GameDifficulties.Normal);
 		GameManager.State.Tactics.InitializeMission(location);
