@@ -201,7 +201,28 @@ public static class SmallLevel
 		return component;
 	}
 
-	public static void Build(Battle battle)
+	// The railways' mission is won by arresting the enemies' leader: as that mission's part, the last enemy comes from
+	// the prefab of the leader MrRed.
+	public static void WithALeader(Battle battle)
+	{
+		battle.EnemyPrefabNames = new[] { "Robber", "MrRed" };
+		battle.StartData.EnemyDataList[Enemies.Length - 1].MeshIndex = 2;
+	}
+
+	// The bank's tutorial steps on this level, for the scene's tutorial: the first cop, on his slot, may only take
+	// the step's action there; then the second cop, on his.
+	public static readonly TutorialAction[] TutorialSteps =
+	{
+		new TutorialAction { CopIndex = 1, X = CopSlots[0].x, Y = CopSlots[0].y, AllowedAction = TacticsActions.Trade, FakeExecution = true, TooltipId = 1 },
+		new TutorialAction { CopIndex = 2, X = CopSlots[1].x, Y = CopSlots[1].y, AllowedAction = TacticsActions.Trade, FakeExecution = true, ForceEndTurn = true, TooltipId = 2 },
+	};
+
+	// Puts the level, with the tutorial steps for the scene's tutorial, into the next mission scene that loads.
+	public static void PutIntoNextMissionWithItsTutorial() => IntoNextMission(battle => Build(battle, TutorialSteps));
+
+	public static void Build(Battle battle) => Build(battle, null);
+
+	private static void Build(Battle battle, TutorialAction[] tutorialSteps)
 	{
 		Object.Destroy(battle.grid.gameObject);
 		battle.grid = SceneObject<BattleGrid>("Grid", battle, BuildGrid);
@@ -213,7 +234,12 @@ public static class SmallLevel
 		battle.RandomizedPrefabNames = new[] { "Robber" };
 		battle.IntroStart.position = CellData.GetCellWorldPos3D(6, 0) + new Vector3(0f, 10f, -5f);
 		battle.IntroEnd.position = CellData.GetCellWorldPos3D(4, 1);
-		// The bank's tutorial steps go with the bank's own level: the small level has none.
+		// The bank's tutorial steps go with the bank's own level: the small level has none unless it is given some.
+		if (tutorialSteps != null)
+		{
+			Set(typeof(Battle).GetField("TacticsTutorial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(battle), "Actions", tutorialSteps);
+			return;
+		}
 		Object.Destroy(((Component)typeof(Battle).GetField("TacticsTutorial", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(battle)).gameObject);
 		Set(battle, "TacticsTutorial", null);
 	}

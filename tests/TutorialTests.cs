@@ -85,7 +85,7 @@ public class TutorialTests : GameTest
 	}
 
 	// Visits with the tutorials unseen, then again once their flags are saved, then again after a reset.
-	private static void ShownOnceUntilReset(System.Action<bool> visit, System.Func<TutorialSettings, bool> seen)
+	internal static void ShownOnceUntilReset(System.Action<bool> visit, System.Func<TutorialSettings, bool> seen)
 	{
 		visit(true);
 		GameSettings.Load(null);
