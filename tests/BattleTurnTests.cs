@@ -36,12 +36,14 @@ public class BattleTurnTests : GameTest
 	}
 
 	// The counters of robbers out of the cops' sight tick at the start of each robbers' turn: a wound's bleeding until
-	// the robber dies, a stun and a freeze until they wear off.
+	// the robber dies, a stun and a freeze until they wear off. A stunned cop's counter ticks at the start of the cops'
+	// turn, shown by its marker, and the turn begins once the marker's animation has ended.
 	[Fact]
 	public void BleedingStunAndFreezeCountersTickAtEachOfTheirSidesTurns()
 	{
-		Battle battle = SmallLevel.LaunchBank(1);
+		Battle battle = SmallLevel.LaunchBank(2);
 		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		Cop stunnedCop = (Cop)battle.Battleground.Cops[1];
 		Enemy frozen = (Enemy)battle.Battleground.Enemies[0];
 		Enemy wounded = (Enemy)battle.Battleground.Enemies[1];
 		Enemy stunned = (Enemy)battle.Battleground.Enemies[2];
@@ -51,6 +53,7 @@ public class BattleTurnTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => hit, 600));
 		stunned.GetStunned(2, false, cop);
 		frozen.Freeze(cop);
+		stunnedCop.GetStunned(1, false, null);
 		int turns = wounded.BloodlossTurnsTillDeath;
 		Assert.True(turns > 2);
 		Assert.Equal(2, frozen.RemainingFreezeTurns);
@@ -59,6 +62,8 @@ public class BattleTurnTests : GameTest
 		Assert.Equal(turns - 1, wounded.BloodlossTurnsTillDeath);
 		Assert.Equal(1, stunned.RemainingStunnedTurns);
 		Assert.Equal(1, frozen.RemainingFreezeTurns);
+		Assert.Equal(0, stunnedCop.RemainingStunnedTurns);
+		Assert.Equal(2, stunnedCop.ActionPoints);
 
 		SmallLevel.EndPlayerTurn(battle);
 		Assert.Equal(0, stunned.RemainingStunnedTurns);
