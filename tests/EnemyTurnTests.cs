@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using Xunit;
 
@@ -6,13 +7,21 @@ public class EnemyTurnTests : GameTest
 {
 	private static Enemy Robber(Battle battle, int index) => (Enemy)battle.Battleground.Enemies[index];
 
+	// The lit room's door opened and the cop moved in front of it, from where he sees the robber at (2,6).
+	private static Cop CopBeforeTheOpenDoor(Battle battle)
+	{
+		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+		SmallLevel.MoveCopTo(battle, cop, 4, 3);
+		return cop;
+	}
+
 	// A robber that the cops see, and who doesn't see them, walks its patrol in the robbers' turn.
 	[Fact]
 	public void AnUnawareRobberInSightWalksItsPatrol()
 	{
 		Battle battle = SmallLevel.LaunchBank(1);
-		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
-		SmallLevel.MoveCopTo(battle, battle.PhaseController.PlayerPhase.SelectedUnit, 4, 3);
+		CopBeforeTheOpenDoor(battle);
 		Enemy robber = Robber(battle, 0);
 		Assert.True(robber.IsVisible);
 
@@ -46,5 +55,55 @@ public class EnemyTurnTests : GameTest
 		Assert.Contains(1, battle.PhaseController.AlarmedGroups);
 		Assert.DoesNotContain(2, battle.PhaseController.AlarmedGroups);
 		Assert.True(cop.IsDead || cop.Injury != InjuryBodyParts.None);
+	}
+
+	// A robber hit in the hand fights passively (AICombatBehaviours.Passive): in the robbers' turn, after his wound's
+	// bleeding is shown, he leaves the cell where the cop can shoot him for one with cover that the cop can't shoot.
+	[Fact]
+	public void ARobberHitInTheHandMovesToCover()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = CopBeforeTheOpenDoor(battle);
+		Enemy robber = Robber(battle, 0);
+		bool hit = false;
+		robber.TakeDamage(InjuryBodyParts.Hand, true, cop, () => hit = true);
+		Assert.True(EnginePlayer.RunUntil(() => hit, 600));
+		Assert.False(robber.Cover.IsInCover);
+		Assert.NotEmpty(battle.Battleground.GetOpponentsThatCanShootPosition(robber, robber.GridX, robber.GridY, false));
+
+		SmallLevel.EndPlayerTurn(battle);
+
+		Assert.NotEqual(SmallLevel.Enemies[0], new Vector2Int(robber.GridX, robber.GridY));
+		Assert.True(robber.Cover.IsInCover);
+		Assert.Empty(battle.Battleground.GetOpponentsThatCanShootPosition(robber, robber.GridX, robber.GridY, false));
+		Assert.Equal(InjuryBodyParts.None, cop.Injury);
+	}
+
+	// An unaware robber who sees a cop far off in his turn (in sight, beyond near) becomes suspicious, not alerted, and
+	// walks to check the place; coming near the cop there, he is alerted and raises the alarm.
+	[Fact]
+	public void AnUnawareRobberWhoSeesACopFarOffGoesToCheckThePlace()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = CopBeforeTheOpenDoor(battle);
+		Enemy robber = Robber(battle, 0);
+		robber.LookAtPosition(cop.transform.position, true);
+		Assert.Equal(Enemy.EnemyVisionAreas.Medium, robber.GetObjectsDistanceInVision(cop.GridX, cop.GridY, cop.Cover, false, true));
+		Assert.False(robber.CheckingSuspicious);
+		bool suspiciousUnaware = false;
+		IEnumerator WatchRobber()
+		{
+			yield return new WaitUntil(() => robber.CheckingSuspicious);
+			suspiciousUnaware = !robber.IsInAlert && !battle.PhaseController.IsAlarmRaisedFor(robber);
+		}
+		battle.StartCoroutine(WatchRobber());
+
+		SmallLevel.EndPlayerTurn(battle);
+
+		Assert.True(suspiciousUnaware);
+		Vector2Int start = SmallLevel.Enemies[0];
+		Assert.True(CellData.DistanceInCells(robber.GridX, robber.GridY, cop.GridX, cop.GridY) < CellData.DistanceInCells(start.x, start.y, cop.GridX, cop.GridY));
+		Assert.True(robber.IsInAlert);
+		Assert.Contains(robber.GroupId, battle.PhaseController.AlarmedGroups);
 	}
 }
