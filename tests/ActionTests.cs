@@ -198,7 +198,7 @@ public class ActionTests : GameTest
 	}
 
 	[Fact]
-	public void TheLightSwitchDarkensItsRoomAndAMedkitHealsTheCivilian()
+	public void TheLightSwitchDarkensItsRoomAndTheCameraFeedOutlinesItsUnseenEnemies()
 	{
 		Battle battle = SmallLevel.LaunchBank(3);
 		Cop cop = CopOf(battle, 0);
@@ -209,13 +209,16 @@ public class ActionTests : GameTest
 		Assert.False(battle.Battleground.IsLightOn(SmallLevel.DarkRoom));
 		Assert.True(battle.Battleground.IsLightOn(SmallLevel.LitRoom));
 
-		Cop medic = CopOf(battle, 1);
-		Civilian civilian = battle.Battleground.Civilians[0] as Civilian;
-		medic.Items.Add(TacticsItems.MedKitBig);
-		medic.TeleportToNewCell(SmallLevel.Civilian.x - 1, SmallLevel.Civilian.y);
-		Run(Find(medic.GetActions(battle.grid.GetCellBy2DCoords(SmallLevel.Civilian.x, SmallLevel.Civilian.y)), TacticsActions.HealCivilian));
-		Assert.True(civilian.IsHealed);
-		Assert.False(medic.Items.Contains(TacticsItems.MedKitBig));
+		// The camera feed outside shows the dark room's enemies, unseen by the cops.
+		cop.TeleportToNewCell(SmallLevel.CameraFeed.x, SmallLevel.CameraFeed.y);
+		List<GameObject> Outlined() => new List<OutlineEffect>(Object.FindObjectsOfType<OutlineEffect>()).FindAll(o => o.IsActive).ConvertAll(o => o.OutlinedObject);
+		Assert.False(EnemyOf(battle, 1).IsVisible);
+		Assert.DoesNotContain(EnemyOf(battle, 1).gameObject, Outlined());
+		Run(Find(cop.GetActions(cop), TacticsActions.CameraFeed));
+		List<GameObject> outlined = Outlined();
+		Assert.Contains(EnemyOf(battle, 1).gameObject, outlined);
+		Assert.Contains(EnemyOf(battle, 2).gameObject, outlined);
+		Assert.DoesNotContain(EnemyOf(battle, 0).gameObject, outlined);
 	}
 
 	[Fact]
@@ -513,5 +516,32 @@ public class ActionTests : GameTest
 		Assert.True(cop.Items.Contains(TacticsItems.LockPick));
 		Assert.False(lootable.Data.LootableObject.activeSelf);
 		Assert.False(Find(cop.GetActions(drawer), TacticsActions.CollectLoot).IsAvailable);
+	}
+
+	[Fact]
+	public void ACopNextToTheCarTrunkUncoversTheCivilianInItAndAMedkitHealsAnother()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		CellData cell = battle.grid.GetCellBy2DCoords(SmallLevel.CoveredCivilian.x, SmallLevel.CoveredCivilian.y);
+		Civilian civilian = (Civilian)battle.Battleground.GetObjectInCell(cell.PositionX, cell.PositionY);
+		Assert.True(civilian.IsCovered);
+		// As the trunk's pin finds it: the action of its class, not of its type.
+		TacticsAction Uncover() => cop.GetActions(cell).Find(a => a is UncoverCivilianAction);
+		Assert.False(Uncover().IsActive);
+		cop.TeleportToNewCell(cell.PositionX + 1, cell.PositionY);
+		Assert.True(Uncover().IsActive);
+		Run(Uncover());
+		Assert.False(civilian.IsCovered);
+		Assert.True(civilian.CoverObject.GetComponent<Animator>().GetBool(Animator.StringToHash("IsOpen")));
+		Assert.True(civilian.CanBePickedUp);
+
+		Cop medic = CopOf(battle, 1);
+		Civilian injured = battle.Battleground.Civilians[0] as Civilian;
+		medic.Items.Add(TacticsItems.MedKitBig);
+		medic.TeleportToNewCell(SmallLevel.Civilian.x - 1, SmallLevel.Civilian.y);
+		Run(Find(medic.GetActions(battle.grid.GetCellBy2DCoords(SmallLevel.Civilian.x, SmallLevel.Civilian.y)), TacticsActions.HealCivilian));
+		Assert.True(injured.IsHealed);
+		Assert.False(medic.Items.Contains(TacticsItems.MedKitBig));
 	}
 }

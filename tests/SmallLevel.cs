@@ -13,8 +13,8 @@ using Xunit;
 //   y 6  # . E . . . . . E . . #      E enemies: (2,6) patrols to (4,6) and (4,8), group 1; (8,6) and (9,8) group 2
 //   y 5  # . . . . . . . . . S #
 //        ------D---------W-----       walls along the south of the rooms; D closed door (3,5), W closed window (8,5)
-//   y 3  . . . . . . = = . . . .      = low walls on the south edges of (6,3) and (7,3): half cover
-//   y 2  . . . . . . . . . C . .      C civilian
+//   y 3  T . . . . . = = . . . F      = low walls on the south edges of (6,3) and (7,3): half cover
+//   y 2  . . . . . . . . . C . .      C civilian; T one locked in a car trunk; F camera feed showing room 2
 //   y 1  . . 0 1 2 3 4 5 . . . .      cop slots 0-5 (Default group)
 //   y 0  . . . . . . . . . . . .
 //        x 0 1 2 3 4 5 6 7 8 9 10 11
@@ -40,6 +40,9 @@ public static class SmallLevel
 	public static readonly Vector2Int Hostage = new Vector2Int(5, 8);
 	// A drawer in room 1 holding a watch and a lock pick.
 	public static readonly Vector2Int Loot = new Vector2Int(3, 8);
+	// A camera feed outside that shows room 2, and a civilian locked in a car trunk.
+	public static readonly Vector2Int CameraFeed = new Vector2Int(11, 3);
+	public static readonly Vector2Int CoveredCivilian = new Vector2Int(0, 3);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -267,6 +270,7 @@ public static class SmallLevel
 		grid.GetCellBy2DCoords(LightSwitch.x, LightSwitch.y).Content = CellContent.LightSwitch;
 		grid.GetCellBy2DCoords(Switch.x, Switch.y).Content = CellContent.Switch;
 		grid.GetCellBy2DCoords(Loot.x, Loot.y).Content = CellContent.Lootable;
+		grid.GetCellBy2DCoords(CameraFeed.x, CameraFeed.y).Content = CellContent.CameraFeed;
 		grid.MaxRoomId = 2;
 		grid.RoomBounds = new[] { new GridBounds { X1 = 1, Y1 = 5, X2 = 5, Y2 = 8 }, new GridBounds { X1 = 6, Y1 = 5, X2 = 10, Y2 = 8 } };
 		grid.Edges = new EdgeTypes[Width * Height * 2];
@@ -328,6 +332,9 @@ public static class SmallLevel
 		data.DoorData.Add(new DoorData { EdgeIndex = DoorEdge, IsGenerated = true });
 		data.WindowData.Add(new WindowData { EdgeIndex = WindowEdge, IsGenerated = true });
 		data.CivilianList.Add(new CivilianData { X = Civilian.x, Y = Civilian.y, PrefabName = "Civilian" });
+		var trunk = new GameObject("Trunk");
+		data.CivilianList.Add(new CivilianData { X = CoveredCivilian.x, Y = CoveredCivilian.y, PrefabName = "Civilian", CoverObject = trunk, CoverAnimator = trunk.AddComponent<Animator>() });
+		data.CameraFeedList.Add(new TacticsCameraFeedData { X = CameraFeed.x, Y = CameraFeed.y, RoomId = DarkRoom, ObjectInScene = new GameObject("CameraFeed") });
 		data.LightSwitchList.Add(new TacticsLightSiwtchData { X = LightSwitch.x, Y = LightSwitch.y, RoomId = DarkRoom, ObjectInScene = new GameObject("LightSwitch") });
 		data.SwitchList.Add(new SwitchData { X = Switch.x, Y = Switch.y, Id = "Vault", OneUse = true, IsLock = true, IsElectronicLock = true, LockPassword = SwitchPassword, ObjectToTurnOn = Hidden("Vault") });
 		data.BombList.Add(new TacticsBombData { X = Bomb.x, Y = Bomb.y });
