@@ -519,6 +519,35 @@ public class ActionTests : GameTest
 	}
 
 	[Fact]
+	public void ALockedDoorIsPickedThroughItsPinWithTheLockPickUsedUp()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		battle.StartData.GetDoorDataForEdge(SmallLevel.DoorEdge).IsLocked = true;
+		cop.TeleportToNewCell(SmallLevel.Door.x, SmallLevel.Door.y - 1);
+		battle.PhaseController.PlayerPhase.SelectUnit(cop);
+		TacticsObjectPin Pin()
+		{
+			battle.InputManager.InteractiveObjects.UpdateForCop(cop, true);
+			return battle.TacticsUI.ObjectPinManager.GetPinNear(battle.grid.GetEdgeByIndex(SmallLevel.DoorEdge).GetWorldPosition3D());
+		}
+		bool Pickable(TacticsObjectPin pin) => ((UnityEngine.UI.Button[])typeof(TacticsObjectPin).GetField("Buttons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pin))[0].interactable;
+
+		Assert.False(Pickable(Pin()));
+		cop.Items.Add(TacticsItems.LockPick);
+		TacticsObjectPin pin = Pin();
+		Assert.True(Pickable(pin));
+		// The pointer on the pin fills it until it opens; its first button picks the lock.
+		pin.MouseEntered();
+		Assert.True(EnginePlayer.RunUntil(() => pin.IsOpen, 120));
+		EnginePlayer.Step(30);
+		Assert.True(pin.IsOpen && pin.HasFocus);
+		pin.ButtonClicked(0);
+		Assert.True(EnginePlayer.RunUntil(() => !battle.grid.IsClosedDoorOrWindow(SmallLevel.DoorEdge) && !cop.IsExecutingAction, 900));
+		Assert.False(cop.Items.Contains(TacticsItems.LockPick));
+	}
+
+	[Fact]
 	public void ACopNextToTheCarTrunkUncoversTheCivilianInItAndAMedkitHealsAnother()
 	{
 		Battle battle = SmallLevel.LaunchBank(3);
