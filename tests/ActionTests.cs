@@ -385,6 +385,14 @@ public class ActionTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => done, 900));
 		Assert.True(enemy.RemainingStunnedTurns > 0);
 		Assert.Equal(1, cop.ActionPoints);
+
+		// The gun opens the body part menu in the radial menu's place, and the chosen part is shot.
+		done = false;
+		menu.Show(cop.GetActions(enemy), null, () => { }, () => { }, () => { }, () => done = true);
+		typeof(RadialMenuItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Offered()[0], null);
+		ChooseBodyPart(battle, InjuryBodyParts.Leg);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.Equal(InjuryBodyParts.Leg, enemy.Injury);
 	}
 
 	[Fact]

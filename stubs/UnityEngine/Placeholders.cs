@@ -154,6 +154,7 @@ namespace UnityEngine
         // list names. Its fields are read from the JSON: a GameObject's by the component its "Component" names; a
         // Transform's or one that carries none adds the objects of its "children" list.
         // "m_IsActive": false saves the object inactive, as a template or a prefab kept under the object is.
+        // "m_Father" names an object above the owner that holds it instead: a part the owner points at, not its own.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
             if (type != typeof(GameObject) && json["Component"] is JToken named) type = TypeNamed((string)named);
@@ -170,6 +171,14 @@ namespace UnityEngine
             if (fields != null && !(fields is Transform)) Serial.Populate(fields, json.ToString(), bundle);
             else if (json["children"] is JArray children) AddChildren(child, children, bundle);
             if (json["m_IsActive"] is JToken active) child.m_Active = (bool)active;
+            if (json["m_Father"] is JToken father)
+            {
+                Transform holder = parent.m_Transform;
+                while (holder.m_GameObject.name != (string)father) holder = holder.m_Parent;
+                child.m_Transform.m_Parent.m_Children.Remove(child.m_Transform);
+                child.m_Transform.m_Parent = holder;
+                holder.m_Children.Add(child.m_Transform);
+            }
             return existing;
         }
 
