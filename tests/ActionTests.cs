@@ -581,4 +581,22 @@ public class ActionTests : GameTest
 		Assert.True(injured.IsHealed);
 		Assert.False(medic.Items.Contains(TacticsItems.MedKitBig));
 	}
+
+	[Fact]
+	public void ACopMovingOverATripwireRaisesTheAlarmAndOneSteppingOnATrapIsStoppedWithAnInjuredLeg()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		battle.grid.EdgesTripwired[SmallLevel.SouthEdge(cop.GridX, cop.GridY + 1)] = true;
+		Assert.False(battle.PhaseController.AlarmIsRaised);
+		SmallLevel.MoveCopTo(battle, cop, cop.GridX, cop.GridY + 2);
+		Assert.True(battle.PhaseController.AlarmIsRaised);
+
+		Cop other = CopOf(battle, 1);
+		other.TeleportToNewCell(SmallLevel.Trap.x, SmallLevel.Trap.y - 1);
+		SmallLevel.MoveCopTo(battle, other, SmallLevel.Trap.x, SmallLevel.Trap.y + 1);
+		Assert.Equal(SmallLevel.Trap, new Vector2Int(other.GridX, other.GridY));
+		Assert.Equal(InjuryBodyParts.Leg, other.Injury);
+		Assert.False(battle.Battleground.Traps[0].IsActive);
+	}
 }

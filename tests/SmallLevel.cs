@@ -15,7 +15,7 @@ using Xunit;
 //        ------D---------W-----       walls along the south of the rooms; D closed door (3,5), W closed window (8,5)
 //   y 3  T . . . . . = = . . . F      = low walls on the south edges of (6,3) and (7,3): half cover
 //   y 2  . . . . . . . . . C . .      C civilian; T one locked in a car trunk; F camera feed showing room 2
-//   y 1  . . 0 1 2 3 4 5 . . . .      cop slots 0-5 (Default group)
+//   y 1  . . 0 1 2 3 4 5 . . . ^      cop slots 0-5 (Default group); ^ hidden trap
 //   y 0  . . . . . . . . . . . .
 //        x 0 1 2 3 4 5 6 7 8 9 10 11
 public static class SmallLevel
@@ -43,6 +43,8 @@ public static class SmallLevel
 	// A camera feed outside that shows room 2, and a civilian locked in a car trunk.
 	public static readonly Vector2Int CameraFeed = new Vector2Int(11, 3);
 	public static readonly Vector2Int CoveredCivilian = new Vector2Int(0, 3);
+	// A trap hidden outside.
+	public static readonly Vector2Int Trap = new Vector2Int(11, 1);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -271,6 +273,7 @@ public static class SmallLevel
 		grid.GetCellBy2DCoords(Switch.x, Switch.y).Content = CellContent.Switch;
 		grid.GetCellBy2DCoords(Loot.x, Loot.y).Content = CellContent.Lootable;
 		grid.GetCellBy2DCoords(CameraFeed.x, CameraFeed.y).Content = CellContent.CameraFeed;
+		grid.GetCellBy2DCoords(Trap.x, Trap.y).Content = CellContent.Trap;
 		grid.MaxRoomId = 2;
 		grid.RoomBounds = new[] { new GridBounds { X1 = 1, Y1 = 5, X2 = 5, Y2 = 8 }, new GridBounds { X1 = 6, Y1 = 5, X2 = 10, Y2 = 8 } };
 		grid.Edges = new EdgeTypes[Width * Height * 2];
