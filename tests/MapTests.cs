@@ -367,7 +367,7 @@ public class MapTests : GameTest
 	}
 
 	[Fact]
-	public void TheShopSellsTheStockOfTheDayAtTheStreetCredPriceAndRefusesWhatTheMoneyDoesNotCover()
+	public void TheShopSellsTheStockOfTheDayAtTheStreetCredPriceRefusesWhatTheMoneyDoesNotCoverAndUnlocksItsAchievements()
 	{
 		MapAfterTheRailways();
 		GameManager.State.StreetCred = 3;
@@ -401,6 +401,14 @@ public class MapTests : GameTest
 		buy.DoTransaction();
 		Assert.True(GameManager.State.Inventory.BoughtExtraInventory);
 		Assert.Equal(1000 - GameParametersDatabase.Instance.ExtraInventory * 85 / 100, GameManager.State.Money);
+		Assert.True(Unlocked(Achievements.DeepPockets));
+		Assert.False(Unlocked(Achievements.RainingMoney));
+		foreach (ShopItem item in items.Where(item => item.IsVisible))
+		{
+			Click(item);
+		}
+		buy.DoTransaction();
+		Assert.True(Unlocked(Achievements.RainingMoney));
 	}
 
 	[Theory]
