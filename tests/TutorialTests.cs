@@ -59,8 +59,7 @@ public class TutorialTests : GameTest
 		WaitOpen(BaseWindowSingleton<DispatchMessageWindow>.Instance);
 		Assert.False(BaseWindowSingleton<TutorialMessageWindow>.AnyIsOpen);
 
-		GameSettings.Current.Tutorial.ResetTutorials();
-		GameSettings.Current.Save();
+		DebugOverlay.Instance.ResetTutorials();
 		ComeBackToTheMap();
 		WaitMessage("Tutorial_SaveErase");
 	}
@@ -84,15 +83,17 @@ public class TutorialTests : GameTest
 		Assert.Empty(window.GetComponentsInChildren<Button>(true));
 	}
 
-	// Visits with the tutorials unseen, then again once their flags are saved, then again after a reset.
+	// Visits with the tutorials unseen, then again once their flags are saved, then again after the debug overlay has
+	// reset and saved them.
 	internal static void ShownOnceUntilReset(System.Action<bool> visit, System.Func<TutorialSettings, bool> seen)
 	{
 		visit(true);
 		GameSettings.Load(null);
 		Assert.True(seen(GameSettings.Current.Tutorial));
 		visit(false);
-		GameSettings.Current.Tutorial.ResetTutorials();
-		GameSettings.Current.Save();
+		DebugOverlay.Instance.ResetTutorials();
+		GameSettings.Load(null);
+		Assert.False(seen(GameSettings.Current.Tutorial));
 		visit(true);
 	}
 
