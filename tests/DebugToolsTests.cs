@@ -210,5 +210,70 @@ public class DebugToolsTests : GameTest
 		overlay.LoseTactics();
 		Assert.True(battle.Mission.IsFailed);
 	}
+
+	// A tool of the overlay's panel: its object under the panel, each of its sliders and texts on a child of its own.
+	private static T Tool<T>(GameObject panel, params string[] fields) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.SetParent(panel.transform, false);
+		T tool = go.AddComponent<T>();
+		foreach (string field in fields)
+		{
+			GameObject child = new GameObject(field);
+			child.transform.SetParent(go.transform, false);
+			Set(tool, field, field.StartsWith("Slider") ? child.AddComponent<Slider>() : child.AddComponent<TextMeshProUGUI>());
+		}
+		return tool;
+	}
+
+	private static float SliderValue(Component tool, string slider) => MapTests.Field<Slider>(tool, slider).value;
+
+	private static string ValueText(Component tool, string text) => MapTests.Field<TextMeshProUGUI>(tool, text).text;
+
+	// The overlay's tactics panel, hidden outside a battle where another panel shows: in a battle it shows the sun's
+	// intensity and direction and the ambient light, and its sliders change them.
+	[Fact]
+	public void TheOverlaysTacticsPanelShowsOnlyInABattleWhereItsSlidersChangeTheSunAndTheAmbientLight()
+	{
+		EnginePlayer.LoadScene(0);
+		WaitMainMenu();
+		GameObject tools = new GameObject("Tools"), tactics = new GameObject("Tactics"), other = new GameObject("Other");
+		tools.SetActive(false);
+		tools.transform.SetParent(DebugOverlay.Instance.transform, false);
+		tactics.transform.SetParent(tools.transform, false);
+		other.transform.SetParent(tools.transform, false);
+		ShowHideForTactics showHide = tools.AddComponent<ShowHideForTactics>();
+		Set(showHide, "ShowWhenTactics", new[] { tactics });
+		Set(showHide, "HideWhenTactics", new[] { other });
+		TacticsLightChanger intensity = Tool<TacticsLightChanger>(tactics, "Slider", "Value");
+		TacticsLightChanger ambient = Tool<TacticsLightChanger>(tactics, "Slider", "Value");
+		Set(ambient, "IsAmbientColor", true);
+		TacticsLightDirectionChanger direction = Tool<TacticsLightDirectionChanger>(tactics, "SliderX", "ValueX", "SliderY", "ValueY");
+		tools.SetActive(true);
+		Assert.False(tactics.activeSelf);
+		Assert.True(other.activeSelf);
+
+		Battle battle = SmallLevel.LaunchBank(1);
+		tools.SetActive(false);
+		tools.SetActive(true);
+		Assert.True(tactics.activeSelf);
+		Assert.False(other.activeSelf);
+		Light sun = battle.transform.Find("Sun").GetComponent<Light>();
+		Assert.Equal(sun.intensity, SliderValue(intensity, "Slider"));
+		Assert.Equal(RenderSettings.ambientLight.grayscale, SliderValue(ambient, "Slider"));
+		Assert.Equal(SmallLevel.SunRotation.x, SliderValue(direction, "SliderX"), 3);
+		Assert.Equal(SmallLevel.SunRotation.y, SliderValue(direction, "SliderY"), 3);
+		Assert.Equal("330", ValueText(direction, "ValueY"));
+
+		intensity.OnSliderValueChanged(0.5f);
+		ambient.OnSliderValueChanged(0.25f);
+		direction.OnSliderXValueChanged(60f);
+		direction.OnSliderYValueChanged(90f);
+		Assert.Equal(0.5f, sun.intensity);
+		Assert.Equal("0.50", ValueText(intensity, "Value"));
+		Assert.Equal(new Color(0.25f, 0.25f, 0.25f), RenderSettings.ambientLight);
+		Assert.Equal(new Vector3(60f, 90f, 0f), sun.transform.rotation.eulerAngles, new System.Func<Vector3, Vector3, bool>((a, b) => Vector3.Distance(a, b) < 0.01f));
+		Assert.Equal("60", ValueText(direction, "ValueX"));
+	}
 }
 

@@ -40,6 +40,8 @@ public static class SmallLevel
 	public static readonly Vector2Int Hostage = new Vector2Int(5, 8);
 	// A drawer in room 1 holding a watch and a lock pick.
 	public static readonly Vector2Int Loot = new Vector2Int(3, 8);
+	// The level's sun, a directional light, and its rotation.
+	public static readonly Vector3 SunRotation = new Vector3(50f, 330f, 0f);
 	public const int LitRoom = 1;
 	public const int DarkRoom = 2;
 
@@ -234,6 +236,11 @@ public static class SmallLevel
 		battle.RandomizedPrefabNames = new[] { "Robber" };
 		battle.IntroStart.position = CellData.GetCellWorldPos3D(6, 0) + new Vector3(0f, 10f, -5f);
 		battle.IntroEnd.position = CellData.GetCellWorldPos3D(4, 1);
+		SceneObject<Light>("Sun", battle, sun =>
+		{
+			sun.type = LightType.Directional;
+			sun.transform.rotation = Quaternion.Euler(SunRotation);
+		});
 		// The bank's tutorial steps go with the bank's own level: the small level has none unless it is given some.
 		if (tutorialSteps != null)
 		{
