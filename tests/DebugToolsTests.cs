@@ -211,6 +211,35 @@ public class DebugToolsTests : GameTest
 		Assert.True(battle.Mission.IsFailed);
 	}
 
+	[Fact]
+	public void InABattleTheOverlayTurnsTheUIAndThePostEffectsOffAndOn()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		DebugOverlay overlay = DebugOverlay.Instance;
+		CanvasGroup top = MapTests.Field<CanvasGroup>(battle.TacticsUI.TopPanel, "CanvasGroup");
+		CanvasGroup small = MapTests.Field<CanvasGroup>(battle.TacticsUI.BottomPanel.SmallPanel, "CanvasGroup");
+		TextMeshProUGUI text = overlay.transform.Find("ToggleUIText").GetComponent<TextMeshProUGUI>();
+		Assert.True(EnginePlayer.RunUntil(() => top.alpha == 1f && small.alpha == 1f, 60));
+		overlay.ToggleUI();
+		Assert.Equal("Toggle UI: OFF", text.text);
+		Assert.True(EnginePlayer.RunUntil(() => top.alpha == 0f && small.alpha == 0f, 60));
+		overlay.ToggleUI();
+		Assert.Equal("Toggle UI: ON", text.text);
+		Assert.True(EnginePlayer.RunUntil(() => top.alpha == 1f && small.alpha == 1f, 60));
+
+		ParticleSystem[] leaves = battle.CameraController.GetComponentsInChildren<ParticleSystem>(true);
+		Assert.Equal(3, leaves.Length);
+		Assert.All(leaves, leaf => Assert.True(leaf.gameObject.activeSelf));
+		overlay.TogglePostEffects();
+		Assert.False(GraphicsQualityManager.PostEffectsEnabled);
+		Assert.Equal(ShadowQuality.Disable, QualitySettings.shadows);
+		Assert.All(leaves, leaf => Assert.False(leaf.gameObject.activeSelf));
+		overlay.TogglePostEffects();
+		Assert.True(GraphicsQualityManager.PostEffectsEnabled);
+		Assert.Equal(ShadowQuality.HardOnly, QualitySettings.shadows);
+		Assert.All(leaves, leaf => Assert.True(leaf.gameObject.activeSelf));
+	}
+
 	// A tool of the overlay's panel: its object under the panel, each of its sliders and texts on a child of its own.
 	private static T Tool<T>(GameObject panel, params string[] fields) where T : Component
 	{
