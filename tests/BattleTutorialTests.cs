@@ -12,18 +12,8 @@ public class BattleTutorialTests : GameTest
 	// the game starts.
 	private static Battle Launch(RiptonMapLocations location, System.Action putIntoNextMission)
 	{
-		putIntoNextMission();
-		EnginePlayer.LoadScene(0);
-		WaitMainMenu();
 		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		GameManager.NewGame(GameDifficulties.Normal);
-		GameManager.State.Tactics.InitializeMission(location);
-		for (int i = 0; i < 3; i++)
-		{
-			GameManager.State.Tactics.AddCop(GameManager.State.Employees.Employees[i], Contracts.Default);
-		}
-		GameManager.State.Tactics.StartMission();
-		GameLevelManager.LoadLevel(location.GetSceneName());
+		SmallLevel.Launch(location, 3, putIntoNextMission);
 		Battle battle = null;
 		// The bank's intro messages are proceeded once shown for a second.
 		int shown = 0;

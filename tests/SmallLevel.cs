@@ -133,9 +133,12 @@ public static class SmallLevel
 
 	// The briefing's launch of the mission with the first cops of a new game's roster: its scene loads in the frames
 	// that follow.
-	public static void Launch(RiptonMapLocations location, int cops, System.Action<Battle> mission = null)
+	public static void Launch(RiptonMapLocations location, int cops, System.Action<Battle> mission = null) => Launch(location, cops, () => PutIntoNextMission(mission));
+
+	// The same launch, the level put into the mission's scene by the given hook.
+	public static void Launch(RiptonMapLocations location, int cops, System.Action putIntoNextMission)
 	{
-		PutIntoNextMission(mission);
+		putIntoNextMission();
 		WaitMainMenu();
 		GameManager.NewGame(GameDifficulties.Normal);
 		GameManager.State.Tactics.InitializeMission(location);
