@@ -3,17 +3,18 @@ using System.Reflection;
 using Rewired;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The tutorials shown inside a battle, on the small level.
 public class BattleTutorialTests : GameTest
 {
-	// The briefing's launch of a mission on the small level with the first three cops of a new game's roster, until
-	// the game starts.
-	private static Battle Launch(RiptonMapLocations location, System.Action putIntoNextMission)
+	// The briefing's launch of a mission on the small level with the first cops (three unless given) of a new game's
+	// roster, until the game starts.
+	private static Battle Launch(RiptonMapLocations location, System.Action putIntoNextMission, int cops = 3)
 	{
 		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		SmallLevel.Launch(location, 3, putIntoNextMission);
+		SmallLevel.Launch(location, cops, putIntoNextMission);
 		Battle battle = null;
 		// The bank's intro messages are proceeded once shown for a second.
 		int shown = 0;
@@ -151,8 +152,7 @@ public class BattleTutorialTests : GameTest
 			return;
 		}
 		T window = BaseWindowSingleton<T>.Instance;
-		Assert.True(Wait(() => window.CompletelyOpen), text + " not shown");
-		Assert.Equal(text, MapTests.Text(window, child));
+		Assert.True(Wait(() => window.CompletelyOpen && MapTests.Text(window, child) == text), text + " not shown");
 		MethodInfo proceed = typeof(T).GetMethod("Proceed");
 		Assert.True(Wait(() =>
 		{
@@ -236,5 +236,157 @@ public class BattleTutorialTests : GameTest
 			Launch(RiptonMapLocations.Estate, () => SmallLevel.PutIntoNextMission());
 			Tutorial<TutorialWithPictureWindow>(unseen, "Text", TextDatabase.Localize("Tutorial_ZoomOutPC"));
 		}, seen => seen.ZoomTutorial);
+	}
+
+	// Runs until the player's turn can be played, then moves the cop to the cell as a click on it does.
+	private static void MoveCop(Battle battle, Cop cop, int x, int y)
+	{
+		PlayerBattlePhase phase = battle.PhaseController.PlayerPhase;
+		Assert.True(Wait(() => phase.IsActive && !phase.IsPrepairing && !battle.TacticsUI.ModalUIVisible && !battle.InputManager.InputDisabled));
+		typeof(TacticsInputManager).GetMethod("MoveCop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, new object[] { cop, x, y });
+	}
+
+	// Walks the cop to the cell: where the tutorials are unseen, the walk shows the one in the window; where they are
+	// seen, it shows none.
+	private static void Walk<T>(Battle battle, Cop cop, int x, int y, bool unseen, string text) where T : BaseWindowSingleton<T>
+	{
+		MoveCop(battle, cop, x, y);
+		if (unseen)
+		{
+			Tutorial<T>(true, "Text", text);
+		}
+		Assert.True(Wait(() => !cop.IsMoving && !cop.IsExecutingAction));
+		Tutorial<T>(false, "Text", text);
+	}
+
+	[Fact]
+	public void TheLeaderAndAStrongCriminalFirstSeenAndTheFirstAlarmAreExplainedOnceUntilTheTutorialsAreReset()
+	{
+		void SeeThemThroughTheDoor(bool unseen)
+		{
+			// The leader, seen first of the robbers through the opened door.
+			Battle battle = Launch(RiptonMapLocations.Bank, () => SmallLevel.PutIntoNextMission(SmallLevel.WithALeaderInTheLitRoom), 1);
+			Assert.True(((Enemy)battle.Battleground.Enemies[0]).IsLeader);
+			battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+			Walk<TutorialWithIconWindow>(battle, (Cop)battle.Battleground.Cops[0], 3, 7, unseen, TextDatabase.Localize("Tutorial_Boss"));
+
+			// A strong robber in his place, who sees the cop come and raises the alarm in the robbers' turn.
+			battle = Launch(RiptonMapLocations.Bank, () => SmallLevel.PutIntoNextMission(), 1);
+			Enemy strong = (Enemy)battle.Battleground.Enemies[0];
+			strong.IsStrong = true;
+			battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+			Walk<TutorialMessageWindow>(battle, (Cop)battle.Battleground.Cops[0], 3, 7, unseen, TextDatabase.Localize("Tutorial_StrongCriminals"));
+			Assert.True(strong.IsInAlert);
+			battle.TacticsUI.EndTurn.OnButtonDown();
+			Assert.True(Wait(() => battle.PhaseController.AlarmedGroups.Contains(strong.GroupId)));
+			Tutorial<TutorialWithPictureWindow>(unseen, "Text", TextDatabase.Localize("Tutorial_Alarm"));
+		}
+
+		TutorialTests.ShownOnceUntilReset(SeeThemThroughTheDoor, seen => seen.LeaderEnemyTutorial && seen.StrongEnemyTutorial && seen.AlarmTutorial);
+	}
+
+	// Where the tutorials are unseen, runs until the tutorial window shows the text and points at a copy of the button,
+	// which is pressed; where they are seen, checks for a second that it doesn't open.
+	private static void PressThePointedButton(bool unseen, string text, GameObject button)
+	{
+		TutorialMessageWindow window = BaseWindowSingleton<TutorialMessageWindow>.Instance;
+		if (!unseen)
+		{
+			EnginePlayer.Step(60);
+			Assert.False(window.IsOpen, text + " shown again");
+			return;
+		}
+		Assert.True(Wait(() => window.CompletelyOpen && MapTests.Text(window, "Text") == text), text + " not shown");
+		Button copy = window.GetComponentsInChildren<Button>().Single();
+		Assert.Equal(button.name + "(Clone)", copy.name);
+		copy.onClick.Invoke();
+		Assert.True(Wait(() => !window.IsOpen));
+	}
+
+	[Fact]
+	public void TheFirstRebelPointsTheFirstNoteAndTheFirstBodyCarriedAreExplainedOnceUntilTheTutorialsAreReset()
+	{
+		void ArrestLootAndCarry(bool unseen)
+		{
+			Battle battle = Launch(RiptonMapLocations.Bank, () => SmallLevel.PutIntoNextMission(SmallLevel.WithANote), 1);
+			Assert.True(Wait(() => !battle.TacticsUI.ModalUIVisible && !battle.InputManager.InputDisabled));
+			Cop cop = (Cop)battle.Battleground.Cops[0];
+			Enemy robber = (Enemy)battle.Battleground.Enemies[0];
+
+			// An arrest earns the first rebel points: the tutorial points at the spell book's button.
+			cop.TeleportToNewCell(robber.GridX, robber.GridY - 1);
+			ActionTests.Run(ActionTests.Find(cop.GetActions(robber), TacticsActions.Baton));
+			ActionTests.Run(ActionTests.Find(cop.GetActions(robber), TacticsActions.Arrest));
+			PressThePointedButton(unseen, TextDatabase.Localize("Tutorial_SpellBook"), battle.TacticsUI.TopPanel.SpellBookButton);
+
+			// The drawer's note, once read, is kept in the notes that the tutorial points at.
+			cop.ActionPoints = 2;
+			cop.TeleportToNewCell(SmallLevel.Loot.x, SmallLevel.Loot.y - 1);
+			bool done = false;
+			ActionTests.Find(cop.GetActions(battle.grid.GetCellBy2DCoords(SmallLevel.Loot.x, SmallLevel.Loot.y)), TacticsActions.CollectLoot).Execute(() => done = true);
+			Tutorial<TacticsNoteWindow>(true, "Text", TextDatabase.Localize("Drawer"));
+			Assert.Equal(new[] { "Drawer" }, battle.Notes);
+			PressThePointedButton(unseen, TextDatabase.Localize("Tutorial_TacticsInfo"), battle.TacticsUI.TopPanel.TacticsInfoButton);
+			Assert.True(Wait(() => done));
+
+			// A body picked up shows where the safe zones are.
+			Enemy body = (Enemy)battle.Battleground.Enemies[1];
+			cop.ActionPoints = 2;
+			cop.Items.Add(TacticsItems.Knife);
+			cop.TeleportToNewCell(body.GridX - 1, body.GridY);
+			ActionTests.Run(ActionTests.Find(cop.GetActions(body), TacticsActions.Knife));
+			battle.Battleground.FogOfWar.UpdateFogOfWarEverywhere();
+			cop.ActionPoints = 2;
+			done = false;
+			ActionTests.Find(cop.GetActions(cop), TacticsActions.Carry).Execute(() => done = true);
+			typeof(TacticsInputManager).GetMethod("FinishSelecingCarryingCell", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, new object[] { body.GridX, body.GridY });
+			Tutorial<TutorialWithIconWindow>(unseen, "Text", TextDatabase.Localize("Tutorial_SafeZones"));
+			Assert.True(Wait(() => done && cop.CarryingUnit == body));
+		}
+
+		TutorialTests.ShownOnceUntilReset(ArrestLootAndCarry, seen => seen.SpellBookTutorial && seen.NotesTutorial && seen.SafeZoneTutorial);
+	}
+
+	// The buddy's pin that stops a guarded cop's walk, with its options.
+	private static TacticsObjectPin BuddyPin(Battle battle)
+	{
+		TacticsObjectPin pin = null;
+		Assert.True(Wait(() => (pin = battle.TacticsUI.GetComponentsInChildren<TacticsObjectPin>().FirstOrDefault(p => MapTests.Field<TickerString>(p, "Title").text == TextDatabase.Localize("BuddyPinTitle"))) != null));
+		return pin;
+	}
+
+	[Fact]
+	public void ATutorialStepsCopWalkingIntoARobbersSightHasTheBuddySystemExplainedBeforeHisBuddyStopsHim()
+	{
+		Battle battle = Launch(RiptonMapLocations.Bank, SmallLevel.PutIntoNextMissionWithItsTutorial);
+		TacticsInputManager input = battle.InputManager;
+		Assert.True(EnginePlayer.RunUntil(() => input.ExecutingTutorialAction == SmallLevel.TutorialSteps[0] && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 300));
+		Cop cop = (Cop)battle.Battleground.Cops[0];
+		Assert.Same(battle.Battleground.Cops[1], cop.CopWatchingThisUnit);
+		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+		MoveCop(battle, cop, 3, 7);
+
+		TutorialWithIconWindow window = BaseWindowSingleton<TutorialWithIconWindow>.Instance;
+		foreach (string page in new[] { "TacticsGuardianTutorial1", "TacticsGuardianTutorial2", "TacticsGuardianTutorial3" })
+		{
+			Assert.True(Wait(() => window.CompletelyOpen && MapTests.Text(window, "Text") == TextDatabase.Localize(page)), page + " not shown");
+			Assert.True(Wait(() => { window.Proceed(); return !window.IsOpen || MapTests.Text(window, "Text") != TextDatabase.Localize(page); }));
+		}
+		// In the tutorial, the buddy can only stop him, which ends the step.
+		TacticsObjectPin pin = BuddyPin(battle);
+		Assert.False(MapTests.Field<Button[]>(pin, "Buttons")[1].interactable);
+		EnginePlayer.Step(30); // the pin takes its clicks once open a moment
+		pin.ButtonClicked(0);
+		Assert.True(Wait(() => input.ExecutingTutorialAction == SmallLevel.TutorialSteps[1] && !cop.IsMoving && !cop.IsExecutingAction));
+		Assert.Equal(SmallLevel.CopSlots[0], new Vector2Int(cop.GridX, cop.GridY));
+
+		// Out of a tutorial step, the buddy stops the walk without it.
+		battle = Launch(RiptonMapLocations.Bank, () => SmallLevel.PutIntoNextMission(), 2);
+		cop = (Cop)battle.Battleground.Cops[0];
+		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
+		MoveCop(battle, cop, 3, 7);
+		pin = BuddyPin(battle);
+		Assert.False(BaseWindowSingleton<TutorialWithIconWindow>.AnyIsOpen);
+		Assert.True(MapTests.Field<Button[]>(pin, "Buttons")[1].interactable);
 	}
 }

@@ -40,6 +40,21 @@ public class HordeModeTests : GameTest
 		Assert.True(battle.PhaseController.AlarmIsRaised);
 		Assert.Equal("1", battle.TacticsUI.TopPanel.transform.Find("WaveCount").GetComponent<TMPro.TextMeshProUGUI>().text);
 
+		// The horde's second turn shows how backup comes, its third doesn't.
+		TutorialWithPictureWindow picture = BaseWindowSingleton<TutorialWithPictureWindow>.Instance;
+		for (int turnCount = 2; turnCount <= 3; turnCount++)
+		{
+			Assert.True(Wait(() => !battle.InputManager.InputDisabled));
+			battle.TacticsUI.EndTurn.OnButtonDown();
+			Assert.True(Wait(() => mission.TurnCount == turnCount && battle.PhaseController.PlayerPhase.IsActive && (picture.CompletelyOpen || !battle.InputManager.InputDisabled)));
+			Assert.Equal(turnCount == 2, picture.IsOpen);
+			if (picture.IsOpen)
+			{
+				Assert.Equal(TextDatabase.Localize("HordeModeBackupTutorial"), MapTests.Text(picture, "Text"));
+				picture.Proceed();
+			}
+		}
+
 		bool backedUp = false;
 		battle.StartCoroutine(battle.SpawnHordeModeBackup(() => backedUp = true));
 		Assert.True(Wait(() => backedUp));

@@ -213,11 +213,20 @@ public static class SmallLevel
 
 	// The railways' mission is won by arresting the enemies' leader: as that mission's part, the last enemy comes from
 	// the prefab of the leader MrRed.
-	public static void WithALeader(Battle battle)
+	public static void WithALeader(Battle battle) => WithALeader(battle, Enemies.Length - 1);
+
+	// A leader seen first, so that the camera shows him alone of what a cop discovers: the lit room's robber comes from
+	// the prefab of the leader MrRed.
+	public static void WithALeaderInTheLitRoom(Battle battle) => WithALeader(battle, 0);
+
+	private static void WithALeader(Battle battle, int enemy)
 	{
 		battle.EnemyPrefabNames = new[] { "Robber", "MrRed" };
-		battle.StartData.EnemyDataList[Enemies.Length - 1].MeshIndex = 2;
+		battle.StartData.EnemyDataList[enemy].MeshIndex = 2;
 	}
+
+	// The drawer holds a note (its text the drawer's id), besides its loot.
+	public static void WithANote(Battle battle) => battle.StartData.LootableObjectDataList[0].IsNote = true;
 
 	// The bank's tutorial steps on this level, for the scene's tutorial: the first cop, on his slot, may only take
 	// the step's action there; then the second cop, on his.
