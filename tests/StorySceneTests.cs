@@ -93,23 +93,25 @@ public class StorySceneTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => ended, 30 * 10));
 	}
 
-	[Fact]
-	public void AStoryVideoPlaysItsMoviesWithSubtitlesToTheEnd()
+	[Theory]
+	[InlineData(VideoPlayback.Standard)]
+	[InlineData(VideoPlayback.Safe)]
+	public void AStoryVideoPlaysItsMoviesWithSubtitlesToTheEnd(VideoPlayback playback)
 	{
 		EnginePlayer.LoadScene(0);
 		WaitMainMenu();
-		GameSettings.Current.Video = VideoPlayback.Safe;
+		GameSettings.Current.Video = playback;
 		bool ended = false;
 		StorySceneVideoPlayer.Show("V01", () => ended = true);
-		MoviePlayer movie = null;
-		Assert.True(EnginePlayer.RunUntil(() => (movie = Object.FindObjectOfType<MoviePlayer>()) != null && movie.play, 30));
+		MyVideoPlayer video = null;
+		Assert.True(EnginePlayer.RunUntil(() => Object.FindObjectOfType<StorySceneVideoObject>() != null && (video = Object.FindObjectOfType<MyVideoPlayer>()).IsPlaying, 30));
 		float playedTime = 0f;
 		var subtitles = new HashSet<string>();
 		Assert.True(RunCollectingSubtitles(subtitles, () =>
 		{
-			if (movie != null)
+			if (video != null)
 			{
-				playedTime = Mathf.Max(playedTime, movie.videoTime);
+				playedTime = Mathf.Max(playedTime, video.Time);
 			}
 			return ended;
 		}, 30 * 8));

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Video: VideoPlayer, VideoClip and their enums. No video is decoded: Prepare() is done at
-// once, and a playing player's time runs with the unscaled clock until Stop or Pause (a clip without a file has
-// length 0, so callers waiting for its end go on at once).
+// Stand-in for UnityEngine.Video: VideoPlayer, VideoClip and their enums. No video is decoded: a clip's length is
+// read from its JSON in data/ (a clip without one has length 0, so callers waiting for its end go on at once);
+// Prepare() is done at once, and a playing player's time runs with the unscaled clock until Stop, Pause or the end
+// of its clip, where it stops.
 namespace UnityEngine.Video
 {
     public enum VideoRenderMode { APIOnly = 4 }
@@ -8,7 +9,9 @@ namespace UnityEngine.Video
 
     public sealed class VideoClip : Object
     {
-        public double length { get; private set; }
+        [SerializeField] private double m_Length;
+
+        public double length => m_Length;
     }
 
     public sealed class VideoPlayer : Behaviour
@@ -21,13 +24,23 @@ namespace UnityEngine.Video
         public VideoAudioOutputMode audioOutputMode { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool isPrepared { get; private set; }
-        public bool isPlaying => playing;
+        public bool isPlaying { get { Sync(); return playing; } }
         public Texture texture => null;
 
         public double time
         {
-            get => playing ? position + Time.unscaledTime - mark : position;
-            set { position = value; mark = Time.unscaledTime; }
+            get { Sync(); return position; }
+            set { Sync(); position = value; }
+        }
+
+        // Folds the time played so far into position; at the end of a clip with a length the player stops there.
+        private void Sync()
+        {
+            if (!playing) return;
+            position += Time.unscaledTime - mark;
+            mark = Time.unscaledTime;
+            double length = clip != null ? clip.length : 0;
+            if (length > 0 && position >= length) { position = length; playing = false; }
         }
 
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
@@ -41,7 +54,7 @@ namespace UnityEngine.Video
             mark = Time.unscaledTime;
         }
 
-        public void Pause() { position = time; playing = false; }
+        public void Pause() { Sync(); playing = false; }
         public void Stop() { position = 0; playing = false; isPrepared = false; }
     }
 }
