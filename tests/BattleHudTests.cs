@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -14,10 +12,7 @@ public class BattleHudTests : GameTest
 	[Fact]
 	public void TheHudShowsWhatTheTurnHoldsAndEverythingUpdatesThroughAWholeTurnWithoutAnError()
 	{
-		var log = new StringWriter();
-		TextWriter standardError = Console.Error;
-		Console.SetError(log);
-		try
+		Assert.DoesNotContain("Exception:", LogOf(() =>
 		{
 			Battle battle = BattleSaveTests.LaunchBank(3);
 			EnginePlayer.Step(30);
@@ -46,11 +41,6 @@ public class BattleHudTests : GameTest
 			Assert.Equal($"{TextDatabase.Localize("TacticsTurn")} 2", Text(ui.Banner, "Turns"));
 			Assert.False(battle.CameraController.IsDoingZoom);
 			EnginePlayer.Step(60);
-		}
-		finally
-		{
-			Console.SetError(standardError);
-		}
-		Assert.DoesNotContain("Exception:", log.ToString());
+		}));
 	}
 }

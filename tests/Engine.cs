@@ -38,6 +38,23 @@ public abstract class GameTest : IDisposable
 	protected static void Set(object target, string field, object value) =>
 		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 
+	// Runs the job with the game's log caught and gives back what was logged.
+	protected static string LogOf(Action job)
+	{
+		var log = new StringWriter();
+		TextWriter standardError = Console.Error;
+		Console.SetError(log);
+		try
+		{
+			job();
+		}
+		finally
+		{
+			Console.SetError(standardError);
+		}
+		return log.ToString();
+	}
+
 	protected static void WaitOpen(BaseWindow window) => Assert.True(EnginePlayer.RunUntil(() => window.CompletelyOpen, 60));
 
 	public void Dispose()

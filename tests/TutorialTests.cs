@@ -215,6 +215,7 @@ public class TutorialTests : GameTest
 			LeaveTheBriefing();
 		}
 
-		ShownOnceUntilReset(Brief, seen => seen.BriefingTutorial && seen.EquipmentTutorial && seen.ContractTutorial && seen.ContractItemTutorial && seen.TiredCopTutorial && seen.InjuryTutorial);
+		// The ring cursor that the tutorials force visible moves and looks under itself on the map's canvas without an error.
+		Assert.DoesNotContain("Exception:", LogOf(() => ShownOnceUntilReset(Brief, seen => seen.BriefingTutorial && seen.EquipmentTutorial && seen.ContractTutorial && seen.ContractItemTutorial && seen.TiredCopTutorial && seen.InjuryTutorial)));
 	}
 }
