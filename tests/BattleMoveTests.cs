@@ -6,15 +6,27 @@ using Xunit;
 public class BattleMoveTests : GameTest
 {
 	// The cop walks through the opened door into the lit room: cell by cell, stopping short where the robbers come into
-	// view, then on to the end, one action point paid and the rooms he sees cleared of fog.
+	// view, then on to the end, one action point paid and the rooms he sees cleared of fog; the path to the cell
+	// shows with the cop at its end, and the outlines of the cop who moves and of the hostage first seen
+	// follow without an error.
 	[Fact]
 	public void ACopWalksThePathCellByCellStopsWhenHeSeesTheRobbersAndPaysAnActionPoint()
+	{
+		Assert.DoesNotContain("Exception:", LogOf(WalkThePath));
+	}
+
+	private static void WalkThePath()
 	{
 		Battle battle = SmallLevel.LaunchBank(1);
 		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
 		battle.Battleground.OpenDoorOrWindow(SmallLevel.DoorEdge, 3, 4);
 		Assert.False(battle.Battleground.FogOfWar.IsCellVisible(2, 6));
 		Assert.All(battle.Battleground.Enemies, enemy => Assert.False(enemy.IsVisible));
+
+		PathVisualizer pathVisualizer = battle.InputManager.PathVisualizer;
+		pathVisualizer.ShowPathTo(battle.grid.GetCellBy2DCoords(3, 7));
+		Assert.True(pathVisualizer.currentCopVisual.gameObject.activeSelf);
+		EnginePlayer.Step(10);
 
 		var cells = new List<Vector2Int> { new Vector2Int(cop.GridX, cop.GridY) };
 		var stops = new List<Vector2Int>();

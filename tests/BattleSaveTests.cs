@@ -54,10 +54,14 @@ public class BattleSaveTests : GameTest
 		OpenSaveWindow();
 		Assert.False(TacticsStateManager.CanSave);
 		Assert.Contains(SaveWindow.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), text => text.text == TextDatabase.Localize(cop.EmployeeData.Id + "_SURNAME"));
-		// The item's button calls its OnClick through a listener that the prefab holds.
-		typeof(SaveSlotUIItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(SaveWindow.GetComponentInChildren<SaveSlotUIItem>(), null);
-		Confirm();
-		Assert.True(Wait(() => !SaveWindow.IsOpen && !ScreenFade.IsFading));
+		// The item's button calls its OnClick through a listener that the prefab holds; the outlines follow the
+		// loaded battle without an error.
+		Assert.DoesNotContain("Exception:", LogOf(() =>
+		{
+			typeof(SaveSlotUIItem).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(SaveWindow.GetComponentInChildren<SaveSlotUIItem>(), null);
+			Confirm();
+			Assert.True(Wait(() => !SaveWindow.IsOpen && !ScreenFade.IsFading));
+		}));
 
 		Assert.Equal(SmallLevel.CopSlots[0], new Vector2Int(cop.GridX, cop.GridY));
 		Assert.Equal(battle.grid.GetCellBy2DCoords(cop.GridX, cop.GridY).PositionWorldSpace3D, cop.transform.position);

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Renderer and its kinds (MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer)
-// and MeshFilter: they hold the values set on them; nothing is drawn. Like Unity, `material`/`materials` give the
-// renderer its own copies of its shared materials the first time they are read (a blank one when it has none).
+// and MeshFilter: they hold the values set on them, a renderer its box from data; nothing is drawn. Like Unity,
+// `material`/`materials` give the renderer its own copies of its shared materials the first time they are read
+// (a blank one when it has none).
 using System;
 using UnityEngine.Rendering;
 
@@ -15,8 +16,25 @@ namespace UnityEngine
         [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
 
-        // No mesh is measured: an empty box at the object's position.
-        public Bounds bounds => new Bounds { center = transform.position };
+        [SerializeField] private Bounds m_LocalBounds;
+
+        // No mesh is measured: the box that data gives the renderer (m_LocalBounds, about the object; an empty box
+        // at the object's position where none is given), as the world box around it turned and scaled.
+        public Bounds bounds
+        {
+            get
+            {
+                Matrix4x4 m = transform.localToWorldMatrix;
+                Vector3 e = m_LocalBounds.extents;
+                return new Bounds
+                {
+                    center = m.MultiplyPoint3x4(m_LocalBounds.center),
+                    extents = new Vector3(Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
+                        Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
+                        Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z)
+                };
+            }
+        }
 
         public Material sharedMaterial
         {
