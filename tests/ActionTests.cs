@@ -266,7 +266,7 @@ public class ActionTests : GameTest
 
 		// A medkit only for an injured cop who holds one.
 		Assert.False(Find(cop.GetActions(cop), TacticsActions.MedKitSmall).IsActive);
-		cop.TakeDamage(InjuryBodyParts.Leg, false);
+		cop.TakeDamage(InjuryBodyParts.Leg, false, null, () => { });
 		Assert.False(Find(cop.GetActions(cop), TacticsActions.MedKitSmall).IsActive);
 		cop.Items.Add(TacticsItems.MedKitSmall);
 		EnginePlayer.Step(60);

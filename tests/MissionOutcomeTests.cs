@@ -1,8 +1,9 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The bank wins when all its robbers are dealt with and is lost when no cop can act; the end window shows either,
-// and leaving it marks the mission's objectives in the game's state.
+// and leaving it marks the mission's objectives in the game's state, then goes on to the debriefing.
 public class MissionOutcomeTests : GameTest
 {
 	private static void LeaveTheEndWindow()
@@ -30,6 +31,8 @@ public class MissionOutcomeTests : GameTest
 		LeaveTheEndWindow();
 		Assert.True(GameManager.State.Tactics.MissionSuccessful);
 		Assert.Equal(ObjectiveStates.Successful, GameManager.State.Tactics.Objectives.GetObjective(ObjectiveTypes.Main1).State);
+		// The cop's XP from the mission shows first.
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsLevelUpWindow>.AnyIsOpen, 60));
 	}
 
 	[Fact]
@@ -45,5 +48,7 @@ public class MissionOutcomeTests : GameTest
 		LeaveTheEndWindow();
 		Assert.False(GameManager.State.Tactics.MissionSuccessful);
 		Assert.Equal(ObjectiveStates.Failed, GameManager.State.Tactics.Objectives.GetObjective(ObjectiveTypes.Main1).State);
+		// With no cop left the debriefing has nothing to show: the city map follows.
+		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "RiptonMap", 90));
 	}
 }
