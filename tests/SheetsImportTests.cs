@@ -63,24 +63,17 @@ public class SheetsImportTests : GameTest, IDisposable
 		LootDatabase loot = Object.Instantiate(LootDatabase.Instance);
 		GoogleDataConnector connector = GoogleDataConnector.Instance;
 		connector.Loaders = new[] { Loader(loot, "NoSuchSheet"), Loader(story, "Story") };
-		var log = new StringWriter();
-		TextWriter standardError = Console.Error;
-		Console.SetError(log);
 		bool done = false;
-		try
+		string log = LogOf(() =>
 		{
 			connector.GetAllData(() => done = true);
 			Assert.True(Wait(() => done));
-		}
-		finally
-		{
-			Console.SetError(standardError);
-		}
+		});
 
-		Assert.Contains("Error: S02: StorySceneData", log.ToString());
+		Assert.Contains("Error: S02: StorySceneData", log);
 		Assert.Equal(StorySceneCharacters.Jack, story["S02_0001"].Speaker);
 		Assert.Equal(1, story["S02_0001"].TextIndex);
-		Assert.Contains("Error: HTTP/1.1 404 Not Found: NoSuchSheet", log.ToString());
+		Assert.Contains("Error: HTTP/1.1 404 Not Found: NoSuchSheet", log);
 		Assert.Equal(60, loot.GetSellPrice("Ring"));
 	}
 
