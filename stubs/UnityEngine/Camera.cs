@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Camera (+CameraClearFlags, DepthTextureMode): holds its settings and does the projection
-// maths from its transform (the camera looks along its +Z); nothing is rendered.
+// maths from its transform (the camera looks along its +Z); nothing is rendered. Data may give its projection
+// (m_Orthographic, m_OrthographicSize).
 using System.Reflection;
 using UnityEngine.Rendering;
 
@@ -23,8 +24,10 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
+        [SerializeField] private bool m_Orthographic;
+        [SerializeField] private float m_OrthographicSize = 5f;
+        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
+        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public RenderTexture targetTexture { get; set; }
         public bool useOcclusionCulling { get; set; } = true;
 

@@ -154,6 +154,7 @@ namespace UnityEngine
         // list names. Its fields are read from the JSON: a GameObject's by the component its "Component" names; a
         // Transform's or one that carries none adds the objects of its "children" list.
         // "m_IsActive": false saves the object inactive, as a template or a prefab kept under the object is.
+        // "m_LocalPosition" and "m_LocalEulerAnglesHint" place and turn it in its parent, as a scene's camera.
         // "m_Father" names an object above the owner that holds it instead: a part the owner points at, not its own.
         internal static Object InlineChild(GameObject parent, Type type, JObject json, AssetBundle bundle, Object existing)
         {
@@ -171,6 +172,8 @@ namespace UnityEngine
             if (fields != null && !(fields is Transform)) Serial.Populate(fields, json.ToString(), bundle);
             else if (json["children"] is JArray children) AddChildren(child, children, bundle);
             if (json["m_IsActive"] is JToken active) child.m_Active = (bool)active;
+            if (json["m_LocalPosition"] is JToken position) child.m_Transform.m_LocalPosition = position.ToObject<Vector3>();
+            if (json["m_LocalEulerAnglesHint"] is JToken angles) child.m_Transform.localEulerAngles = angles.ToObject<Vector3>();
             if (json["m_Father"] is JToken father)
             {
                 Transform holder = parent.m_Transform;
