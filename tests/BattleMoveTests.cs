@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,14 +22,24 @@ public class BattleMoveTests : GameTest
 		Assert.False(battle.Battleground.FogOfWar.IsCellVisible(2, 6));
 		Assert.All(battle.Battleground.Enemies, enemy => Assert.False(enemy.IsVisible));
 
+		// The player points at the cell on the map, then clicks it.
+		battle.TacticsUI.OnCursorEnter();
+		Camera camera = battle.CameraController.GameCamera;
+		Assert.True(EnginePlayer.RunUntil(() =>
+		{
+			Input.mousePosition = camera.WorldToScreenPoint(CellData.GetCellWorldPos3D(3, 7));
+			return battle.InputManager.SelectedCell == battle.grid.GetCellBy2DCoords(3, 7);
+		}, 60));
 		PathVisualizer pathVisualizer = battle.InputManager.PathVisualizer;
-		pathVisualizer.ShowPathTo(battle.grid.GetCellBy2DCoords(3, 7));
 		Assert.True(pathVisualizer.currentCopVisual.gameObject.activeSelf);
 		EnginePlayer.Step(10);
 
 		var cells = new List<Vector2Int> { new Vector2Int(cop.GridX, cop.GridY) };
 		var stops = new List<Vector2Int>();
-		typeof(TacticsInputManager).GetMethod("MoveCop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(battle.InputManager, new object[] { cop, 3, 7 });
+		Input.SetKey(KeyCode.Mouse0, true);
+		EnginePlayer.Step(1);
+		Input.SetKey(KeyCode.Mouse0, false);
+		Assert.True(EnginePlayer.RunUntil(() => cop.IsMoving, 10));
 		Assert.True(EnginePlayer.RunUntil(() =>
 		{
 			var cell = new Vector2Int(cop.GridX, cop.GridY);

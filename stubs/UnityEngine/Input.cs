@@ -1,12 +1,13 @@
 // Stand-in for UnityEngine.Input (+KeyCode, Touch, TouchPhase) and UnityEngine.Cursor: no input device is connected,
-// so buttons read false and axes 0; the mouse position is a stored value, and tests can hold keys down with SetKey.
+// so buttons read false and axes 0; the mouse position is a stored value, and tests can hold keys down with SetKey
+// (the mouse buttons as Mouse0, Mouse1).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Tab = 9, A = 97, D = 100, E = 101, Q = 113, S = 115, W = 119, Z = 122, F2 = 283, F3 = 284, Mouse1 = 324
+        None = 0, Tab = 9, A = 97, D = 100, E = 101, Q = 113, S = 115, W = 119, Z = 122, F2 = 283, F3 = 284, Mouse0 = 323, Mouse1 = 324
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -38,7 +39,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => false;
         public static bool GetKeyDown(string name) => false;
         public static bool GetKeyUp(KeyCode key) => false;
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => heldKeys.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
     }
