@@ -361,7 +361,7 @@ public static class SmallLevel
 		data.SwitchList.Add(new SwitchData { X = Switch.x, Y = Switch.y, Id = "Vault", OneUse = true, IsLock = true, IsElectronicLock = true, LockPassword = SwitchPassword, ObjectToTurnOn = Hidden("Vault") });
 		data.BombList.Add(new TacticsBombData { X = Bomb.x, Y = Bomb.y });
 		data.HostageList.Add(new TacticsHostageData { X = Hostage.x, Y = Hostage.y, PrefabName = "Hostage", NeedsToBeSaved = true, Id = "Teller" });
-		data.LootableObjectDataList.Add(new TacticsLootableObjectData { X = Loot.x, Y = Loot.y, Id = "Drawer", LootIds = "Watch", Items = TacticsItems.LockPick, LootableObject = new GameObject("Drawer"), DisableObjectAfterLoot = true });
+		data.LootableObjectDataList.Add(new TacticsLootableObjectData { X = Loot.x, Y = Loot.y, Id = "Drawer", LootIds = "Watch", Items = TacticsItems.LockPick, LootableObject = new GameObject("Drawer", typeof(MeshRenderer)), DisableObjectAfterLoot = true });
 		return data;
 	}
 }
