@@ -275,6 +275,36 @@ public class ActionTests : GameTest
 		Assert.False(cop.Items.Contains(TacticsItems.MedKitSmall));
 	}
 
+	[Fact]
+	public void AnAcceptedContractsLootBoxIsCarriedOutThroughTheSafeZoneAndCountsForTheContract()
+	{
+		// The railways' arcade machine, its contract accepted, beside room 1's safe zone.
+		SmallLevel.Launch(RiptonMapLocations.Railways, 1, battle =>
+		{
+			SmallLevel.WithALeader(battle);
+			battle.StartData.LootDataList.Add(new TacticsLootData { X = 3, Y = 5, Visual = TacticsLootBoxVisuals.Arcade });
+			battle.StartData.SetCellContract(3, 5, Contracts.Contract1);
+		});
+		GameManager.State.Tactics.AddContract(Contracts.Contract1);
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 900));
+		TacticsLootBox box = Assert.Single(battle.Battleground.LootBoxes);
+		Cop cop = CopOf(battle, 0);
+		cop.TeleportToNewCell(2, 5);
+
+		bool done = false;
+		Find(cop.GetActions(cop), TacticsActions.Carry).Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", box.GridX, box.GridY);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.Same(box, cop.CarryingLoot);
+		done = false;
+		Find(cop.GetActions(cop), TacticsActions.PutDown).Execute(() => done = true);
+		Pick(battle, "FinishSelecingCarryingCell", SmallLevel.SafeZone.x, SmallLevel.SafeZone.y);
+		Assert.True(EnginePlayer.RunUntil(() => done, 900));
+		Assert.True(box.IsCollected);
+		Assert.True(battle.Mission.Objectives.GetObjective(ObjectiveTypes.Contract1).IsSuccessful);
+	}
+
 	// The player's click on a body part once the body part menu has opened.
 	private static void ChooseBodyPart(Battle battle, InjuryBodyParts part)
 	{
