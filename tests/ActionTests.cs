@@ -490,6 +490,41 @@ public class ActionTests : GameTest
 		Assert.False(Find(cop.GetActions(cop), TacticsActions.Interact).IsAvailable);
 	}
 
+	// A vault behind a mechanical lock, opened through its pin: each dial turns a step a press, the next press taken
+	// once its turn has ended, until the dials show the code (its last digit on the first dial).
+	[Fact]
+	public void AMechanicalLockIsOpenedByTurningItsDialsStepByStepToTheCode()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = CopOf(battle, 0);
+		TacticsSwitch vault = battle.Battleground.GetSwitchOnCell(SmallLevel.Switch.x, SmallLevel.Switch.y);
+		vault.Data.IsElectronicLock = false;
+		cop.TeleportToNewCell(SmallLevel.Switch.x, SmallLevel.Switch.y);
+		battle.Battleground.UpdateAllRoofs();
+		battle.InputManager.InteractiveObjects.UpdateForCop(cop, true);
+		TacticsObjectPin pin = battle.TacticsUI.ObjectPinManager.GetPinNear(vault.PinPosition);
+		pin.MouseEntered();
+		Assert.True(EnginePlayer.RunUntil(() => pin.IsOpen, 120));
+		EnginePlayer.Step(30);
+		pin.ButtonClicked(0);
+
+		MechanicalLockWindow dials = BaseWindowSingleton<MechanicalLockWindow>.Instance;
+		WaitOpen(dials);
+		CombinationItem[] digits = dials.GetComponentsInChildren<CombinationItem>();
+		for (int i = 0; i < digits.Length; i++)
+		{
+			int wanted = SmallLevel.SwitchPassword[digits.Length - 1 - i] - '0';
+			while (digits[i].Value != wanted)
+			{
+				Assert.True(EnginePlayer.RunUntil(() => digits[i].CanAcceptInput, 60));
+				if (wanted < 5) digits[i].UpPressed(); else digits[i].DownPressed();
+			}
+		}
+		EnginePlayer.Step();
+		dials.OnYes();
+		Assert.True(EnginePlayer.RunUntil(() => vault.Data.ObjectToTurnOn.activeSelf, 900));
+	}
+
 	[Fact]
 	public void TwoAdjacentCopsTradeAnItemInTheTradeWindow()
 	{
