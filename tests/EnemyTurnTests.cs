@@ -106,4 +106,26 @@ public class EnemyTurnTests : GameTest
 		Assert.True(robber.IsInAlert);
 		Assert.Contains(robber.GroupId, battle.PhaseController.AlarmedGroups);
 	}
+
+	// The leader (his tutorial seen before), hit in the hand and so alerted, walks to a cell with cover in the robbers'
+	// turn, and the turn comes back to the cops.
+	[Fact]
+	public void AnAlertedLeaderWalksToACellAndTheTurnComesBack()
+	{
+		Battle battle = SmallLevel.LaunchBank(1, SmallLevel.WithALeaderInTheLitRoom);
+		GameSettings.Current.Tutorial.LeaderEnemyTutorial = true;
+		Cop cop = CopBeforeTheOpenDoor(battle);
+		Enemy leader = Robber(battle, 0);
+		Assert.True(leader.IsLeader);
+		bool hit = false;
+		leader.TakeDamage(InjuryBodyParts.Hand, true, cop, () => hit = true);
+		Assert.True(EnginePlayer.RunUntil(() => hit, 600));
+		Assert.True(leader.IsInAlert);
+
+		SmallLevel.EndPlayerTurn(battle);
+
+		Assert.NotEqual(SmallLevel.Enemies[0], new Vector2Int(leader.GridX, leader.GridY));
+		Assert.Equal(battle.grid.GetCellBy2DCoords(leader.GridX, leader.GridY).PositionWorldSpace3D, leader.transform.position);
+		Assert.Equal(2, battle.PhaseController.TurnNumber);
+	}
 }

@@ -124,10 +124,11 @@ public static class SmallLevel
 	}
 
 	// The briefing's launch of the bank (TacticsState.StartMission, then the mission's scene) with the first cops of
-	// a new game's roster, through the bank's intro until the first player turn begins.
-	public static Battle LaunchBank(int cops)
+	// a new game's roster (and the mission's own part where one is given), through the bank's intro until the first
+	// player turn begins.
+	public static Battle LaunchBank(int cops, System.Action<Battle> mission = null)
 	{
-		Launch(RiptonMapLocations.Bank, cops);
+		Launch(RiptonMapLocations.Bank, cops, mission);
 		return PlayBankIntro();
 	}
 
