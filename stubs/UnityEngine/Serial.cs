@@ -1,6 +1,6 @@
 // Stand-in for the engine's serialization: which fields are serialized (public or [SerializeField], not
 // [NonSerialized], static or readonly, of a serializable kind), the defaults the engine gives them (no null
-// string, list, array or [Serializable] class), copying them for Instantiate, and reading them from JSON.
+// string, list, array or [Serializable] class), copying them for Instantiate, and reading and writing them as JSON.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -123,6 +123,16 @@ namespace UnityEngine
                 Placeholders.AddChildren(owner.gameObject, children, bundle);
         }
 
+        // The serialized fields of an asset as JSON, in the form Populate reads: an engine-object field by its name.
+        internal static string ToJson(Object asset)
+        {
+            var serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = s_Resolver, Converters = { new ObjectRefConverter(null, null) } });
+            var json = new Newtonsoft.Json.Linq.JObject();
+            foreach (FieldInfo f in Fields(asset.GetType()))
+                json[f.Name] ??= f.GetValue(asset) is object value ? Newtonsoft.Json.Linq.JToken.FromObject(value, serializer) : Newtonsoft.Json.Linq.JValue.CreateNull();
+            return json.ToString();
+        }
+
         static readonly FieldResolver s_Resolver = new FieldResolver();
 
         sealed class FieldResolver : DefaultContractResolver
@@ -158,8 +168,7 @@ namespace UnityEngine
             public ObjectRefConverter(AssetBundle bundle, GameObject owner) { m_Bundle = bundle; m_Owner = owner; }
 
             public override bool CanConvert(Type objectType) => typeof(Object).IsAssignableFrom(objectType);
-            public override bool CanWrite => false;
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => throw new NotSupportedException();
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue((Object)value ? ((Object)value).name : null);
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
