@@ -5,11 +5,14 @@
 // "ComponentOnChild" carries that component on a child, not on its root; one whose JSON names a "Component" carries
 // it on its root, also when loaded as a GameObject, with the others its "Components" list names (fields of their
 // types take the root's own). Art whose JSON is there (an AudioClip's length) reads its fields
-// from it. An async asset load is done in the next frame, a bundle's at once.
+// from it. An async asset load is done in the next frame, a bundle's at once. Each build of the game that loads a
+// folder (the tests hold the game and its editor build) has a bundle of its own.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -17,28 +20,33 @@ namespace UnityEngine
     {
         static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
         string m_Path;
+        Assembly m_Build;
         string[] m_Files;
         readonly Dictionary<string, GameObject> m_Prefabs = new Dictionary<string, GameObject>();
         readonly HashSet<string> m_OnChild = new HashSet<string>();
         readonly Dictionary<(string, Type), Object> m_Assets = new Dictionary<(string, Type), Object>();
 
-        public static AssetBundle LoadFromFile(string path)
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, Assembly.GetCallingAssembly());
+
+        static AssetBundle LoadFromFile(string path, Assembly build)
         {
             string full = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar);
             if (!Directory.Exists(full)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            if (s_Loaded.Any(b => b.m_Path == full))
+            if (s_Loaded.Any(b => b.m_Path == full && b.m_Build == build))
             {
                 Debug.LogError("The AssetBundle '" + path + "' can't be loaded because another AssetBundle with the same files is already loaded.");
                 return null;
             }
-            var bundle = new AssetBundle { m_Path = full, m_Name = Path.GetFileName(full), m_Files = Directory.GetFiles(full, "*", SearchOption.AllDirectories) };
+            var bundle = new AssetBundle { m_Path = full, m_Build = build, m_Name = Path.GetFileName(full), m_Files = Directory.GetFiles(full, "*", SearchOption.AllDirectories) };
             s_Loaded.Add(bundle);
             return bundle;
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
-            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path) };
+            var request = new AssetBundleCreateRequest { assetBundle = LoadFromFile(path, Assembly.GetCallingAssembly()) };
             request.Complete();
             return request;
         }

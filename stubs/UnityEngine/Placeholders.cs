@@ -135,9 +135,10 @@ namespace UnityEngine
             }
         }
 
-        // A type named in the data: a game class, or the engine's.
+        // A type named in the data: a game class (the game's, before the editor build's copy of it), or the engine's.
         internal static Type TypeNamed(string name) =>
-            AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).First(t => t != null);
+            AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp-Editor")
+                .Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name)).First(t => t != null);
 
         // The component of that type on the object or the nearest object above it that carries one: a prefab's
         // part pointing back at what it belongs to.
