@@ -1,27 +1,32 @@
+extern alias Editor;
+
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using LitJson;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The editor's import of the game data from the spreadsheets, against the sheets service stand-in started here.
-// The databases are copies of the game's, so the other tests keep the shipped data.
+// The editor's import of the game data from the spreadsheets, in the editor's build of the game, against the sheets
+// service stand-in started here, the test's folder as the editor's project folder that stores the imported assets.
+// The databases are copies of the editor build's, so the other tests keep the shipped data.
 public class SheetsImportTests : GameTest, IDisposable
 {
 	const string SpreadsheetId = "RiptonData";
 	const string Password = "ripton";
 
 	readonly SheetsWebService service;
+	readonly string startFolder = Directory.GetCurrentDirectory();
 
 	public SheetsImportTests()
 	{
 		Directory.CreateDirectory(Path.Combine(SaveFolder, SpreadsheetId));
 		service = new SheetsWebService(SaveFolder, Password);
-		GoogleDataConnector connector = GoogleDataConnector.Instance;
+		Directory.SetCurrentDirectory(SaveFolder);
+		Editor::GoogleDataConnector connector = Editor::GoogleDataConnector.Instance;
 		connector.webServiceUrl = service.Url;
 		connector.spreadsheetId = SpreadsheetId;
 		connector.password = Password;
@@ -34,22 +39,22 @@ public class SheetsImportTests : GameTest, IDisposable
 		return file;
 	}
 
-	static GoogleDataConnector.SheetDataLoader Loader(ScriptableObject database, string sheet) =>
-		new GoogleDataConnector.SheetDataLoader { SheetLoader = database, SheetNames = new[] { sheet } };
+	static Editor::GoogleDataConnector.SheetDataLoader Loader(ScriptableObject database, string sheet) =>
+		new Editor::GoogleDataConnector.SheetDataLoader { SheetLoader = database, SheetNames = new[] { sheet } };
 
 	[Fact]
 	public void TheUpdateDataButtonImportsTheSheetsIntoTheDatabases()
 	{
 		WriteSheet("Loot", "id\tprice", "Ring\t75", "Statue\t500");
-		LootDatabase loot = Object.Instantiate(LootDatabase.Instance);
-		GoogleDataConnector.Instance.Loaders = new[] { Loader(loot, "Loot") };
-		UpdateDataButton button = Object.Instantiate(GameAssetBundleManager.LoadPrefab<UpdateDataButton>(AssetCategory.UI, "UpdateDataButton"));
+		Editor::LootDatabase loot = Object.Instantiate(Editor::LootDatabase.Instance);
+		Editor::GoogleDataConnector.Instance.Loaders = new[] { Loader(loot, "Loot") };
+		Editor::UpdateDataButton button = Object.Instantiate(GameAssetBundleManager.LoadPrefab<Editor::UpdateDataButton>(AssetCategory.UI, "UpdateDataButton"));
 		TextMeshProUGUI label = button.GetComponentInChildren<TextMeshProUGUI>();
 
 		button.UpdateData();
 
 		Assert.True(Wait(() => label.text == "Downloading Assets"));
-		Assert.Equal("Data Retrieved!", GoogleDataConnector.Instance.CurrentStatus);
+		Assert.Equal("Data Retrieved!", Editor::GoogleDataConnector.Instance.CurrentStatus);
 		Assert.Equal(new[] { "Ring", "Statue" }, loot.Items.Select(item => item.Id));
 		Assert.Equal(75, loot.GetSellPrice("Ring"));
 		Assert.Equal(500, loot["Statue"].SellPrice);
@@ -59,9 +64,9 @@ public class SheetsImportTests : GameTest, IDisposable
 	public void ABadRowIsReportedAndASheetThatFailsLeavesItsDatabaseAsItWas()
 	{
 		WriteSheet("Story", "id\tSpeaker", "S02_0001\tJack", "S02\tCop");
-		StorySceneDatabase story = Object.Instantiate(StorySceneDatabase.Instance);
-		LootDatabase loot = Object.Instantiate(LootDatabase.Instance);
-		GoogleDataConnector connector = GoogleDataConnector.Instance;
+		Editor::StorySceneDatabase story = Object.Instantiate(Editor::StorySceneDatabase.Instance);
+		Editor::LootDatabase loot = Object.Instantiate(Editor::LootDatabase.Instance);
+		Editor::GoogleDataConnector connector = Editor::GoogleDataConnector.Instance;
 		connector.Loaders = new[] { Loader(loot, "NoSuchSheet"), Loader(story, "Story") };
 		bool done = false;
 		string log = LogOf(() =>
@@ -71,24 +76,27 @@ public class SheetsImportTests : GameTest, IDisposable
 		});
 
 		Assert.Contains("Error: S02: StorySceneData", log);
-		Assert.Equal(StorySceneCharacters.Jack, story["S02_0001"].Speaker);
+		Assert.Equal(Editor::StorySceneCharacters.Jack, story["S02_0001"].Speaker);
 		Assert.Equal(1, story["S02_0001"].TextIndex);
 		Assert.Contains("Error: HTTP/1.1 404 Not Found: NoSuchSheet", log);
 		Assert.Equal(60, loot.GetSellPrice("Ring"));
 	}
 
 	[Fact]
-	public void GameParametersReadTheirRowsAndSendBackTheOnesTheSheetLacks()
+	public void GameParametersAreImportedAndStoredAndOnesTheSheetLacksSentBack()
 	{
-		string sheet = WriteSheet("GameParameters", "key\tvalue", "HealPrice\t5");
-		GameParametersDatabase parameters = Object.Instantiate(GameParametersDatabase.Instance);
+		string sheet = WriteSheet("GameParameters", "key\tvalue", " HealPrice \t5");
+		Editor::GameParametersDatabase parameters = Object.Instantiate(Editor::GameParametersDatabase.Instance);
+		Editor::GoogleDataConnector.Instance.Loaders = new[] { Loader(parameters, "GameParameters") };
+		bool done = false;
 
-		List<string> missing = CustomObjectJsonLoader.Load(parameters, JsonMapper.ToObject<JsonData[]>("[{\"key\":\" HealPrice \",\"value\":5}]"));
-		CustomObjectJsonLoader.SendParameters(parameters, missing, "GameParameters");
+		Editor::GoogleDataConnector.Instance.GetAllData(() => done = true);
 
+		Assert.True(Wait(() => done));
 		Assert.Equal(5, parameters.HealPrice);
-		Assert.DoesNotContain("HealPrice", missing);
-		Assert.True(Wait(() => File.ReadAllLines(sheet).Length == 2 + missing.Count
+		Assert.Equal(5, (int)JObject.Parse(File.ReadAllText("Assets/AssetBundles/Data/Data-GameParametersD.asset"))["HealPrice"]);
+		Editor::CustomObjectJsonLoader.SendParameters(parameters, new List<string> { "SilencerMaxUses" }, "GameParameters");
+		Assert.True(Wait(() => File.ReadAllLines(sheet).Length == 3
 			&& Object.FindObjectsOfType<MonoBehaviour>().All(behaviour => behaviour.GetType().Name != "ContinuationManager")));
 		Assert.Contains("SilencerMaxUses\t7", File.ReadAllLines(sheet));
 	}
@@ -96,6 +104,7 @@ public class SheetsImportTests : GameTest, IDisposable
 	public new void Dispose()
 	{
 		service.Dispose();
+		Directory.SetCurrentDirectory(startFolder);
 		base.Dispose();
 	}
 }
