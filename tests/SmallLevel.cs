@@ -216,6 +216,15 @@ public static class SmallLevel
 	// the prefab of the leader MrRed.
 	public static void WithALeader(Battle battle) => WithALeader(battle, Enemies.Length - 1);
 
+	// The railways' station, as that mission's part besides its leader: room ids up to 14, for the station's rooms 11
+	// to 14, which the train's cut-scenes darken while it passes (no cell of the small level lies in them).
+	public static void WithTheStation(Battle battle)
+	{
+		WithALeader(battle);
+		battle.grid.MaxRoomId = 14;
+		System.Array.Resize(ref battle.grid.RoomBounds, 14);
+	}
+
 	// A leader seen first, so that the camera shows him alone of what a cop discovers: the lit room's robber comes from
 	// the prefab of the leader MrRed.
 	public static void WithALeaderInTheLitRoom(Battle battle) => WithALeader(battle, 0);
