@@ -163,7 +163,8 @@ namespace UnityEngine
             state = target;
             stateTime = float.IsFinite(normalizedTime) ? normalizedTime * target.length : 0f;
             if (target.@event != null)
-                foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour) Messages.Send(c, target.@event);
+                foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour)
+                    if (target.intParameter is int arg) Messages.Send(c, target.@event, arg); else Messages.Send(c, target.@event);
         }
 
         public void Rebind()

@@ -33,10 +33,10 @@ namespace UnityEngine
             return m == null ? null : Call(target, m);
         }
 
-        internal static void Send(object target, string name, bool arg)
+        internal static void Send(object target, string name, object arg)
         {
             MethodInfo m = Find(target.GetType(), name, 1);
-            if (m != null && m.GetParameters()[0].ParameterType == typeof(bool)) Call(target, m, arg);
+            if (m != null && m.GetParameters()[0].ParameterType == arg.GetType()) Call(target, m, arg);
         }
     }
 }

@@ -9,7 +9,8 @@
 //                                                                      by path from the animator, that the state
 //                                                                      shows or hides while it plays; "rootMotion":
 //                                                                      a float parameter, the speed at which the
-//                                                                      state moves the root forward)
+//                                                                      state moves the root forward; "intParameter":
+//                                                                      the int the event's method takes)
 //     "transitions": [ { "from": "StateA" or "Any", "to": "StateB",
 //                        "conditions": [ { "parameter": "IsVisible", "mode": "If", "threshold": 0 } ],
 //                        "exitTime": 0.9 } ] }                             (exitTime optional, in normalized time)
@@ -25,7 +26,7 @@ namespace UnityEngine
     public class RuntimeAnimatorController : Object
     {
         public class Parameter { public string name; public AnimatorControllerParameterType type; }
-        public class State { public string name; public string tag = ""; public float length = 1f; public string @event; public Dictionary<string, bool> active = new Dictionary<string, bool>(); public string rootMotion; }
+        public class State { public string name; public string tag = ""; public float length = 1f; public string @event; public int? intParameter; public Dictionary<string, bool> active = new Dictionary<string, bool>(); public string rootMotion; }
         public class Condition { public string parameter; public string mode; public float threshold; }
         public class Transition { public string from; public string to; public List<Condition> conditions = new List<Condition>(); public float? exitTime; }
 
