@@ -32,20 +32,19 @@ public class BattleCutsceneTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TacticsVictoryWindow>.AnyIsOpen, 300));
 	}
 
-	// The briefing's launch of the mission on the small level with the mission's own part, until its first player turn
-	// can be played.
-	private static Battle Launch(RiptonMapLocations location, System.Action<Battle> mission)
+	// The briefing's launch of the mission on the small level (of the size given) with the mission's own part, until its
+	// first player turn can be played.
+	private static Battle Launch(RiptonMapLocations location, System.Action<Battle> mission, int width = 12, int height = 10)
 	{
 		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-		SmallLevel.Launch(location, 3, mission);
+		SmallLevel.Launch(location, 3, mission, width, height);
 		Battle battle = null;
 		Assert.True(EnginePlayer.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 1200));
 		return battle;
 	}
 
 	// The lever turns the signal red; when the turns run out, the train stops at the station and the end of its
-	// cut-scene calls the stop back, which raises the alarm at the station (group 3). The rest of the stop, the
-	// station's shooters, stands on cells of the Railways' own level.
+	// cut-scene raises the alarm at the station (group 3), the station's shooters step out, and the stop is called back.
 	[Fact]
 	public void TheRailwaysLeverStopsTheTrainAndTheEndOfItsCutsceneCallsTheStopBack()
 	{
@@ -54,7 +53,7 @@ public class BattleCutsceneTests : GameTest
 			SmallLevel.WithTheStation(b);
 			TutorialSettings seen = GameSettings.Current.Tutorial;
 			seen.SavePointsTutorial = seen.CopOrderTutorial = seen.XPTutorial = true;
-		});
+		}, SmallLevel.StationSize.x, SmallLevel.StationSize.y);
 		Cop cop = (Cop)battle.Battleground.Cops[0];
 		cop.TeleportToNewCell(SmallLevel.Switch.x, SmallLevel.Switch.y);
 		bool pulled = false;
@@ -64,10 +63,17 @@ public class BattleCutsceneTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => pulled, 300));
 
 		battle.PhaseController.SetReminingTurns(1);
-		battle.TacticsUI.EndTurn.OnButtonDown();
-		Assert.True(EnginePlayer.RunUntil(() => BaseTacticsCutscene.Playing, 300));
-		Assert.False(battle.PhaseController.AlarmedGroups.Contains(3));
-		Assert.True(EnginePlayer.RunUntil(() => battle.PhaseController.AlarmedGroups.Contains(3), 300));
+		RailwayMission mission = (RailwayMission)battle.Mission;
+		Assert.DoesNotContain("Exception:", LogOf(() =>
+		{
+			battle.TacticsUI.EndTurn.OnButtonDown();
+			Assert.True(EnginePlayer.RunUntil(() => BaseTacticsCutscene.Playing, 300));
+			Assert.False(battle.PhaseController.AlarmedGroups.Contains(3));
+			Assert.True(EnginePlayer.RunUntil(() => battle.PhaseController.AlarmedGroups.Contains(3), 300));
+			Assert.True(EnginePlayer.RunUntil(() => mission.State.TrainStopped, 600));
+		}));
+		Assert.False(BaseTacticsCutscene.Playing);
+		Assert.IsType<Enemy>(battle.Battleground.GetObjectInCell(42, 46), false);
 	}
 
 	// The truck of the Trailer Park's intro stops at the blockage; the end of its cut-scene lets the intro go on, the

@@ -20,8 +20,10 @@ using Xunit;
 //        x 0 1 2 3 4 5 6 7 8 9 10 11
 public static class SmallLevel
 {
-	public const int Width = 12;
-	public const int Height = 10;
+	// The level's size: 12×10, or larger for a mission's part that stands on cells of the mission's own level (the
+	// cells beyond the 12×10 part plain open ground).
+	public static int Width { get; private set; }
+	public static int Height { get; private set; }
 
 	public static readonly Vector2Int[] CopSlots = { new Vector2Int(2, 1), new Vector2Int(3, 1), new Vector2Int(4, 1), new Vector2Int(5, 1), new Vector2Int(6, 1), new Vector2Int(7, 1) };
 	public static readonly Vector2Int[] Enemies = { new Vector2Int(2, 6), new Vector2Int(8, 6), new Vector2Int(9, 8) };
@@ -62,15 +64,17 @@ public static class SmallLevel
 	public static int RoomOf(int x, int y) => y < 5 || y > 8 || x < 1 || x > 10 ? 0 : x <= 5 ? LitRoom : DarkRoom;
 
 	// Puts the level into the next mission scene that loads, with the mission's own part where one is given.
-	public static void PutIntoNextMission(System.Action<Battle> mission = null) => IntoNextMission(battle =>
+	public static void PutIntoNextMission(System.Action<Battle> mission = null, int width = 12, int height = 10) => IntoNextMission(battle =>
 	{
 		Build(battle);
 		mission?.Invoke(battle);
-	});
+	}, width, height);
 
-	// Fills the Battle of the next mission scene that loads.
-	private static void IntoNextMission(System.Action<Battle> fill)
+	// Fills the Battle of the next mission scene that loads, the level built at the size given.
+	private static void IntoNextMission(System.Action<Battle> fill, int width = 12, int height = 10)
 	{
+		Width = width;
+		Height = height;
 		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = null;
 		loaded = (scene, mode) =>
 		{
@@ -132,9 +136,9 @@ public static class SmallLevel
 		return PlayBankIntro();
 	}
 
-	// The briefing's launch of the mission with the first cops of a new game's roster: its scene loads in the frames
-	// that follow.
-	public static void Launch(RiptonMapLocations location, int cops, System.Action<Battle> mission = null) => Launch(location, cops, () => PutIntoNextMission(mission));
+	// The briefing's launch of the mission with the first cops of a new game's roster, the level of the size given: its
+	// scene loads in the frames that follow.
+	public static void Launch(RiptonMapLocations location, int cops, System.Action<Battle> mission = null, int width = 12, int height = 10) => Launch(location, cops, () => PutIntoNextMission(mission, width, height));
 
 	// The same launch, the level put into the mission's scene by the given hook.
 	public static void Launch(RiptonMapLocations location, int cops, System.Action putIntoNextMission)
@@ -216,13 +220,19 @@ public static class SmallLevel
 	// the prefab of the leader MrRed.
 	public static void WithALeader(Battle battle) => WithALeader(battle, Enemies.Length - 1);
 
+	// The size of the level that holds the railways' station.
+	public static readonly Vector2Int StationSize = new Vector2Int(44, 49);
+
 	// The railways' station, as that mission's part besides its leader: room ids up to 14, for the station's rooms 11
-	// to 14, which the train's cut-scenes darken while it passes (no cell of the small level lies in them).
+	// to 14, which the train's cut-scenes darken while it passes (no cell of the small level lies in them), and the
+	// station's two shooters, robbers of the station's group 3 on the cells where the train's stop takes them from.
 	public static void WithTheStation(Battle battle)
 	{
 		WithALeader(battle);
 		battle.grid.MaxRoomId = 14;
 		System.Array.Resize(ref battle.grid.RoomBounds, 14);
+		battle.StartData.EnemyDataList.Add(new EnemyData { EnemySource = Cell(new Vector2Int(40, 48)), GroupId = 3, MeshIndex = 1 });
+		battle.StartData.EnemyDataList.Add(new EnemyData { EnemySource = Cell(new Vector2Int(43, 48)), GroupId = 3, MeshIndex = 1 });
 	}
 
 	// A leader seen first, so that the camera shows him alone of what a cop discovers: the lit room's robber comes from
@@ -291,7 +301,7 @@ public static class SmallLevel
 			{
 				int room = RoomOf(x, y);
 				var cell = new CellData();
-				cell.Initialize(x, y, y < 5 || room != 0);
+				cell.Initialize(x, y, y < 5 || room != 0 || x >= 12 || y >= 10);
 				int index = grid.GetCellIndex(x, y);
 				grid.cells[index] = cell;
 				grid.CellRoomIds[index] = room;
