@@ -76,17 +76,24 @@ public class BattleCutsceneTests : GameTest
 		Assert.IsType<Enemy>(battle.Battleground.GetObjectInCell(42, 46), false);
 	}
 
-	// The truck of the Trailer Park's intro stops at the blockage; the end of its cut-scene lets the intro go on, the
-	// camera held to the level's bounds again.
+	// The truck of the Trailer Park's intro stops at the blockage, its arrival bringing in the entrance's guards; the end
+	// of its cut-scene lets the intro go on, the camera held to the level's bounds again, the guards walked to their
+	// cells and the truck stopped.
 	[Fact]
 	public void TheTrailerParksTruckStopsAtTheBlockageAndItsCutsceneEnds()
 	{
-		SmallLevel.Launch(RiptonMapLocations.TrailerPark, 3);
+		SmallLevel.Launch(RiptonMapLocations.TrailerPark, 3, SmallLevel.WithTheParksEntrance, SmallLevel.ParkEntranceSize.x, SmallLevel.ParkEntranceSize.y);
 		Battle battle = null;
-		Assert.True(EnginePlayer.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<Battle>()) != null && BaseTacticsCutscene.Playing, 1200));
-		Assert.False(battle.CameraController.LimitCameraToBounds);
-		Assert.True(EnginePlayer.RunUntil(() => !BaseTacticsCutscene.Playing, 300));
-		Assert.True(battle.CameraController.LimitCameraToBounds);
+		Assert.DoesNotContain("Exception:", LogOf(() =>
+		{
+			Assert.True(EnginePlayer.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<Battle>()) != null && BaseTacticsCutscene.Playing, 1200));
+			Assert.False(battle.CameraController.LimitCameraToBounds);
+			Assert.True(EnginePlayer.RunUntil(() => !BaseTacticsCutscene.Playing, 300));
+			Assert.True(battle.CameraController.LimitCameraToBounds);
+			Assert.True(EnginePlayer.RunUntil(() => ((TrailerParkMission)battle.Mission).State.StoppedTheTruck, 600));
+		}));
+		Assert.True(((Enemy)battle.Battleground.GetObjectInCell(18, 31)).IsActive);
+		Assert.True(((Enemy)battle.Battleground.GetObjectInCell(22, 31)).IsActive);
 	}
 
 	// With its contract accepted, the Estate's boat moves out at the start of the player's turn once its guards (group

@@ -235,6 +235,17 @@ public static class SmallLevel
 		battle.StartData.EnemyDataList.Add(new EnemyData { EnemySource = Cell(new Vector2Int(43, 48)), GroupId = 3, MeshIndex = 1 });
 	}
 
+	// The size of the level that holds the entrance of the trailer park.
+	public static readonly Vector2Int ParkEntranceSize = new Vector2Int(23, 42);
+
+	// The trailer park's entrance, as that mission's part: its two guards, robbers of the second wave, which the
+	// truck's arrival brings in.
+	public static void WithTheParksEntrance(Battle battle)
+	{
+		battle.StartData.EnemyDataList.Add(new EnemyData { EnemySource = Cell(new Vector2Int(18, 34)), IsActivatedLater = true, WaveNumber = 2, MeshIndex = 1 });
+		battle.StartData.EnemyDataList.Add(new EnemyData { EnemySource = Cell(new Vector2Int(22, 34)), IsActivatedLater = true, WaveNumber = 2, MeshIndex = 1 });
+	}
+
 	// A leader seen first, so that the camera shows him alone of what a cop discovers: the lit room's robber comes from
 	// the prefab of the leader MrRed.
 	public static void WithALeaderInTheLitRoom(Battle battle) => WithALeader(battle, 0);
