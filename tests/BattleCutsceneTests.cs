@@ -68,7 +68,7 @@ public class BattleCutsceneTests : GameTest
 		{
 			battle.TacticsUI.EndTurn.OnButtonDown();
 			Assert.True(EnginePlayer.RunUntil(() => BaseTacticsCutscene.Playing, 300));
-			Assert.False(battle.PhaseController.AlarmedGroups.Contains(3));
+			Assert.DoesNotContain(3, battle.PhaseController.AlarmedGroups);
 			Assert.True(EnginePlayer.RunUntil(() => battle.PhaseController.AlarmedGroups.Contains(3), 300));
 			Assert.True(EnginePlayer.RunUntil(() => mission.State.TrainStopped, 600));
 		}));
