@@ -82,4 +82,34 @@ public class BattleGridTests : GameTest
 		Assert.Equal(new Vector2Int(range + 1, 0), new Vector2Int(cop.GridX, cop.GridY));
 		Assert.Equal(0, cop.ActionPoints);
 	}
+
+	// Cells closed under a cop (as a cut-scene's blockage closes its group of cells) push him out: at the edge of the grid
+	// to the open cell beside him, and where no cell around is open he stays.
+	[Fact]
+	public void CellsClosedUnderACopPushHimToAnOpenCellOrLeaveHimWhereNoneIsOpen()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		BattleGrid grid = battle.grid;
+		TacticsUnit cop = battle.Battleground.Cops[0];
+		cop.TeleportToNewCell(0, 2);
+		grid.CellsToBeToggled.Add(grid.GetCellIndex(0, 2));
+		grid.CellsToBeToggledIds.Add(0);
+
+		battle.Battleground.TurnOnToggledCellsAndEdges();
+
+		Assert.Equal(new Vector2Int(1, 2), new Vector2Int(cop.GridX, cop.GridY));
+
+		for (int x = 0; x <= 2; x++)
+		{
+			for (int y = 1; y <= 3; y++)
+			{
+				grid.CellsToBeToggled.Add(grid.GetCellIndex(x, y));
+				grid.CellsToBeToggledIds.Add(1);
+			}
+		}
+
+		battle.Battleground.TurnOnToggledCellsAndEdges(1);
+
+		Assert.Equal(new Vector2Int(1, 2), new Vector2Int(cop.GridX, cop.GridY));
+	}
 }

@@ -303,9 +303,9 @@ public class Battleground
 		do
 		{
 			tacticsObject = GetObjectInCell(x, y);
-			if (tacticsObject != null)
+			if (tacticsObject != null && !PusObjectOutOfCell(tacticsObject))
 			{
-				PusObjectOutOfCell(tacticsObject);
+				break;
 			}
 		}
 		while (tacticsObject != null);
@@ -408,7 +408,7 @@ public class Battleground
 		{
 			return false;
 		}
-		if (!Grid.GetCellBy2DCoords(num, num2).IsPassable)
+		if (Grid.GetCellBy2DCoords(num, num2) == null || !Grid.GetCellBy2DCoords(num, num2).IsPassable)
 		{
 			return false;
 		}
