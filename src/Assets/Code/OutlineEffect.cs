@@ -199,7 +199,7 @@ public class OutlineEffect : MonoBehaviour
 		if (unit != null)
 		{
 			unit.OutlineCount--;
-			if (isVisible)
+			if (wasVisible)
 			{
 				unit.VisibleOutlineCount--;
 			}
@@ -220,7 +220,7 @@ public class OutlineEffect : MonoBehaviour
 	public void Show()
 	{
 		overrideVisibility = null;
-		if (!isVisible)
+		if (!isVisible || !wasVisible)
 		{
 			IsVisible = true;
 		}
