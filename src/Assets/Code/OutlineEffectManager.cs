@@ -10,6 +10,7 @@ public class OutlineEffectManager : MonoBehaviour
 	[SerializeField] private LayerMask OutlineOverlayLayer;
 	public static float Alpha { get; private set; }
 	private Camera outlineCamera;
+	private Camera overlayCamera;
 	private static List<OutlineEffect> effectsPool = new List<OutlineEffect>();
 	private static Dictionary<GameObject, OutlineEffect> outlinesDic = new Dictionary<GameObject, OutlineEffect>();
 	private static List<OutlineEffect> outlines = new List<OutlineEffect>();
@@ -145,6 +146,7 @@ public class OutlineEffectManager : MonoBehaviour
 		overlayCamObj.transform.localPosition = Vector3.zero;
 		overlayCamObj.transform.localScale = Vector3.one;
 		var overlayCam = overlayCamObj.AddComponent<Camera>();
+		overlayCamera = overlayCam;
 		overlayCam.clearFlags = CameraClearFlags.Depth;
 		overlayCam.orthographic = true;
 		overlayCam.orthographicSize = GameCamera.orthographicSize * GameCamera.GetComponent<TacticsCamera>().InitialCameraZoomMultiplier;
@@ -159,6 +161,7 @@ public class OutlineEffectManager : MonoBehaviour
 	void LateUpdate()
 	{
 		outlineCamera.orthographicSize = GameCamera.orthographicSize;
+		overlayCamera.orthographicSize = GameCamera.orthographicSize;
 	}
 	private IEnumerator FadeOutCoroutine()
 	{
