@@ -283,6 +283,17 @@ public class TacticsDoor : MonoBehaviour
             }
             else
             {
+                if (State != DoorStates.Close)
+                {
+                    int previousEdge = GetEdgeInState(State);
+
+                    if (previousEdge != -1)
+                    {
+                        grid.Edges[previousEdge] = otherEdgeOriginalState;
+                        grid.UpdateCellRelationsAroundEdge(previousEdge);
+                    }
+                }
+
                 otherEdge = GetEdgeInState(newState);
                 if (otherEdge != -1)
                 {
