@@ -36,7 +36,7 @@ public class CustomObjectJsonLoader
 					processedFields.Remove(key);
 					if(field.FieldType == typeof(float))
 					{
-						field.SetValue(result, (float)(long)value);
+						field.SetValue(result, value.IsDouble ? (float)(double)value : (float)(long)value);
 					}
 
 					if(field.FieldType == typeof(string))
