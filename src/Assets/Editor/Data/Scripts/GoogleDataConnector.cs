@@ -148,6 +148,8 @@ public class GoogleDataConnector : ScriptableObject
 			CurrentStatus = "Max wait time reached, connection aborted for: " + sheetName;
 			numNeededItems--;
 			loader.HadError();
+			if (numNeededItems == 0)
+				FlushData();
 			CallDoneCallback();
 			Debug.Log(CurrentStatus);
 			return;
@@ -158,6 +160,8 @@ public class GoogleDataConnector : ScriptableObject
 			CurrentStatus = www.error + ": " + sheetName;
 			numNeededItems--;
 			loader.HadError();
+			if (numNeededItems == 0)
+				FlushData();
 			CallDoneCallback();
 			Debug.LogError(CurrentStatus);
 			return;
@@ -171,6 +175,8 @@ public class GoogleDataConnector : ScriptableObject
 			CurrentStatus = "Connection error: Incorrect Password.";
 			numNeededItems--;
 			loader.HadError();
+			if (numNeededItems == 0)
+				FlushData();
 			CallDoneCallback();
 			Debug.LogError(CurrentStatus);
 			return;
@@ -186,6 +192,8 @@ public class GoogleDataConnector : ScriptableObject
 			CurrentStatus = "Data error: could not parse retrieved data as json for sheet: " + sheetName;
 			numNeededItems--;
 			loader.HadError();
+			if (numNeededItems == 0)
+				FlushData();
 			CallDoneCallback();
 			Debug.LogError(CurrentStatus);
 			return;
