@@ -32,7 +32,7 @@ public class LightGlowRandomizer : MonoBehaviour {
 	string MaterialColorId = "_TintColor";
 
 	float defaultAlpha = -1;
-	static int ColorShaderId = -1;
+	int ColorShaderId = -1;
 
 	float downTime;
 	float upTime;
