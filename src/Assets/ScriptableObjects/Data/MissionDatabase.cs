@@ -62,7 +62,7 @@ public class MissionData : BaseData
             }
             else if (this.Location == RiptonMapLocations.BookStore || this.Location == RiptonMapLocations.ConstructionSite)
             {
-                return GameManager.State.Employees.KidnappedEmployees[1];
+                return GameManager.State.Employees.KidnappedEmployees.Count > 1 ? GameManager.State.Employees.KidnappedEmployees[1] : null;
             }
 
             return null;
