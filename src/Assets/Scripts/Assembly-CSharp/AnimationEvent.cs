@@ -51,7 +51,7 @@ class AnimationEvent {
             return;
         }
         time += Time.deltaTime;
-        if(time > timeOut || (overrideTimeOut != null && time > overrideTimeOut)) {
+        if(time > (overrideTimeOut ?? timeOut)) {
             Debug.LogError("The callback timed out: " + name + " caller: " + caller);
             Invoke();
         }
