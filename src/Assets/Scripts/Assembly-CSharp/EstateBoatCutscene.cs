@@ -50,7 +50,7 @@ public class EstateBoatCutscene : MonoBehaviour
 		{
 			Animator.SetBool("MoveOut", value: false);
 		}
-		battle.Battleground.CanUseSpecialSafeZone = !boatLeft;
+		battle.Battleground.CanUseSpecialSafeZone = !boatLeft && AcceptedContract;
 		Sound.Stop();
 	}
 

@@ -276,7 +276,7 @@ public class EstateMission : BaseTacticsMissionWithState<EstateMissionState>
 		base.LoadFromState(state);
 		Boat.LoadState(State.BoatLeft);
 
-		battle.Battleground.CanUseSpecialSafeZone = !State.BoatLeft;
+		battle.Battleground.CanUseSpecialSafeZone = !State.BoatLeft && Boat.AcceptedContract;
 
 		reinforcementCutscene.LoadState(battle, 0, State.CutscenePlayed);
 		HostageCutscene.LoadState(battle, -1, State.HostageCutscenePlayed);
