@@ -222,6 +222,21 @@ public class ActionTests : GameTest
 	}
 
 	[Fact]
+	public void TheLightSwitchEndsOnceWhenTheCameraIsBackOnItsCop()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		cop.TeleportToNewCell(SmallLevel.LightSwitch.x, SmallLevel.LightSwitch.y);
+		int actionPoints = cop.ActionPoints;
+		int ended = 0;
+		Find(cop.GetActions(cop), TacticsActions.LightSwitch).Execute(() => ended++);
+		Assert.True(EnginePlayer.RunUntil(() => ended > 0, 900));
+		EnginePlayer.Step(150);
+		Assert.Equal(1, ended);
+		Assert.Equal(actionPoints - 1, cop.ActionPoints);
+	}
+
+	[Fact]
 	public void ABodyIsCarriedPutDownAndEvacuatedAndAMedkitHealsItsCarrier()
 	{
 		Battle battle = SmallLevel.LaunchBank(3);

@@ -47,8 +47,6 @@ public class LightSwitchTacticsAction : TacticsAction
 								battle.Battleground.UpdateGridForCharacter(Cop);
 								SitDownIfNeeded(() => Finish());
 							}, 0f);
-
-						    SitDownIfNeeded(() => Finish());
 						}, 1f);
 					}, 0f);
 				});
