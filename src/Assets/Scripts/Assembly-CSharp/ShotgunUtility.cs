@@ -52,11 +52,11 @@ public static class ShotgunUtility
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX + 1, gridY));
 		}
-		if (num2 > 0 || gridY - 1 > shooterY)
+		if (num2 < 0 || gridY - 1 > shooterY)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX, gridY - 1));
 		}
-		if (num2 < 0 || gridY + 1 < shooterY)
+		if (num2 > 0 || gridY + 1 < shooterY)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX, gridY + 1));
 		}
