@@ -2571,6 +2571,7 @@ public class Enemy : TacticsUnit
 			if (!Battle.PhaseController.IsAlarmRaisedFor(this) && GridX == originalX && GridY == originalY)
 			{
 				CheckingSuspicious = false;
+				goingBack = false;
 				ActionPoints = 0;
 				UpdateOutlineAndMarkers();
 			}
