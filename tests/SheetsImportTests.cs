@@ -61,6 +61,24 @@ public class SheetsImportTests : GameTest, IDisposable
 	}
 
 	[Fact]
+	public void TheUpdateDataButtonGoesBackToIdleAndImportsAgainOnTheNextPress()
+	{
+		WriteSheet("Loot", "id\tprice", "Ring\t75");
+		Editor::LootDatabase loot = Object.Instantiate(Editor::LootDatabase.Instance);
+		Editor::GoogleDataConnector.Instance.Loaders = new[] { Loader(loot, "Loot") };
+		Editor::UpdateDataButton button = Object.Instantiate(GameAssetBundleManager.LoadPrefab<Editor::UpdateDataButton>(AssetCategory.UI, "UpdateDataButton"));
+		TextMeshProUGUI label = button.GetComponentInChildren<TextMeshProUGUI>();
+		button.UpdateData();
+		Assert.True(Wait(() => loot.GetSellPrice("Ring") == 75));
+
+		Assert.True(Wait(() => label.text == "Update Data"));
+		WriteSheet("Loot", "id\tprice", "Ring\t80");
+		button.UpdateData();
+
+		Assert.True(Wait(() => loot.GetSellPrice("Ring") == 80));
+	}
+
+	[Fact]
 	public void ABadRowIsReportedAndASheetThatFailsLeavesItsDatabaseAsItWas()
 	{
 		WriteSheet("Story", "id\tSpeaker", "S02_0001\tJack", "S02\tCop");

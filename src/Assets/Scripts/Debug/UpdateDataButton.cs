@@ -21,6 +21,7 @@ public class UpdateDataButton : MonoBehaviour
 		GoogleDataConnector.Instance.GetAllData(() =>
 		{
 			downloadingAssets = true;
+			isLoading = false;
 		});
 	}
 
