@@ -132,6 +132,27 @@ public class MapTests : GameTest
 		}
 	}
 
+	// With one cop left, the high street cred hires as many cops as the replacements hold, fewer than the open slots.
+	[Fact]
+	public void StreetCredHiresNoMoreCopsThanTheReplacementsHold()
+	{
+		PlayUntil(RiptonMapLocations.Bank);
+		GameManager.State.StreetCred = 1;
+		EmployeeCollection roster = GameManager.State.Employees;
+		roster.Employees.RemoveRange(1, roster.Count - 1);
+		var replacements = new System.Collections.Generic.List<EmployeeData>();
+		EmployeeDatabase.Instance.GetCopsForPreset(EmployeePresets.Replacement, replacements);
+		int hired = replacements.Count(cop => cop.Id != roster.Employees[0].Id);
+		ArriveOnMap();
+
+		for (int i = 0; i < hired; i++)
+		{
+			Assert.Equal(Localized("HighStreetCred_CopComesMessage"), CopMessage(out _));
+		}
+		OpenWindow<TacticsMessageWithPictureWindow>();
+		Assert.Equal(1 + hired, roster.Count);
+	}
+
 	[Fact]
 	public void TwoCopsAreKidnappedAfterTheEstateAndOneIsRescuedAtTheAirport()
 	{

@@ -185,7 +185,7 @@ public class EmployeeCollection
         if (GameManager.State.StreetCred >= 1)
         {
             int max = KidnappedEmployees.Count > 0 ? (MaxCops - 1) : MaxCops;
-            while (Count < max)
+            while (Count < max && newCops.Count > 0)
             {
                 copsToJoin.Add(HireCop(newCops.PopRandomItem().Id));
             }
@@ -210,7 +210,7 @@ public class EmployeeCollection
         }
         if (GameManager.State.CompletedMissions.LastItem() == RiptonMapLocations.Estate)
         {
-            while (Count < 3)
+            while (Count < 3 && newCops.Count > 0)
             {
                 copsToJoin.Add(HireCop(newCops.PopRandomItem().Id));
             }
