@@ -49,7 +49,7 @@ public class TutorialFillButton : MonoBehaviour, IPointerDownHandler, IPointerUp
 			SoundEffectManager.PlaySound("Select", true, true);
 		}
 			
-		if (fill == 1.0f)
+		if (fill == 1.0f && !(activated && wasHolding))
 		{
 		    OnActivated.Invoke();
             activated = true;
