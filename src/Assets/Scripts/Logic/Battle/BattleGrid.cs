@@ -455,10 +455,10 @@ public class BattleGrid : MonoBehaviour {
     /// <returns></returns>
     public bool IsEdgeAroundCell(int edgeIndex, int cellX, int cellY) {
         var edge = GetEdgeByIndex(edgeIndex);
-        if (edge.X == cellX && (edge.Y == cellY || edge.Y == cellY + 1)) {
+        if (edge.Direction == EdgeDirection.S && edge.X == cellX && (edge.Y == cellY || edge.Y == cellY + 1)) {
             return true;
         }
-        if (edge.X == cellX || edge.X == cellX + 1) {
+        if (edge.Direction == EdgeDirection.W && (edge.X == cellX || edge.X == cellX + 1)) {
             if (edge.Y == cellY)
                 return true;
         }
