@@ -79,7 +79,7 @@ public class CollectLootAction : TacticsAction
 
     private bool CanCollect(int xOffset, int yOffset)
     {
-        return battle.Battleground.CanInteractWithLoot(
+        return Cop.GridX + xOffset == cell.PositionX && Cop.GridY + yOffset == cell.PositionY && battle.Battleground.CanInteractWithLoot(
             Cop.GridX,
             Cop.GridY,
             Cop.GridX + xOffset,

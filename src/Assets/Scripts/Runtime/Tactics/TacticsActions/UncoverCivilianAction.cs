@@ -79,7 +79,7 @@ public class UncoverCivilianAction : TacticsAction
 
 	private bool CanCollect(int xOffset, int yOffset)
 	{
-		if (this.battle.Battleground.CanPotentiallyPickup(this.Cop.GridX, this.Cop.GridY, this.Cop.GridX + xOffset, this.Cop.GridY + yOffset))
+		if (this.cell != null && this.Cop.GridX + xOffset == this.cell.PositionX && this.Cop.GridY + yOffset == this.cell.PositionY && this.battle.Battleground.CanPotentiallyPickup(this.Cop.GridX, this.Cop.GridY, this.Cop.GridX + xOffset, this.Cop.GridY + yOffset))
 		{
 			Civilian civilian;
 			if ((civilian = (this.battle.Battleground.GetObjectInCell(this.Cop.GridX + xOffset, this.Cop.GridY + yOffset) as Civilian)) != null)
