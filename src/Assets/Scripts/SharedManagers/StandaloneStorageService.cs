@@ -38,11 +38,14 @@ public class StandaloneStorageService : IStorageService
         try
         {
             Directory.CreateDirectory(Application.persistentDataPath);
-            using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, fileName)))
+            string path = Path.Combine(Application.persistentDataPath, fileName);
+            using (FileStream file = File.Create(path + ".tmp"))
             {
                 file.Write(bytes, 0, length);
                 file.Write(SHA256.HashData(new ReadOnlySpan<byte>(bytes, 0, length)));
+                file.Flush(true);
             }
+            File.Move(path + ".tmp", path, true);
             return StorageResults.Success;
         }
         catch (Exception)
