@@ -333,6 +333,27 @@ public class MapTests : GameTest
 		Assert.Equal(othersItems - 1, other.Items.Count);
 	}
 
+	[Fact]
+	public void TheCopWindowSwitchesToAnotherCopWhileTheStorageStillMovesAfterATakenItem()
+	{
+		MapAfterTheRailways();
+		Brief(RiptonMapLocations.Estate);
+		Employee other = CopCards[1].EmployeeCard.Employee;
+		other.Items.Add(TacticsItems.MedKitBig);
+		other.Items.Add(TacticsItems.MedKitBig);
+		GameManager.State.Inventory.Items.Add(TacticsItems.MedKitBig);
+		CopDetailedInfoWindow window = OpenCop(CopCards[0]);
+		window.Reset();
+
+		Assert.DoesNotContain("Exception:", LogOf(() =>
+		{
+			Stored(window, TacticsItems.MedKitBig).OnClick();
+			window.GetComponentsInChildren<InventoryNavigationItem>().First(item => Field<Employee>(item, "cop") == other).OnClick();
+			EnginePlayer.Step(30);
+		}));
+		Assert.Same(other, window.Cop);
+	}
+
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]

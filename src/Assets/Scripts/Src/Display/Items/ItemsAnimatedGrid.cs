@@ -90,15 +90,16 @@ public class ItemsAnimatedGrid : MonoBehaviour
     public void RemoveItem(BaseItemButton item, bool animate)
     {
         this.buttons.Remove(item);
+        if (this.runningAnimation != null)
+        {
+            this.StopCoroutine(this.runningAnimation);
+            this.runningAnimation = null;
+        }
+
         if (animate == false)
         {
             this.updatePositions = true;
             return;
-        }
-
-        if (this.runningAnimation != null)
-        {
-            this.StopCoroutine(this.runningAnimation);
         }
 
         this.runningAnimation = this.StartCoroutine(this.UpdateGrid());
@@ -205,6 +206,12 @@ public class ItemsAnimatedGrid : MonoBehaviour
 
     public void Clear()
     {
+        if (this.runningAnimation != null)
+        {
+            this.StopCoroutine(this.runningAnimation);
+            this.runningAnimation = null;
+        }
+
         this.buttons.Clear();
     }
 }
