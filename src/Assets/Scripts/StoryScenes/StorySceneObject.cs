@@ -159,6 +159,7 @@ public class StorySceneObject : MonoBehaviour
         time = 0.0f;
         nextSkipTime = 0.0f;
         wasNotNormalizedTime = false;
+        pageIndex = 0;
 
         actionIndex = 0;
 
