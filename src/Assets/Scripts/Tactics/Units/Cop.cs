@@ -265,7 +265,7 @@ public class Cop : TacticsUnit
 
 			if (IsCarrying)
 			{
-				maxMoveDistance += maxMoveDistance / 2 * CarryFarther;
+				maxMoveDistance = maxMoveDistance / 2 + CarryFarther;
 			}
 			else
 			{
