@@ -334,7 +334,7 @@ public class TacticsObject : MonoBehaviour
 		foreach (Renderer renderer in componentsInChildren)
 		{
 			if (renderer.name.Contains("glass_piece")
-				|| (renderer.transform.parent.parent != null && renderer.transform.parent.parent.name == "helmet_animation"))
+				|| (renderer.transform.parent != null && renderer.transform.parent.parent != null && renderer.transform.parent.parent.name == "helmet_animation"))
             {
                 continue;
             }
