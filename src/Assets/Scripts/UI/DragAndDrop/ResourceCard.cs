@@ -156,8 +156,11 @@ public class ResourceCard : RingCursorInteractible,
             }
         }
 
-        NameBackground.color = EmployeeCard.Employee.Items.Count == 0 ? NoItemColor : NormalColor;
-        LevelBackground.sprite = EmployeeCard.Employee.Items.Count == 0 ? NoItemLevelSprite : NormalLevelSprite;
+        if (EmployeeCard != null)
+        {
+            NameBackground.color = EmployeeCard.Employee.Items.Count == 0 ? NoItemColor : NormalColor;
+            LevelBackground.sprite = EmployeeCard.Employee.Items.Count == 0 ? NoItemLevelSprite : NormalLevelSprite;
+        }
     }
 
     public void PutBackToList()
