@@ -44,6 +44,7 @@ public class TrailerParkMission : BaseTacticsMissionWithState<TrailerParkMission
     private List<Cop> contractCops = new List<Cop>();
 
     private bool hasCopsInEntryPoint;
+    private bool driveCutsceneStarted;
 
     public override bool IsMissionObject(GameObject obj)
     {
@@ -161,8 +162,9 @@ public class TrailerParkMission : BaseTacticsMissionWithState<TrailerParkMission
                 }
             }
 
-            if (stopedTruck && allCopsAreNotCarrying && !BaseTacticsCutscene.Playing)
+            if (stopedTruck && allCopsAreNotCarrying && !BaseTacticsCutscene.Playing && !driveCutsceneStarted)
             {
+                driveCutsceneStarted = true;
                 StartCoroutine(PlayDriveCutscene());
             }
         }
@@ -292,6 +294,7 @@ public class TrailerParkMission : BaseTacticsMissionWithState<TrailerParkMission
     public override void LoadFromState(TacticsSaveState state)
     {
         base.LoadFromState(state);
+        driveCutsceneStarted = false;
         Cutscene.LoadState(State);
     }
 
