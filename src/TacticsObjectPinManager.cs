@@ -8,7 +8,7 @@ public class TacticsObjectPinManager : MonoBehaviour
 	{
 		public int Compare(TacticsObjectPin x, TacticsObjectPin y)
 		{
-			return (int)Mathf.Sign(y.Depth - x.Depth);
+			return y.Depth.CompareTo(x.Depth);
 		}
 	}
 

@@ -54,6 +54,6 @@ internal class PossibleCover : System.IComparable<PossibleCover>
 
 	public int CompareTo(PossibleCover other)
 	{
-		return (int)Mathf.Sign(Score - other.Score);
+		return Score.CompareTo(other.Score);
 	}
 }
