@@ -51,4 +51,25 @@ public class MissionOutcomeTests : GameTest
 		// With no cop left the debriefing has nothing to show: the city map follows.
 		Assert.True(EnginePlayer.RunUntil(() => SceneManager.GetActiveScene().name == "RiptonMap", 90));
 	}
+
+	// At the Big Rift, arresting the last enemy left, a Ripton (group 1), is the arrest the mission asks for: it is not lost.
+	[Fact]
+	public void ArrestingTheLastRiptonAtTheBigRiftDoesNotLoseTheMission()
+	{
+		SmallLevel.Launch(RiptonMapLocations.BigRift, 2, b => b.StartData.EnemyDataList.ForEach(enemy => enemy.GroupId = 1));
+		Battle battle = null;
+		Assert.True(EnginePlayer.RunUntil(() => (battle = UnityEngine.Object.FindObjectOfType<Battle>()) != null && battle.GameStarted && battle.PhaseController.PlayerPhase.IsActive && !battle.PhaseController.PlayerPhase.IsPrepairing, 1200));
+		Cop cop = (Cop)battle.Battleground.Cops[0];
+		Enemy ripton = (Enemy)battle.Battleground.Enemies[0];
+		battle.Battleground.Enemies[1].Kill(false);
+		battle.Battleground.Enemies[2].Kill(false);
+		cop.TeleportToNewCell(2, 5);
+		ripton.GetStunned(2, false, cop);
+
+		ActionTests.Run(ActionTests.Find(cop.GetActions(ripton), TacticsActions.Arrest));
+
+		Assert.True(ripton.IsArrested);
+		Assert.False(battle.Mission.IsFailed);
+		Assert.True(((BigRiftMission)battle.Mission).State.AnyRiptonArrested);
+	}
 }

@@ -64,10 +64,6 @@ public class BigRiftMission : BaseTacticsMissionWithState<BigRiftMissionState>
         }
 
         int activeEnemies = battle.PhaseController.EnemyPhase.GetNumActiveEnemies();
-        if (activeEnemies == 0 && !State.AnyRiptonArrested)
-        {
-            EndTheGame(false);
-        }
 
         if (!State.AnyRiptonArrested)
         {
@@ -94,6 +90,12 @@ public class BigRiftMission : BaseTacticsMissionWithState<BigRiftMissionState>
             {
                 EndTheGame(false);
             }
+        }
+
+        if (activeEnemies == 0 && !State.AnyRiptonArrested)
+        {
+            EndTheGame(false);
+            return;
         }
 
         if (!battle.PhaseController.PlayerPhase.AllCopsAreDeadOrBadlyHurt && battle.PhaseController.PlayerPhase.AllAbleCopsAreInSafeZone)
