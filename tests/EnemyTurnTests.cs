@@ -128,4 +128,23 @@ public class EnemyTurnTests : GameTest
 		Assert.Equal(battle.grid.GetCellBy2DCoords(leader.GridX, leader.GridY).PositionWorldSpace3D, leader.transform.position);
 		Assert.Equal(2, battle.PhaseController.TurnNumber);
 	}
+
+	// A robber out of sight whose wound's bleeding was stopped (as a medkit stops it) lives on through his turn.
+	[Fact]
+	public void ARobberOutOfSightWhoseBleedingWasStoppedLivesThroughHisTurn()
+	{
+		Battle battle = SmallLevel.LaunchBank(1);
+		Cop cop = battle.PhaseController.PlayerPhase.SelectedUnit;
+		Enemy robber = Robber(battle, 1);
+		bool hit = false;
+		robber.TakeDamage(InjuryBodyParts.Leg, true, cop, () => hit = true);
+		Assert.True(EnginePlayer.RunUntil(() => hit, 600));
+		robber.StopBloodloss();
+		Assert.False(robber.IsVisible);
+
+		SmallLevel.EndPlayerTurn(battle);
+
+		Assert.False(robber.IsDead);
+		Assert.Equal(InjuryBodyParts.Leg, robber.Injury);
+	}
 }

@@ -519,9 +519,9 @@ public abstract class TacticsUnit : TacticsObject
             UnitController.StopImmediately();
         }
 
-        AnimationLibrary.LoadFromSavedState(unitState, EffectiveInjury);
         PrevActionPoints = ActionPoints = unitState.ActionPoints;
         Injury = unitState.Injury;
+        AnimationLibrary.LoadFromSavedState(unitState, EffectiveInjury);
         BloodlossTurnsTillDeath = unitState.BloodlossTurnsTillDeath;
         IsBloodStopped = unitState.IsBloodStopped;
         BloodlossTurns = unitState.BloodlossTurns;
@@ -734,7 +734,7 @@ public abstract class TacticsUnit : TacticsObject
         {
             if (!IsVisible || Battle.Mission.IsHordeMode)
             {
-                if (BloodlossTurnsTillDeath == 0)
+                if (BloodlossTurnsTillDeath == 0 && !IsBloodStopped)
                 {
                     // disable visuals, but leave it alive for a few frames to make sure the shader is turned off
                     AnimationLibrary.Animator.enabled = true;
