@@ -62,6 +62,8 @@ public class EnemyData
   {
     EnemySource.PositionX += addedCellsX;
     EnemySource.PositionY += addedCellsY;
+    Goal.PositionX += addedCellsX;
+    Goal.PositionY += addedCellsY;
 
     foreach (var action in Actions)
     {
