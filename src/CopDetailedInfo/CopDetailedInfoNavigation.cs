@@ -30,6 +30,7 @@ public class CopDetailedInfoNavigation : MonoBehaviour
     private List<InventoryNavigationItem> reserveItems = new List<InventoryNavigationItem>();
 
     private List<InventoryNavigationItem> pool = new List<InventoryNavigationItem>();
+    private List<InventoryNavigationItem> reservePool = new List<InventoryNavigationItem>();
 
     private Employee selectedCop;
     private int previousNumItems = 0;
@@ -213,7 +214,7 @@ public class CopDetailedInfoNavigation : MonoBehaviour
 
     private InventoryNavigationItem AddItem(InventoryNavigationItem template, Employee cop)
     {
-        var instance = pool.PopItem();
+        var instance = (template == AssignedCopItemTemplate ? pool : reservePool).PopItem();
         if (instance == null)
         {
             instance = Instantiate(template, template.transform.parent);
@@ -247,7 +248,7 @@ public class CopDetailedInfoNavigation : MonoBehaviour
         {
             item.gameObject.SetActive(false);
         }
-        pool.AddRange(reserveItems);
+        reservePool.AddRange(reserveItems);
         reserveItems.Clear();
     }
 }
