@@ -83,10 +83,15 @@ public class PostProcessQualitySetter : MonoBehaviour, IGraphicsQualityListener
 
 	void RestorePostEffect()
 	{
+		PostEffect.ambientOcclusion.enabled = ambientOcclusion;
 		PostEffect.antialiasing.enabled = antiAliasing;
 		PostEffect.depthOfField.enabled = depthOfField;
 		PostEffect.colorGrading.enabled = colorGrading;
 		PostEffect.chromaticAberration.enabled = aberration;
 		PostEffect.bloom.enabled = bloom;
+
+		var colorGradingCopy = PostEffect.colorGrading.settings;
+		colorGradingCopy.basic.postExposure = originalExposure;
+		PostEffect.colorGrading.settings = colorGradingCopy;
 	}
 }
