@@ -729,6 +729,24 @@ public class BattleStartData
             EnemySpawnPoints[i].X += addedCellsX;
             EnemySpawnPoints[i].Y += addedCellsY;
         }
+
+        for (int i = 0; i < CivilianList.Count; i++)
+        {
+            CivilianList[i].X += addedCellsX;
+            CivilianList[i].Y += addedCellsY;
+        }
+
+        for (int i = 0; i < HordeLootDataList.Count; i++)
+        {
+            HordeLootDataList[i].X += addedCellsX;
+            HordeLootDataList[i].Y += addedCellsY;
+        }
+
+        for (int i = 0; i < ContractDataList.Count; i++)
+        {
+            ContractDataList[i].X += addedCellsX;
+            ContractDataList[i].Y += addedCellsY;
+        }
     }
 
     private List<DoorData> tempDoorData = new List<DoorData>();
