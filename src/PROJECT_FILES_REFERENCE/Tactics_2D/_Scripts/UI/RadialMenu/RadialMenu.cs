@@ -77,7 +77,7 @@ public class RadialMenu : PriorityFocusGroup
 				{
 					if (backActionsStack.Count != 0)
 					{
-						Show(backActionsStack.Pop(), null, closeCallback, cancelCallback, executionStartCallback, executionCallback, false);
+						Show(backActionsStack.Pop(), null, closeCallback, cancelCallback, executionStartCallback, executionCallback, fakeExecution);
 						return;
 					}
 					cancelCallback?.Invoke();
@@ -290,7 +290,7 @@ public class RadialMenu : PriorityFocusGroup
 			{
 				backActionsStack.Push(originalActions);
 				InputManager.CurrentMapCategory = InputMapCategories.Default;
-				Show(action.SubActions, action, closeCallback, cancelCallback, executionStartCallback, executionCallback);
+				Show(action.SubActions, action, closeCallback, cancelCallback, executionStartCallback, executionCallback, fakeExecution);
 			}
 			else
 			{
@@ -323,7 +323,7 @@ public class RadialMenu : PriorityFocusGroup
 			if (backActionsStack.Count != 0)  // We can press circle and go back to previous menu
 			{
 				var actions = backActionsStack.Pop();
-				Show(actions, null, closeCallback, cancelCallback, executionStartCallback, executionCallback);
+				Show(actions, null, closeCallback, cancelCallback, executionStartCallback, executionCallback, fakeExecution);
 				return;
 			}
 			
