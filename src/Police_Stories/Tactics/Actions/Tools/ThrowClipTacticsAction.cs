@@ -61,7 +61,7 @@ public class ThrowClipTacticsAction : TacticsAction
 			{
 				Cop targetCop = target as Cop;
 
-				if (targetCop.ActiveWeapon.WeaponType == WeaponTypes.Revolver)
+				if (Cop.Items.Contains(TacticsItems.RevolverClip) && (targetCop.ActiveWeapon.WeaponType == WeaponTypes.Revolver || !Cop.Items.Contains(TacticsItems.GlockClip)))
 				{
 					UnitOverlayInfoManager.AddMarker(target, OverlayMarkers.RevolverClip);
 
