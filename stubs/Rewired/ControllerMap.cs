@@ -22,7 +22,7 @@ namespace Rewired
 
     public sealed class ActionElementMap
     {
-        internal int id;
+        public int id { get; internal set; }
         internal KeyCode keyCode;
 
         public int actionId { get; set; }

@@ -72,7 +72,7 @@ public class InputManager : MonoBehaviour
 		mouseInputAllowed = value;
 		if (CurrentDevice == InputDevices.MouseAndKeyboard ||
 		    CurrentDevice == InputDevices.TouchScreen) {
-			StandaloneInputModule.allowMouseInput = true;
+			StandaloneInputModule.allowMouseInput = mouseInputAllowed;
 		}
 	}}
 
@@ -687,7 +687,7 @@ public class InputManager : MonoBehaviour
 		ea.axisContribution = oldItem.axisContribution;
 		ea.axisRange = oldItem.axisRange;
 		ea.elementIdentifierId = oldItem.elementIdentifierId;
-		ea.elementMapId = oldItem.controllerMap.id;
+		ea.elementMapId = oldItem.id;
 		ea.type = ElementAssignmentType.RawKey;
 		ea.keyboardKey = key;
 
