@@ -34,7 +34,7 @@ public static class LayoutUtils {
 			return;
 		} else if (direction == 1 && index >= transform.parent.childCount) {
 			//we can't go forwards anymore so try backwards
-			SelectNextObjectInSiblings (transform, index - 2, -1);
+			SelectNextObjectInSiblings (transform, index - 1, -1);
 			return;
 		} else if (direction == -1 && index < 0) {
 			return;
