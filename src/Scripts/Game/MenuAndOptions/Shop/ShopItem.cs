@@ -118,9 +118,9 @@ public class ShopItem : AnimatedGridItem, IComparable, IComparable<ShopItem>
 			return 0;
 		}
 		ShopItem shopItem = obj as ShopItem;
-		if (IsExtraInventory)
+		if (IsExtraInventory || shopItem.IsExtraInventory)
 		{
-			return int.MinValue;
+			return shopItem.IsExtraInventory.CompareTo(IsExtraInventory);
 		}
 		if (Item != null)
 		{
@@ -131,9 +131,9 @@ public class ShopItem : AnimatedGridItem, IComparable, IComparable<ShopItem>
 
 	int IComparable<ShopItem>.CompareTo(ShopItem otherShopItem)
 	{
-		if (IsExtraInventory)
+		if (IsExtraInventory || otherShopItem.IsExtraInventory)
 		{
-			return int.MinValue;
+			return otherShopItem.IsExtraInventory.CompareTo(IsExtraInventory);
 		}
 		if (Item != null)
 		{
