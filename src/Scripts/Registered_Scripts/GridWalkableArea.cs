@@ -127,7 +127,7 @@ public class GridWalkableArea : MonoBehaviour
 
                 // If we can stand here, don't mark it if there was a visible unit standing there
                 // We do this because we don't want the player to see the area the visible unit can move as well
-                if (groundCells[cellX, cellY] && !battle.Battleground.CanUnitStopOnCell(realCellX, realCellY))
+                if ((groundCells[cellX, cellY] || raisedCells[cellX, cellY]) && !battle.Battleground.CanUnitStopOnCell(realCellX, realCellY))
                 {
                     TacticsObject obj = battle.Battleground.GetObjectInCell(realCellX, realCellY);
                     if (obj == null || obj.IsVisible)
