@@ -565,6 +565,39 @@ public class ActionTests : GameTest
 		Assert.True(other.Items.Contains(TacticsItems.Baton));
 	}
 
+	// The trade window that the cop opens with the other, after the first trade's explanation.
+	private static TacticsTradeWindow OpenTrade(Battle battle, Cop cop, Cop other)
+	{
+		Find(cop.GetActions(cop), TacticsActions.Trade).Execute(() => { });
+		Assert.True(EnginePlayer.RunUntil(() => BaseWindowSingleton<TutorialWithIconWindow>.AnyIsOpen && BaseWindowSingleton<TutorialWithIconWindow>.Instance.CompletelyOpen, 300));
+		BaseWindowSingleton<TutorialWithIconWindow>.Instance.Proceed();
+		Assert.True(EnginePlayer.RunUntil(() => battle.InputManager.IsChoosingTradingArea, 300));
+		Pick(battle, "FinishSelecingTradingCell", other.GridX, other.GridY);
+		TacticsTradeWindow trade = BaseWindowSingleton<TacticsTradeWindow>.Instance;
+		WaitOpen(trade);
+		return trade;
+	}
+
+	// The drop of a dragged slot's item onto another slot.
+	private static void Drop(TacticsTradeItem dragged, TacticsTradeItem target) =>
+		typeof(TacticsTradeItem).GetMethod("OnDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dragged, new object[] { target.gameObject });
+
+	[Fact]
+	public void AnItemDroppedOnTheOtherCopsGunInTheTradeWindowIsRefused()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Cop other = CopOf(battle, 1);
+		TacticsItem baton = cop.Items.GetItem(TacticsItems.Baton);
+		TacticsTradeWindow trade = OpenTrade(battle, cop, other);
+		TacticsTradeItem gun = MapTests.Field<TacticsTradeItem>(trade, "SmallWeapon2");
+		TacticsItem otherGun = gun.Item;
+		Assert.NotNull(otherGun);
+		Drop(trade.Items1.Find(slot => slot.Item == baton), gun);
+		Assert.Contains(baton, cop.Items);
+		Assert.Contains(otherGun, other.Items);
+	}
+
 	[Fact]
 	public void ACopDefusesTheBombItStandsOnAndSavesTheHostageNextToIt()
 	{

@@ -62,6 +62,7 @@ public class TacticsTradeItem : CopItemButton
 				{
 					return true;
 				}
+				return false;
 			}
 			else if (AcceptedItems == InventorySlotAcceptedItems.SmallWeapons)
 			{
@@ -69,6 +70,7 @@ public class TacticsTradeItem : CopItemButton
 				{
 					return true;
 				}
+				return false;
 			}
 			
 			// Items of the same kind (special or regular) can replace each other
