@@ -599,6 +599,22 @@ public class ActionTests : GameTest
 	}
 
 	[Fact]
+	public void AnItemDroppedOnAnotherItemOfTheSameCopInTheTradeWindowStaysWithHim()
+	{
+		Battle battle = SmallLevel.LaunchBank(3);
+		Cop cop = CopOf(battle, 0);
+		Cop other = CopOf(battle, 1);
+		cop.Items.Add(TacticsItems.Taser);
+		TacticsItem baton = cop.Items.GetItem(TacticsItems.Baton);
+		int copItems = cop.Items.Count, otherItems = other.Items.Count;
+		TacticsTradeWindow trade = OpenTrade(battle, cop, other);
+		Drop(trade.Items1.Find(slot => slot.Item == baton), trade.Items1.Find(slot => slot.Item != null && slot.Item.Item == TacticsItems.Taser));
+		Assert.Equal(copItems, cop.Items.Count);
+		Assert.Equal(otherItems, other.Items.Count);
+		Assert.Contains(baton, cop.Items);
+	}
+
+	[Fact]
 	public void ACopDefusesTheBombItStandsOnAndSavesTheHostageNextToIt()
 	{
 		Battle battle = SmallLevel.LaunchBank(3);

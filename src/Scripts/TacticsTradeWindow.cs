@@ -311,6 +311,11 @@ public class TacticsTradeWindow : BaseWindowSingleton<TacticsTradeWindow>
 
 		var item1 = slot1.Item;
 		var item2 = slot2.Item;
+
+		if (item1 != null && item2 != null && cop1.Items.Contains(item1) == cop1.Items.Contains(item2))
+		{
+			return;
+		}
 		
 		if (item1 != null)
 		{
