@@ -63,6 +63,10 @@ public class TradeableItem : UIListItem, IPointerEnterHandler, IPointerExitHandl
         {
             Border.color = Color.white;
         }
+        if (Button != null)
+        {
+            Button.interactable = true;
+        }
         Icon.enabled = true;
         Icon.sprite = item.Icon;
         if (LockIcon != null)
