@@ -73,6 +73,6 @@ public class SmoothScrollHorizontal : MonoBehaviour, IScrollHandler
 
 	void IScrollHandler.OnScroll(PointerEventData eventData)
 	{
-		this.Scroll(eventData.scrollDelta.x);
+		this.Scroll(eventData.scrollDelta.x != 0f ? eventData.scrollDelta.x : -eventData.scrollDelta.y);
 	}
 }
