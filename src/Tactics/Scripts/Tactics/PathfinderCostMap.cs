@@ -26,7 +26,7 @@ public class PathfinderCostMap
 
     private void InitiaizeMap(int centerX, int centerY, int range)
     {
-        if(maxSupportedRange < range)
+        if(CostMap == null || maxSupportedRange < range)
         {
             int diameter = range * 2 + 1;
             CostMap = new float[diameter, diameter];
