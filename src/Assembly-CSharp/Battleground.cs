@@ -1693,7 +1693,7 @@ public class Battleground
 	{
 		Vector3 forward = unit.transform.forward;
 		Vector3 normalized = new Vector3(x - unit.GridX, 0f, y - unit.GridY).normalized;
-		return Vector2.Angle(forward, normalized);
+		return Vector3.Angle(forward, normalized);
 	}
 
 	public bool EnemyCanSee(Enemy unit, TacticsObject target)

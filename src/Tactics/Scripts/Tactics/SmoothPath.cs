@@ -34,9 +34,9 @@ public class SmoothPath
                 Vector3 topPos = cell.PositionWorldSpace3D + forward * 0.7f;
                 topPos.y = 0.7f;
 
-                CellData nextCell = cells[i + 1];
+                CellData nextCell = i + 1 < cells.Count ? cells[i + 1] : null;
 
-                if (nextCell.Height == CellHeights.Raised)
+                if (nextCell != null ? nextCell.Height == CellHeights.Raised : (i == 0 || cells[i - 1].Height != CellHeights.Raised))
                 {
                     nodes.Add(bottomPos);
                     nodes.Add(topPos);
@@ -108,7 +108,7 @@ public class SmoothPath
 
             Vector3 fromNodeToCorner = (node - corner).normalized;
             Vector3 fromNextNodeToCorner = (nextNode - corner).normalized;
-            if (Vector2.Angle(fromNodeToCorner, fromNextNodeToCorner) <= cornerAngle + 1)
+            if (Vector3.Angle(fromNodeToCorner, fromNextNodeToCorner) <= cornerAngle + 1)
             {
                 Vector3 a = corner + fromNodeToCorner * edgeLength;
                 Vector3 b = corner + fromNextNodeToCorner * edgeLength;
