@@ -280,6 +280,7 @@ public class UnitMarker : MonoBehaviour
 		{
 			ShowRebelPoints(pointsToShow, pointsIcon);
 			pointsToShow = 0;
+			switchingToRebelPoints = false;
 			return;
 		}
 		RebelPointsRoot.SetActive(false);
