@@ -3,7 +3,6 @@ using System.Collections;
 using System.Diagnostics;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
-using UnityUtil = UnityEngine.Application;
 using Random = UnityEngine.Random;
 using Time = UnityEngine.Time;
 using UnityEngine;
