@@ -1,5 +1,0 @@
-public enum GenderTypes
-{
-    Male,
-    Female
-}
