@@ -188,14 +188,14 @@ public class MallMission : BaseTacticsMissionWithState<MallMissionState>
 
 	private void CheckDrugDoorsVisibility()
 	{
-		if (base.State.DrugDoorMessageShown || (!battle.Battleground.IsEdgeVisible(3232) && !battle.Battleground.IsEdgeVisible(3222)))
+		if (base.State.DrugDoorMessageShown || (!battle.Battleground.IsEdgeVisible(DrugDoor1) && !battle.Battleground.IsEdgeVisible(DrugDoor2)))
 		{
 			return;
 		}
 		base.State.DrugDoorMessageShown = true;
 		battle.InputManager.DisableInputAndVisualization();
-		GameObject doorOnEdge = battle.Battleground.GetDoorOnEdge(3232);
-		GameObject doorOnEdge2 = battle.Battleground.GetDoorOnEdge(3222);
+		GameObject doorOnEdge = battle.Battleground.GetDoorOnEdge(DrugDoor1);
+		GameObject doorOnEdge2 = battle.Battleground.GetDoorOnEdge(DrugDoor2);
 		OutlineEffect outline = OutlineEffectManager.SetOutline(doorOnEdge);
 		OutlineEffect outline2 = OutlineEffectManager.SetOutline(doorOnEdge2);
 		battle.CameraController.SetTarget(doorOnEdge.transform, Vector2.zero, autoReset: false, delegate
