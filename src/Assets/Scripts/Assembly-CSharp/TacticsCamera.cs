@@ -469,9 +469,9 @@ public class TacticsCamera : MonoBehaviour
 	private void UpdateShake()
 	{
 		shakeTime += Time.deltaTime;
-		shake.x = Mathf.Sin((float)Math.PI * shakeTime * 15f) * ShakePower.x;
-		shake.y = Mathf.Sin((float)Math.PI * shakeTime * 15f) * ShakePower.y;
-		shake.z = Mathf.Sin((float)Math.PI * shakeTime * 15f) * ShakePower.z;
+		shake.x = Mathf.Sin((float)Math.PI * shakeTime * shakeFrequency) * ShakePower.x;
+		shake.y = Mathf.Sin((float)Math.PI * shakeTime * shakeFrequency) * ShakePower.y;
+		shake.z = Mathf.Sin((float)Math.PI * shakeTime * shakeFrequency) * ShakePower.z;
 	}
 
 	private void UpdateZoom()
@@ -495,7 +495,7 @@ public class TacticsCamera : MonoBehaviour
 		}
 		else
 		{
-			zoom = Mathf.Lerp(1f, 0.75f, SniperZoomLevel);
+			zoom = Mathf.Lerp(1f, SniperMaxZoom, SniperZoomLevel);
 		}
 		if (zoom != num)
 		{
@@ -637,7 +637,7 @@ public class TacticsCamera : MonoBehaviour
 			vector = Vector3.Lerp(vector, cameraTargetPosition, additionalTargetWeight);
 		}
 		Vector3 current = cameraPosition;
-		float smoothTime = ((smoothTimeOverride == 0f) ? 0.2f : smoothTimeOverride);
+		float smoothTime = ((smoothTimeOverride == 0f) ? SmoothTimeDefault : smoothTimeOverride);
 		Vector3 vector2 = Vector3.SmoothDamp(current, vector, ref followVelocity, smoothTime, followingSpeed, Time.deltaTime);
 		float num = Vector3.Distance(vector2, vector);
 		if (num < 0.01f || (ForcePanning && num < 2f))
@@ -665,11 +665,11 @@ public class TacticsCamera : MonoBehaviour
 	{
 		Vector3 vector = GameCamera.WorldToViewportPoint(taregtToKeepInView.position);
 		float a = Mathf.Min(vector.x, 1f - vector.x, vector.y, 0.88f - vector.y);
-		if (a < 0.25f)
+		if (a < maxEdgeDistance)
 		{
 			Vector3 cameraTargetPosition = GetCameraTargetPosition(taregtToKeepInView.position);
 			Vector3 current = cameraPosition;
-			float d = 1f - Mathf.Clamp(a / 0.25f, -1f, 1f);
+			float d = 1f - Mathf.Clamp(a / maxEdgeDistance, -1f, 1f);
 			float maxSpeed = followingSpeed * d * d;
 			float smoothTime = GetFollowSmoothTime(a);
 			Vector3 vector2 = Vector3.SmoothDamp(current, cameraTargetPosition, ref followVelocity, smoothTime, maxSpeed, Time.unscaledDeltaTime);
@@ -683,8 +683,8 @@ public class TacticsCamera : MonoBehaviour
 
 	private float GetFollowSmoothTime(float edgeDistance)
 	{
-		edgeDistance = Mathf.Clamp(edgeDistance, -0.25f, 0.25f);
-		float value = (edgeDistance + 0.25f) / 0.5f;
+		edgeDistance = Mathf.Clamp(edgeDistance, -maxEdgeDistance, maxEdgeDistance);
+		float value = (edgeDistance + maxEdgeDistance) / 0.5f;
 		return Mathf.Lerp(0.1f, 1f, value);
 	}
 
@@ -767,7 +767,7 @@ public class TacticsCamera : MonoBehaviour
 			flag = false;
 			foreach (Vector3 focusPosition in focusPositions)
 			{
-				if (Vector3.Distance(objects[index].transform.position, focusPosition) < 15f * zoom)
+				if (Vector3.Distance(objects[index].transform.position, focusPosition) < MaxDistanceBetweenObjects * zoom)
 				{
 					if (objects[index] is TacticsBomb)
 					{
