@@ -241,7 +241,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 				Cop selectedUnit = battle.PhaseController.PlayerPhase.SelectedUnit;
 				if (IsInteractive && (isSelected || MouseOver) && !optionSelected && selectedUnit != null && !selectedUnit.IsExecutingAction && !battle.TacticsUI.RadialMenu.IsVisible)
 				{
-					CanvasGroup.alpha = 1f;
+					CanvasGroup.alpha = NormalAlpha;
 					if (IsOpen)
 					{
 						return;
@@ -250,7 +250,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 				}
 				else
 				{
-					CanvasGroup.alpha = 0.8f;
+					CanvasGroup.alpha = UnselectedAlpha;
 					shouldFill = false;
 					if (optionSelected)
 					{
@@ -296,11 +296,11 @@ public class TacticsObjectPin : PriorityFocusGroup
 			{
 				if (shouldFill && timeSinceClose >= 0.5f && !battle.PhaseController.PlayerPhase.AnyUnitExecutingAction)
 				{
-					fill += Time.deltaTime / 0.5f;
+					fill += Time.deltaTime / fillDuration;
 				}
 				else
 				{
-					fill -= Time.deltaTime / 0.5f;
+					fill -= Time.deltaTime / fillDuration;
 				}
 				fill = Mathf.Clamp01(fill);
 				if (fill < 1f)
@@ -337,7 +337,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 				}
 				WindowManager.OnFocusGroupOpened(this);
 				focusFrames = 0;
-				CanvasGroup.alpha = 1f;
+				CanvasGroup.alpha = NormalAlpha;
 				Canvas.overrideSorting = true;
 				Canvas.sortingOrder = 5;
 				Title.ResetToStart();
@@ -368,7 +368,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 			}
 			WindowManager.OnFocusGroupOpened(this);
 			focusFrames = 0;
-			CanvasGroup.alpha = 1f;
+			CanvasGroup.alpha = NormalAlpha;
 			Canvas.overrideSorting = true;
 			Canvas.sortingOrder = 5;
 			Title.ResetToStart();
@@ -390,7 +390,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 				Animator.ResetTrigger("FullyOpenBig");
 				Animator.SetTrigger("Normal");
 				WindowManager.OnFocusGroupClosed(this);
-				CanvasGroup.alpha = 0.8f;
+				CanvasGroup.alpha = UnselectedAlpha;
 				Canvas.overrideSorting = false;
 				Canvas.sortingOrder = 0;
 				timeSinceClose = 0f;
@@ -663,7 +663,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 			pointerExitOptionCallback = pointerExitOption;
 			optionSelectCallback = optionSelect;
 			IsInteractive = interactive;
-			CanvasGroup.alpha = (interactive ? 0.8f : 0.4f);
+			CanvasGroup.alpha = (interactive ? UnselectedAlpha : DisabledAlpha);
 			CanvasGroup.blocksRaycasts = IsInteractive;
 			optionSelected = false;
 			Canvas.overrideSorting = false;
