@@ -133,7 +133,7 @@ public class GridRayCaster
 
   private void AddHitW(int xIndex, float hitY)
   {
-    var cy = (hitY - CellData.CellSizeHalf) / 1.4f;
+    var cy = (hitY - CellData.CellSizeHalf) / CellData.CellSize;
     if (cy < 0 || cy > grid.gridSizeY - 1)
     {
       return;
@@ -148,7 +148,7 @@ public class GridRayCaster
 
   private void AddHitS(int yIndex, float hitX)
   {
-    var cx = (hitX - CellData.CellSizeHalf) / 1.4f;
+    var cx = (hitX - CellData.CellSizeHalf) / CellData.CellSize;
     if (cx < 0 || cx > grid.gridSizeX - 1)
     {
       return;

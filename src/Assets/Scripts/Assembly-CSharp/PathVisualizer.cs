@@ -122,7 +122,7 @@ public class PathVisualizer : MonoBehaviour
 			return;
 		}
 		float num = cop.MaxMoveDistance;
-		if (cop.UnitController.DistanceMoved >= num * 1.4f && actionPoints > 1)
+		if (cop.UnitController.DistanceMoved >= num * CellData.CellSize && actionPoints > 1)
 		{
 			actionPoints = 1;
 			SelectedCell.SetActionPoints(1);

@@ -183,8 +183,8 @@ public class TacticsInputManager : MonoBehaviour
 
     private void Start()
     {
-        CellCursor.SetSize(1.4f);
-        SelectedCopCell.SetSize(1.4f);
+        CellCursor.SetSize(CellData.CellSize);
+        SelectedCopCell.SetSize(CellData.CellSize);
         UpdateInputCategory();
     }
 

@@ -20,13 +20,13 @@ public class PathFinder
 
         Search(start, goal, int.MaxValue, !goal.IsPassable, path);
 
-        int result = Mathf.CeilToInt(ProcessPath(maxDistance, path) / 1.4f);
+        int result = Mathf.CeilToInt(ProcessPath(maxDistance, path) / CellData.CellSize);
         return result;
     }
 
     private static float ProcessPath(int maxDistance, List<CellData> path)
     {
-        float extraDistance = maxDistance * 1.4f;
+        float extraDistance = maxDistance * CellData.CellSize;
         float totalDistance = 0;
         int newPathIndex;
         for (newPathIndex = 1; newPathIndex < path.Count; newPathIndex++)
@@ -71,7 +71,7 @@ public class PathFinder
     {
         path.Clear();
 
-        float maxDistance = maxDistanceInCells * 1.4f + 0.001f;
+        float maxDistance = maxDistanceInCells * CellData.CellSize + 0.001f;
 
         if (Vector2.Distance(start.PositionWorldSpace2D, goal.PositionWorldSpace2D) > maxDistance)
         {
@@ -126,7 +126,7 @@ public class PathFinder
 
     public static int GetActionPoints(float pathLength, int maxMoveDistance)
     {
-        return (pathLength > maxMoveDistance * 1.4f + 0.001f) ? 2 : 1;
+        return (pathLength > maxMoveDistance * CellData.CellSize + 0.001f) ? 2 : 1;
     }
 
     private void CheckNode(CellData goal, float maxDistance, CellData current, CellData next)

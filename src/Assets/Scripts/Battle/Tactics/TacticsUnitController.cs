@@ -481,7 +481,7 @@ public class TacticsUnitController : MonoBehaviour
 
         Climbing = false;
 
-        DistanceMoved += 1.4f;
+        DistanceMoved += CellData.CellSize;
 
         yield return null;
     }
