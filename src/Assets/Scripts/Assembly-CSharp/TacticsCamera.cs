@@ -216,22 +216,22 @@ public class TacticsCamera : MonoBehaviour
 		limitMinY = minY;
 		limitMaxX = maxX;
 		limitMaxY = maxY;
-		float num = 1.4f * (float)PaddingAroundTheGrid;
-		limitMin = new Vector2((float)minX * 1.4f - num, (float)minY * 1.4f - num);
-		limitMax = new Vector2((float)maxX * 1.4f, (float)maxY * 1.4f) + new Vector2(num, num);
+		float num = CellData.CellSize * (float)PaddingAroundTheGrid;
+		limitMin = new Vector2((float)minX * CellData.CellSize - num, (float)minY * CellData.CellSize - num);
+		limitMax = new Vector2((float)maxX * CellData.CellSize, (float)maxY * CellData.CellSize) + new Vector2(num, num);
 	}
 
 	public void ClampPositionToCameraLimits(ref float x, ref float y)
 	{
 		if (limitMinX > 0 || limitMinY > 0 || limitMaxX > 0 || limitMaxY > 0)
 		{
-			x = Mathf.Clamp(x, (float)(limitMinX - 2) * 1.4f, (float)(limitMaxX + 2) * 1.4f);
-			y = Mathf.Clamp(y, (float)(limitMinY - 2) * 1.4f, (float)(limitMaxY + 2) * 1.4f);
+			x = Mathf.Clamp(x, (float)(limitMinX - 2) * CellData.CellSize, (float)(limitMaxX + 2) * CellData.CellSize);
+			y = Mathf.Clamp(y, (float)(limitMinY - 2) * CellData.CellSize, (float)(limitMaxY + 2) * CellData.CellSize);
 		}
 		else
 		{
-			x = Mathf.Clamp(x, 0f, (float)battle.grid.gridSizeX * 1.4f);
-			y = Mathf.Clamp(y, 0f, (float)battle.grid.gridSizeY * 1.4f);
+			x = Mathf.Clamp(x, 0f, (float)battle.grid.gridSizeX * CellData.CellSize);
+			y = Mathf.Clamp(y, 0f, (float)battle.grid.gridSizeY * CellData.CellSize);
 		}
 	}
 
@@ -583,9 +583,9 @@ public class TacticsCamera : MonoBehaviour
 
 	private void SetCameraLimits()
 	{
-		float num = 1.4f * (float)PaddingAroundTheGrid;
+		float num = CellData.CellSize * (float)PaddingAroundTheGrid;
 		limitMin = new Vector2(0f - num, 0f - num);
-		limitMax = new Vector2((float)battle.grid.gridSizeX * 1.4f, (float)battle.grid.gridSizeY * 1.4f) + new Vector2(num, num);
+		limitMax = new Vector2((float)battle.grid.gridSizeX * CellData.CellSize, (float)battle.grid.gridSizeY * CellData.CellSize) + new Vector2(num, num);
 	}
 
 	private void Move()
