@@ -115,7 +115,7 @@ public class GridMeshVisualizer : MonoBehaviour
 
     private void AddCellQuad(int offsetX, int offsetY)
     {
-        const float offset = 1.4f;
+        const float offset = CellData.CellSize;
 
         float x = (centerX + offsetX - 0.5f) * offset;
         float z = (centerY + offsetY - 0.5f) * offset;
@@ -151,7 +151,7 @@ public class GridMeshVisualizer : MonoBehaviour
 
     private void AddStairsQuad(int xIndex, int yIndex, int direction)
     {
-        Vector3 offset = new Vector3(xIndex * 1.4f, 0, yIndex * 1.4f);
+        Vector3 offset = new Vector3(xIndex * CellData.CellSize, 0, yIndex * CellData.CellSize);
         Vector3[] vertices = stairsVertices[direction];
 
         for (int i = 0; i < 4; ++i)
@@ -499,9 +499,9 @@ public class GridMeshVisualizer : MonoBehaviour
 
         Vector3[] rotation0 = new Vector3[]
         {
-            new Vector3(0, 0, 1.4f),
-            new Vector3(1.4f, 0, 1.4f),
-            new Vector3(1.4f, 0, 0),
+            new Vector3(0, 0, CellData.CellSize),
+            new Vector3(CellData.CellSize, 0, CellData.CellSize),
+            new Vector3(CellData.CellSize, 0, 0),
             new Vector3(0, 0, 0),
         };
 

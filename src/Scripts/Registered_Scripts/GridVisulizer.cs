@@ -99,7 +99,7 @@ public class GridVisulizer : MonoBehaviour
             }.AddComponent<SpriteRenderer>();
             sprite.material = materialInstance;
             sprite.transform.SetParent(transform);
-            sprite.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
+            sprite.transform.localScale = new Vector3(CellData.CellSize, CellData.CellSize, CellData.CellSize);
             sprites.Add(sprite);
         }
 
@@ -107,7 +107,7 @@ public class GridVisulizer : MonoBehaviour
         sprite.sprite = CellImages[(int)arrangementResult];
 
         Vector3 cellWorldPos = CellData.GetCellWorldPos3D(centerX + offsetX, centerY + offsetY);
-        sprite.transform.localPosition = cellWorldPos - new Vector3(0.7f, 0, 0.7f);
+        sprite.transform.localPosition = cellWorldPos - new Vector3(CellData.CellSizeHalf, 0, CellData.CellSizeHalf);
         sprite.gameObject.SetActive(true);
     }
 

@@ -30,7 +30,7 @@ public class SafeZoneVisulizer : MonoBehaviour
 			if (GameManager.State.Tactics.HasAcceptedContract(cellContract))
 			{
 				GameObject gameObject = Object.Instantiate(SafeZoneCell, cellData.PositionWorldSpace3D + base.transform.position, Quaternion.Euler(90f, 0f, 0f));
-				gameObject.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
+				gameObject.transform.localScale = new Vector3(CellData.CellSize, CellData.CellSize, CellData.CellSize);
 				gameObject.transform.SetParent(base.transform, worldPositionStays: true);
 				gameObject.SetActive(value: false);
 				cells.Add(gameObject);
