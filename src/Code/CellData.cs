@@ -95,8 +95,7 @@ public class CellData
 
   public static Vector3 GetCellWorldPos2D(int x, int y)
   {
-    var pos = new Vector2(x * CellSize + CellSizeHalf, y * CellSize + CellSizeHalf);
-    return pos;
+    return new Vector2(x * CellSize + CellSizeHalf, y * CellSize + CellSizeHalf);
   }
 
   public static Vector3 GetCellWorldPos3D(int x, int y)

@@ -20,8 +20,7 @@ public class PathFinder
 
         Search(start, goal, int.MaxValue, !goal.IsPassable, path);
 
-        int result = Mathf.CeilToInt(ProcessPath(maxDistance, path) / CellData.CellSize);
-        return result;
+        return Mathf.CeilToInt(ProcessPath(maxDistance, path) / CellData.CellSize);
     }
 
     private static float ProcessPath(int maxDistance, List<CellData> path)
