@@ -216,22 +216,22 @@ public class TacticsCamera : MonoBehaviour
 		limitMinY = minY;
 		limitMaxX = maxX;
 		limitMaxY = maxY;
-		float num = CellData.CellSize * (float)PaddingAroundTheGrid;
-		limitMin = new Vector2((float)minX * CellData.CellSize - num, (float)minY * CellData.CellSize - num);
-		limitMax = new Vector2((float)maxX * CellData.CellSize, (float)maxY * CellData.CellSize) + new Vector2(num, num);
+		float num = CellData.CellSize * PaddingAroundTheGrid;
+		limitMin = new Vector2(minX * CellData.CellSize - num, minY * CellData.CellSize - num);
+		limitMax = new Vector2(maxX * CellData.CellSize, maxY * CellData.CellSize) + new Vector2(num, num);
 	}
 
 	public void ClampPositionToCameraLimits(ref float x, ref float y)
 	{
 		if (limitMinX > 0 || limitMinY > 0 || limitMaxX > 0 || limitMaxY > 0)
 		{
-			x = Mathf.Clamp(x, (float)(limitMinX - 2) * CellData.CellSize, (float)(limitMaxX + 2) * CellData.CellSize);
-			y = Mathf.Clamp(y, (float)(limitMinY - 2) * CellData.CellSize, (float)(limitMaxY + 2) * CellData.CellSize);
+			x = Mathf.Clamp(x, (limitMinX - 2) * CellData.CellSize, (limitMaxX + 2) * CellData.CellSize);
+			y = Mathf.Clamp(y, (limitMinY - 2) * CellData.CellSize, (limitMaxY + 2) * CellData.CellSize);
 		}
 		else
 		{
-			x = Mathf.Clamp(x, 0f, (float)battle.grid.gridSizeX * CellData.CellSize);
-			y = Mathf.Clamp(y, 0f, (float)battle.grid.gridSizeY * CellData.CellSize);
+			x = Mathf.Clamp(x, 0f, battle.grid.gridSizeX * CellData.CellSize);
+			y = Mathf.Clamp(y, 0f, battle.grid.gridSizeY * CellData.CellSize);
 		}
 	}
 
@@ -583,9 +583,9 @@ public class TacticsCamera : MonoBehaviour
 
 	private void SetCameraLimits()
 	{
-		float num = CellData.CellSize * (float)PaddingAroundTheGrid;
+		float num = CellData.CellSize * PaddingAroundTheGrid;
 		limitMin = new Vector2(0f - num, 0f - num);
-		limitMax = new Vector2((float)battle.grid.gridSizeX * CellData.CellSize, (float)battle.grid.gridSizeY * CellData.CellSize) + new Vector2(num, num);
+		limitMax = new Vector2(battle.grid.gridSizeX * CellData.CellSize, battle.grid.gridSizeY * CellData.CellSize) + new Vector2(num, num);
 	}
 
 	private void Move()
@@ -605,8 +605,8 @@ public class TacticsCamera : MonoBehaviour
 		{
 			Vector3 zero = Vector3.zero;
 			Rect rect = new Rect(0f, 0f, screenEdgeBorder, Screen.height);
-			Rect rect2 = new Rect((float)Screen.width - screenEdgeBorder, 0f, screenEdgeBorder, Screen.height);
-			Rect rect3 = new Rect(0f, (float)Screen.height - screenEdgeBorder, Screen.width, screenEdgeBorder);
+			Rect rect2 = new Rect(Screen.width - screenEdgeBorder, 0f, screenEdgeBorder, Screen.height);
+			Rect rect3 = new Rect(0f, Screen.height - screenEdgeBorder, Screen.width, screenEdgeBorder);
 			Rect rect4 = new Rect(0f, 0f, Screen.width, screenEdgeBorder);
 			zero.x = ((!rect.Contains(MouseInput)) ? (rect2.Contains(MouseInput) ? 1 : 0) : (-1));
 			zero.z = ((!rect3.Contains(MouseInput)) ? (rect4.Contains(MouseInput) ? (-1) : 0) : 1);
@@ -737,8 +737,8 @@ public class TacticsCamera : MonoBehaviour
 	{
 		return new Vector2
 		{
-			x = GameCamera.orthographicSize * 2f * (MouseInput.x / (float)GameCamera.pixelHeight),
-			y = GameCamera.orthographicSize * 2f * (MouseInput.y / (float)GameCamera.pixelHeight)
+			x = GameCamera.orthographicSize * 2f * (MouseInput.x / GameCamera.pixelHeight),
+			y = GameCamera.orthographicSize * 2f * (MouseInput.y / GameCamera.pixelHeight)
 		};
 	}
 
