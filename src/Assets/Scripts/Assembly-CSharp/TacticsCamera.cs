@@ -216,9 +216,9 @@ public class TacticsCamera : MonoBehaviour
 		limitMinY = minY;
 		limitMaxX = maxX;
 		limitMaxY = maxY;
-		float num = CellData.CellSize * PaddingAroundTheGrid;
-		limitMin = new Vector2(minX * CellData.CellSize - num, minY * CellData.CellSize - num);
-		limitMax = new Vector2(maxX * CellData.CellSize, maxY * CellData.CellSize) + new Vector2(num, num);
+		float padding = CellData.CellSize * PaddingAroundTheGrid;
+		limitMin = new Vector2(minX * CellData.CellSize - padding, minY * CellData.CellSize - padding);
+		limitMax = new Vector2(maxX * CellData.CellSize, maxY * CellData.CellSize) + new Vector2(padding, padding);
 	}
 
 	public void ClampPositionToCameraLimits(ref float x, ref float y)
@@ -246,8 +246,8 @@ public class TacticsCamera : MonoBehaviour
 	{
 		Ray ray = new Ray(cachedTransform.position, (position - cachedTransform.position).normalized);
 		raycastHits.Clear();
-		int num = Physics.RaycastNonAlloc(ray, rayCastBuffer);
-		for (int i = 0; i < num; i++)
+		int hitCount = Physics.RaycastNonAlloc(ray, rayCastBuffer);
+		for (int i = 0; i < hitCount; i++)
 		{
 			raycastHits.Add(rayCastBuffer[i]);
 		}
@@ -328,11 +328,11 @@ public class TacticsCamera : MonoBehaviour
 		end = GetCameraTargetPosition(end);
 		for (float time = 0f; time < introDuration; time += Time.deltaTime)
 		{
-			float num = time / introDuration;
-			float num2 = Mathf.SmoothStep(MaxZoomFactor * zoomMultiplier, 1f, Mathf.Clamp01((num - 0.5f) * 2f));
-			GameCamera.orthographicSize = defaultCameraSize * num2;
-			cachedTransform.position = Vector3.Lerp(start, end, num);
-			Snow.Rate = Mathf.Lerp(1f, 0.15f, num) * snowRate;
+			float progress = time / introDuration;
+			float sizeFactor = Mathf.SmoothStep(MaxZoomFactor * zoomMultiplier, 1f, Mathf.Clamp01((progress - 0.5f) * 2f));
+			GameCamera.orthographicSize = defaultCameraSize * sizeFactor;
+			cachedTransform.position = Vector3.Lerp(start, end, progress);
+			Snow.Rate = Mathf.Lerp(1f, 0.15f, progress) * snowRate;
 			yield return null;
 		}
 		cameraPosition = (cachedTransform.position = end);
@@ -351,9 +351,9 @@ public class TacticsCamera : MonoBehaviour
 		Snow.Rate = 0f;
 		for (float time = 0f; time < introDuration; time += Time.deltaTime)
 		{
-			float num = time / introDuration;
-			float num2 = Mathf.SmoothStep(MaxZoomFactor * zoomMultiplier, 1f, num);
-			GameCamera.orthographicSize = defaultCameraSize * num2;
+			float progress = time / introDuration;
+			float sizeFactor = Mathf.SmoothStep(MaxZoomFactor * zoomMultiplier, 1f, progress);
+			GameCamera.orthographicSize = defaultCameraSize * sizeFactor;
 			yield return null;
 		}
 		GameCamera.orthographicSize = defaultCameraSize;
@@ -370,10 +370,10 @@ public class TacticsCamera : MonoBehaviour
 		float maxZoom = 1.5f;
 		while (time < duration)
 		{
-			float num = time / duration;
-			float num2 = Mathf.SmoothStep(1f, maxZoom, num);
-			GameCamera.orthographicSize = defaultCameraSize * num2;
-			Snow.Rate = Mathf.Lerp(0.15f, 1f, Mathf.Clamp01(num * 4f)) * snowRate;
+			float progress = time / duration;
+			float sizeFactor = Mathf.SmoothStep(1f, maxZoom, progress);
+			GameCamera.orthographicSize = defaultCameraSize * sizeFactor;
+			Snow.Rate = Mathf.Lerp(0.15f, 1f, Mathf.Clamp01(progress * 4f)) * snowRate;
 			yield return null;
 			time += Time.deltaTime;
 		}
@@ -476,28 +476,28 @@ public class TacticsCamera : MonoBehaviour
 
 	private void UpdateZoom()
 	{
-		float num = zoom;
-		float num2 = zoom;
+		float previousZoom = zoom;
+		float targetZoom = zoom;
 		if (SniperZoomLevel == 0f)
 		{
 			if (IsZoomedOut)
 			{
-				num2 = MaxZoomFactor;
+				targetZoom = MaxZoomFactor;
 			}
 			else
 			{
-				num2 = 1f;
+				targetZoom = 1f;
 			}
-			float num3 = num2 - num;
-			float num4 = ((num3 > 0f) ? ZoomOutSpeed : ZoomInSpeed);
-			num3 = Mathf.Clamp(num3, (0f - num4) * Time.deltaTime, num4 * Time.deltaTime);
-			zoom = Mathf.Clamp(zoom + num3, 0f, MaxZoomFactor);
+			float zoomStep = targetZoom - previousZoom;
+			float zoomSpeed = ((zoomStep > 0f) ? ZoomOutSpeed : ZoomInSpeed);
+			zoomStep = Mathf.Clamp(zoomStep, (0f - zoomSpeed) * Time.deltaTime, zoomSpeed * Time.deltaTime);
+			zoom = Mathf.Clamp(zoom + zoomStep, 0f, MaxZoomFactor);
 		}
 		else
 		{
 			zoom = Mathf.Lerp(1f, SniperMaxZoom, SniperZoomLevel);
 		}
-		if (zoom != num)
+		if (zoom != previousZoom)
 		{
 			SetZoom();
 		}
@@ -583,9 +583,9 @@ public class TacticsCamera : MonoBehaviour
 
 	private void SetCameraLimits()
 	{
-		float num = CellData.CellSize * PaddingAroundTheGrid;
-		limitMin = new Vector2(0f - num, 0f - num);
-		limitMax = new Vector2(battle.grid.gridSizeX * CellData.CellSize, battle.grid.gridSizeY * CellData.CellSize) + new Vector2(num, num);
+		float padding = CellData.CellSize * PaddingAroundTheGrid;
+		limitMin = new Vector2(0f - padding, 0f - padding);
+		limitMax = new Vector2(battle.grid.gridSizeX * CellData.CellSize, battle.grid.gridSizeY * CellData.CellSize) + new Vector2(padding, padding);
 	}
 
 	private void Move()
@@ -639,8 +639,8 @@ public class TacticsCamera : MonoBehaviour
 		Vector3 current = cameraPosition;
 		float smoothTime = ((smoothTimeOverride == 0f) ? SmoothTimeDefault : smoothTimeOverride);
 		Vector3 vector2 = Vector3.SmoothDamp(current, vector, ref followVelocity, smoothTime, followingSpeed, Time.deltaTime);
-		float num = Vector3.Distance(vector2, vector);
-		if (num < 0.01f || (ForcePanning && num < 2f))
+		float distanceToTarget = Vector3.Distance(vector2, vector);
+		if (distanceToTarget < 0.01f || (ForcePanning && distanceToTarget < 2f))
 		{
 			if (autoResetTarget)
 			{
@@ -714,8 +714,8 @@ public class TacticsCamera : MonoBehaviour
 			return pos;
 		}
 		pos -= lookOffset;
-		float num = (DoingIntro ? 0f : (Mathf.Abs(defaultCameraSize - GameCamera.orthographicSize) * 2f));
-		pos = new Vector3(Mathf.Clamp(pos.x, limitMin.x + num, limitMax.x - num), pos.y, Mathf.Clamp(pos.z, limitMin.y + num, limitMax.y - num));
+		float margin = (DoingIntro ? 0f : (Mathf.Abs(defaultCameraSize - GameCamera.orthographicSize) * 2f));
+		pos = new Vector3(Mathf.Clamp(pos.x, limitMin.x + margin, limitMax.x - margin), pos.y, Mathf.Clamp(pos.z, limitMin.y + margin, limitMax.y - margin));
 		pos += lookOffset;
 		return pos;
 	}
@@ -761,10 +761,10 @@ public class TacticsCamera : MonoBehaviour
 			callback();
 			return;
 		}
-		bool flag = true;
-		while (index < objects.Count && flag)
+		bool nearFocus = true;
+		while (index < objects.Count && nearFocus)
 		{
-			flag = false;
+			nearFocus = false;
 			foreach (Vector3 focusPosition in focusPositions)
 			{
 				if (Vector3.Distance(objects[index].transform.position, focusPosition) < MaxDistanceBetweenObjects * zoom)
@@ -773,13 +773,13 @@ public class TacticsCamera : MonoBehaviour
 					{
 						TacticsCallOuts.BombSpotted(cop);
 					}
-					flag = true;
+					nearFocus = true;
 					index++;
 					break;
 				}
 			}
 		}
-		bool num = index == 0;
+		bool isFirstObject = index == 0;
 		if (index >= objects.Count)
 		{
 			Snow.Speed = 1f;
@@ -794,7 +794,7 @@ public class TacticsCamera : MonoBehaviour
 			}
 			return;
 		}
-		if (num)
+		if (isFirstObject)
 		{
 			if (objects[index] is Enemy enemy && !enemy.IsLeader && !enemy.IsStrong)
 			{
