@@ -168,7 +168,7 @@ public class InteractiveObjectManager : MonoBehaviour
 
 	private void MarkInteractiveObjects(Cop cop)
 	{
-		bool flag = !battle.InputManager.IsDoingAreaAction && !cop.IsExecutingAction;
+		bool canAct = !battle.InputManager.IsDoingAreaAction && !cop.IsExecutingAction;
 		TacticsDoor backDoorForUnit = battle.Battleground.GetBackDoorForUnit(cop.GridX, cop.GridY);
 		if (backDoorForUnit != null)
 		{
@@ -190,7 +190,7 @@ public class InteractiveObjectManager : MonoBehaviour
 			if (!tacticsBomb.IsDefused && tacticsBomb.IsVisible && ShouldBeDisplayedUnderRoof(tacticsBomb.Cell))
 			{
 				SetOutline(tacticsBomb.gameObject, null, InteractiveColor);
-				if (flag)
+				if (canAct)
 				{
 					DoPinForBomb(cop, tacticsBomb);
 				}
@@ -204,7 +204,7 @@ public class InteractiveObjectManager : MonoBehaviour
 				{
 					SetOutline(tacticsSwitch.Data.SwitchObject, null, InteractiveColor);
 				}
-				if (flag)
+				if (canAct)
 				{
 					DoPinForSwitch(cop, tacticsSwitch);
 				}
@@ -231,7 +231,7 @@ public class InteractiveObjectManager : MonoBehaviour
 					{
 						SetOutline(tacticsLootable.Data.LootableObject, null, InteractiveColor);
 					}
-					if (flag)
+					if (canAct)
 					{
 						DoPinForLootable(cop, tacticsLootable);
 					}
@@ -275,20 +275,20 @@ public class InteractiveObjectManager : MonoBehaviour
 					{
 						if (!doubleDoorHalfs.Contains(doorDataForEdge.EdgeIndex))
 						{
-							if (flag)
+							if (canAct)
 							{
 								DoPinForDoorsAndWindows(gameObject2, cop, doorDataForEdge, null);
 							}
 							doubleDoorHalfs.Add(doorDataForEdge.SecondHalfIndex);
 						}
 					}
-					else if (flag)
+					else if (canAct)
 					{
 						DoPinForDoorsAndWindows(gameObject2, cop, doorDataForEdge, null);
 					}
 				}
 			}
-			else if (flag)
+			else if (canAct)
 			{
 				TacticsDoorWindow component4 = gameObject2.GetComponent<TacticsDoorWindow>();
 				WindowData windowDataForEdge = battle.StartData.GetWindowDataForEdge(component4.EdgeIndex);
@@ -300,12 +300,12 @@ public class InteractiveObjectManager : MonoBehaviour
 			Cop cop2 = battle.Battleground.Cops[m] as Cop;
 			if (cop2.IsActiveOnGround)
 			{
-				bool flag2 = battle.Battleground.CanPickup(cop.GridX, cop.GridY, cop2.GridX, cop2.GridY);
-				bool flag3 = battle.Battleground.CanHeal(cop.GridX, cop.GridY, cop2.GridX, cop2.GridY);
-				if ((flag2 || flag3) && cop != cop2)
+				bool canPickUpCop = battle.Battleground.CanPickup(cop.GridX, cop.GridY, cop2.GridX, cop2.GridY);
+				bool canHealCop = battle.Battleground.CanHeal(cop.GridX, cop.GridY, cop2.GridX, cop2.GridY);
+				if ((canPickUpCop || canHealCop) && cop != cop2)
 				{
 					SetOutline(cop2.gameObject, cop2.CarryingGameObject, InteractiveColor);
-					if (flag && !cop.IsCarrying)
+					if (canAct && !cop.IsCarrying)
 					{
 						DoPinForCop(cop, cop2);
 					}
@@ -328,12 +328,12 @@ public class InteractiveObjectManager : MonoBehaviour
 				else
 				{
 					SetOutline(enemy.gameObject, null, GetShootEnemyColor(cop));
-					if (flag)
+					if (canAct)
 					{
-						bool flag4 = battle.Battleground.HasAccessDiagonal(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY, false);
-						bool flag5 = battle.Battleground.CanPickup(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY) && cop.CanCarry;
-						bool flag6 = cop.GridX == enemy.GridX && cop.GridY == enemy.GridY;
-						if (flag4 && (flag5 || enemy.Injury != InjuryBodyParts.None) && !cop.IsCarrying && !flag6)
+						bool hasAccess = battle.Battleground.HasAccessDiagonal(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY, false);
+						bool canPickUpEnemy = battle.Battleground.CanPickup(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY) && cop.CanCarry;
+						bool onSameCell = cop.GridX == enemy.GridX && cop.GridY == enemy.GridY;
+						if (hasAccess && (canPickUpEnemy || enemy.Injury != InjuryBodyParts.None) && !cop.IsCarrying && !onSameCell)
 						{
 							DoPinForEnemy(cop, enemy);
 						}
@@ -341,13 +341,13 @@ public class InteractiveObjectManager : MonoBehaviour
 				}
 			}
 		}
-		for (int num = 0; num < battle.Battleground.LootBoxes.Count; num++)
+		for (int lootBoxIndex = 0; lootBoxIndex < battle.Battleground.LootBoxes.Count; lootBoxIndex++)
 		{
 			if (!cop.CanCarry)
 			{
 				break;
 			}
-			TacticsLootBox tacticsLootBox = battle.Battleground.LootBoxes[num];
+			TacticsLootBox tacticsLootBox = battle.Battleground.LootBoxes[lootBoxIndex];
 			if (tacticsLootBox.ShouldGetACallout)
 			{
 				tacticsLootBox.HasBeenSpotted = true;
@@ -359,43 +359,43 @@ public class InteractiveObjectManager : MonoBehaviour
 				{
 					SetOutline(tacticsLootBox.gameObject, null, InteractiveColor);
 				}
-				if (flag && (tacticsLootBox.Data.IsImportant || battle.Battleground.CanPickup(cop.GridX, cop.GridY, tacticsLootBox.GridX, tacticsLootBox.GridY)))
+				if (canAct && (tacticsLootBox.Data.IsImportant || battle.Battleground.CanPickup(cop.GridX, cop.GridY, tacticsLootBox.GridX, tacticsLootBox.GridY)))
 				{
 					DoPinForLootBox(cop, tacticsLootBox);
 				}
 			}
 		}
-		for (int num2 = 0; num2 < battle.Battleground.HordeLoot.Count; num2++)
+		for (int hordeLootIndex = 0; hordeLootIndex < battle.Battleground.HordeLoot.Count; hordeLootIndex++)
 		{
-			TacticsHordeLoot tacticsHordeLoot = battle.Battleground.HordeLoot[num2];
+			TacticsHordeLoot tacticsHordeLoot = battle.Battleground.HordeLoot[hordeLootIndex];
 			if (tacticsHordeLoot.IsSpawned)
 			{
 				bool outlineColor2 = tacticsHordeLoot.CanCollect(cop);
 				SetOutline(tacticsHordeLoot.gameObject, null, outlineColor2 ? InteractiveColor : NonInteractiveColor);
-				if (flag)
+				if (canAct)
 				{
 					DoPinForHordeLoot(cop, tacticsHordeLoot);
 				}
 			}
 		}
-		for (int num3 = 0; num3 < battle.Battleground.Civilians.Count; num3++)
+		for (int civilianIndex = 0; civilianIndex < battle.Battleground.Civilians.Count; civilianIndex++)
 		{
 			if (!cop.CanCarry)
 			{
 				break;
 			}
-			Civilian civilian = battle.Battleground.Civilians[num3];
-			if (civilian.IsActiveOnGround && ShouldBeDisplayedUnderRoof(civilian.Cell) && (civilian.NeedsHealing || battle.Battleground.IsObjectVisible(civilian.GridX, civilian.GridY)) && flag)
+			Civilian civilian = battle.Battleground.Civilians[civilianIndex];
+			if (civilian.IsActiveOnGround && ShouldBeDisplayedUnderRoof(civilian.Cell) && (civilian.NeedsHealing || battle.Battleground.IsObjectVisible(civilian.GridX, civilian.GridY)) && canAct)
 			{
 				DoPinForCivilian(cop, civilian);
 			}
 		}
-		for (int num4 = 0; num4 < battle.Battleground.Hostages.Count; num4++)
+		for (int hostageIndex = 0; hostageIndex < battle.Battleground.Hostages.Count; hostageIndex++)
 		{
 			if (!cop.IsCarrying && cop.IsConscious && cop.HandsIsAlright)
 			{
-				Hostage hostage = battle.Battleground.Hostages[num4];
-				if (hostage.NeedsToBeSaved && hostage.IsActiveOnGround && hostage.IsVisible && ShouldBeDisplayedUnderRoof(hostage.Cell) && flag)
+				Hostage hostage = battle.Battleground.Hostages[hostageIndex];
+				if (hostage.NeedsToBeSaved && hostage.IsActiveOnGround && hostage.IsVisible && ShouldBeDisplayedUnderRoof(hostage.Cell) && canAct)
 				{
 					DoPinForHostage(cop, hostage);
 				}
@@ -403,7 +403,7 @@ public class InteractiveObjectManager : MonoBehaviour
 			}
 			break;
 		}
-		if (cop.IsCarrying && flag)
+		if (cop.IsCarrying && canAct)
 		{
 			DoPutDownPin(cop);
 		}
@@ -417,8 +417,8 @@ public class InteractiveObjectManager : MonoBehaviour
 
 	private bool ShouldBeDisplayedUnderRoof(CellData cellData)
 	{
-		int num = battle.grid.CellRoofAreas[battle.grid.GetCellIndex(cellData.PositionX, cellData.PositionY)];
-		return cellData != null && (num == 0 || !battle.Roofs[num - 1].IsVisible);
+		int roofArea = battle.grid.CellRoofAreas[battle.grid.GetCellIndex(cellData.PositionX, cellData.PositionY)];
+		return cellData != null && (roofArea == 0 || !battle.Roofs[roofArea - 1].IsVisible);
 	}
 
 	private void HighlightObject(GameObject obj, GameObject additional, Color color)
@@ -659,7 +659,7 @@ public class InteractiveObjectManager : MonoBehaviour
 		TacticsObjectPin tacticsObjectPin = this.battle.TacticsUI.ObjectPinManager.AddPin();
 		MeshRenderer componentInChildren = doorWindow.GetComponentInChildren<MeshRenderer>();
 		Vector3 position = (componentInChildren != null) ? componentInChildren.bounds.center : doorWindow.transform.position;
-		bool flag = (door == null || door.CanBeBroken) && this.battle.InputManager.ExecutingTutorialAction == null;
+		bool canBeBroken = (door == null || door.CanBeBroken) && this.battle.InputManager.ExecutingTutorialAction == null;
 		bool hasItem = true;
 		int edgeIndex = (door != null) ? door.EdgeIndex : window.EdgeIndex;
 		DoorWindowPinTypes type;
@@ -691,7 +691,7 @@ public class InteractiveObjectManager : MonoBehaviour
 			type = (window.IsLocked ? DoorWindowPinTypes.LockedWindow : DoorWindowPinTypes.Window);
 			hasItem = (!window.IsLocked || cop.Items.Contains(TacticsItems.LockPick));
 		}
-		tacticsObjectPin.InitializeDoorWindow(position, true, type, hasItem, flag, lockItem, delegate(int option)
+		tacticsObjectPin.InitializeDoorWindow(position, true, type, hasItem, canBeBroken, lockItem, delegate(int option)
 		{
 			List<TacticsAction> doorActions = this.GetDoorActions(cop, edgeIndex);
 			cop.ActionPointToSpend = doorActions[option].ActionPointCost;
@@ -735,9 +735,9 @@ public class InteractiveObjectManager : MonoBehaviour
 		TacticsObjectPin tacticsObjectPin = battle.TacticsUI.ObjectPinManager.AddPin();
 		Vector3 positionWorldSpace3D = battle.grid.GetCellBy2DCoords(otherCop.GridX, otherCop.GridY).PositionWorldSpace3D;
 		bool activable = battle.Battleground.CanPickup(cop.GridX, cop.GridY, otherCop.GridX, otherCop.GridY) && cop.CanCarry;
-		bool flag = battle.Battleground.CanHeal(cop.GridX, cop.GridY, otherCop.GridX, otherCop.GridY);
-		bool hasBigMedkit = flag && cop.Items.Contains(TacticsItems.MedKitBig);
-		bool hasSmallMedkit = flag && cop.Items.Contains(TacticsItems.MedKitSmall);
+		bool canHeal = battle.Battleground.CanHeal(cop.GridX, cop.GridY, otherCop.GridX, otherCop.GridY);
+		bool hasBigMedkit = canHeal && cop.Items.Contains(TacticsItems.MedKitBig);
+		bool hasSmallMedkit = canHeal && cop.Items.Contains(TacticsItems.MedKitSmall);
 		activable &= (battle.InputManager.ExecutingTutorialAction == null);
 		tacticsObjectPin.InitializeInjuredCop(positionWorldSpace3D, activable, otherCop.Injury != InjuryBodyParts.None && !otherCop.IsDead, hasBigMedkit, hasSmallMedkit, otherCop.Name, delegate(int option)
 		{
@@ -788,18 +788,18 @@ public class InteractiveObjectManager : MonoBehaviour
 
 	private void DoPinForEnemy(Cop cop, Enemy enemy)
 	{
-		bool flag = battle.Battleground.CanPickup(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY) && cop.CanCarry;
-		bool flag2 = battle.Battleground.CanHeal(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY);
-		bool hasBigMedkit = flag2 && cop.Items.Contains(TacticsItems.MedKitBig);
-		bool hasSmallMedkit = flag2 && cop.Items.Contains(TacticsItems.MedKitSmall);
-		if (!flag && !hasBigMedkit && !hasSmallMedkit)
+		bool canPickUp = battle.Battleground.CanPickup(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY) && cop.CanCarry;
+		bool canHeal = battle.Battleground.CanHeal(cop.GridX, cop.GridY, enemy.GridX, enemy.GridY);
+		bool hasBigMedkit = canHeal && cop.Items.Contains(TacticsItems.MedKitBig);
+		bool hasSmallMedkit = canHeal && cop.Items.Contains(TacticsItems.MedKitSmall);
+		if (!canPickUp && !hasBigMedkit && !hasSmallMedkit)
 		{
 			return;
 		}
 		TacticsObjectPin tacticsObjectPin = battle.TacticsUI.ObjectPinManager.AddPin();
 		Vector3 positionWorldSpace3D = battle.grid.GetCellBy2DCoords(enemy.GridX, enemy.GridY).PositionWorldSpace3D;
-		flag &= (battle.InputManager.ExecutingTutorialAction == null);
-		tacticsObjectPin.InitializeEnemy(positionWorldSpace3D, flag, enemy.Injury != InjuryBodyParts.None && !enemy.IsDead, hasBigMedkit, hasSmallMedkit, enemy.Name, delegate(int option)
+		canPickUp &= (battle.InputManager.ExecutingTutorialAction == null);
+		tacticsObjectPin.InitializeEnemy(positionWorldSpace3D, canPickUp, enemy.Injury != InjuryBodyParts.None && !enemy.IsDead, hasBigMedkit, hasSmallMedkit, enemy.Name, delegate(int option)
 		{
 			switch (option)
 			{
