@@ -34,25 +34,25 @@ public class CopInfoUI : MonoBehaviour
 		for (int l = 0; l < this.Perks.Length; l++)
 		{
 			TacticsSkills tacticsSkills = (TacticsSkills)l;
-			bool flag = cop.EmployeeData.Stats.Skills.Contains(tacticsSkills);
-			Color color3 = (!flag) ? color2 : color;
-			this.Perks[l].Initialize(tacticsSkills, color3, flag);
+			bool hasSkill = cop.EmployeeData.Stats.Skills.Contains(tacticsSkills);
+			Color color3 = (!hasSkill) ? color2 : color;
+			this.Perks[l].Initialize(tacticsSkills, color3, hasSkill);
 		}
 		TradeableItem[] items = this.Items;
 		for (int m = 0; m < items.Length; m++)
 		{
 			items[m].Clear();
 		}
-		int num = this.Items.Length;
+		int slotCount = this.Items.Length;
 		if (!GameManager.State.Inventory.BoughtExtraInventory)
 		{
 			for (int n = 3; n < 6; n++)
 			{
 				this.Items[n].Lock();
 			}
-			num = 3;
+			slotCount = 3;
 		}
-		int num2 = 0;
+		int nextSlot = 0;
 		foreach (TacticsItem tacticsItem in cop.Items)
 		{
 			if (!tacticsItem.Item.IsArmor() && !tacticsItem.Item.IsSpecialItem())
@@ -61,50 +61,50 @@ public class CopInfoUI : MonoBehaviour
 				{
 					if (tacticsItem.Item.IsStackable())
 					{
-						int num3 = -1;
-						for (int num4 = 0; num4 < num; num4++)
+						int stackSlot = -1;
+						for (int slot = 0; slot < slotCount; slot++)
 						{
-							if (this.Items[num4].Item != null && this.Items[num4].Item.Item == tacticsItem.Item)
+							if (this.Items[slot].Item != null && this.Items[slot].Item.Item == tacticsItem.Item)
 							{
-								num3 = num4;
+								stackSlot = slot;
 								break;
 							}
 						}
-						if (num3 != -1)
+						if (stackSlot != -1)
 						{
-							TradeableItem tradeableItem = this.Items[num3];
+							TradeableItem tradeableItem = this.Items[stackSlot];
 							int count = tradeableItem.Count;
 							tradeableItem.Count = count + 1;
 						}
-						else if (num2 < num)
+						else if (nextSlot < slotCount)
 						{
-							this.Items[num2].Initialize(tacticsItem);
-							this.Items[num2].SetColor(color);
-							num2++;
+							this.Items[nextSlot].Initialize(tacticsItem);
+							this.Items[nextSlot].SetColor(color);
+							nextSlot++;
 						}
 					}
-					else if (num2 < num)
+					else if (nextSlot < slotCount)
 					{
-						this.Items[num2].Initialize(tacticsItem);
-						this.Items[num2].SetColor(color);
-						num2++;
+						this.Items[nextSlot].Initialize(tacticsItem);
+						this.Items[nextSlot].SetColor(color);
+						nextSlot++;
 					}
 				}
 			}
 		}
 		TradeableItem[] specialItems = this.SpecialItems;
-		for (int num5 = 0; num5 < specialItems.Length; num5++)
+		for (int specialSlot = 0; specialSlot < specialItems.Length; specialSlot++)
 		{
-			specialItems[num5].Clear();
+			specialItems[specialSlot].Clear();
 		}
-		num2 = 0;
+		nextSlot = 0;
 		foreach (TacticsItem tacticsItem2 in cop.Items)
 		{
-			if (tacticsItem2.Item.IsSpecialItem() && num2 < this.SpecialItems.Length)
+			if (tacticsItem2.Item.IsSpecialItem() && nextSlot < this.SpecialItems.Length)
 			{
-				this.SpecialItems[num2].Initialize(tacticsItem2);
-				this.SpecialItems[num2].SetColor(color);
-				num2++;
+				this.SpecialItems[nextSlot].Initialize(tacticsItem2);
+				this.SpecialItems[nextSlot].SetColor(color);
+				nextSlot++;
 			}
 		}
 	}
