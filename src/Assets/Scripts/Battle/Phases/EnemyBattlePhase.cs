@@ -33,16 +33,16 @@ public class EnemyBattlePhase : BattlePhase
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (TacticsUnit unit in units)
             {
                 if (!((Enemy)unit).InitiallyDead)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
     }
 
@@ -50,16 +50,16 @@ public class EnemyBattlePhase : BattlePhase
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (TacticsUnit unit in units)
             {
                 if (!((Enemy)unit).IsDead)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
     }
 
@@ -67,16 +67,16 @@ public class EnemyBattlePhase : BattlePhase
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (TacticsUnit unit in units)
             {
                 if (((Enemy)unit).IsArrested)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
     }
 
@@ -84,16 +84,16 @@ public class EnemyBattlePhase : BattlePhase
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (Enemy unit in units)
             {
                 if (unit.IsDead && !unit.InitiallyDead)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
     }
 
@@ -101,16 +101,16 @@ public class EnemyBattlePhase : BattlePhase
     {
         get
         {
-            int num = 0;
+            int count = 0;
             foreach (Enemy unit in units)
             {
                 if (unit.IsDead && unit.Behavior == EnemyBehaviors.Civilian && !unit.InitiallyDead)
                 {
-                    num++;
+                    count++;
                 }
             }
 
-            return num;
+            return count;
         }
     }
 
@@ -172,7 +172,7 @@ public class EnemyBattlePhase : BattlePhase
 
     public int GetNumActiveEnemies(bool countInactiveEnemies = false)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < battle.PhaseController.EnemyPhase.UnitsCount; i++)
         {
             TacticsUnit tacticsUnit = battle.PhaseController.EnemyPhase[i];
@@ -181,26 +181,26 @@ public class EnemyBattlePhase : BattlePhase
             {
                 if (countInactiveEnemies || enemy.IsActive)
                 {
-                    num++;
+                    count++;
                 }
             }
         }
 
-        return num;
+        return count;
     }
 
     public int GetNumActiveEnemiesInGroup(int groupId)
     {
-        int num = 0;
+        int count = 0;
         foreach (Enemy unit in units)
         {
             if (unit.IsActiveOnGround && !unit.IsArrested && unit.Injury != InjuryBodyParts.Torso && !unit.IsDead && unit.GroupId == groupId)
             {
-                num++;
+                count++;
             }
         }
 
-        return num;
+        return count;
     }
 
     public void LoadFromSavedState(PhaseTacticsState state)
