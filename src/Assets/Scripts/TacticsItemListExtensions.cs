@@ -11,42 +11,42 @@ public static class TacticsItemListExtensions
     #region Methods
     public static int GetItemCount(this List<TacticsItem> list, TacticsItems item)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < list.Count; i++)
         {
             if (list[i].Item == item)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public static int GetItemCount(this List<TacticsItems> list, TacticsItems item)
     {
-        int num = 0;
+        int count = 0;
         for (int i = 0; i < list.Count; i++)
         {
             if (list[i] == item)
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public static TacticsItem GetItemOfIndex(this List<TacticsItem> list, TacticsItems item, int index)
     {
-        int num = 0;
+        int matchIndex = 0;
         for (int i = 0; i < list.Count; i++)
         {
             if (list[i].Item == item)
             {
-                if (num == index)
+                if (matchIndex == index)
                 {
                     return list[i];
                 }
-                num++;
+                matchIndex++;
             }
         }
         return null;
@@ -72,15 +72,15 @@ public static class TacticsItemListExtensions
 
     public static int GetSpecialItemCount(this List<TacticsItem> list)
     {
-        int num = 0;
+        int count = 0;
         foreach (TacticsItem tacticsItem in list)
         {
             if (tacticsItem.Item.IsSpecialItem())
             {
-                num++;
+                count++;
             }
         }
-        return num;
+        return count;
     }
 
     public static void MoveAllBasicItemsToAnother(this List<TacticsItem> list, List<TacticsItems> items)
@@ -97,21 +97,21 @@ public static class TacticsItemListExtensions
     {
         if (preferAttachedItem)
         {
-            bool flag = RemoveAttachedItem(list, item);
-            if (!flag)
+            bool removed = RemoveAttachedItem(list, item);
+            if (!removed)
             {
-                flag = RemoveRootItem(list, item);
+                removed = RemoveRootItem(list, item);
             }
-            return flag;
+            return removed;
         }
         else
         {
-            bool flag2 = RemoveRootItem(list, item);
-            if (!flag2)
+            bool removed = RemoveRootItem(list, item);
+            if (!removed)
             {
-                flag2 = RemoveAttachedItem(list, item);
+                removed = RemoveAttachedItem(list, item);
             }
-            return flag2;
+            return removed;
         }
     }
 

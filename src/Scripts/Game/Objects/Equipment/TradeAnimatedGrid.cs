@@ -49,15 +49,15 @@ public class TradeAnimatedGrid : MonoBehaviour
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < cards.Count; i++)
 			{
 				if (cards[i].IsVisible)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -101,9 +101,9 @@ public class TradeAnimatedGrid : MonoBehaviour
 			yield break;
 		}
 		yield return new WaitForSeconds(Delay);
-		int num = CalculateFinalPositions();
+		int visibleCount = CalculateFinalPositions();
 		float startSize = RectTransform.sizeDelta.y;
-		float finalSize = GetGridVerticalSize(num - 1);
+		float finalSize = GetGridVerticalSize(visibleCount - 1);
 		float value = 0f;
 		while (value < 1f)
 		{
@@ -176,7 +176,7 @@ public class TradeAnimatedGrid : MonoBehaviour
 
 	private int CalculateFinalPositions()
 	{
-		int num = 0;
+		int visibleCount = 0;
 		for (int i = 0; i < cards.Count; i++)
 		{
 			if (finalPositions.Count <= i)
@@ -185,15 +185,15 @@ public class TradeAnimatedGrid : MonoBehaviour
 			}
 			if (cards[i].IsVisible)
 			{
-				finalPositions[i] = GetPositionForIndex(num);
-				num++;
+				finalPositions[i] = GetPositionForIndex(visibleCount);
+				visibleCount++;
 			}
 			else
 			{
 				finalPositions[i] = initialPositions[i];
 			}
 		}
-		return num;
+		return visibleCount;
 	}
 
 	private Vector2 GetPositionForIndex(int index)
@@ -202,15 +202,15 @@ public class TradeAnimatedGrid : MonoBehaviour
 		{
 			index++;
 		}
-		int num = index / itemsInARow;
-		int num2 = index % itemsInARow;
+		int row = index / itemsInARow;
+		int column = index % itemsInARow;
 		Vector2 vector = topLeft;
-		vector.x += (float)num2 * (CellSize.x + Spacing.x);
+		vector.x += (float)column * (CellSize.x + Spacing.x);
 		if (index == 0 && inventoryExtender != null && inventoryExtender.IsVisible)
 		{
 			vector.x += (CellSize.x + Spacing.x) * 0.5f;
 		}
-		vector.y -= (float)num * (CellSize.y + Spacing.y);
+		vector.y -= (float)row * (CellSize.y + Spacing.y);
 		return vector;
 	}
 
@@ -220,8 +220,8 @@ public class TradeAnimatedGrid : MonoBehaviour
 		{
 			lastIndex++;
 		}
-		int num = lastIndex / itemsInARow;
-		return (float)(num + 1) * CellSize.y + (float)num * Spacing.y;
+		int lastRow = lastIndex / itemsInARow;
+		return (float)(lastRow + 1) * CellSize.y + (float)lastRow * Spacing.y;
 	}
 
 	private void Reset()
@@ -235,7 +235,7 @@ public class TradeAnimatedGrid : MonoBehaviour
 		if (!initialized)
 		{
 			initialized = true;
-			for (float num = Width; num >= CellSize.x; num -= CellSize.x + Spacing.x)
+			for (float remainingWidth = Width; remainingWidth >= CellSize.x; remainingWidth -= CellSize.x + Spacing.x)
 			{
 				itemsInARow++;
 			}
