@@ -13,13 +13,13 @@ public class SkinnedMeshCombine
         List<Transform> list = new List<Transform>();
         List<BoneWeight> list2 = new List<BoneWeight>();
         List<CombineInstance> list3 = new List<CombineInstance>();
-        int num = 0;
+        int subMeshCount = 0;
         foreach (SkinnedMeshRenderer skinnedMeshRenderer in smRenderers)
         {
-            num += skinnedMeshRenderer.sharedMesh.subMeshCount;
+            subMeshCount += skinnedMeshRenderer.sharedMesh.subMeshCount;
         }
-        int[] array = new int[num];
-        int num2 = 0;
+        int[] vertexCounts = new int[subMeshCount];
+        int boneOffset = 0;
         for (int i = 0; i < smRenderers.Count; i++)
         {
             SkinnedMeshRenderer skinnedMeshRenderer2 = smRenderers[i];
@@ -27,13 +27,13 @@ public class SkinnedMeshCombine
             foreach (BoneWeight boneWeight in boneWeights)
             {
                 BoneWeight item = boneWeight;
-                item.boneIndex0 += num2;
-                item.boneIndex1 += num2;
-                item.boneIndex2 += num2;
-                item.boneIndex3 += num2;
+                item.boneIndex0 += boneOffset;
+                item.boneIndex1 += boneOffset;
+                item.boneIndex2 += boneOffset;
+                item.boneIndex3 += boneOffset;
                 list2.Add(item);
             }
-            num2 += skinnedMeshRenderer2.bones.Length;
+            boneOffset += skinnedMeshRenderer2.bones.Length;
             foreach (Transform item2 in skinnedMeshRenderer2.bones)
             {
                 list.Add(item2);
@@ -44,7 +44,7 @@ public class SkinnedMeshCombine
             SkinnedMeshRenderer skinnedMeshRenderer3 = smRenderers[k];
             CombineInstance item3 = default(CombineInstance);
             item3.mesh = skinnedMeshRenderer3.sharedMesh;
-            array[k] = item3.mesh.vertexCount;
+            vertexCounts[k] = item3.mesh.vertexCount;
             item3.transform = skinnedMeshRenderer3.transform.localToWorldMatrix;
             list3.Add(item3);
         }

@@ -220,17 +220,17 @@ public class Overwatch
 		{
 			return 0f;
 		}
-		int num;
-		int num2;
-		int num3;
-		int num4;
-		int num5;
-		int num6;
-		if (!this.battle.Battleground.CanShoot(this.Cop, enemy, out num, out num2, out num3, out num4, out num5, out num6, this.Cop.CurrentShotRange, false))
+		int shooterX;
+		int shooterY;
+		int shooterCoverEdge;
+		int targetX;
+		int targetY;
+		int targetCoverEdge;
+		if (!this.battle.Battleground.CanShoot(this.Cop, enemy, out shooterX, out shooterY, out shooterCoverEdge, out targetX, out targetY, out targetCoverEdge, this.Cop.CurrentShotRange, false))
 		{
 			return 0f;
 		}
-		float shotChance = this.Cop.GetShotChance(enemy, num, num2, num4, num5, num6, bodyPart);
+		float shotChance = this.Cop.GetShotChance(enemy, shooterX, shooterY, targetX, targetY, targetCoverEdge, bodyPart);
 		this.Cop.IsDoingMultipleShots = false;
 		return shotChance;
 	}

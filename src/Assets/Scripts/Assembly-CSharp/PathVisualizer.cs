@@ -69,7 +69,7 @@ public class PathVisualizer : MonoBehaviour
 		previousCell = selectedCell;
 		previousUnit = selectedUnit;
 		CellData cellBy2DCoords = battle.Battleground.Grid.GetCellBy2DCoords(selectedUnit.GridX, selectedUnit.GridY);
-		int num = selectedUnit.MaxMoveDistance * Mathf.Min(selectedUnit.ActionPoints, 2);
+		int maxDistance = selectedUnit.MaxMoveDistance * Mathf.Min(selectedUnit.ActionPoints, 2);
 		bool canStop = battle.Battleground.CanUnitStopOnCell(selectedCell.PositionX, selectedCell.PositionY);
 		if (!canStop)
 		{
@@ -81,10 +81,10 @@ public class PathVisualizer : MonoBehaviour
 		}
 		if (canStop)
 		{
-			float num2 = battle.Battleground.PathFinder.Search(cellBy2DCoords, selectedCell, num, false, pathNodes);
-			if (num2 > 0f)
+			float pathLength = battle.Battleground.PathFinder.Search(cellBy2DCoords, selectedCell, maxDistance, false, pathNodes);
+			if (pathLength > 0f)
 			{
-				actionPoints = PathFinder.GetActionPoints(num2, selectedUnit.MaxMoveDistance);
+				actionPoints = PathFinder.GetActionPoints(pathLength, selectedUnit.MaxMoveDistance);
 				SelectedCell.SetActionPoints(actionPoints);
 				if (!battle.TacticsUI.RadialMenu.IsVisible && !battle.TacticsUI.ObjectPinManager.AnyPinOpen)
 				{
@@ -121,8 +121,8 @@ public class PathVisualizer : MonoBehaviour
 		{
 			return;
 		}
-		float num = cop.MaxMoveDistance;
-		if (cop.UnitController.DistanceMoved >= num * CellData.CellSize && actionPoints > 1)
+		float maxMoveDistance = cop.MaxMoveDistance;
+		if (cop.UnitController.DistanceMoved >= maxMoveDistance * CellData.CellSize && actionPoints > 1)
 		{
 			actionPoints = 1;
 			SelectedCell.SetActionPoints(1);
@@ -279,10 +279,10 @@ public class PathVisualizer : MonoBehaviour
 
 	private PathVisualizerHead GetCopObject(bool isHalfCovre)
 	{
-		bool flag = battle.PhaseController.PlayerPhase.SelectedUnit.EmployeeData.Gender == GenderTypes.Male;
+		bool isMale = battle.PhaseController.PlayerPhase.SelectedUnit.EmployeeData.Gender == GenderTypes.Male;
 		if (isHalfCovre)
 		{
-			if (flag)
+			if (isMale)
 			{
 				if (halfCoverMale == null)
 				{
@@ -304,7 +304,7 @@ public class PathVisualizer : MonoBehaviour
 			}
 			return halfCoverFemale;
 		}
-		if (flag)
+		if (isMale)
 		{
 			if (fullCoverMale == null)
 			{

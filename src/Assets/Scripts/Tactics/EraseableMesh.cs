@@ -36,9 +36,9 @@ public class EraseableMesh : MonoBehaviour
 	[ContextMenu("Push Behind the Grid")]
 	private void PushBehindTheGrid()
 	{
-		GameObject[] array = GameObject.FindGameObjectsWithTag("GeneratedDirtMesh");
+		GameObject[] dirtMeshes = GameObject.FindGameObjectsWithTag("GeneratedDirtMesh");
 		List<GameObject> list = new List<GameObject>();
-		GameObject[] array2 = array;
+		GameObject[] array2 = dirtMeshes;
 		foreach (GameObject gameObject in array2)
 		{
 			EraseableMesh component = gameObject.GetComponent<EraseableMesh>();
@@ -47,8 +47,8 @@ public class EraseableMesh : MonoBehaviour
 				list.Add(gameObject);
 			}
 		}
-		float num = 0.00002f;
-		float num2 = Random.Range(num, num * 5f);
+		float heightStep = 0.00002f;
+		float height = Random.Range(heightStep, heightStep * 5f);
 		foreach (GameObject item in list)
 		{
 			MeshFilter component2 = item.GetComponent<MeshFilter>();
@@ -56,16 +56,16 @@ public class EraseableMesh : MonoBehaviour
 			{
 				List<Vector3> list2 = new List<Vector3>();
 				list2.AddRange(component2.sharedMesh.vertices);
-				int num3 = 0;
+				int quadVertex = 0;
 				for (int j = 0; j < list2.Count; j++)
 				{
-					if (num3 == 4)
+					if (quadVertex == 4)
 					{
-						num2 += num;
-						num3 = 0;
+						height += heightStep;
+						quadVertex = 0;
 					}
-					list2[j] = new Vector3(list2[j].x, num2, list2[j].z);
-					num3++;
+					list2[j] = new Vector3(list2[j].x, height, list2[j].z);
+					quadVertex++;
 				}
 				component2.sharedMesh.SetVertices(list2);
 			}

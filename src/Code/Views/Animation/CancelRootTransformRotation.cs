@@ -11,22 +11,22 @@ public class CancelRootTransformRotation : MonoBehaviour
 
 	private void UpdateTurning()
 	{
-		bool flag = this.Animator.IsInTransition(0);
-		bool flag2 = this.Animator.GetCurrentAnimatorStateInfo(0).tagHash == CancelRootTransformRotation.TurningHash;
-		if ((this.wasTurning && flag) || flag2)
+		bool inTransition = this.Animator.IsInTransition(0);
+		bool isTurning = this.Animator.GetCurrentAnimatorStateInfo(0).tagHash == CancelRootTransformRotation.TurningHash;
+		if ((this.wasTurning && inTransition) || isTurning)
 		{
 			this.wasTurning = true;
-			float num = this.Animator.deltaRotation.eulerAngles.y;
-			while (num > 180f)
+			float deltaAngle = this.Animator.deltaRotation.eulerAngles.y;
+			while (deltaAngle > 180f)
 			{
-				num -= 360f;
+				deltaAngle -= 360f;
 			}
-			while (num < -180f)
+			while (deltaAngle < -180f)
 			{
-				num += 360f;
+				deltaAngle += 360f;
 			}
-			this.angle += num;
-			if (flag)
+			this.angle += deltaAngle;
+			if (inTransition)
 			{
 				float t = Mathf.Clamp01(this.Animator.GetAnimatorTransitionInfo(0).normalizedTime);
 				base.transform.localRotation = Quaternion.Lerp(this.turningRotation, this.normalRotation, t);
