@@ -204,16 +204,16 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 			return false;
 		}
 		int cellIndex = battle.grid.GetCellIndex(cop.GridX, cop.GridY);
-		int num = battle.grid.CellRoomIds[cellIndex];
-		if (num == 0)
+		int roomId = battle.grid.CellRoomIds[cellIndex];
+		if (roomId == 0)
 		{
 			return false;
 		}
 		if (lookoutEnemy.RemainingFreezeTurns == 0)
 		{
-			return num <= 4;
+			return roomId <= 4;
 		}
-		return num == 15;
+		return roomId == 15;
 	}
 
 	public override void CopMissionPause(Cop cop, System.Action callback)
@@ -292,17 +292,17 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 
 	private void OpenCasinoDoors(System.Action callback)
 	{
-		bool flag = true;
+		bool allDoorsClosed = true;
 		int[] array = casinoDoorIndices;
 		foreach (int index in array)
 		{
 			if (battle.grid.Edges[index] != EdgeTypes.DoorClosed)
 			{
-				flag = false;
+				allDoorsClosed = false;
 				break;
 			}
 		}
-		if (flag)
+		if (allDoorsClosed)
 		{
 			battle.CameraController.SetTarget(CasinoDoors, Vector2.zero, autoReset: false, delegate
 			{

@@ -72,10 +72,10 @@ public class CopDetailedInfoStoragePanel : MonoBehaviour, IDropHandler
 
     public void AddItem(TacticsItem item, Employee owner, bool removedFromCop)
     {
-        bool num = item.Item.IsFirearm();
-        bool flag = item.Item.IsArmor();
-        ItemsAnimatedGrid grid = (num ? GunsAnimatedGrid : (flag ? ArmorAnimatedGrid : ItemsAnimatedGrid));
-        (num ? GunsRoot : (flag ? ArmorRoot : ItemsRoot)).SetActive(value: true);
+        bool isFirearm = item.Item.IsFirearm();
+        bool isArmor = item.Item.IsArmor();
+        ItemsAnimatedGrid grid = (isFirearm ? GunsAnimatedGrid : (isArmor ? ArmorAnimatedGrid : ItemsAnimatedGrid));
+        (isFirearm ? GunsRoot : (isArmor ? ArmorRoot : ItemsRoot)).SetActive(value: true);
         if (owner == null && item.Item.IsStackable())
         {
             AddStackableButton(item, grid, removedFromCop);
@@ -141,12 +141,12 @@ public class CopDetailedInfoStoragePanel : MonoBehaviour, IDropHandler
             });
             return false;
         }
-        bool num = TryToAddItemToCop(grid, button);
-        if (num)
+        bool added = TryToAddItemToCop(grid, button);
+        if (added)
         {
             GameManager.State.Inventory.Items.Remove(button.Item.Item);
         }
-        return num;
+        return added;
     }
 
     private void RemoveItemFromOwner(Employee owner, TacticsItem item)

@@ -21,25 +21,25 @@ public class SpeedUpTutorialWindow : BaseWindowSingleton<SpeedUpTutorialWindow>
 
 	public void Show(Action callback)
 	{
-		string[] array = TextDatabase.Localize("Tutorial_SpeedUp").Split(new string[1]
+		string[] textParts = TextDatabase.Localize("Tutorial_SpeedUp").Split(new string[1]
 		{
 			"{0}"
 		}, StringSplitOptions.RemoveEmptyEntries);
-		if (array.Length >= 2)
+		if (textParts.Length >= 2)
 		{
-			Text1.text = array[0].Trim();
-			Text2.text = array[1].Trim();
+			Text1.text = textParts[0].Trim();
+			Text2.text = textParts[1].Trim();
 		}
-		else if (array.Length == 1)
+		else if (textParts.Length == 1)
 		{
 			if (TextDatabase.Localize("Tutorial_SpeedUp").IndexOf("{") == 0)
 			{
 				Text1.text = "";
-				Text2.text = array[0].Trim();
+				Text2.text = textParts[0].Trim();
 			}
 			else
 			{
-				Text1.text = array[0].Trim();
+				Text1.text = textParts[0].Trim();
 				Text2.text = "";
 			}
 		}
@@ -50,12 +50,12 @@ public class SpeedUpTutorialWindow : BaseWindowSingleton<SpeedUpTutorialWindow>
 	protected override void Update()
 	{
 		Rect rect = Icon.sprite.rect;
-		float num = rect.width;
-		float num2 = rect.height;
-		num *= 40f / num2;
-		num2 = 40f;
-		Layout.preferredWidth = num;
-		Layout.preferredHeight = num2;
+		float width = rect.width;
+		float height = rect.height;
+		width *= 40f / height;
+		height = 40f;
+		Layout.preferredWidth = width;
+		Layout.preferredHeight = height;
 	}
 
 	protected override void OnClose()
