@@ -689,8 +689,7 @@ public class Battle : MonoBehaviour
 			{
 				string prefabName2 = randomizedPrefabNames[j];
 				yield return this.LoadEnemyPrefab(prefabName2);
-				int num = j;
-				j = num + 1;
+				j++;
 			}
 			randomizedPrefabNames = this.EnemyPrefabNames;
 			j = 0;
@@ -698,8 +697,7 @@ public class Battle : MonoBehaviour
 			{
 				string prefabName3 = randomizedPrefabNames[j];
 				yield return this.LoadEnemyPrefab(prefabName3);
-				int num = j;
-				j = num + 1;
+				j++;
 			}
 		}
 		else
@@ -731,8 +729,7 @@ public class Battle : MonoBehaviour
 						TacticsUnit tacticsUnit3 = this.CreateUnit(enemyData.EnemySource.PositionX, enemyData.EnemySource.PositionY, null, this.EnemyPrefabs[prefabName4], prefabName4);
 						this.PhaseController.EnemyPhase.AddUnit(tacticsUnit3);
 						this.Battleground.AddObject(tacticsUnit3);
-						int num = enemyIndex;
-						enemyIndex = num + 1;
+						enemyIndex++;
 					}
 				}
 			}
