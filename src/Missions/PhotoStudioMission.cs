@@ -34,10 +34,10 @@ public class PhotoStudioMission : BaseTacticsMissionWithState<PhotoStudioMission
 		{
 			yield break;
 		}
-		int num = battle.PhaseController.TurnNumber - base.State.ReinforcementTurn;
-		if (num >= 0 && num < 3)
+		int waveNumber = battle.PhaseController.TurnNumber - base.State.ReinforcementTurn;
+		if (waveNumber >= 0 && waveNumber < 3)
 		{
-			battle.PhaseController.EnemyPhase.ActivateInactiveEnemies(num);
+			battle.PhaseController.EnemyPhase.ActivateInactiveEnemies(waveNumber);
 		}
 	}
 

@@ -44,9 +44,9 @@ public class Lantern : MonoBehaviour
 		Vector2 vector = Vector2.zero;
 		for (int i = 0; i < Octaves; i++)
 		{
-			float num = i + 1;
-			vector.x = (1f - 2f * Mathf.PerlinNoise(noisePos * num, 0f)) / num;
-			vector.y = (1f - 2f * Mathf.PerlinNoise(0f, (noisePos + 0.5f) * num)) / num;
+			float frequency = i + 1;
+			vector.x = (1f - 2f * Mathf.PerlinNoise(noisePos * frequency, 0f)) / frequency;
+			vector.y = (1f - 2f * Mathf.PerlinNoise(0f, (noisePos + 0.5f) * frequency)) / frequency;
 		}
 		vector *= WindForce;
 		Vector2 vector2 = vector - currentPos * GravityForce;

@@ -304,7 +304,7 @@ public class RailwayMission : BaseTacticsMissionWithState<RailwayMissionState>
         }
         if (State.LeverUsed && GetObjectiveStatus(ObjectiveTypes.Optional) == ObjectiveStates.NoteCompleted)
         {
-            bool flag = true;
+            bool allCiviliansSafe = true;
             foreach (Enemy civilian2 in battle.Battleground.Enemies)
             {
                 if (civilian2.Behavior != EnemyBehaviors.Civilian)
@@ -315,16 +315,16 @@ public class RailwayMission : BaseTacticsMissionWithState<RailwayMissionState>
                 if (civilian2.IsDead)
                 {
                     MarkObjectiveFailed(ObjectiveTypes.Optional);
-                    flag = false;
+                    allCiviliansSafe = false;
                     break;
                 }
                 if (!civilian2.Disappeared && !civilian2.IsArrested && !civilian2.IsInSafeZone)
                 {
-                    flag = false;
+                    allCiviliansSafe = false;
                     break;
                 }
             }
-            if (flag)
+            if (allCiviliansSafe)
             {
                 MarkObjectiveSuccessful(ObjectiveTypes.Optional);
             }

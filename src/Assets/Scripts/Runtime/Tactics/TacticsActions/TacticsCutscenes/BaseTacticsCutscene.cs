@@ -37,13 +37,13 @@ public class BaseTacticsCutscene : MonoBehaviour
 		this.SetCameraToCutscene(battle, false, 0.1f);
 		this.Timeline.Play();
 		this.Animator.Play(BaseTacticsCutscene.actionStateHash);
-		float num = 0f;
+		float zoomProgress = 0f;
 		if (this.DoZoom)
 		{
 			while (battle.CameraController.SniperZoomLevel < 1f)
 			{
-				num = Mathf.Clamp01(num + Time.deltaTime);
-				battle.CameraController.SniperZoomLevel = Mathf.SmoothStep(0f, 1f, num);
+				zoomProgress = Mathf.Clamp01(zoomProgress + Time.deltaTime);
+				battle.CameraController.SniperZoomLevel = Mathf.SmoothStep(0f, 1f, zoomProgress);
 				yield return null;
 			}
 			battle.CameraController.SniperZoomLevel = 1f;
@@ -55,8 +55,8 @@ public class BaseTacticsCutscene : MonoBehaviour
 		{
 			while (battle.CameraController.SniperZoomLevel > 0f)
 			{
-				num = Mathf.Clamp01(num - Time.deltaTime);
-				battle.CameraController.SniperZoomLevel = Mathf.SmoothStep(0f, 1f, num);
+				zoomProgress = Mathf.Clamp01(zoomProgress - Time.deltaTime);
+				battle.CameraController.SniperZoomLevel = Mathf.SmoothStep(0f, 1f, zoomProgress);
 				yield return null;
 			}
 			battle.CameraController.SniperZoomLevel = 0f;

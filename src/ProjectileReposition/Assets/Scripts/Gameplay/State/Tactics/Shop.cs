@@ -26,12 +26,12 @@ public class Shop
             }
 
             // Add random items
-            var num = data.ItemsToAddRandolmy.Count / 2;
+            var randomItemCount = data.ItemsToAddRandolmy.Count / 2;
             if (difficulty == GameDifficulties.Hard)
-                num -= 3;
+                randomItemCount -= 3;
 
             var itemsToAdd = new List<TacticsItems>(data.ItemsToAddRandolmy);
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < randomItemCount; i++)
                 Items.Add(itemsToAdd.PopRandomItem());
         }
 
