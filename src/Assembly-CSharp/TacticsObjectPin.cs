@@ -670,9 +670,9 @@ public class TacticsObjectPin : PriorityFocusGroup
 			Canvas.sortingOrder = 0;
 			if (isImportant)
 			{
-				for (int num = 0; num < Backgrounds.Length; num++)
+				for (int backgroundIndex = 0; backgroundIndex < Backgrounds.Length; backgroundIndex++)
 				{
-					Backgrounds[num].color = TacticsDatabase.Instance.ImportantPinColors[0];
+					Backgrounds[backgroundIndex].color = TacticsDatabase.Instance.ImportantPinColors[0];
 				}
 				ButtonBackgrounds[0].color = TacticsDatabase.Instance.ImportantPinColors[1];
 				ButtonBackgrounds[1].color = TacticsDatabase.Instance.ImportantPinColors[2];
@@ -692,9 +692,9 @@ public class TacticsObjectPin : PriorityFocusGroup
 			}
 			else
 			{
-				for (int num2 = 0; num2 < Backgrounds.Length; num2++)
+				for (int backgroundIndex = 0; backgroundIndex < Backgrounds.Length; backgroundIndex++)
 				{
-					Backgrounds[num2].color = TacticsDatabase.Instance.NormalPinColors[0];
+					Backgrounds[backgroundIndex].color = TacticsDatabase.Instance.NormalPinColors[0];
 				}
 				ButtonBackgrounds[0].color = TacticsDatabase.Instance.NormalPinColors[1];
 				ButtonBackgrounds[1].color = TacticsDatabase.Instance.NormalPinColors[2];

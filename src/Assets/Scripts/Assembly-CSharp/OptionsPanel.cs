@@ -72,13 +72,13 @@ public class OptionsPanel : MonoBehaviour
 		if (!(timeSinceLastMove < 0.35f))
 		{
 			timeSinceLastMove = 0f;
-			int num = currentIndex;
+			int previousIndex = currentIndex;
 			currentIndex++;
 			if (currentIndex > Groups.Count - 1)
 			{
 				currentIndex = 0;
 			}
-			Groups[num].HideToLeft();
+			Groups[previousIndex].HideToLeft();
 			Groups[currentIndex].ShowFromRight();
 			PageCounter.SetIndex(currentIndex, Groups.Count);
 			SoundEffectManager.PlaySound("Click");
@@ -90,13 +90,13 @@ public class OptionsPanel : MonoBehaviour
 		if (!(timeSinceLastMove < 0.35f))
 		{
 			timeSinceLastMove = 0f;
-			int num = currentIndex;
+			int previousIndex = currentIndex;
 			currentIndex--;
 			if (currentIndex < 0)
 			{
 				currentIndex = Groups.Count - 1;
 			}
-			Groups[num].HideToRight();
+			Groups[previousIndex].HideToRight();
 			Groups[currentIndex].ShowFromLeft();
 			PageCounter.SetIndex(currentIndex, Groups.Count);
 			SoundEffectManager.PlaySound("Click");

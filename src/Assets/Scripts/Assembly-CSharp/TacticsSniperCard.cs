@@ -104,17 +104,17 @@ public class TacticsSniperCard : ListUIItem
 
 	private void UpdateCard()
 	{
-		bool flag = this.battle.PhaseController.SniperCooldownTurns == 0 && this.battle.PhaseController.PlayerPhase.IsActive;
-		if (flag == this.couldBeSelected)
+		bool canBeSelected = this.battle.PhaseController.SniperCooldownTurns == 0 && this.battle.PhaseController.PlayerPhase.IsActive;
+		if (canBeSelected == this.couldBeSelected)
 		{
 			return;
 		}
-		this.couldBeSelected = flag;
-		this.CanvasGroup.alpha = ((!flag) ? 0.5f : 1f);
+		this.couldBeSelected = canBeSelected;
+		this.CanvasGroup.alpha = ((!canBeSelected) ? 0.5f : 1f);
 		Button component = base.GetComponent<Button>();
 		if (component != null)
 		{
-			component.interactable = flag;
+			component.interactable = canBeSelected;
 		}
 	}
 

@@ -32,13 +32,13 @@ public class HealingWindow : BaseWindowSingleton<HealingWindow>
         this.cop = cop;
         this.closeCallback = closeCallback;
         Card.Initialize(cop);
-        int num = GameManager.State.Inventory.Items.GetItemCount(TacticsItems.MedKitBig);
+        int medKitCount = GameManager.State.Inventory.Items.GetItemCount(TacticsItems.MedKitBig);
         foreach (Employee employee in GameManager.State.Employees.Employees)
         {
-            num += employee.Items.GetItemCount(TacticsItems.MedKitBig);
+            medKitCount += employee.Items.GetItemCount(TacticsItems.MedKitBig);
         }
-        MedKits.text = num.ToString();
-        MedkitButton.interactable = num > 0;
+        MedKits.text = medKitCount.ToString();
+        MedkitButton.interactable = medKitCount > 0;
         Money.text = GameManager.State.Money.FormatMoney();
         VetButtonText.text = "VetButton".Localize() + "(" + GameParametersDatabase.Instance.HealPrice.FormatMoney() + ")";
         VetButton.interactable = GameManager.State.Money >= GameParametersDatabase.Instance.HealPrice;
