@@ -245,12 +245,12 @@ public class FinalMissionBoss : Enemy
 
     public override float GetActionChance(TacticsActions action, TacticsUnit target, int shooterX, int shooterY, int targetX, int targetY, int targetCoverEdge)
     {
-        float num = base.GetActionChance(action, target, shooterX, shooterY, targetX, targetY, targetCoverEdge);
+        float chance = base.GetActionChance(action, target, shooterX, shooterY, targetX, targetY, targetCoverEdge);
         if (action == TacticsActions.MisterFreeze)
         {
-            num *= 0.25f;
+            chance *= 0.25f;
         }
-        return num;
+        return chance;
     }
     #endregion
 

@@ -109,12 +109,12 @@ public class Hostage : TacticsObject
         {
             return false;
         }
-        bool flag = Battle.Battleground.IsObjectVisible(this);
-        if (IsVisible == flag)
+        bool isVisibleNow = Battle.Battleground.IsObjectVisible(this);
+        if (IsVisible == isVisibleNow)
         {
             return false;
         }
-        IsVisible = flag;
+        IsVisible = isVisibleNow;
         if (IsVisible)
         {
             StartCoroutine(ShowBlinkingOutline(OutlineColor));

@@ -34,7 +34,7 @@ public class BookStoreMission : BaseTacticsMissionWithState<BookStoreMissionStat
 	{
 		if (!State.InterrogatedGangMember)
 		{
-			bool flag = false;
+			bool gangMemberLeft = false;
 			for (int i = 0; i < battle.PhaseController.EnemyPhase.UnitsCount; i++)
 			{
 				Enemy enemy = battle.PhaseController.EnemyPhase[i] as Enemy;
@@ -44,10 +44,10 @@ public class BookStoreMission : BaseTacticsMissionWithState<BookStoreMissionStat
 					{
 						ShowArrestedEnemyMessage();
 					}
-					flag = true;
+					gangMemberLeft = true;
 				}
 			}
-			if (!flag)
+			if (!gangMemberLeft)
 			{
 				EndTheGame(success: false);
 				return;

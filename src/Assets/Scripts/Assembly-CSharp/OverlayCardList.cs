@@ -82,9 +82,9 @@ public class OverlayCardList : CardList
 		for (int i = 0; i < cards.Count; i++)
 		{
 			ResourceCard resourceCard = cards[i];
-			bool flag = shouldShow(resourceCard.Resource);
-			resourceCard.gameObject.SetActive(flag);
-			if (flag)
+			bool show = shouldShow(resourceCard.Resource);
+			resourceCard.gameObject.SetActive(show);
+			if (show)
 			{
 				resourceCard.IsInteractable = shouldEnable(resourceCard.Resource);
 				continue;

@@ -46,15 +46,15 @@ public class SafeZoneVisulizer : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool changed = false;
 		if (ShouldBeVisible != visible || safeZone != battle.Battleground.CanUseSafeZone || safeZoneSpecial != battle.Battleground.CanUseSpecialSafeZone)
 		{
 			visible = ShouldBeVisible;
 			safeZone = battle.Battleground.CanUseSafeZone;
 			safeZoneSpecial = battle.Battleground.CanUseSpecialSafeZone;
-			flag = true;
+			changed = true;
 		}
-		if (flag)
+		if (changed)
 		{
 			for (int i = 0; i < cells.Count; i++)
 			{

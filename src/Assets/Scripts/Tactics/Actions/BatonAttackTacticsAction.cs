@@ -34,12 +34,12 @@ public class BatonAttackTacticsAction : CloseRangeTacticsAction
     Cop.AnimationLibrary.BatonAttack(() =>
     {
       VibrationManager.PlayVibration(VibrationTypes.SmallHit);
-      int num = 2;
+      int stunTurns = 2;
 
       if (!(target as Enemy).IsStrong)
         UnitOverlayInfoManager.AddMarker(target, OverlayMarkers.Baton);
 
-      (target as Enemy).GetStunned(num, false, Cop, true);
+      (target as Enemy).GetStunned(stunTurns, false, Cop, true);
     }, () => SitDownIfNeeded(() => Finish()));
   }
 }
