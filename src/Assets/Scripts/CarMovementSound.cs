@@ -51,8 +51,8 @@ public class CarMovementSound : MonoBehaviour
 		{
 			Vector3 position = base.transform.position;
 			position.y = 0f;
-			float num = Vector3.Distance(position, lastPosition) / Time.deltaTime;
-			UpdateSounds(num);
+			float speed = Vector3.Distance(position, lastPosition) / Time.deltaTime;
+			UpdateSounds(speed);
 			lastPosition = position;
 		}
 	}

@@ -515,8 +515,8 @@ public class GameSettings
 			return shouldForceSafeVideo.Value;
 
 		// Force safe video playback on all versions of Windows 7.
-		bool flag = UnityEngine.SystemInfo.operatingSystem.ToLower().Contains("windows 7");
-		shouldForceSafeVideo = flag;
+		bool isWindows7 = UnityEngine.SystemInfo.operatingSystem.ToLower().Contains("windows 7");
+		shouldForceSafeVideo = isWindows7;
 		return shouldForceSafeVideo.Value;
 	}
 }

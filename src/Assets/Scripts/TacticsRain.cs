@@ -102,8 +102,8 @@ public class TacticsRain : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		float num = Camera.orthographicSize / defaultCameraSize;
-		Root.localScale = new Vector3(num, num, num);
+		float scale = Camera.orthographicSize / defaultCameraSize;
+		Root.localScale = new Vector3(scale, scale, scale);
 		Ground.transform.position = Vector3.zero;
 		Vector3 position = RainDrops.position;
 		position.y = 0.01f;

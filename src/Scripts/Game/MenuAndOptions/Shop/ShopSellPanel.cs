@@ -67,7 +67,7 @@ public class ShopSellPanel : ShopPanel
 		}));
 		GameManager.State.Money += base.TotalPrice;
 		SoundEffectManager.PlaySound("SpendMoney");
-		bool num = base.TotalPrice >= GameParametersDatabase.Instance.MoneyShareThreshold;
+		bool offerMoneyShare = base.TotalPrice >= GameParametersDatabase.Instance.MoneyShareThreshold;
 		int price = base.TotalPrice;
 		foreach (ShopItem item in items)
 		{
@@ -89,7 +89,7 @@ public class ShopSellPanel : ShopPanel
 			}
 		}
 		LootSeparator.SetActive(LootGrid.VisibleCount > 0 && ItemGrid.VisibleCount > 0);
-		if (num)
+		if (offerMoneyShare)
 		{
 			BaseWindowSingleton<MoneyShareWindow>.Instance.Show(price, delegate(int choice)
 			{

@@ -186,8 +186,8 @@ public class CopDetailedInfoWindow : BaseWindowSingleton<CopDetailedInfoWindow>
     private void UpdateXP()
     {
         Vector2 anchoredPosition = XPProgressBar.anchoredPosition;
-        int num = Cop.Stats.XP % 1000;
-        anchoredPosition.x = (float)num / 1000f * XPProgressMask.rect.width;
+        int xpInLevel = Cop.Stats.XP % 1000;
+        anchoredPosition.x = (float)xpInLevel / 1000f * XPProgressMask.rect.width;
         XPProgressBar.anchoredPosition = anchoredPosition;
     }
 
