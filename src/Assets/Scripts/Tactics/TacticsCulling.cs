@@ -68,15 +68,15 @@ public class TacticsCulling : MonoBehaviour
 		{
 			return;
 		}
-		BoundingSphere[] array = new BoundingSphere[Objects.Count];
+		BoundingSphere[] boundingSpheres = new BoundingSphere[Objects.Count];
 		for (int i = 0; i < Objects.Count; i++)
 		{
-			array[i] = new BoundingSphere(Objects[i].Position, Objects[i].Radius);
+			boundingSpheres[i] = new BoundingSphere(Objects[i].Position, Objects[i].Radius);
 		}
 		group = new CullingGroup();
 		group.targetCamera = Camera;
-		group.SetBoundingSpheres(array);
-		group.SetBoundingSphereCount(array.Length);
+		group.SetBoundingSpheres(boundingSpheres);
+		group.SetBoundingSphereCount(boundingSpheres.Length);
 		group.onStateChanged = CullingChanged;
 	}
 
