@@ -55,8 +55,8 @@ public class GridWalkableArea : MonoBehaviour
         stairs.Clear();
         costMapFinder.Search(centerX, centerY, maxRange);
 
-        float minLength = minRange * 1.4f;
-        float maxLength = maxRange * 1.4f + 0.001f;
+        float minLength = minRange * CellData.CellSize;
+        float maxLength = maxRange * CellData.CellSize + 0.001f;
 
         for (int u = -maxRange; u <= maxRange; ++u)
         {

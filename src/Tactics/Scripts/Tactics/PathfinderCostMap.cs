@@ -34,7 +34,7 @@ public class PathfinderCostMap
         }
 
         Vector2 centerPos = graph.GetCellBy2DCoords(centerX, centerY).PositionWorldSpace2D;
-        float maxDistance = range * 1.4f + 0.001f;
+        float maxDistance = range * CellData.CellSize + 0.001f;
 
         for (int x = -range; x <= range; ++x)
         {

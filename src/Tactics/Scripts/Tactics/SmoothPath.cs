@@ -28,10 +28,10 @@ public class SmoothPath
             {
                 Vector3 forward = cell.ContentRotation * Vector3.forward;
 
-                Vector3 bottomPos = cell.PositionWorldSpace3D - forward * 0.7f;
+                Vector3 bottomPos = cell.PositionWorldSpace3D - forward * CellData.CellSizeHalf;
                 bottomPos.y = 0;
 
-                Vector3 topPos = cell.PositionWorldSpace3D + forward * 0.7f;
+                Vector3 topPos = cell.PositionWorldSpace3D + forward * CellData.CellSizeHalf;
                 topPos.y = 0.7f;
 
                 CellData nextCell = i + 1 < cells.Count ? cells[i + 1] : null;
@@ -56,7 +56,7 @@ public class SmoothPath
             }
         }
 
-        float edgeLength = smoothCoef * 1.4f;
+        float edgeLength = smoothCoef * CellData.CellSize;
         float angle = 90;
         float angleStep = angle;
         for (int i = 0; i < iterations; ++i)

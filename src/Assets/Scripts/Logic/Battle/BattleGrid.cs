@@ -375,8 +375,8 @@ public class BattleGrid : MonoBehaviour {
     /// Return a cell by world coordinates.
     /// </summary>
     public CellData GetCellByWorldCoords(Vector3 position) {
-        var indexX = Mathf.RoundToInt((position.x - 0.7f) / 1.4f);
-        var indexY = Mathf.RoundToInt((position.z - 0.7f) / 1.4f);
+        var indexX = Mathf.RoundToInt((position.x - CellData.CellSizeHalf) / CellData.CellSize);
+        var indexY = Mathf.RoundToInt((position.z - CellData.CellSizeHalf) / CellData.CellSize);
 
         return GetCellBy2DCoords(indexX, indexY);
     }
@@ -506,11 +506,11 @@ public class BattleGrid : MonoBehaviour {
     /// Return edge position recognized by world coords.
     /// </summary>
     public EdgePosition GetEdgeByWorldCoords(Vector3 position) {
-        var cellX = Mathf.RoundToInt((position.x - 0.7f) / 1.4f);
-        var cellY = Mathf.RoundToInt((position.z - 0.7f) / 1.4f);
+        var cellX = Mathf.RoundToInt((position.x - CellData.CellSizeHalf) / CellData.CellSize);
+        var cellY = Mathf.RoundToInt((position.z - CellData.CellSizeHalf) / CellData.CellSize);
 
-        var diffx = position.x - (cellX * 1.4f + 0.7f);
-        var diffy = position.z - (cellY * 1.4f + 0.7f);
+        var diffx = position.x - (cellX * CellData.CellSize + CellData.CellSizeHalf);
+        var diffy = position.z - (cellY * CellData.CellSize + CellData.CellSizeHalf);
 
         EdgeDirection edgeDirection;
         if (Mathf.Abs(diffx) > Mathf.Abs(diffy)) {

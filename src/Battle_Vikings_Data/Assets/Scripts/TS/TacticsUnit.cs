@@ -1383,7 +1383,7 @@ public abstract class TacticsUnit : TacticsObject
         }
 
         Vector3 initialPos = unit.transform.position;
-        Vector3 position = this.transform.position + (unit.transform.position - this.transform.position).normalized * 1.4f;
+        Vector3 position = this.transform.position + (unit.transform.position - this.transform.position).normalized * CellData.CellSize;
         Quaternion initialRot = unit.transform.rotation;
         Quaternion rotation = this.transform.rotation;
 
@@ -1595,7 +1595,7 @@ public abstract class TacticsUnit : TacticsObject
         box.IsBeingCarried = true;
         box.UnitCarryingThis = this;
 
-        Vector3 position = this.transform.position + (box.transform.position - this.transform.position).normalized * 1.4f;
+        Vector3 position = this.transform.position + (box.transform.position - this.transform.position).normalized * CellData.CellSize;
         Quaternion rotation = this.transform.rotation;
 
         StartCoroutine(MoveBoxToBePickedUp(box.transform, position, rotation, 0.25f));
