@@ -277,7 +277,7 @@ public class Enemy : TacticsUnit
 		this.data = data;
 		this.prefabName = prefabName;
 		GroupId = data.GroupId;
-		timeTillNextIdle = UnityEngine.Random.Range(5f, 15f);
+		timeTillNextIdle = UnityEngine.Random.Range(minTimeBetweenIdles, maxTimeBetweenIdles);
 		if (data.IsActivatedLater)
 		{
 			IsActive = false;
@@ -880,7 +880,7 @@ public class Enemy : TacticsUnit
 			if (!(timeTillNextIdle > 0f))
 			{
 				AnimationLibrary.PlayIdleAnimation(UnityEngine.Random.Range(1, 5));
-				timeTillNextIdle = UnityEngine.Random.Range(5f, 15f);
+				timeTillNextIdle = UnityEngine.Random.Range(minTimeBetweenIdles, maxTimeBetweenIdles);
 			}
 		}
 	}
@@ -2360,7 +2360,7 @@ public class Enemy : TacticsUnit
 		{
 			FocusCamera(delegate
 			{
-				UnitOverlayInfoManager.AddCautiousMarker(transform, 2 - oldValue, 2 - turnsSinceCautious, 2, delegate
+				UnitOverlayInfoManager.AddCautiousMarker(transform, maxCautiousTurns - oldValue, maxCautiousTurns - turnsSinceCautious, maxCautiousTurns, delegate
 				{
 					CheckCautiousState();
 					callback();
@@ -2376,7 +2376,7 @@ public class Enemy : TacticsUnit
 
 	private void CheckCautiousState()
 	{
-		if (turnsSinceCautious >= 2)
+		if (turnsSinceCautious >= maxCautiousTurns)
 		{
 			AnimationLibrary.SetSuspicious(false);
 			IsCautious = false;
