@@ -92,7 +92,7 @@ public class UnitMarker : MonoBehaviour
 				RebelPointsRoot.SetActive(false);
 				Image.enabled = true;
 				Image.sprite = TacticsDatabase.Instance.Markers[(int)marker];
-				currentIconTimer = 1.5f;
+				currentIconTimer = MarkerMinDuration;
 				currentMarker = marker;
 				permanentMarkerIndex = 0;
 			}
@@ -113,7 +113,7 @@ public class UnitMarker : MonoBehaviour
 			{
 				Ring.sprite = Rings[ringFillNotches - 1];
 			}
-			currentIconTimer = 1.5f;
+			currentIconTimer = MarkerMinDuration;
 			currentMarker = marker;
 			Animator.SetBool(RingFilledHash, ringFilled);
 		}
@@ -227,7 +227,7 @@ public class UnitMarker : MonoBehaviour
 		{
 			Ring.sprite = Rings[ringFillNotches - 1];
 		}
-		currentIconTimer = 1.5f;
+		currentIconTimer = MarkerMinDuration;
 		currentMarker = marker;
 		iconToSwitchTo = TacticsDatabase.Instance.Markers[(int)marker];
 		Animator.SetTrigger(SwitchHash);

@@ -1876,7 +1876,7 @@ public class Battleground
 			case CoverTypes.None:
 				if (flag && edgeTypes == EdgeTypes.DoorOpen)
 				{
-					if (DistanceToEdge(unitX, unitY, num) > 2f)
+					if (DistanceToEdge(unitX, unitY, num) > MinDistanceToSeeThroughOpenDoors)
 					{
 						return false;
 					}
@@ -1898,7 +1898,7 @@ public class Battleground
 						return false;
 					}
 				}
-				else if (edgeTypes == EdgeTypes.WindowOpen && DistanceToEdge(unitX, unitY, num) > 1f)
+				else if (edgeTypes == EdgeTypes.WindowOpen && DistanceToEdge(unitX, unitY, num) > MinDistanceToSeeThroughOpenWindows)
 				{
 					return false;
 				}

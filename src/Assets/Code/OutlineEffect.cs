@@ -74,7 +74,7 @@ public class OutlineEffect : MonoBehaviour
 	}
 	private void SetVisibility(bool visible)
 	{
-		Quad.gameObject.SetActive(visible && numActiveFrames > 0);
+		Quad.gameObject.SetActive(visible && numActiveFrames > minActiveFramesBeforeShowingQuad);
 		outlineCamera.enabled = visible;
 		if (unit != null)
 		{
@@ -290,7 +290,7 @@ public class OutlineEffect : MonoBehaviour
 			mesh.enabled = meshEnableStates[i];
 		}
 		meshEnableStates.Clear();
-		if (numActiveFrames == 0 && Quad != null)
+		if (numActiveFrames == minActiveFramesBeforeShowingQuad && Quad != null)
 		{
 			Quad.gameObject.SetActive(true);
 		}
