@@ -537,8 +537,7 @@ public class BattleGrid : MonoBehaviour {
             return -1;
         }
                
-        var index = y * gridSizeX * 2 + x * 2 + (int)dir;
-        return index;
+        return y * gridSizeX * 2 + x * 2 + (int)dir;
     }
 
     /// <summary>

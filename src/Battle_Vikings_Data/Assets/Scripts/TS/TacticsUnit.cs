@@ -1898,8 +1898,7 @@ public abstract class TacticsUnit : TacticsObject
         int shooterX, shooterY, targetX, targetY, targetCoverEdge, shooterCoverEdge;
         Battle.Battleground.CanShoot(this, target, out shooterX, out shooterY, out shooterCoverEdge, out targetX, out targetY, out targetCoverEdge, range, action == TacticsActions.Taser);
 
-        float chance = GetActionChance(action, target, shooterX, shooterY, targetX, targetY, targetCoverEdge);
-        return chance;
+        return GetActionChance(action, target, shooterX, shooterY, targetX, targetY, targetCoverEdge);
     }
 
     public virtual float GetActionChance(TacticsActions action, TacticsUnit target, int shooterX, int shooterY, int targetX, int targetY, int targetCoverEdge)
