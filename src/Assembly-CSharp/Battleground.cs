@@ -1188,7 +1188,7 @@ public class Battleground
 				}
 			}
 		}
-		if (hostage == null || num > (float)(enemy.CurrentShotRange / 2))
+		if (hostage == null || num > enemy.CurrentShotRange / 2)
 		{
 			return null;
 		}

@@ -302,7 +302,7 @@ public class OutlineEffect : MonoBehaviour
 			return;
 		DestroyRenderTexture();
 		height = Mathf.RoundToInt(gameCamera.pixelHeight * GameSettings.TransparentResolutionScale);
-		outlineSize = Mathf.RoundToInt((float)height * WindowSize / gameCamera.orthographicSize);
+		outlineSize = Mathf.RoundToInt(height * WindowSize / gameCamera.orthographicSize);
 		renderTexture = RenderTexture.GetTemporary(outlineSize, outlineSize, 16, RenderTextureFormat.Default);
 		renderTexture.filterMode = FilterMode.Bilinear;
 		outlineCamera.targetTexture = renderTexture;

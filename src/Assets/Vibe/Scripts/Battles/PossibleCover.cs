@@ -34,11 +34,11 @@ internal class PossibleCover : System.IComparable<PossibleCover>
 		float num = Vector2.Distance(unit.GridWorldPosition2D, cell.PositionWorldSpace2D);
 		if (passive)
 		{
-			Score = num + (float)(canShootThis * 10) + (float)(canSeeThisWithoutCover * 10) - (float)(CanBeShotFromThis * 5);
+			Score = num + canShootThis * 10 + canSeeThisWithoutCover * 10 - CanBeShotFromThis * 5;
 		}
 		else
 		{
-			Score = distanceToClosestOpponent + (float)(canShootThis * 10) + (float)(canSeeThisWithoutCover * 10) - (float)(CanBeShotFromThis * 5);
+			Score = distanceToClosestOpponent + canShootThis * 10 + canSeeThisWithoutCover * 10 - CanBeShotFromThis * 5;
 		}
 	}
 

@@ -2047,11 +2047,11 @@ public class Enemy : TacticsUnit
 		longViewObject.gameObject.SetActive(value);
 		mediumViewObject.gameObject.SetActive(value);
 		shortViewObject.gameObject.SetActive(value);
-		float shortScale = ((float)ShortViewDistance + 0.5f) * CellData.CellSize;
+		float shortScale = (ShortViewDistance + 0.5f) * CellData.CellSize;
 		shortViewObject.transform.localScale = new Vector3(shortScale, shortScale, shortScale);
-		float mediumScale = ((float)MediumViewDistance + 0.5f) * CellData.CellSize;
+		float mediumScale = (MediumViewDistance + 0.5f) * CellData.CellSize;
 		mediumViewObject.transform.localScale = new Vector3(mediumScale, mediumScale, mediumScale);
-		float longScale = ((float)MaxViewDistance + 0.5f) * CellData.CellSize;
+		float longScale = (MaxViewDistance + 0.5f) * CellData.CellSize;
 		longViewObject.transform.localScale = new Vector3(longScale, longScale, longScale);
 	}
 
@@ -2175,9 +2175,9 @@ public class Enemy : TacticsUnit
 		{
 			rangeFactor = 0.5f;
 		}
-		float longRange = ((float)MaxViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
-		float mediumRange = ((float)MediumViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
-		float shortRange = ((float)ShortViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
+		float longRange = (MaxViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
+		float mediumRange = (MediumViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
+		float shortRange = (ShortViewDistance + 0.5f) * CellData.CellSize * rangeFactor;
 		Vector3 offset = Battle.grid.GetCellBy2DCoords(targetX, targetY).PositionWorldSpace3D - base.transform.position;
 		Vector2 direction = new Vector2(offset.x, offset.z);
 		float magnitude = direction.magnitude;
