@@ -17,17 +17,17 @@ public static class ShotgunUtility
 
 	private static void DoTarget(Battle battle, TacticsUnit shooter, TacticsUnit target, InjuryBodyParts bodyPart)
 	{
-		int num;
-		int num2;
-		int num3;
-		int num4;
-		int num5;
-		int num6;
-		if (!battle.Battleground.CanShoot(shooter, target, out num, out num2, out num3, out num4, out num5, out num6, shooter.CurrentShotRange, false))
+		int shooterX;
+		int shooterY;
+		int shooterCoverEdge;
+		int targetX;
+		int targetY;
+		int targetCoverEdge;
+		if (!battle.Battleground.CanShoot(shooter, target, out shooterX, out shooterY, out shooterCoverEdge, out targetX, out targetY, out targetCoverEdge, shooter.CurrentShotRange, false))
 		{
 			return;
 		}
-		if (shooter.GetActionSuccess(bodyPart.GetAction(), target, num, num2, num4, num5, num6, 0.75f))
+		if (shooter.GetActionSuccess(bodyPart.GetAction(), target, shooterX, shooterY, targetX, targetY, targetCoverEdge, 0.75f))
 		{
 			target.TakeDamage(bodyPart, true, shooter, delegate
 			{
@@ -41,22 +41,22 @@ public static class ShotgunUtility
 
 	private static void GetSecondaryTargets(Battle battle, int shooterX, int shooterY, int gridX, int gridY)
 	{
-		int num = gridX - shooterX;
-		int num2 = gridY - shooterY;
+		int offsetX = gridX - shooterX;
+		int offsetY = gridY - shooterY;
 		ShotgunUtility.secondaryTargets.Clear();
-		if (num < 0 || gridX - 1 > shooterX)
+		if (offsetX < 0 || gridX - 1 > shooterX)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX - 1, gridY));
 		}
-		if (num > 0 || gridX + 1 < shooterX)
+		if (offsetX > 0 || gridX + 1 < shooterX)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX + 1, gridY));
 		}
-		if (num2 < 0 || gridY - 1 > shooterY)
+		if (offsetY < 0 || gridY - 1 > shooterY)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX, gridY - 1));
 		}
-		if (num2 > 0 || gridY + 1 < shooterY)
+		if (offsetY > 0 || gridY + 1 < shooterY)
 		{
 			ShotgunUtility.AddIfPossibleTarget(ShotgunUtility.secondaryTargets, battle.Battleground.GetObjectInCell(gridX, gridY + 1));
 		}

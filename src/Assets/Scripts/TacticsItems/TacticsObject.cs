@@ -368,8 +368,8 @@ public class TacticsObject : MonoBehaviour
 			return;
 		}
 		int cellIndex = Battle.grid.GetCellIndex(GridX, GridY);
-		int num = Battle.grid.CellRoomIds[cellIndex];
-		ToggleShadowCasting(num == 0);
+		int roomId = Battle.grid.CellRoomIds[cellIndex];
+		ToggleShadowCasting(roomId == 0);
 	}
 
 	protected virtual void OnUpdate()

@@ -31,10 +31,10 @@ internal class PossibleCover : System.IComparable<PossibleCover>
 		{
 			distanceToClosestOpponent = Vector2.Distance(closestOpponent.GridWorldPosition2D, cell.PositionWorldSpace2D);
 		}
-		float num = Vector2.Distance(unit.GridWorldPosition2D, cell.PositionWorldSpace2D);
+		float distanceFromUnit = Vector2.Distance(unit.GridWorldPosition2D, cell.PositionWorldSpace2D);
 		if (passive)
 		{
-			Score = num + canShootThis * 10 + canSeeThisWithoutCover * 10 - CanBeShotFromThis * 5;
+			Score = distanceFromUnit + canShootThis * 10 + canSeeThisWithoutCover * 10 - CanBeShotFromThis * 5;
 		}
 		else
 		{

@@ -45,10 +45,10 @@ public class UncoverCivilianAction : TacticsAction
 		base.SetTarget(cell);
 		this.isActive = (!this.Cop.IsCarrying && this.Cop.ActionPoints >= this.ActionPointCost && this.Cop.HandsIsAlright && (this.CanCollect(1, 0) || this.CanCollect(-1, 0) || this.CanCollect(0, 1) || this.CanCollect(0, -1)));
 		UncoverCivilianAction uncoverCivilianAction = this;
-		bool flag = this.isActive;
+		bool wasActive = this.isActive;
 		Civilian civilian = this.battle.Battleground.GetObjectInCell(cell.PositionX, cell.PositionY) as Civilian;
 		Civilian civilian2 = civilian;
-		uncoverCivilianAction.isActive = (flag & (civilian != null && civilian2.IsCovered));
+		uncoverCivilianAction.isActive = (wasActive & (civilian != null && civilian2.IsCovered));
 	}
 
 	protected override void OnExecute()
