@@ -697,18 +697,18 @@ public class Enemy : TacticsUnit
 		if (arrestEffect != null)
 		{
 			arrestEffect.transform.position = base.transform.position;
-			Vector3 vector = Battle.CameraController.GameCamera.transform.forward;
-			vector.y = 0f;
-			vector.Normalize();
-			arrestEffect.transform.rotation = Quaternion.LookRotation(vector, Vector3.up);
+			Vector3 cameraForward = Battle.CameraController.GameCamera.transform.forward;
+			cameraForward.y = 0f;
+			cameraForward.Normalize();
+			arrestEffect.transform.rotation = Quaternion.LookRotation(cameraForward, Vector3.up);
 			arrestEffect.SetTrigger("Play");
 		}
 	}
 
 	private void CreateArrestEffect()
 	{
-		Animator component = UnityEngine.Object.Instantiate(GameAssetBundleManager.Load<GameObject>(AssetCategory.TacticsShared, "EnemyArrestEffect")).GetComponent<Animator>();
-		AllArrestEffects.Add(component);
+		Animator arrestEffect = UnityEngine.Object.Instantiate(GameAssetBundleManager.Load<GameObject>(AssetCategory.TacticsShared, "EnemyArrestEffect")).GetComponent<Animator>();
+		AllArrestEffects.Add(arrestEffect);
 	}
 
 	private Animator GetArrestEffect()
@@ -1103,8 +1103,8 @@ public class Enemy : TacticsUnit
 					suspiciousObject = GetSuspiciousObject(out actionToTake);
 					if (!IsInAlert && AttackingOtherOpponents)
 					{
-						Cop cop2 = suspiciousObject as Cop;
-						if (cop2 == null || cop2.IsDead)
+						Cop suspiciousCop = suspiciousObject as Cop;
+						if (suspiciousCop == null || suspiciousCop.IsDead)
 						{
 							suspiciousObject = null;
 							actionToTake = ActionsToTake.Nothing;
@@ -1271,14 +1271,14 @@ public class Enemy : TacticsUnit
 		}
 		for (int i = 0; i < actionPath.Count; i++)
 		{
-			EnemyData.Cell cell2 = actionPath[i];
-			if (i > 0 && !Battle.grid.GetCellBy2DCoords(cell2.PositionX, cell2.PositionY).IsPassable)
+			EnemyData.Cell pathCell = actionPath[i];
+			if (i > 0 && !Battle.grid.GetCellBy2DCoords(pathCell.PositionX, pathCell.PositionY).IsPassable)
 			{
 				tempPath.Clear();
 				Debug.LogWarning("Current patrol path is blocked by something. Waiting for next turn.", base.gameObject);
 				return false;
 			}
-			tempPath.Add(Battle.Battleground.Grid.GetCellBy2DCoords(cell2.PositionX, cell2.PositionY));
+			tempPath.Add(Battle.Battleground.Grid.GetCellBy2DCoords(pathCell.PositionX, pathCell.PositionY));
 		}
 		return true;
 	}
