@@ -87,30 +87,30 @@ public class Battleground
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < Bombs.Count; i++)
 			{
 				if (!Bombs[i].IsDefused)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 	public int ExplodedBombs
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < Bombs.Count; i++)
 			{
 				if (Bombs[i].IsExploded)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -120,15 +120,15 @@ public class Battleground
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < Hostages.Count; i++)
 			{
 				if (Hostages[i].IsDead)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -136,15 +136,15 @@ public class Battleground
 	{
 		get
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < Hostages.Count; i++)
 			{
 				if (!Hostages[i].IsDead)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 	}
 
@@ -211,12 +211,12 @@ public class Battleground
 			{
 				Civilians.Add(obj as Civilian);
 			}
-			TacticsUnit item;
-			Units.Add(item = obj as TacticsUnit);
-			item.Cover.Update();
-			if (item.Cover.IsInHalfCover && !(item is Civilian))
+			TacticsUnit unit;
+			Units.Add(unit = obj as TacticsUnit);
+			unit.Cover.Update();
+			if (unit.Cover.IsInHalfCover && !(unit is Civilian))
 			{
-				item.AnimationLibrary.ChangeCover(true, new Vector3?(item.Cover.SuggestedDirection), null);
+				unit.AnimationLibrary.ChangeCover(true, new Vector3?(unit.Cover.SuggestedDirection), null);
 			}
 		}
 		else if (obj is TacticsLootBox && !(obj as TacticsLootBox).IsDamaged)
@@ -265,17 +265,17 @@ public class Battleground
 		{
 			return;
 		}
-		int gridX = obj.GridX;
-		int gridY = obj.GridY;
+		int oldX = obj.GridX;
+		int oldY = obj.GridY;
 		obj.GridX = newX;
 		obj.GridY = newY;
 		if (obj is TacticsUnit)
 		{
 			if (obj.BlocksCell)
 			{
-				Grid.ChangeCellStatus(gridX, gridY, true);
+				Grid.ChangeCellStatus(oldX, oldY, true);
 				Grid.ChangeCellStatus(newX, newY, false);
-				Grid.UpdateNeighborsAroundCell(gridX, gridY);
+				Grid.UpdateNeighborsAroundCell(oldX, oldY);
 				Grid.UpdateNeighborsAroundCell(newX, newY);
 			}
 			(obj as TacticsUnit).Cover.Update();
@@ -402,24 +402,24 @@ public class Battleground
 
 	private bool MoveToCellIfPossible(TacticsObject obj, int offsetX, int offsetY)
 	{
-		int num = obj.GridX + offsetX;
-		int num2 = obj.GridY + offsetY;
-		if (GetObjectInCell(num, num2) != null)
+		int cellX = obj.GridX + offsetX;
+		int cellY = obj.GridY + offsetY;
+		if (GetObjectInCell(cellX, cellY) != null)
 		{
 			return false;
 		}
-		if (Grid.GetCellBy2DCoords(num, num2) == null || !Grid.GetCellBy2DCoords(num, num2).IsPassable)
+		if (Grid.GetCellBy2DCoords(cellX, cellY) == null || !Grid.GetCellBy2DCoords(cellX, cellY).IsPassable)
 		{
 			return false;
 		}
 		TacticsUnit tacticsUnit;
 		if ((tacticsUnit = (obj as TacticsUnit)) != null)
 		{
-			tacticsUnit.TeleportToNewCell(num, num2);
+			tacticsUnit.TeleportToNewCell(cellX, cellY);
 		}
 		else
 		{
-			MoveObjectToNewCell(obj, num, num2);
+			MoveObjectToNewCell(obj, cellX, cellY);
 		}
 		return true;
 	}
@@ -445,10 +445,10 @@ public class Battleground
 			obj.EnterSafeZone();
 			return;
 		}
-		TacticsUnit obj2;
-		if ((obj2 = (obj as TacticsUnit)) != null)
+		TacticsUnit unit;
+		if ((unit = (obj as TacticsUnit)) != null)
 		{
-			obj2.Cover.Update();
+			unit.Cover.Update();
 		}
 	}
 
@@ -533,17 +533,17 @@ public class Battleground
 		{
 			Switches[m].LoadFromSaveState(state.Switches[m]);
 		}
-		int num = 0;
+		int doorIndex = 0;
 		foreach (KeyValuePair<int, TacticsDoor> door in doors)
 		{
-			door.Value.LoadState(state.Doors[num]);
-			num++;
+			door.Value.LoadState(state.Doors[doorIndex]);
+			doorIndex++;
 		}
-		int num2 = 0;
+		int windowIndex = 0;
 		foreach (KeyValuePair<int, TacticsDoorWindow> window in windows)
 		{
-			window.Value.LoadState(Grid, state.Windows[num2]);
-			num2++;
+			window.Value.LoadState(Grid, state.Windows[windowIndex]);
+			windowIndex++;
 		}
 		for (int n = 0; n < Bombs.Count && n < state.BombsDefused.Count; n++)
 		{
@@ -636,16 +636,16 @@ public class Battleground
 		}
 		for (int j = 0; j < objectsInCell.Count; j++)
 		{
-			TacticsObject tacticsObject2 = objectsInCell[j];
+			TacticsObject tacticsObject = objectsInCell[j];
 			Cop cop;
-			if ((cop = (tacticsObject2 as Cop)) != null && !cop.IsDead)
+			if ((cop = (tacticsObject as Cop)) != null && !cop.IsDead)
 			{
-				return tacticsObject2;
+				return tacticsObject;
 			}
 			Enemy enemy;
-			if ((enemy = (tacticsObject2 as Enemy)) != null && !enemy.IsDead)
+			if ((enemy = (tacticsObject as Enemy)) != null && !enemy.IsDead)
 			{
-				return tacticsObject2;
+				return tacticsObject;
 			}
 		}
 		return objectsInCell[0];
@@ -658,8 +658,8 @@ public class Battleground
 		{
 			ignoreContent = false;
 		}
-		bool flag = unit is Cop;
-		if (flag)
+		bool isCop = unit is Cop;
+		if (isCop)
 		{
 			for (int i = 0; i < Enemies.Count; i++)
 			{
@@ -675,27 +675,27 @@ public class Battleground
 		{
 			for (int j = 0; j < Enemies.Count; j++)
 			{
-				TacticsUnit tacticsUnit2 = Enemies[j];
-				if (tacticsUnit2.IsActiveOnGround && tacticsUnit2.BlocksCell)
+				TacticsUnit tacticsUnit = Enemies[j];
+				if (tacticsUnit.IsActiveOnGround && tacticsUnit.BlocksCell)
 				{
-					Grid.ChangeCellStatus(tacticsUnit2.GridX, tacticsUnit2.GridY, false);
-					Grid.UpdateNeighborsAroundCell(tacticsUnit2.GridX, tacticsUnit2.GridY);
+					Grid.ChangeCellStatus(tacticsUnit.GridX, tacticsUnit.GridY, false);
+					Grid.UpdateNeighborsAroundCell(tacticsUnit.GridX, tacticsUnit.GridY);
 				}
 			}
 		}
-		if (flag != lastUnitWasCop)
+		if (isCop != lastUnitWasCop)
 		{
 			for (int k = 0; k < Grid.EnemyZoneCells.Count; k++)
 			{
 				CellData cellData = Grid.cells[Grid.EnemyZoneCells[k]];
 				TacticsObject objectInCell = GetObjectInCell(cellData.PositionX, cellData.PositionY);
-				bool isPassable = !flag && (objectInCell == null || !objectInCell.BlocksCell);
+				bool isPassable = !isCop && (objectInCell == null || !objectInCell.BlocksCell);
 				Grid.ChangeCellStatus(cellData.PositionX, cellData.PositionY, isPassable);
 				Grid.UpdateNeighborsAroundCell(cellData.PositionX, cellData.PositionY);
 			}
 		}
 		Grid.UpdateForCharacter(ignoreContent, false);
-		lastUnitWasCop = flag;
+		lastUnitWasCop = isCop;
 	}
 
 	public TacticsTrap RegisterCopMovement(Cop cop)
@@ -775,8 +775,8 @@ public class Battleground
 
 	public List<TacticsObject> ToggleLight(int roomId)
 	{
-		bool flag = roomLighting.IsLightOn(roomId);
-		roomLighting.ChangeLight(roomId, !flag);
+		bool isLightOn = roomLighting.IsLightOn(roomId);
+		roomLighting.ChangeLight(roomId, !isLightOn);
 		return FogOfWar.UpdateFogOfWarEverywhere();
 	}
 
@@ -842,12 +842,12 @@ public class Battleground
 	public bool IsInDarkRoom(int x, int y)
 	{
 		int cellIndex = Grid.GetCellIndex(x, y);
-		int num = Grid.CellRoomIds[cellIndex];
-		if (num == 0)
+		int roomId = Grid.CellRoomIds[cellIndex];
+		if (roomId == 0)
 		{
 			return false;
 		}
-		return !roomLighting.IsLightOn(num);
+		return !roomLighting.IsLightOn(roomId);
 	}
 
 	public TacticsBomb GetBomb(int x, int y)
@@ -951,16 +951,16 @@ public class Battleground
 		for (int i = 0; i < interactiveDoorsWindowsIndicesForUnitExtendedRange.Count; i++)
 		{
 			int key = interactiveDoorsWindowsIndicesForUnitExtendedRange[i];
-			TacticsDoor value;
-			if (doors.TryGetValue(key, out value))
+			TacticsDoor door;
+			if (doors.TryGetValue(key, out door))
 			{
-				doorsWindows.Add(value.gameObject);
+				doorsWindows.Add(door.gameObject);
 				continue;
 			}
-			TacticsDoorWindow value2;
-			if (windows.TryGetValue(key, out value2))
+			TacticsDoorWindow window;
+			if (windows.TryGetValue(key, out window))
 			{
-				doorsWindows.Add(value2.gameObject);
+				doorsWindows.Add(window.gameObject);
 			}
 		}
 		return doorsWindows;
@@ -972,19 +972,19 @@ public class Battleground
 		doorsWindowsInidices.Clear();
 		for (int i = 0; i < closedWindowDoorEdgeIndexesAroundCellExtendedRange.Count; i++)
 		{
-			int num = closedWindowDoorEdgeIndexesAroundCellExtendedRange[i];
-			if (HasDirectAccessToDoorWindow(unitX, unitY, num))
+			int edgeIndex = closedWindowDoorEdgeIndexesAroundCellExtendedRange[i];
+			if (HasDirectAccessToDoorWindow(unitX, unitY, edgeIndex))
 			{
-				if (Grid.Edges[num] == EdgeTypes.DoorClosed)
+				if (Grid.Edges[edgeIndex] == EdgeTypes.DoorClosed)
 				{
-					if (doors[num].CanBeOpenedExtendedRange(unitX, unitY))
+					if (doors[edgeIndex].CanBeOpenedExtendedRange(unitX, unitY))
 					{
-						doorsWindowsInidices.Add(num);
+						doorsWindowsInidices.Add(edgeIndex);
 					}
 				}
 				else
 				{
-					doorsWindowsInidices.Add(num);
+					doorsWindowsInidices.Add(edgeIndex);
 				}
 			}
 		}
@@ -1001,12 +1001,12 @@ public class Battleground
 		}
 		CellData openDoorWindowCell = Grid.GetOpenDoorWindowCell(unitX, unitY, edgeIndex);
 		CellData anotherCellAdjacentToEdge = Grid.GetAnotherCellAdjacentToEdge(openDoorWindowCell.PositionX, openDoorWindowCell.PositionY, edgeIndex);
-		bool flag = unitX == openDoorWindowCell.PositionX && unitY == openDoorWindowCell.PositionY;
+		bool unitIsInOpenCell = unitX == openDoorWindowCell.PositionX && unitY == openDoorWindowCell.PositionY;
 		bool isPassable = openDoorWindowCell.IsPassable;
 		EdgeTypes edgeBetweenCells = Grid.GetEdgeBetweenCells(unitX, unitY, openDoorWindowCell.PositionX, openDoorWindowCell.PositionY);
-		bool flag2 = edgeBetweenCells == EdgeTypes.None || edgeBetweenCells == EdgeTypes.DoorOpen;
-		bool flag3 = anotherCellAdjacentToEdge.Height == openDoorWindowCell.Height || openDoorWindowCell.Height == CellHeights.Raised;
-		return ((isPassable && flag2) | flag) && flag3;
+		bool openCellIsReachable = edgeBetweenCells == EdgeTypes.None || edgeBetweenCells == EdgeTypes.DoorOpen;
+		bool heightMatchesAcrossEdge = anotherCellAdjacentToEdge.Height == openDoorWindowCell.Height || openDoorWindowCell.Height == CellHeights.Raised;
+		return ((isPassable && openCellIsReachable) | unitIsInOpenCell) && heightMatchesAcrossEdge;
 	}
 
 	public TacticsDoor GetBackDoorForUnit(int unitX, int unitY)
@@ -1174,21 +1174,21 @@ public class Battleground
 	public Hostage GetClosestAliveHostage(Enemy enemy)
 	{
 		Hostage hostage = null;
-		float num = 0f;
+		float closestDistance = 0f;
 		for (int i = 0; i < Hostages.Count; i++)
 		{
-			Hostage hostage2 = Hostages[i];
-			if (!hostage2.IsDead && !hostage2.IsSaved)
+			Hostage candidate = Hostages[i];
+			if (!candidate.IsDead && !candidate.IsSaved)
 			{
-				float num2 = CellData.DistanceInCells(enemy.GridX, enemy.GridY, hostage2.GridX, hostage2.GridY);
-				if (hostage == null || num2 < num)
+				float distance = CellData.DistanceInCells(enemy.GridX, enemy.GridY, candidate.GridX, candidate.GridY);
+				if (hostage == null || distance < closestDistance)
 				{
-					hostage = hostage2;
-					num = num2;
+					hostage = candidate;
+					closestDistance = distance;
 				}
 			}
 		}
-		if (hostage == null || num > enemy.CurrentShotRange / 2)
+		if (hostage == null || closestDistance > enemy.CurrentShotRange / 2)
 		{
 			return null;
 		}
@@ -1260,17 +1260,17 @@ public class Battleground
 		{
 			return;
 		}
-		bool flag = false;
+		bool copIsUnderRoof = false;
 		for (int i = 0; i < Cops.Count; i++)
 		{
 			TacticsUnit tacticsUnit = Cops[i];
 			if (Grid.CellRoofAreas[Grid.GetCellIndex(tacticsUnit.GridX, tacticsUnit.GridY)] == roofIndex + 1)
 			{
-				flag = true;
+				copIsUnderRoof = true;
 				break;
 			}
 		}
-		roofs[roofIndex].SetVisibility(!flag);
+		roofs[roofIndex].SetVisibility(!copIsUnderRoof);
 	}
 
 	public bool IsActiveSafeZone(int x, int y)
@@ -1396,10 +1396,10 @@ public class Battleground
 		{
 			return false;
 		}
-		TacticsUnit obj;
-		if ((obj = (objectInCell as TacticsUnit)) != null)
+		TacticsUnit unit;
+		if ((unit = (objectInCell as TacticsUnit)) != null)
 		{
-			return obj.Injury != InjuryBodyParts.None && !obj.IsDead;
+			return unit.Injury != InjuryBodyParts.None && !unit.IsDead;
 		}
 		return false;
 	}
@@ -1432,11 +1432,11 @@ public class Battleground
 		{
 			return false;
 		}
-		Cop cop2;
-		if ((cop2 = (target as Cop)) != null)
+		Cop targetCop;
+		if ((targetCop = (target as Cop)) != null)
 		{
-			int num = (GameManager.State.Inventory.BoughtExtraInventory ? 6 : 3);
-			if (cop2.Items.GetItemSlotCount() >= num)
+			int maxItemSlots = (GameManager.State.Inventory.BoughtExtraInventory ? 6 : 3);
+			if (targetCop.Items.GetItemSlotCount() >= maxItemSlots)
 			{
 				return false;
 			}
@@ -1558,19 +1558,19 @@ public class Battleground
 		{
 			return true;
 		}
-		int edgeIndexBetweenCells2 = Grid.GetEdgeIndexBetweenCells(x1, y1, x1, y2);
-		if (edgeIndexBetweenCells2 < 0 || edgeIndexBetweenCells2 >= Grid.Edges.Length)
+		int edgeIndexY = Grid.GetEdgeIndexBetweenCells(x1, y1, x1, y2);
+		if (edgeIndexY < 0 || edgeIndexY >= Grid.Edges.Length)
 		{
 			return false;
 		}
-		bool num = Grid.Edges[edgeIndexBetweenCells2].CanInteractOver(canAccessOverLowCover);
-		int edgeIndexBetweenCells3 = Grid.GetEdgeIndexBetweenCells(x1, y1, x2, y1);
-		if (edgeIndexBetweenCells3 < 0 || edgeIndexBetweenCells3 >= Grid.Edges.Length)
+		bool canInteractOverY = Grid.Edges[edgeIndexY].CanInteractOver(canAccessOverLowCover);
+		int edgeIndexX = Grid.GetEdgeIndexBetweenCells(x1, y1, x2, y1);
+		if (edgeIndexX < 0 || edgeIndexX >= Grid.Edges.Length)
 		{
 			return false;
 		}
-		bool flag = Grid.Edges[edgeIndexBetweenCells3].CanInteractOver(canAccessOverLowCover);
-		return num && flag;
+		bool canInteractOverX = Grid.Edges[edgeIndexX].CanInteractOver(canAccessOverLowCover);
+		return canInteractOverY && canInteractOverX;
 	}
 
 	public void GetBestCellToPutDown(TacticsUnit unit, out int x, out int y)
@@ -1675,16 +1675,16 @@ public class Battleground
 
 	private void CheckCellForBestPutDown(TacticsUnit unit, ref float bestAngle, ref int bestX, ref int bestY, int xOffset, int yOffset)
 	{
-		int num = unit.GridX + xOffset;
-		int num2 = unit.GridY + yOffset;
-		if (CanPutDown(unit.GridX, unit.GridY, num, num2))
+		int cellX = unit.GridX + xOffset;
+		int cellY = unit.GridY + yOffset;
+		if (CanPutDown(unit.GridX, unit.GridY, cellX, cellY))
 		{
-			float angle = GetAngle(unit, num, num2);
+			float angle = GetAngle(unit, cellX, cellY);
 			if (angle < bestAngle)
 			{
 				bestAngle = angle;
-				bestX = num;
-				bestY = num2;
+				bestX = cellX;
+				bestY = cellY;
 			}
 		}
 	}
@@ -1707,12 +1707,12 @@ public class Battleground
 
 	public bool EnemyCanSee(Enemy unit, int targetX, int targetY, UnitCover targetCover, bool isLyingOnGround)
 	{
-		int num = unit.MaxViewDistance;
+		int viewDistance = unit.MaxViewDistance;
 		if (IsInDarkRoom(targetX, targetY))
 		{
-			num = 1;
+			viewDistance = 1;
 		}
-		if (CellData.DistanceInCells(unit.GridX, unit.GridY, targetX, targetY) > num)
+		if (CellData.DistanceInCells(unit.GridX, unit.GridY, targetX, targetY) > viewDistance)
 		{
 			return false;
 		}
