@@ -1756,30 +1756,30 @@ public class Battleground
 	{
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			EdgeTypes edgeTypes = Grid.Edges[num];
+			int edgeIndex = rayCastEdges[i];
+			EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 			CoverTypes cover = edgeTypes.GetCover();
 			switch (cover)
 			{
 			case CoverTypes.None:
-				if (edgeTypes == EdgeTypes.WindowFence && !Grid.IsEdgeAroundCell(num, unit.GridX, unit.GridY))
+				if (edgeTypes == EdgeTypes.WindowFence && !Grid.IsEdgeAroundCell(edgeIndex, unit.GridX, unit.GridY))
 				{
 					return false;
 				}
 				break;
 			case CoverTypes.Half:
-				if (targetCover != null && targetCover.GetCoverEdgeIndex(num) != -1)
+				if (targetCover != null && targetCover.GetCoverEdgeIndex(edgeIndex) != -1)
 				{
 					return false;
 				}
 				if (edgeTypes == EdgeTypes.WindowClosed || edgeTypes == EdgeTypes.BlockedWindow)
 				{
-					if (!Grid.IsEdgeAroundCell(num, unit.GridX, unit.GridY))
+					if (!Grid.IsEdgeAroundCell(edgeIndex, unit.GridX, unit.GridY))
 					{
 						return false;
 					}
 				}
-				else if (isLyingOnGround && !Grid.IsEdgeAroundCell(num, unit.GridX, unit.GridY))
+				else if (isLyingOnGround && !Grid.IsEdgeAroundCell(edgeIndex, unit.GridX, unit.GridY))
 				{
 					return false;
 				}
@@ -1834,77 +1834,77 @@ public class Battleground
 			return false;
 		}
 		rayCaster.RayCast(copX, copY, targetX, targetY, hitEdges, true, true, true, false);
-		bool flag = UnitCanSee(hitEdges, copX, copY, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
-		if (!flag && copCover.IsInCover)
+		bool canSee = UnitCanSee(hitEdges, copX, copY, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
+		if (!canSee && copCover.IsInCover)
 		{
 			for (int i = 0; i < hitEdges.Count; i++)
 			{
-				int num = hitEdges[i];
-				int coverEdgeIndex = copCover.GetCoverEdgeIndex(num);
+				int edgeIndex = hitEdges[i];
+				int coverEdgeIndex = copCover.GetCoverEdgeIndex(edgeIndex);
 				if (coverEdgeIndex != -1)
 				{
 					copCover.GetOpeningShooting(coverEdgeIndex, shootingOpenings, cop);
 					if (shootingOpenings.Count > 0)
 					{
 						rayCaster.RayCast(shootingOpenings[0].X, shootingOpenings[0].Y, targetX, targetY, hitEdges, true, true, true, false);
-						flag = UnitCanSee(hitEdges, shootingOpenings[0].X, shootingOpenings[0].Y, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
-						if (flag || shootingOpenings.Count <= 1)
+						canSee = UnitCanSee(hitEdges, shootingOpenings[0].X, shootingOpenings[0].Y, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
+						if (canSee || shootingOpenings.Count <= 1)
 						{
 							break;
 						}
 						rayCaster.RayCast(shootingOpenings[1].X, shootingOpenings[1].Y, targetX, targetY, hitEdges, true, true, true, false);
-						flag = UnitCanSee(hitEdges, shootingOpenings[1].X, shootingOpenings[1].Y, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
+						canSee = UnitCanSee(hitEdges, shootingOpenings[1].X, shootingOpenings[1].Y, targetX, targetY, true, battle.PhaseController.AlarmIsRaised);
 						break;
 					}
 				}
 			}
 		}
-		return flag;
+		return canSee;
 	}
 
 	private bool UnitCanSee(List<int> rayCastEdges, int unitX, int unitY, int targetX, int targetY, bool thisIsCop, bool alarmIsRaised)
 	{
-		bool flag = false;
-		flag = Grid.CellRoomIds[Grid.GetCellIndex(targetX, targetY)] != 0;
+		bool targetIsInRoom = false;
+		targetIsInRoom = Grid.CellRoomIds[Grid.GetCellIndex(targetX, targetY)] != 0;
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			EdgeTypes edgeTypes = Grid.Edges[num];
+			int edgeIndex = rayCastEdges[i];
+			EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 			CoverTypes cover = edgeTypes.GetCover();
 			switch (cover)
 			{
 			case CoverTypes.None:
-				if (flag && edgeTypes == EdgeTypes.DoorOpen)
+				if (targetIsInRoom && edgeTypes == EdgeTypes.DoorOpen)
 				{
-					if (DistanceToEdge(unitX, unitY, num) > MinDistanceToSeeThroughOpenDoors)
+					if (DistanceToEdge(unitX, unitY, edgeIndex) > MinDistanceToSeeThroughOpenDoors)
 					{
 						return false;
 					}
 				}
-				else if (edgeTypes == EdgeTypes.WindowFence && !Grid.IsEdgeAroundCell(num, unitX, unitY))
+				else if (edgeTypes == EdgeTypes.WindowFence && !Grid.IsEdgeAroundCell(edgeIndex, unitX, unitY))
 				{
 					return false;
 				}
 				break;
 			case CoverTypes.Half:
-				if (!thisIsCop && !alarmIsRaised && Grid.IsEdgeAroundCell(num, targetX, targetY))
+				if (!thisIsCop && !alarmIsRaised && Grid.IsEdgeAroundCell(edgeIndex, targetX, targetY))
 				{
 					return false;
 				}
 				if (edgeTypes == EdgeTypes.WindowClosed || edgeTypes == EdgeTypes.BlockedWindow)
 				{
-					if (!Grid.IsEdgeAroundCell(num, unitX, unitY))
+					if (!Grid.IsEdgeAroundCell(edgeIndex, unitX, unitY))
 					{
 						return false;
 					}
 				}
-				else if (edgeTypes == EdgeTypes.WindowOpen && DistanceToEdge(unitX, unitY, num) > MinDistanceToSeeThroughOpenWindows)
+				else if (edgeTypes == EdgeTypes.WindowOpen && DistanceToEdge(unitX, unitY, edgeIndex) > MinDistanceToSeeThroughOpenWindows)
 				{
 					return false;
 				}
 				break;
 			case CoverTypes.Full:
-				if (edgeTypes != EdgeTypes.HighBlockage || !Grid.IsEdgeAroundCell(num, targetX, targetY) || Grid.IsCellPassable(targetX, targetY) || GetObjectInCell(targetX, targetY) != null)
+				if (edgeTypes != EdgeTypes.HighBlockage || !Grid.IsEdgeAroundCell(edgeIndex, targetX, targetY) || Grid.IsCellPassable(targetX, targetY) || GetObjectInCell(targetX, targetY) != null)
 				{
 					return false;
 				}
@@ -1951,15 +1951,15 @@ public class Battleground
 		rayCaster.RayCast(grenadeX, grenadeY, targetX, targetY, rayCastEdges, false, true, true, false);
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(num);
+			int edgeIndex = rayCastEdges[i];
+			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(edgeIndex);
 			if (coverOnEdge == CoverTypes.Full)
 			{
 				return false;
 			}
 			if (coverOnEdge == CoverTypes.Half)
 			{
-				EdgeTypes edgeTypes = Grid.Edges[num];
+				EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 				if (edgeTypes == EdgeTypes.WindowClosed || edgeTypes == EdgeTypes.BlockedWindow)
 				{
 					return false;
@@ -1973,10 +1973,10 @@ public class Battleground
 	{
 		CellData cellBy2DCoords = Grid.GetCellBy2DCoords(unit.GridX, unit.GridY);
 		int maxSteps = unit.ActionPoints * unit.MaxMoveDistance;
-		List<TacticsUnit> list = ((!(unit is Cop)) ? Cops : Enemies);
-		for (int i = 0; i < list.Count; i++)
+		List<TacticsUnit> opponentList = ((!(unit is Cop)) ? Cops : Enemies);
+		for (int i = 0; i < opponentList.Count; i++)
 		{
-			TacticsUnit tacticsUnit = list[i];
+			TacticsUnit tacticsUnit = opponentList[i];
 			if (tacticsUnit.IsConscious && PathFinder.Search(cellBy2DCoords, Grid.GetCellBy2DCoords(tacticsUnit.GridX, tacticsUnit.GridY), maxSteps, true, path) > 0f)
 			{
 				return true;
@@ -1988,22 +1988,22 @@ public class Battleground
 	public TacticsUnit GetNearestOpponent(TacticsUnit unit, int x, int y, bool ignoreUnconcious)
 	{
 		TacticsUnit result = null;
-		float num = float.MaxValue;
-		Vector3 vector = CellData.GetCellWorldPos2D(x, y);
-		bool flag = unit is Cop;
+		float nearestDistance = float.MaxValue;
+		Vector3 cellPosition = CellData.GetCellWorldPos2D(x, y);
+		bool isCop = unit is Cop;
 		List<TacticsUnit> opponents = GetOpponents(unit, ignoreUnconcious, TargetingTypes.All);
 		for (int i = 0; i < opponents.Count; i++)
 		{
 			TacticsUnit tacticsUnit = opponents[i];
-			if (!tacticsUnit.IsActiveOnGround || tacticsUnit.IsDead || (!tacticsUnit.IsConscious && ignoreUnconcious) || (flag && !tacticsUnit.IsVisible && tacticsUnit.OutlineCount == 0))
+			if (!tacticsUnit.IsActiveOnGround || tacticsUnit.IsDead || (!tacticsUnit.IsConscious && ignoreUnconcious) || (isCop && !tacticsUnit.IsVisible && tacticsUnit.OutlineCount == 0))
 			{
 				continue;
 			}
-			float num2 = Vector2.Distance(vector, tacticsUnit.GridWorldPosition2D);
-			if (num2 < num)
+			float distance = Vector2.Distance(cellPosition, tacticsUnit.GridWorldPosition2D);
+			if (distance < nearestDistance)
 			{
 				result = tacticsUnit;
-				num = num2;
+				nearestDistance = distance;
 			}
 		}
 		return result;
@@ -2012,10 +2012,10 @@ public class Battleground
 	public List<TacticsUnit> GetOpponentsThatCanBeShotFromPosition(TacticsUnit unit, int x, int y, bool fenceAndWindowsBlockShot = false)
 	{
 		tempUnitList.Clear();
-		List<TacticsUnit> list = ((!(unit is Cop)) ? Cops : Enemies);
-		for (int i = 0; i < list.Count; i++)
+		List<TacticsUnit> opponentList = ((!(unit is Cop)) ? Cops : Enemies);
+		for (int i = 0; i < opponentList.Count; i++)
 		{
-			TacticsUnit tacticsUnit = list[i];
+			TacticsUnit tacticsUnit = opponentList[i];
 			if (tacticsUnit.IsConscious && CanShootUnitFromPosition(unit, tacticsUnit, x, y, fenceAndWindowsBlockShot))
 			{
 				tempUnitList.Add(tacticsUnit);
@@ -2027,10 +2027,10 @@ public class Battleground
 	public List<TacticsUnit> GetOpponentsThatCanShootPosition(TacticsUnit unit, int x, int y, bool unlimitedRange, bool fenceAndWindowsBlockShot = false)
 	{
 		tempUnitList.Clear();
-		List<TacticsUnit> list = ((!(unit is Cop)) ? Cops : Enemies);
-		for (int i = 0; i < list.Count; i++)
+		List<TacticsUnit> opponentList = ((!(unit is Cop)) ? Cops : Enemies);
+		for (int i = 0; i < opponentList.Count; i++)
 		{
-			TacticsUnit tacticsUnit = list[i];
+			TacticsUnit tacticsUnit = opponentList[i];
 			if (tacticsUnit.CanShootAtAll && CanShootPositionWithoutCover(tacticsUnit, x, y, unlimitedRange, fenceAndWindowsBlockShot))
 			{
 				tempUnitList.Add(tacticsUnit);
@@ -2042,10 +2042,10 @@ public class Battleground
 	public List<TacticsUnit> GetOpponentsThatSeePositionWithoutCover(TacticsUnit unit, int positionX, int positionY)
 	{
 		tempUnitList.Clear();
-		List<TacticsUnit> list = ((!(unit is Cop)) ? Cops : Enemies);
-		for (int i = 0; i < list.Count; i++)
+		List<TacticsUnit> opponentList = ((!(unit is Cop)) ? Cops : Enemies);
+		for (int i = 0; i < opponentList.Count; i++)
 		{
-			TacticsUnit tacticsUnit = list[i];
+			TacticsUnit tacticsUnit = opponentList[i];
 			if (tacticsUnit.CanShootAtAll && CanSeePositionWithoutCover(tacticsUnit.GridX, tacticsUnit.GridY, positionX, positionY))
 			{
 				tempUnitList.Add(tacticsUnit);
@@ -2073,19 +2073,19 @@ public class Battleground
 		rayCaster.RayCast(shooterX, shooterY, x, y, rayCastEdges, true, true, false, false);
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(num);
+			int edgeIndex = rayCastEdges[i];
+			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(edgeIndex);
 			if (coverOnEdge != 0)
 			{
 				if (coverOnEdge == CoverTypes.Full)
 				{
 					return false;
 				}
-				if (Grid.IsEdgeAroundCell(num, x, y))
+				if (Grid.IsEdgeAroundCell(edgeIndex, x, y))
 				{
 					return false;
 				}
-				if (IsEdgesOnTheSameLineOfAnyCoverAroundCell(edgesAroundCell, num))
+				if (IsEdgesOnTheSameLineOfAnyCoverAroundCell(edgesAroundCell, edgeIndex))
 				{
 					return false;
 				}
@@ -2097,25 +2097,25 @@ public class Battleground
 	private void GetCoversAroundCell(int x, int y)
 	{
 		edgesAroundCell.Clear();
-		int edgeIndex = Grid.GetEdgeIndex(x, y, EdgeDirection.S);
-		if (Grid.GetCoverOnEdge(edgeIndex) != 0)
+		int southEdgeIndex = Grid.GetEdgeIndex(x, y, EdgeDirection.S);
+		if (Grid.GetCoverOnEdge(southEdgeIndex) != 0)
 		{
-			edgesAroundCell.Add(edgeIndex);
+			edgesAroundCell.Add(southEdgeIndex);
 		}
-		int edgeIndex2 = Grid.GetEdgeIndex(x, y, EdgeDirection.W);
-		if (Grid.GetCoverOnEdge(edgeIndex2) != 0)
+		int westEdgeIndex = Grid.GetEdgeIndex(x, y, EdgeDirection.W);
+		if (Grid.GetCoverOnEdge(westEdgeIndex) != 0)
 		{
-			edgesAroundCell.Add(edgeIndex2);
+			edgesAroundCell.Add(westEdgeIndex);
 		}
-		int edgeIndex3 = Grid.GetEdgeIndex(x, y + 1, EdgeDirection.S);
-		if (Grid.GetCoverOnEdge(edgeIndex3) != 0)
+		int northEdgeIndex = Grid.GetEdgeIndex(x, y + 1, EdgeDirection.S);
+		if (Grid.GetCoverOnEdge(northEdgeIndex) != 0)
 		{
-			edgesAroundCell.Add(edgeIndex3);
+			edgesAroundCell.Add(northEdgeIndex);
 		}
-		int edgeIndex4 = Grid.GetEdgeIndex(x + 1, y, EdgeDirection.W);
-		if (Grid.GetCoverOnEdge(edgeIndex4) != 0)
+		int eastEdgeIndex = Grid.GetEdgeIndex(x + 1, y, EdgeDirection.W);
+		if (Grid.GetCoverOnEdge(eastEdgeIndex) != 0)
 		{
-			edgesAroundCell.Add(edgeIndex4);
+			edgesAroundCell.Add(eastEdgeIndex);
 		}
 	}
 
@@ -2124,8 +2124,8 @@ public class Battleground
 		EdgePosition edgeByIndex = Grid.GetEdgeByIndex(edgeIndex);
 		for (int i = 0; i < edgesAroundCell.Count; i++)
 		{
-			EdgePosition edgeByIndex2 = Grid.GetEdgeByIndex(edgesAroundCell[i]);
-			if (EdgePosition.AreOnTheSameLine(edgeByIndex, edgeByIndex2))
+			EdgePosition coverEdgePosition = Grid.GetEdgeByIndex(edgesAroundCell[i]);
+			if (EdgePosition.AreOnTheSameLine(edgeByIndex, coverEdgePosition))
 			{
 				return true;
 			}
@@ -2191,14 +2191,14 @@ public class Battleground
 		}
 		CoverOpening coverOpening2 = shootingOpenings[0];
 		CoverOpening coverOpening3 = shootingOpenings[1];
-		bool flag = CanGetShotAt(shooter, target, coverOpening2.X, coverOpening2.Y, out var targetX2, out var targetY2, out var shooterCoverEdge2, out targetCoverEdge2, range, fenceAndWindowsBlockShot);
-		bool flag2 = CanGetShotAt(shooter, target, coverOpening3.X, coverOpening3.Y, out var targetX3, out var targetY3, out var coverEdge2, out var targetCoverEdge3, range, fenceAndWindowsBlockShot);
-		if (!flag && !flag2)
+		bool canShootFromFirstOpening = CanGetShotAt(shooter, target, coverOpening2.X, coverOpening2.Y, out var targetX2, out var targetY2, out var shooterCoverEdge2, out targetCoverEdge2, range, fenceAndWindowsBlockShot);
+		bool canShootFromSecondOpening = CanGetShotAt(shooter, target, coverOpening3.X, coverOpening3.Y, out var targetX3, out var targetY3, out var coverEdge2, out var targetCoverEdge3, range, fenceAndWindowsBlockShot);
+		if (!canShootFromFirstOpening && !canShootFromSecondOpening)
 		{
 			shooterX = (shooterY = (targetX = (targetY = (shooterCoverEdge = (targetCoverEdge = -1)))));
 			return false;
 		}
-		if (flag && !flag2)
+		if (canShootFromFirstOpening && !canShootFromSecondOpening)
 		{
 			shooterX = coverOpening2.X;
 			shooterY = coverOpening2.Y;
@@ -2207,7 +2207,7 @@ public class Battleground
 			targetCoverEdge = targetCoverEdge2;
 			return true;
 		}
-		if (!flag && flag2)
+		if (!canShootFromFirstOpening && canShootFromSecondOpening)
 		{
 			shooterX = coverOpening3.X;
 			shooterY = coverOpening3.Y;
@@ -2239,15 +2239,15 @@ public class Battleground
 	{
 		targetX = -1;
 		targetY = -1;
-		bool num = DoTargeting(shooterX, shooterY, target.GridX, target.GridY, shooter.Cover, target.Cover, out shooterCoverEdge, out targetCoverEdge, range, fenceAndWindowsBlockShot);
+		bool canShoot = DoTargeting(shooterX, shooterY, target.GridX, target.GridY, shooter.Cover, target.Cover, out shooterCoverEdge, out targetCoverEdge, range, fenceAndWindowsBlockShot);
 		if (targetCoverEdge == -1)
 		{
-			if (num)
+			if (canShoot)
 			{
 				targetX = target.GridX;
 				targetY = target.GridY;
 			}
-			return num;
+			return canShoot;
 		}
 		int coverEdge;
 		int targetCoverEdge2;
@@ -2275,20 +2275,20 @@ public class Battleground
 			}
 			return result;
 		}
-		bool num2 = DoTargeting(shooterX, shooterY, shootingOpenings[0].X, shootingOpenings[0].Y, shooter.Cover, target.Cover, out var shooterCoverEdge2, out var targetCoverEdge3, range, fenceAndWindowsBlockShot);
-		bool flag = DoTargeting(shooterX, shooterY, shootingOpenings[1].X, shootingOpenings[1].Y, shooter.Cover, target.Cover, out var coverEdge2, out var targetCoverEdge4, range, fenceAndWindowsBlockShot);
-		if (!num2 && !flag)
+		bool canShootFirstOpening = DoTargeting(shooterX, shooterY, shootingOpenings[0].X, shootingOpenings[0].Y, shooter.Cover, target.Cover, out var shooterCoverEdge2, out var targetCoverEdge3, range, fenceAndWindowsBlockShot);
+		bool canShootSecondOpening = DoTargeting(shooterX, shooterY, shootingOpenings[1].X, shootingOpenings[1].Y, shooter.Cover, target.Cover, out var coverEdge2, out var targetCoverEdge4, range, fenceAndWindowsBlockShot);
+		if (!canShootFirstOpening && !canShootSecondOpening)
 		{
 			return false;
 		}
-		if (num2 && !flag)
+		if (canShootFirstOpening && !canShootSecondOpening)
 		{
 			shooterCoverEdge = shooterCoverEdge2;
 			targetX = shootingOpenings[0].X;
 			targetY = shootingOpenings[0].Y;
 			return true;
 		}
-		if (!num2 && flag)
+		if (!canShootFirstOpening && canShootSecondOpening)
 		{
 			shooterCoverEdge = coverEdge2;
 			targetX = shootingOpenings[1].X;
@@ -2322,11 +2322,11 @@ public class Battleground
 		rayCaster.RayCast(shooterX, shooterY, targetX, targetY, rayCastEdges, true, true, true, false);
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(num);
+			int edgeIndex = rayCastEdges[i];
+			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(edgeIndex);
 			if (fenceAndWindowsBlockShot)
 			{
-				EdgeTypes edgeTypes = Grid.Edges[num];
+				EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 				switch (edgeTypes)
 				{
 				case EdgeTypes.WindowClosed:
@@ -2334,44 +2334,44 @@ public class Battleground
 				case EdgeTypes.MidFence:
 				case EdgeTypes.HighFence:
 				case EdgeTypes.BlockedWindow:
-					shootingBlockages.Add(num);
+					shootingBlockages.Add(edgeIndex);
 					continue;
 				}
 			}
 			switch (coverOnEdge)
 			{
 			case CoverTypes.None:
-				if (Grid.Edges[num] == EdgeTypes.WindowFence)
+				if (Grid.Edges[edgeIndex] == EdgeTypes.WindowFence)
 				{
-					shootingBlockages.Add(num);
+					shootingBlockages.Add(edgeIndex);
 				}
 				break;
 			case CoverTypes.Full:
 			{
-				int coverEdgeIndex2 = shooterCover.GetCoverEdgeIndex(num);
-				if (coverEdgeIndex2 != -1)
+				int shooterCoverEdgeIndex = shooterCover.GetCoverEdgeIndex(edgeIndex);
+				if (shooterCoverEdgeIndex != -1)
 				{
-					shooterCoverEdge = coverEdgeIndex2;
+					shooterCoverEdge = shooterCoverEdgeIndex;
 				}
-				int coverEdgeIndex3 = targetCover.GetCoverEdgeIndex(num);
-				if (coverEdgeIndex3 != -1)
+				int targetCoverEdgeIndex = targetCover.GetCoverEdgeIndex(edgeIndex);
+				if (targetCoverEdgeIndex != -1)
 				{
-					targetCoverEdge = coverEdgeIndex3;
+					targetCoverEdge = targetCoverEdgeIndex;
 				}
-				shootingBlockages.Add(num);
+				shootingBlockages.Add(edgeIndex);
 				break;
 			}
 			case CoverTypes.Half:
 			{
-				int coverEdgeIndex = shooterCover.GetCoverEdgeIndex(num);
-				if (coverEdgeIndex != -1)
+				int shooterCoverEdgeIndex = shooterCover.GetCoverEdgeIndex(edgeIndex);
+				if (shooterCoverEdgeIndex != -1)
 				{
-					shooterCoverEdge = coverEdgeIndex;
+					shooterCoverEdge = shooterCoverEdgeIndex;
 				}
-				int coverEdgeIndex4 = targetCover.GetCoverEdgeIndex(num);
-				if (coverEdgeIndex4 != -1)
+				int targetCoverEdgeIndex = targetCover.GetCoverEdgeIndex(edgeIndex);
+				if (targetCoverEdgeIndex != -1)
 				{
-					targetCoverEdge = coverEdgeIndex4;
+					targetCoverEdge = targetCoverEdgeIndex;
 				}
 				break;
 			}
@@ -2431,10 +2431,10 @@ public class Battleground
 			{
 				for (int k = 0; k < Cops.Count; k++)
 				{
-					TacticsUnit tacticsUnit2 = Cops[k];
-					if (tacticsUnit2.IsActiveOnGround && tacticsUnit2.CanBeAttacked && (!ignoreUnconcious || tacticsUnit2.IsConscious))
+					TacticsUnit cop = Cops[k];
+					if (cop.IsActiveOnGround && cop.CanBeAttacked && (!ignoreUnconcious || cop.IsConscious))
 					{
-						opponents.Add(tacticsUnit2);
+						opponents.Add(cop);
 					}
 				}
 			}
@@ -2471,15 +2471,15 @@ public class Battleground
 	public TacticsUnit GetBestTargetWithoutMoving(TacticsUnit shooter, List<TacticsUnit> opponents)
 	{
 		TacticsUnit result = null;
-		float num = float.MaxValue;
+		float nearestDistance = float.MaxValue;
 		for (int i = 0; i < opponents.Count; i++)
 		{
 			TacticsUnit tacticsUnit = opponents[i];
-			float num2 = Vector2.Distance(shooter.GridWorldPosition2D, tacticsUnit.GridWorldPosition2D);
-			if (!(num2 > num) && CanShoot(shooter, tacticsUnit, shooter.CurrentShotRange))
+			float distance = Vector2.Distance(shooter.GridWorldPosition2D, tacticsUnit.GridWorldPosition2D);
+			if (!(distance > nearestDistance) && CanShoot(shooter, tacticsUnit, shooter.CurrentShotRange))
 			{
 				result = tacticsUnit;
-				num = num2;
+				nearestDistance = distance;
 			}
 		}
 		return result;
@@ -2488,7 +2488,7 @@ public class Battleground
 	public TacticsUnit GetBestTargetBasedOnCover(TacticsUnit shooter, List<TacticsUnit> opponents, CoverTypes cover, bool pinnedBecauseOfInjury)
 	{
 		TacticsUnit result = null;
-		float num = float.MaxValue;
+		float nearestDistance = float.MaxValue;
 		for (int i = 0; i < opponents.Count; i++)
 		{
 			TacticsUnit tacticsUnit = opponents[i];
@@ -2504,11 +2504,11 @@ public class Battleground
 			int targetCoverEdge;
 			if (CanShoot(shooter, tacticsUnit, out shooterX, out shooterY, out shooterCoverEdge, out targetX, out targetY, out targetCoverEdge, shooter.CurrentShotRange))
 			{
-				float num2 = Vector2.Distance(shooter.GridWorldPosition2D, tacticsUnit.GridWorldPosition2D);
-				if (Grid.GetCoverOnEdge(targetCoverEdge) == cover && num2 < num)
+				float distance = Vector2.Distance(shooter.GridWorldPosition2D, tacticsUnit.GridWorldPosition2D);
+				if (Grid.GetCoverOnEdge(targetCoverEdge) == cover && distance < nearestDistance)
 				{
 					result = tacticsUnit;
-					num = num2;
+					nearestDistance = distance;
 				}
 			}
 		}
@@ -2518,21 +2518,21 @@ public class Battleground
 	public TacticsUnit GetBestTargetInMovingRange(TacticsUnit shooter, bool ignoreUnconcious, TargetingTypes targeting, int actionPoints, out int destX, out int destY, bool fenceAndWindowsBlockShot = false)
 	{
 		TacticsUnit tacticsUnit = null;
-		float num = float.MaxValue;
+		float nearestDistance = float.MaxValue;
 		List<TacticsUnit> opponents = GetOpponents(shooter, ignoreUnconcious, targeting);
 		for (int i = 0; i < opponents.Count; i++)
 		{
-			TacticsUnit tacticsUnit2 = opponents[i];
-			float num2 = Vector2.Distance(shooter.GridWorldPosition2D, tacticsUnit2.GridWorldPosition2D);
-			if (!(num2 > num) && PathFinder.Search(shooter.GridX, shooter.GridY, tacticsUnit2.GridX, tacticsUnit2.GridY, int.MaxValue, true, path) != 0f)
+			TacticsUnit opponent = opponents[i];
+			float distance = Vector2.Distance(shooter.GridWorldPosition2D, opponent.GridWorldPosition2D);
+			if (!(distance > nearestDistance) && PathFinder.Search(shooter.GridX, shooter.GridY, opponent.GridX, opponent.GridY, int.MaxValue, true, path) != 0f)
 			{
-				tacticsUnit = tacticsUnit2;
-				num = num2;
+				tacticsUnit = opponent;
+				nearestDistance = distance;
 			}
 		}
 		if (tacticsUnit != null)
 		{
-			int num3 = shooter.CurrentShotRange;
+			int shotRange = shooter.CurrentShotRange;
 			PathFinder.SearchLimitedPath(shooter.GridX, shooter.GridY, tacticsUnit.GridX, tacticsUnit.GridY, shooter.MaxMoveDistance * actionPoints, path);
 			for (int j = 1; j < path.Count; j++)
 			{
@@ -2542,7 +2542,7 @@ public class Battleground
 					unitTempCover.UpdateForPosition(cellData.PositionX, cellData.PositionY, Vector3.right, false, shooter);
 					int coverEdge;
 					int targetCoverEdge;
-					if (DoTargeting(cellData.PositionX, cellData.PositionY, tacticsUnit.GridX, tacticsUnit.GridY, unitTempCover, tacticsUnit.Cover, out coverEdge, out targetCoverEdge, num3, fenceAndWindowsBlockShot))
+					if (DoTargeting(cellData.PositionX, cellData.PositionY, tacticsUnit.GridX, tacticsUnit.GridY, unitTempCover, tacticsUnit.Cover, out coverEdge, out targetCoverEdge, shotRange, fenceAndWindowsBlockShot))
 					{
 						destX = cellData.PositionX;
 						destY = cellData.PositionY;
@@ -2552,12 +2552,12 @@ public class Battleground
 			}
 			if (path.Count > 0)
 			{
-				for (int num4 = path.Count - 1; num4 >= 0; num4--)
+				for (int pathIndex = path.Count - 1; pathIndex >= 0; pathIndex--)
 				{
-					if (CanUnitStopOnCell(path[num4].PositionX, path[num4].PositionY))
+					if (CanUnitStopOnCell(path[pathIndex].PositionX, path[pathIndex].PositionY))
 					{
-						destX = path[num4].PositionX;
-						destY = path[num4].PositionY;
+						destX = path[pathIndex].PositionX;
+						destY = path[pathIndex].PositionY;
 						return tacticsUnit;
 					}
 				}
@@ -2635,40 +2635,40 @@ public class Battleground
 		rayCaster.RayCast(unitX, unitY, targetX, targetY, rayCastEdges, true, true, true, false);
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(num);
-			EdgeTypes edgeTypes = Grid.Edges[num];
+			int edgeIndex = rayCastEdges[i];
+			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(edgeIndex);
+			EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 			switch (coverOnEdge)
 			{
 			case CoverTypes.None:
 				if (edgeTypes == EdgeTypes.HighFence || edgeTypes == EdgeTypes.WindowFence)
 				{
-					shootingBlockages.Add(num);
+					shootingBlockages.Add(edgeIndex);
 				}
 				break;
 			case CoverTypes.Full:
 			{
-				int coverEdgeIndex2 = unitCover.GetCoverEdgeIndex(num);
-				if (coverEdgeIndex2 != -1)
+				int coverEdgeIndex = unitCover.GetCoverEdgeIndex(edgeIndex);
+				if (coverEdgeIndex != -1)
 				{
-					coverEdge = coverEdgeIndex2;
+					coverEdge = coverEdgeIndex;
 				}
 				else
 				{
-					shootingBlockages.Add(num);
+					shootingBlockages.Add(edgeIndex);
 				}
 				break;
 			}
 			case CoverTypes.Half:
 			{
-				int coverEdgeIndex = unitCover.GetCoverEdgeIndex(num);
+				int coverEdgeIndex = unitCover.GetCoverEdgeIndex(edgeIndex);
 				if (coverEdgeIndex != -1)
 				{
 					coverEdge = coverEdgeIndex;
 				}
 				if (edgeTypes == EdgeTypes.WindowClosed || edgeTypes == EdgeTypes.BlockedWindow)
 				{
-					shootingBlockages.Add(num);
+					shootingBlockages.Add(edgeIndex);
 				}
 				break;
 			}
@@ -2687,9 +2687,9 @@ public class Battleground
 		rayCaster.RayCast(shooterX, shooterY, targetX, targetY, rayCastEdges, true, true, true, false);
 		for (int i = 0; i < rayCastEdges.Count; i++)
 		{
-			int num = rayCastEdges[i];
-			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(num);
-			EdgeTypes edgeTypes = Grid.Edges[num];
+			int edgeIndex = rayCastEdges[i];
+			CoverTypes coverOnEdge = Grid.GetCoverOnEdge(edgeIndex);
+			EdgeTypes edgeTypes = Grid.Edges[edgeIndex];
 			switch (coverOnEdge)
 			{
 			case CoverTypes.None:
