@@ -245,8 +245,8 @@ public class PathVisualizer : MonoBehaviour
 		PathEnd.transform.position = nodes[nodes.Count - 1];
 		for (int i = 0; i < path.Count; i++)
 		{
-			Vector3 vector = nodes[i];
-			positions[i] = new Vector3(vector.x, vector.z, 0f - vector.y);
+			Vector3 node = nodes[i];
+			positions[i] = new Vector3(node.x, node.z, 0f - node.y);
 		}
 		Line.positionCount = path.Count;
 		Line.SetPositions(positions);
@@ -265,10 +265,10 @@ public class PathVisualizer : MonoBehaviour
 			Cop selectedUnit = battle.PhaseController.PlayerPhase.SelectedUnit;
 			CellData cellData = pathNodes[pathNodes.Count - 1];
 			CellData cellData2 = pathNodes[pathNodes.Count - 2];
-			Vector3 vector = cellData.PositionWorldSpace3D - cellData2.PositionWorldSpace3D;
-			vector.y = 0f;
-			vector.Normalize();
-			cover.UpdateForPosition(cellData.PositionX, cellData.PositionY, vector, true, selectedUnit);
+			Vector3 direction = cellData.PositionWorldSpace3D - cellData2.PositionWorldSpace3D;
+			direction.y = 0f;
+			direction.Normalize();
+			cover.UpdateForPosition(cellData.PositionX, cellData.PositionY, direction, true, selectedUnit);
 			PathVisualizerHead copObject = GetCopObject(cover.IsInHalfCover);
 			copObject.transform.position = battle.InputManager.SelectedCellPosition;
 			copObject.transform.forward = cover.SuggestedDirection;

@@ -630,23 +630,23 @@ public class TacticsCamera : MonoBehaviour
 
 	private void FollowTarget()
 	{
-		Vector3 vector = GetCameraTargetPosition(targetFollow.position);
+		Vector3 targetPosition = GetCameraTargetPosition(targetFollow.position);
 		if ((UnityEngine.Object)additionalTarget != (UnityEngine.Object)null)
 		{
 			Vector3 cameraTargetPosition = GetCameraTargetPosition(additionalTarget.position);
-			vector = Vector3.Lerp(vector, cameraTargetPosition, additionalTargetWeight);
+			targetPosition = Vector3.Lerp(targetPosition, cameraTargetPosition, additionalTargetWeight);
 		}
 		Vector3 current = cameraPosition;
 		float smoothTime = ((smoothTimeOverride == 0f) ? SmoothTimeDefault : smoothTimeOverride);
-		Vector3 vector2 = Vector3.SmoothDamp(current, vector, ref followVelocity, smoothTime, followingSpeed, Time.deltaTime);
-		float distanceToTarget = Vector3.Distance(vector2, vector);
+		Vector3 newPosition = Vector3.SmoothDamp(current, targetPosition, ref followVelocity, smoothTime, followingSpeed, Time.deltaTime);
+		float distanceToTarget = Vector3.Distance(newPosition, targetPosition);
 		if (distanceToTarget < 0.01f || (ForcePanning && distanceToTarget < 2f))
 		{
 			if (autoResetTarget)
 			{
 				if (!ForcePanning)
 				{
-					vector2 = vector;
+					newPosition = targetPosition;
 				}
 				targetFollow = null;
 				followVelocity = Vector2.zero;
@@ -658,13 +658,13 @@ public class TacticsCamera : MonoBehaviour
 				action();
 			}
 		}
-		cameraPosition = vector2;
+		cameraPosition = newPosition;
 	}
 
 	private void FollowTargetInView()
 	{
-		Vector3 vector = GameCamera.WorldToViewportPoint(taregtToKeepInView.position);
-		float a = Mathf.Min(vector.x, 1f - vector.x, vector.y, 0.88f - vector.y);
+		Vector3 viewportPosition = GameCamera.WorldToViewportPoint(taregtToKeepInView.position);
+		float a = Mathf.Min(viewportPosition.x, 1f - viewportPosition.x, viewportPosition.y, 0.88f - viewportPosition.y);
 		if (a < maxEdgeDistance)
 		{
 			Vector3 cameraTargetPosition = GetCameraTargetPosition(taregtToKeepInView.position);
@@ -672,8 +672,8 @@ public class TacticsCamera : MonoBehaviour
 			float d = 1f - Mathf.Clamp(a / maxEdgeDistance, -1f, 1f);
 			float maxSpeed = followingSpeed * d * d;
 			float smoothTime = GetFollowSmoothTime(a);
-			Vector3 vector2 = Vector3.SmoothDamp(current, cameraTargetPosition, ref followVelocity, smoothTime, maxSpeed, Time.unscaledDeltaTime);
-			cameraPosition = vector2;
+			Vector3 newPosition = Vector3.SmoothDamp(current, cameraTargetPosition, ref followVelocity, smoothTime, maxSpeed, Time.unscaledDeltaTime);
+			cameraPosition = newPosition;
 		}
 		else
 		{

@@ -204,14 +204,14 @@ public class TradeAnimatedGrid : MonoBehaviour
 		}
 		int row = index / itemsInARow;
 		int column = index % itemsInARow;
-		Vector2 vector = topLeft;
-		vector.x += (float)column * (CellSize.x + Spacing.x);
+		Vector2 position = topLeft;
+		position.x += (float)column * (CellSize.x + Spacing.x);
 		if (index == 0 && inventoryExtender != null && inventoryExtender.IsVisible)
 		{
-			vector.x += (CellSize.x + Spacing.x) * 0.5f;
+			position.x += (CellSize.x + Spacing.x) * 0.5f;
 		}
-		vector.y -= (float)row * (CellSize.y + Spacing.y);
-		return vector;
+		position.y -= (float)row * (CellSize.y + Spacing.y);
+		return position;
 	}
 
 	private float GetGridVerticalSize(int lastIndex)
