@@ -41,16 +41,16 @@ public class Lantern : MonoBehaviour
 	private void Update()
 	{
 		noisePos += Time.deltaTime * WindFrequency;
-		Vector2 vector = Vector2.zero;
+		Vector2 wind = Vector2.zero;
 		for (int i = 0; i < Octaves; i++)
 		{
 			float frequency = i + 1;
-			vector.x = (1f - 2f * Mathf.PerlinNoise(noisePos * frequency, 0f)) / frequency;
-			vector.y = (1f - 2f * Mathf.PerlinNoise(0f, (noisePos + 0.5f) * frequency)) / frequency;
+			wind.x = (1f - 2f * Mathf.PerlinNoise(noisePos * frequency, 0f)) / frequency;
+			wind.y = (1f - 2f * Mathf.PerlinNoise(0f, (noisePos + 0.5f) * frequency)) / frequency;
 		}
-		vector *= WindForce;
-		Vector2 vector2 = vector - currentPos * GravityForce;
-		angularVelocity += vector2 * Time.deltaTime;
+		wind *= WindForce;
+		Vector2 acceleration = wind - currentPos * GravityForce;
+		angularVelocity += acceleration * Time.deltaTime;
 		angularVelocity *= (1f - Time.deltaTime) * Damping;
 		currentPos += angularVelocity * Time.deltaTime;
 		currentPos.x = Mathf.Clamp(currentPos.x, 0f - MaxDistance, MaxDistance);

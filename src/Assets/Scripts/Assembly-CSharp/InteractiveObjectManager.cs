@@ -246,10 +246,10 @@ public class InteractiveObjectManager : MonoBehaviour
 			if (!interactiveDoorsWindowsForUnitExtendedRange.Contains(gameObject))
 			{
 				TacticsDoor component = gameObject.GetComponent<TacticsDoor>();
-				TacticsDoorWindow component2 = gameObject.GetComponent<TacticsDoorWindow>();
-				bool condition = (component != null && battle.Battleground.IsEdgeVisible(component.EdgeIndex)) || (component2 != null && battle.Battleground.IsEdgeVisible(component2.EdgeIndex));
+				TacticsDoorWindow tacticsWindow = gameObject.GetComponent<TacticsDoorWindow>();
+				bool condition = (component != null && battle.Battleground.IsEdgeVisible(component.EdgeIndex)) || (tacticsWindow != null && battle.Battleground.IsEdgeVisible(tacticsWindow.EdgeIndex));
 				CellHeights height = battle.grid.GetCellBy2DCoords(cop.GridX, cop.GridY).Height;
-				CellHeights edgeGreatestHeight = (component != null) ? battle.grid.GetEdgeGreatestHeight(component.EdgeIndex) : battle.grid.GetEdgeGreatestHeight(component2.EdgeIndex);
+				CellHeights edgeGreatestHeight = (component != null) ? battle.grid.GetEdgeGreatestHeight(component.EdgeIndex) : battle.grid.GetEdgeGreatestHeight(tacticsWindow.EdgeIndex);
 				if (condition && height == edgeGreatestHeight && IsCloseForOutline(gameObject, cop))
 				{
 					SetOutline(gameObject, null, InteractiveColor);
@@ -263,12 +263,12 @@ public class InteractiveObjectManager : MonoBehaviour
 			{
 				break;
 			}
-			GameObject gameObject2 = interactiveDoorsWindowsForUnitExtendedRange[l];
-			SetOutline(gameObject2, null, InteractiveColor);
-			TacticsDoor component3 = gameObject2.GetComponent<TacticsDoor>();
-			if (component3 != null)
+			GameObject doorWindow = interactiveDoorsWindowsForUnitExtendedRange[l];
+			SetOutline(doorWindow, null, InteractiveColor);
+			TacticsDoor tacticsDoor = doorWindow.GetComponent<TacticsDoor>();
+			if (tacticsDoor != null)
 			{
-				DoorData doorDataForEdge = battle.StartData.GetDoorDataForEdge(component3.EdgeIndex);
+				DoorData doorDataForEdge = battle.StartData.GetDoorDataForEdge(tacticsDoor.EdgeIndex);
 				if (doorDataForEdge != null)
 				{
 					if (doorDataForEdge.IsDoubleDoor)
@@ -277,22 +277,22 @@ public class InteractiveObjectManager : MonoBehaviour
 						{
 							if (canAct)
 							{
-								DoPinForDoorsAndWindows(gameObject2, cop, doorDataForEdge, null);
+								DoPinForDoorsAndWindows(doorWindow, cop, doorDataForEdge, null);
 							}
 							doubleDoorHalfs.Add(doorDataForEdge.SecondHalfIndex);
 						}
 					}
 					else if (canAct)
 					{
-						DoPinForDoorsAndWindows(gameObject2, cop, doorDataForEdge, null);
+						DoPinForDoorsAndWindows(doorWindow, cop, doorDataForEdge, null);
 					}
 				}
 			}
 			else if (canAct)
 			{
-				TacticsDoorWindow component4 = gameObject2.GetComponent<TacticsDoorWindow>();
-				WindowData windowDataForEdge = battle.StartData.GetWindowDataForEdge(component4.EdgeIndex);
-				DoPinForDoorsAndWindows(gameObject2, cop, null, windowDataForEdge);
+				TacticsDoorWindow tacticsWindow = doorWindow.GetComponent<TacticsDoorWindow>();
+				WindowData windowDataForEdge = battle.StartData.GetWindowDataForEdge(tacticsWindow.EdgeIndex);
+				DoPinForDoorsAndWindows(doorWindow, cop, null, windowDataForEdge);
 			}
 		}
 		for (int m = 0; m < battle.Battleground.Cops.Count; m++)
@@ -615,16 +615,16 @@ public class InteractiveObjectManager : MonoBehaviour
 			return;
 		}
 		TacticsObjectPin tacticsObjectPin = battle.TacticsUI.ObjectPinManager.AddPin();
-		Vector3 vector;
+		Vector3 pinPosition;
 		if (lootable.Data.PinOnObjectCenter)
 		{
-			vector = lootable.Data.LootableObject.GetComponent<Renderer>().bounds.center;
+			pinPosition = lootable.Data.LootableObject.GetComponent<Renderer>().bounds.center;
 		}
 		else
 		{
-			vector = lootable.PositionWorldSpace3D;
+			pinPosition = lootable.PositionWorldSpace3D;
 		}
-		tacticsObjectPin.InitializeLootPickup(vector, lootable, freePickup, lootable.IsActive, delegate(int option)
+		tacticsObjectPin.InitializeLootPickup(pinPosition, lootable, freePickup, lootable.IsActive, delegate(int option)
 		{
 			TacticsAction action = GetAction(cop, lootable.Cell, TacticsActions.CollectLoot);
 			cop.ActionPointToSpend = action.ActionPointCost;

@@ -38,8 +38,8 @@ public class BreakDoorWindowTacticsAction : TacticsAction
 
     if (edgeDirection == InteractWithEdgeDirection.Center)
     {
-      Vector3 vector = Vector3.up * (openWindowCell.Height == CellHeights.Raised ? 0.7f : 0f);
-      lookPosition = battle.Battleground.Grid.GetEdgeByIndex(edgeIndex).GetWorldPosition3D() + vector;
+      Vector3 heightOffset = Vector3.up * (openWindowCell.Height == CellHeights.Raised ? 0.7f : 0f);
+      lookPosition = battle.Battleground.Grid.GetEdgeByIndex(edgeIndex).GetWorldPosition3D() + heightOffset;
     }
     else
     {
