@@ -11,8 +11,8 @@ public class SkinnedMeshCombine
         rootTransform.position = Vector3.zero;
         rootTransform.rotation = Quaternion.identity;
         List<Transform> list = new List<Transform>();
-        List<BoneWeight> list2 = new List<BoneWeight>();
-        List<CombineInstance> list3 = new List<CombineInstance>();
+        List<BoneWeight> combinedBoneWeights = new List<BoneWeight>();
+        List<CombineInstance> combineInstances = new List<CombineInstance>();
         int subMeshCount = 0;
         foreach (SkinnedMeshRenderer skinnedMeshRenderer in smRenderers)
         {
@@ -31,7 +31,7 @@ public class SkinnedMeshCombine
                 item.boneIndex1 += boneOffset;
                 item.boneIndex2 += boneOffset;
                 item.boneIndex3 += boneOffset;
-                list2.Add(item);
+                combinedBoneWeights.Add(item);
             }
             boneOffset += skinnedMeshRenderer2.bones.Length;
             foreach (Transform item2 in skinnedMeshRenderer2.bones)
@@ -46,29 +46,29 @@ public class SkinnedMeshCombine
             item3.mesh = skinnedMeshRenderer3.sharedMesh;
             vertexCounts[k] = item3.mesh.vertexCount;
             item3.transform = skinnedMeshRenderer3.transform.localToWorldMatrix;
-            list3.Add(item3);
+            combineInstances.Add(item3);
         }
-        List<Matrix4x4> list4 = new List<Matrix4x4>();
+        List<Matrix4x4> bindposes = new List<Matrix4x4>();
         for (int l = 0; l < list.Count; l++)
         {
             if (list[l] == null)
             {
-                list4.Add(Matrix4x4.identity);
+                bindposes.Add(Matrix4x4.identity);
             }
             else
             {
-                list4.Add(list[l].worldToLocalMatrix * rootTransform.localToWorldMatrix);
+                bindposes.Add(list[l].worldToLocalMatrix * rootTransform.localToWorldMatrix);
             }
         }
         GameObject gameObject = new GameObject("Combined Mesh");
         gameObject.transform.SetParent(rootTransform, false);
         SkinnedMeshRenderer skinnedMeshRenderer4 = gameObject.AddComponent<SkinnedMeshRenderer>();
         skinnedMeshRenderer4.sharedMesh = new Mesh();
-        skinnedMeshRenderer4.sharedMesh.CombineMeshes(list3.ToArray(), true, true);
+        skinnedMeshRenderer4.sharedMesh.CombineMeshes(combineInstances.ToArray(), true, true);
         skinnedMeshRenderer4.sharedMaterial = smRenderers[0].sharedMaterial;
         skinnedMeshRenderer4.bones = list.ToArray();
-        skinnedMeshRenderer4.sharedMesh.boneWeights = list2.ToArray();
-        skinnedMeshRenderer4.sharedMesh.bindposes = list4.ToArray();
+        skinnedMeshRenderer4.sharedMesh.boneWeights = combinedBoneWeights.ToArray();
+        skinnedMeshRenderer4.sharedMesh.bindposes = bindposes.ToArray();
         skinnedMeshRenderer4.sharedMesh.RecalculateBounds();
         for (int m = 0; m < smRenderers.Count; m++)
         {

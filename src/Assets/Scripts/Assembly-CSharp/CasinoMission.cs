@@ -293,8 +293,8 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 	private void OpenCasinoDoors(System.Action callback)
 	{
 		bool allDoorsClosed = true;
-		int[] array = casinoDoorIndices;
-		foreach (int index in array)
+		int[] doorIndicesToCheck = casinoDoorIndices;
+		foreach (int index in doorIndicesToCheck)
 		{
 			if (battle.grid.Edges[index] != EdgeTypes.DoorClosed)
 			{
@@ -306,8 +306,8 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		{
 			battle.CameraController.SetTarget(CasinoDoors, Vector2.zero, autoReset: false, delegate
 			{
-				int[] array2 = casinoDoorIndices;
-				foreach (int index2 in array2)
+				int[] doorIndicesToOpen = casinoDoorIndices;
+				foreach (int index2 in doorIndicesToOpen)
 				{
 					battle.Battleground.OpenDoorOrWindowAutomatically(index2, new Vector3(44f, 0f, 61f));
 				}

@@ -38,8 +38,8 @@ public class EraseableMesh : MonoBehaviour
 	{
 		GameObject[] dirtMeshes = GameObject.FindGameObjectsWithTag("GeneratedDirtMesh");
 		List<GameObject> list = new List<GameObject>();
-		GameObject[] array2 = dirtMeshes;
-		foreach (GameObject gameObject in array2)
+		GameObject[] dirtMeshesToCheck = dirtMeshes;
+		foreach (GameObject gameObject in dirtMeshesToCheck)
 		{
 			EraseableMesh component = gameObject.GetComponent<EraseableMesh>();
 			if (component != null && component.meshGrid == meshGrid)
@@ -51,23 +51,23 @@ public class EraseableMesh : MonoBehaviour
 		float height = Random.Range(heightStep, heightStep * 5f);
 		foreach (GameObject item in list)
 		{
-			MeshFilter component2 = item.GetComponent<MeshFilter>();
-			if (!(component2 == null) && !(component2.sharedMesh == null))
+			MeshFilter meshFilter = item.GetComponent<MeshFilter>();
+			if (!(meshFilter == null) && !(meshFilter.sharedMesh == null))
 			{
-				List<Vector3> list2 = new List<Vector3>();
-				list2.AddRange(component2.sharedMesh.vertices);
+				List<Vector3> vertices = new List<Vector3>();
+				vertices.AddRange(meshFilter.sharedMesh.vertices);
 				int quadVertex = 0;
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < vertices.Count; j++)
 				{
 					if (quadVertex == 4)
 					{
 						height += heightStep;
 						quadVertex = 0;
 					}
-					list2[j] = new Vector3(list2[j].x, height, list2[j].z);
+					vertices[j] = new Vector3(vertices[j].x, height, vertices[j].z);
 					quadVertex++;
 				}
-				component2.sharedMesh.SetVertices(list2);
+				meshFilter.sharedMesh.SetVertices(vertices);
 			}
 		}
 	}
