@@ -360,7 +360,7 @@ public class Battle : MonoBehaviour
 			}
 			else
 			{
-				List<TacticsSkills> list2 = TacticsSkillsExtensions.SkillsList();
+				List<TacticsSkills> availableSkills = TacticsSkillsExtensions.SkillsList();
 				employee.Stats.Skills.Clear();
 				for (int k = 0; k < 5; k++)
 				{
@@ -377,7 +377,7 @@ public class Battle : MonoBehaviour
 					{
 						employee.Stats.Strength++;
 					}
-					employee.Stats.Skills.Add(list2.PopRandomItem(0, 0));
+					employee.Stats.Skills.Add(availableSkills.PopRandomItem(0, 0));
 				}
 				employee.Stats.XP = UnitStats.GetXPForLevel(6);
 				employee.Items.Clear();

@@ -1300,10 +1300,10 @@ public class Battleground
 	public void RegisterNoise(int x, int y, NoiseTypes noise, float range)
 	{
 		Vector3 cellWorldPos3D = CellData.GetCellWorldPos3D(x, y);
-		float num = range * CellData.CellSize;
+		float hearingDistance = range * CellData.CellSize;
 		foreach (Enemy enemy in Enemies)
 		{
-			if (!enemy.IsConscious || !enemy.IsActiveOnGround || !(Vector3.Distance(enemy.transform.position, cellWorldPos3D) < num))
+			if (!enemy.IsConscious || !enemy.IsActiveOnGround || !(Vector3.Distance(enemy.transform.position, cellWorldPos3D) < hearingDistance))
 			{
 				continue;
 			}

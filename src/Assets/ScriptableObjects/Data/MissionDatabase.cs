@@ -151,8 +151,8 @@ public class MissionData : BaseData
         EnumExtension.TryParse(this.Id, out this.Location);
         data.TryGetValue("max_cops", out this.MaxCops);
 
-        string obj1;
-        if (data.TryGetValue("objective2", out obj1) && !string.IsNullOrEmpty(obj1))
+        string secondObjective;
+        if (data.TryGetValue("objective2", out secondObjective) && !string.IsNullOrEmpty(secondObjective))
         {
             this.MainObjectiveCount = 2;
         }
