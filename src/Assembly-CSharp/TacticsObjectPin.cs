@@ -341,8 +341,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 				Canvas.overrideSorting = true;
 				Canvas.sortingOrder = 5;
 				Title.ResetToStart();
-				TickerString[] buttonTexts = ButtonTexts;
-				foreach (TickerString tickerString in buttonTexts)
+				foreach (TickerString tickerString in ButtonTexts)
 				{
 					tickerString.ResetToStart();
 				}
@@ -372,8 +371,7 @@ public class TacticsObjectPin : PriorityFocusGroup
 			Canvas.overrideSorting = true;
 			Canvas.sortingOrder = 5;
 			Title.ResetToStart();
-			TickerString[] buttonTexts = ButtonTexts;
-			foreach (TickerString tickerString in buttonTexts)
+			foreach (TickerString tickerString in ButtonTexts)
 			{
 				tickerString.ResetToStart();
 			}

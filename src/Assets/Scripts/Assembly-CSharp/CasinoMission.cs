@@ -293,8 +293,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 	private void OpenCasinoDoors(System.Action callback)
 	{
 		bool allDoorsClosed = true;
-		int[] doorIndicesToCheck = casinoDoorIndices;
-		foreach (int index in doorIndicesToCheck)
+		foreach (int index in casinoDoorIndices)
 		{
 			if (battle.grid.Edges[index] != EdgeTypes.DoorClosed)
 			{
@@ -306,8 +305,7 @@ public class CasinoMission : BaseTacticsMissionWithState<CasinoMissionState>
 		{
 			battle.CameraController.SetTarget(CasinoDoors, Vector2.zero, autoReset: false, delegate
 			{
-				int[] doorIndicesToOpen = casinoDoorIndices;
-				foreach (int index2 in doorIndicesToOpen)
+				foreach (int index2 in casinoDoorIndices)
 				{
 					battle.Battleground.OpenDoorOrWindowAutomatically(index2, new Vector3(44f, 0f, 61f));
 				}

@@ -38,8 +38,7 @@ public class EraseableMesh : MonoBehaviour
 	{
 		GameObject[] dirtMeshes = GameObject.FindGameObjectsWithTag("GeneratedDirtMesh");
 		List<GameObject> list = new List<GameObject>();
-		GameObject[] dirtMeshesToCheck = dirtMeshes;
-		foreach (GameObject gameObject in dirtMeshesToCheck)
+		foreach (GameObject gameObject in dirtMeshes)
 		{
 			EraseableMesh component = gameObject.GetComponent<EraseableMesh>();
 			if (component != null && component.meshGrid == meshGrid)
