@@ -246,6 +246,7 @@ public class ActionTests : GameTest
 		cop.Items.Add(TacticsItems.Knife);
 		Run(Find(cop.GetActions(enemy), TacticsActions.Knife));
 		battle.Battleground.FogOfWar.UpdateFogOfWarEverywhere();
+		int walking = cop.MaxMoveDistance;
 
 		TacticsAction carry = Find(cop.GetActions(cop), TacticsActions.Carry);
 		Assert.True(carry.IsActive);
@@ -258,6 +259,8 @@ public class ActionTests : GameTest
 		Assert.True(EnginePlayer.RunUntil(() => done, 900));
 		Assert.True(cop.IsCarrying);
 		Assert.Same(enemy, cop.CarryingUnit);
+		// A body slows its carrier.
+		Assert.True(cop.MaxMoveDistance < walking);
 
 		done = false;
 		Find(cop.GetActions(cop), TacticsActions.PutDown).Execute(() => done = true);
