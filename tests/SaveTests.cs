@@ -172,6 +172,17 @@ public class SaveTests : GameTest
 		Assert.True(File.Exists(ProgressFile));
 	}
 
+	// Saves hand their results to the main thread: each runs once, even when one queues another or throws.
+	[Fact]
+	public void AResultHandedToTheMainThreadRunsOnceWhenItQueuesAnotherOrThrows()
+	{
+		int first = 0, second = 0;
+		CoroutineScheduler.RunOnMainThread(() => { first++; CoroutineScheduler.RunOnMainThread(() => second++); });
+		CoroutineScheduler.RunOnMainThread(() => throw new InvalidOperationException("result failed"));
+		LogOf(() => EnginePlayer.Step(3));
+		Assert.Equal((1, 1), (first, second));
+	}
+
 	[Fact]
 	public void SettingsComeBackFromTheirFileAndAreApplied()
 	{

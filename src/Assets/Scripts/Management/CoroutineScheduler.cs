@@ -130,14 +130,16 @@ public class CoroutineScheduler : MonoBehaviour
 
 	private void Update()
 	{
+		Action[] actions;
 		lock (actionsToRun)
 		{
-			foreach (Action action in actionsToRun)
-			{
-				action?.Invoke();
-			}
-
+			actions = actionsToRun.ToArray();
 			actionsToRun.Clear();
+		}
+
+		foreach (Action action in actions)
+		{
+			action?.Invoke();
 		}
 	}
 }
