@@ -90,6 +90,9 @@ public class OptionsCreditsPauseTests : GameTest
 		pause.Close();
 		Assert.True(EnginePlayer.RunUntil(() => !PauseMenu.IsVisible, 60));
 		Assert.Equal(1f, Time.timeScale);
+		bool closedCallback = false;
+		pause.Close(() => closedCallback = true);
+		Assert.True(closedCallback);
 
 		PressMenuButton();
 		WaitOpen(pause);

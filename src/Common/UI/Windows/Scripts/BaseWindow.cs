@@ -118,14 +118,14 @@ public class BaseWindow : PriorityFocusGroup
 
     public void Close(System.Action callback)
     {
-        if (!CompletelyOpen)
-        {
-            Debug.LogWarning("Trying to close a window that hasn't been opened completely yet: " + this.name);
-            return;
-        }
         if (this.gameObject == null || !this.gameObject.activeSelf)
         {
             callback();
+            return;
+        }
+        if (!CompletelyOpen)
+        {
+            Debug.LogWarning("Trying to close a window that hasn't been opened completely yet: " + this.name);
             return;
         }
 
