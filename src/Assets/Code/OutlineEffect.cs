@@ -154,7 +154,10 @@ public class OutlineEffect : MonoBehaviour
 		if (meshes.Count == 0)
 		{
 			Debug.LogError("tried to set outline for a disable object");
-			ClearOutline();
+			if (IsActive && !IsHandledManually)
+				OutlineEffectManager.ClearOutline(outlinedObjects[0]);
+			else
+				ClearOutline();
 			return;
 		}
 		// Assume no part of the unit is on any other layer, only the root.
