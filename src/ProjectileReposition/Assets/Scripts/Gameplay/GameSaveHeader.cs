@@ -7,8 +7,11 @@ public struct GameSaveHeader
     public int TacticsOffset;
     public int TacticsSize;
     public int SaveSlotsCount;
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = MaxSaveSlots)]
     public int[] SaveSlotOffsets;
+    [MarshalAs(UnmanagedType.ByValArray, SizeConst = MaxSaveSlots)]
     public int[] SaveSlotSizes;
+    private const int MaxSaveSlots = 10;
 
     public int Size => Marshal.SizeOf(this);
 
